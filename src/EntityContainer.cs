@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Concrete container with no extra behaviour.
+/// </summary>
+public class EntityContainer : AEntityContainer
+{
+
+}
