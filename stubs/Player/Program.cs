@@ -1,0 +1,132 @@
+// Stand-in for the engine's player at start-up: registers the scene table, loads the first scene,
+// runs frames and reads an input script (see README.md for its commands).
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Player
+{
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			if (args.Length < 1)
+			{
+				Console.Error.WriteLine("usage: Player SCRIPT");
+				return 2;
+			}
+			foreach (string name in SceneTable.Register())
+				Console.WriteLine("[player] not in the build yet: " + name);
+			SceneManager.LoadScene(0);
+			EngineLoop.Step();
+			foreach (string raw in File.ReadAllLines(args[0]))
+			{
+				string line = raw.Trim();
+				if (line.Length == 0 || line.StartsWith("#"))
+					continue;
+				Console.WriteLine("[player] > " + line);
+				if (!Run(line))
+					break;
+			}
+			return 0;
+		}
+
+		/// <summary>Runs one script line; answers false on quit.</summary>
+		public static bool Run(string line)
+		{
+			string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			switch (words[0])
+			{
+				case "frames":
+					EngineLoop.RunFrames(int.Parse(words[1]));
+					break;
+				case "wait":
+					EngineLoop.RunSeconds(float.Parse(words[1], CultureInfo.InvariantCulture));
+					break;
+				case "tap":
+					Input.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
+					EngineLoop.Step();
+					break;
+				case "key":
+					Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
+					EngineLoop.Step();
+					break;
+				case "call":
+					Call(words[1], words.Skip(2).ToArray());
+					EngineLoop.Step();
+					break;
+				case "screen":
+					PrintScreen();
+					break;
+				case "quit":
+					return false;
+				default:
+					Console.WriteLine("[player] unknown command: " + words[0]);
+					break;
+			}
+			return true;
+		}
+
+		/// <summary>Calls a public method of the active component of that type, as a scene's button would.</summary>
+		public static void Call(string target, string[] args)
+		{
+			int dot = target.LastIndexOf('.');
+			string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
+			MonoBehaviour component = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(c => c.GetType().Name == typeName && c.isActiveAndEnabled);
+			if (component == null)
+			{
+				Console.WriteLine("[player] no active " + typeName);
+				return;
+			}
+			MethodInfo method = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+				.FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length);
+			if (method == null)
+			{
+				Console.WriteLine("[player] no public " + target + " taking " + args.Length + " argument(s)");
+				return;
+			}
+			object[] values = method.GetParameters().Select((p, i) => Parse(args[i], p.ParameterType)).ToArray();
+			object result = method.Invoke(component, values);
+			if (result is System.Collections.IEnumerator)
+				component.StartCoroutine((System.Collections.IEnumerator)result);
+		}
+
+		static object Parse(string text, Type type)
+		{
+			if (type == typeof(string))
+				return text;
+			if (type.IsEnum)
+				return Enum.Parse(type, text);
+			return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>Prints each active object that shows a text, an image, a button or a toggle.</summary>
+		public static void PrintScreen()
+		{
+			foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
+			{
+				var text = go.GetComponent<Text>();
+				var toggle = go.GetComponent<Toggle>();
+				var button = go.GetComponent<Button>();
+				string shown = text != null ? "text \"" + text.text + "\""
+					: toggle != null ? "toggle " + (toggle.isOn ? "on" : "off")
+					: button != null ? "button" + (button.interactable ? "" : " (not interactable)")
+					: go.GetComponent<Image>() != null ? "image"
+					: go.GetComponent<RawImage>() != null ? "raw image"
+					: null;
+				if (shown != null)
+					Console.WriteLine("[screen] " + Path(go.transform) + ": " + shown);
+			}
+		}
+
+		static string Path(Transform t)
+		{
+			return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+		}
+	}
+}

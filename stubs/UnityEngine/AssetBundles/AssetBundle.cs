@@ -1,0 +1,208 @@
+// Stand-in for the Unity engine: asset bundles. A bundle here is a JSON document
+// {"assets": {"<name>": {"type": "TextAsset", "text": "..."} | {"type": "TextAsset", "base64": "..."} |
+//  {"type": "AssetBundleManifest", "bundles": {"<bundle>": {"hash": "...", "deps": ["..."]}}} |
+//  {"type": "<any other Object type>"} (a blank object of that type)}}.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+	public struct Hash128
+	{
+		readonly string value;
+
+		public Hash128(string value)
+		{
+			this.value = value;
+		}
+
+		public bool isValid
+		{
+			get { return !string.IsNullOrEmpty(value) && value.Trim('0').Length > 0; }
+		}
+
+		public static Hash128 Parse(string hashString)
+		{
+			return new Hash128(hashString);
+		}
+
+		public override string ToString()
+		{
+			return value ?? "00000000000000000000000000000000";
+		}
+	}
+
+	public class AssetBundleManifest : Object
+	{
+		internal readonly Dictionary<string, KeyValuePair<string, string[]>> bundles = new Dictionary<string, KeyValuePair<string, string[]>>();
+
+		public string[] GetAllAssetBundles()
+		{
+			return bundles.Keys.ToArray();
+		}
+
+		public Hash128 GetAssetBundleHash(string assetBundleName)
+		{
+			KeyValuePair<string, string[]> entry;
+			return bundles.TryGetValue(assetBundleName, out entry) ? new Hash128(entry.Key) : new Hash128();
+		}
+
+		public string[] GetAllDependencies(string assetBundleName)
+		{
+			var all = new List<string>();
+			var pending = new Stack<string>(GetDirectDependencies(assetBundleName));
+			while (pending.Count > 0)
+			{
+				string dep = pending.Pop();
+				if (all.Contains(dep))
+					continue;
+				all.Add(dep);
+				foreach (string next in GetDirectDependencies(dep))
+					pending.Push(next);
+			}
+			return all.ToArray();
+		}
+
+		public string[] GetDirectDependencies(string assetBundleName)
+		{
+			KeyValuePair<string, string[]> entry;
+			return bundles.TryGetValue(assetBundleName, out entry) ? entry.Value : new string[0];
+		}
+	}
+
+	public class AssetBundleRequest : AsyncOperation
+	{
+		internal Object loaded;
+
+		public Object asset
+		{
+			get { return loaded; }
+		}
+
+		public Object[] allAssets
+		{
+			get { return loaded == null ? new Object[0] : new[] { loaded }; }
+		}
+	}
+
+	public class AssetBundleCreateRequest : AsyncOperation
+	{
+		internal AssetBundle bundle;
+
+		public AssetBundle assetBundle
+		{
+			get { return bundle; }
+		}
+	}
+
+	public class AssetBundle : Object
+	{
+		readonly Dictionary<string, Object> assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
+
+		public static AssetBundle LoadFromMemory(byte[] binary)
+		{
+			try
+			{
+				var bundle = new AssetBundle();
+				using (JsonDocument document = JsonDocument.Parse(binary))
+					foreach (JsonProperty entry in document.RootElement.GetProperty("assets").EnumerateObject())
+						bundle.assets[entry.Name] = ReadAsset(entry.Name, entry.Value);
+				return bundle;
+			}
+			catch (Exception e)
+			{
+				Debug.LogError("Failed to read data for the AssetBundle: " + e.Message);
+				return null;
+			}
+		}
+
+		public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary)
+		{
+			return new AssetBundleCreateRequest { bundle = LoadFromMemory(binary), completed = true };
+		}
+
+		static Object ReadAsset(string name, JsonElement json)
+		{
+			string type = json.GetProperty("type").GetString();
+			Object asset;
+			JsonElement value;
+			if (type == "TextAsset")
+				asset = json.TryGetProperty("base64", out value)
+					? new TextAsset(Convert.FromBase64String(value.GetString()))
+					: new TextAsset(json.GetProperty("text").GetString());
+			else if (type == "AssetBundleManifest")
+			{
+				var manifest = new AssetBundleManifest();
+				foreach (JsonProperty bundle in json.GetProperty("bundles").EnumerateObject())
+					manifest.bundles[bundle.Name] = new KeyValuePair<string, string[]>(
+						bundle.Value.GetProperty("hash").GetString(),
+						bundle.Value.TryGetProperty("deps", out value) ? value.EnumerateArray().Select(d => d.GetString()).ToArray() : new string[0]);
+				asset = manifest;
+			}
+			else
+			{
+				Type assetType = typeof(Object).Assembly.GetTypes().FirstOrDefault(t => t.Name == type && typeof(Object).IsAssignableFrom(t));
+				if (assetType == typeof(GameObject))
+				{
+					var prefab = new GameObject(name.Split('/').Last());
+					prefab.SetActive(false);
+					Object.DontDestroyOnLoad(prefab);
+					asset = prefab;
+				}
+				else
+					asset = assetType != null ? (Object)Activator.CreateInstance(assetType) : new Object();
+			}
+			asset.name = name.Split('/').Last();
+			return asset;
+		}
+
+		public bool Contains(string name)
+		{
+			return assets.ContainsKey(name);
+		}
+
+		public string[] GetAllAssetNames()
+		{
+			return assets.Keys.ToArray();
+		}
+
+		public Object LoadAsset(string name)
+		{
+			return LoadAsset(name, typeof(Object));
+		}
+
+		public Object LoadAsset(string name, Type type)
+		{
+			Object asset;
+			return assets.TryGetValue(name, out asset) && type.IsInstanceOfType(asset) ? asset : null;
+		}
+
+		public T LoadAsset<T>(string name) where T : Object
+		{
+			return (T)LoadAsset(name, typeof(T));
+		}
+
+		public AssetBundleRequest LoadAssetAsync<T>(string name)
+		{
+			return LoadAssetAsync(name, typeof(T));
+		}
+
+		public AssetBundleRequest LoadAssetAsync(string name, Type type)
+		{
+			return new AssetBundleRequest { loaded = LoadAsset(name, type), completed = true };
+		}
+
+		public Object[] LoadAllAssets()
+		{
+			return assets.Values.ToArray();
+		}
+
+		public void Unload(bool unloadAllLoadedObjects)
+		{
+			isDestroyed = true;
+		}
+	}
+}
