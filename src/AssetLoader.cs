@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using Extensions;
 
 /// <summary>
 /// Resolves art by path through a cache, then downloadable bundles, then built-in resources. The

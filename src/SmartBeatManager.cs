@@ -1,4 +1,5 @@
 using SmartBeat;
+using UnityEngine;
 
 public class SmartBeatManager : MonoSingleton<SmartBeatManager>
 {

@@ -20,8 +20,16 @@ namespace Player
 				Console.Error.WriteLine("usage: Player SCRIPT");
 				return 2;
 			}
+			GameServer.Server server = null;
+			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_URL")))
+			{
+				server = GameServer.Server.Start();
+				Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
+				Console.WriteLine("[player] game server stand-in at " + server.BaseUrl);
+			}
 			foreach (string name in SceneTable.Register())
 				Console.WriteLine("[player] not in the build yet: " + name);
+			SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("[player] scene loaded: " + scene.name + " (" + mode + ")");
 			SceneManager.LoadScene(0);
 			EngineLoop.Step();
 			foreach (string raw in File.ReadAllLines(args[0]))
@@ -33,6 +41,8 @@ namespace Player
 				if (!Run(line))
 					break;
 			}
+			if (server != null)
+				server.Stop();
 			return 0;
 		}
 

@@ -36,7 +36,10 @@ namespace UnityEngine
 
 	public class RuntimeAnimatorController : Object
 	{
-		/// <summary>Stand-in: a controller is only its clips, which give the length of the states named like them.</summary>
+		/// <summary>
+		/// Stand-in: a controller is its clips, which give the length of the states named like them,
+		/// and the transitions that a parameter's value starts (scene data the Player registers).
+		/// </summary>
 		public RuntimeAnimatorController()
 		{
 			name = "";
@@ -44,6 +47,14 @@ namespace UnityEngine
 
 		/// <summary>Stand-in: settable.</summary>
 		public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+
+		internal readonly List<KeyValuePair<KeyValuePair<int, object>, string>> transitions = new List<KeyValuePair<KeyValuePair<int, object>, string>>();
+
+		/// <summary>Stand-in: setting the parameter to the value goes to the state.</summary>
+		public void AddTransition(string parameter, object value, string state)
+		{
+			transitions.Add(new KeyValuePair<KeyValuePair<int, object>, string>(new KeyValuePair<int, object>(Animator.StringToHash(parameter), value), state));
+		}
 	}
 
 	public class Animator : Behaviour, IFrameUpdated
@@ -224,18 +235,27 @@ namespace UnityEngine
 		public float GetFloat(int id) { return GetParameter<float>(id); }
 
 		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
-		public void SetBool(int id, bool value) { parameters[id] = value; }
+		public void SetBool(int id, bool value) { parameters[id] = value; FollowTransition(id, value); }
 		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
 		public bool GetBool(int id) { return GetParameter<bool>(id); }
 
 		public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
-		public void SetInteger(int id, int value) { parameters[id] = value; }
+		public void SetInteger(int id, int value) { parameters[id] = value; FollowTransition(id, value); }
 		public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
 		public int GetInteger(int id) { return GetParameter<int>(id); }
 
 		/// <summary>A trigger stays set (GetBool answers true) until reset, as no transition uses it up.</summary>
 		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
-		public void SetTrigger(int id) { parameters[id] = true; }
+		public void SetTrigger(int id) { parameters[id] = true; FollowTransition(id, true); }
+
+		void FollowTransition(int id, object value)
+		{
+			if (runtimeAnimatorController == null)
+				return;
+			foreach (var transition in runtimeAnimatorController.transitions)
+				if (transition.Key.Key == id && Equals(transition.Key.Value, value))
+					Play(transition.Value);
+		}
 		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
 		public void ResetTrigger(int id) { parameters[id] = false; }
 

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine: Resources. With no asset files here, Resources answers from a
 // registry that code fills with Resources.Register (path as under a Resources folder, without the
-// extension, compared without case); a path not registered gives null, as a missing file does.
+// extension, compared without case), else from the text files shipped in a Resources folder beside
+// the program (<path>.txt, .json or .bytes, read as a TextAsset); any other path gives null, as a
+// missing file does.
 // Loading is immediate: LoadAsync's request is already done.
 using System;
 using System.Collections.Generic;
@@ -74,7 +76,20 @@ namespace UnityEngine
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			Object asset;
-			return registry.TryGetValue(Normalize(path), out asset) ? AsType(asset, systemTypeInstance) : null;
+			if (!registry.TryGetValue(Normalize(path), out asset))
+				asset = LoadShippedText(Normalize(path));
+			return AsType(asset, systemTypeInstance);
+		}
+
+		static TextAsset LoadShippedText(string path)
+		{
+			foreach (string extension in new[] { ".txt", ".json", ".bytes" })
+			{
+				string file = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", path + extension);
+				if (System.IO.File.Exists(file))
+					return new TextAsset(System.IO.File.ReadAllBytes(file)) { name = path.Split('/').Last() };
+			}
+			return null;
 		}
 
 		public static T Load<T>(string path) where T : Object

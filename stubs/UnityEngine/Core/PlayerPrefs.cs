@@ -49,7 +49,7 @@ namespace UnityEngine
 		public static int GetInt(string key, int defaultValue = 0)
 		{
 			JsonElement e;
-			return Values.TryGetValue(key, out e) && e.ValueKind == JsonValueKind.Number ? e.GetInt32() : defaultValue;
+			return Values.TryGetValue(key, out e) && e.ValueKind == JsonValueKind.Number ? (int)e.GetDouble() : defaultValue;
 		}
 
 		public static float GetFloat(string key, float defaultValue = 0f)

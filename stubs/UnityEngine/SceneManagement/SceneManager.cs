@@ -64,6 +64,7 @@ namespace UnityEngine.SceneManagement
 		}
 
 		static readonly List<KeyValuePair<string, Type[]>> table = new List<KeyValuePair<string, Type[]>>();
+		static readonly Dictionary<string, Action<Scene>> configurations = new Dictionary<string, Action<Scene>>();
 		static readonly List<Scene> loaded = new List<Scene>();
 		static readonly List<Load> pending = new List<Load>();
 		static Scene active;
@@ -81,14 +82,25 @@ namespace UnityEngine.SceneManagement
 		/// <summary>Registers a scene (in build order) with the components its root objects hold.</summary>
 		public static void RegisterScene(string name, params Type[] rootComponents)
 		{
+			RegisterScene(name, null, rootComponents);
+		}
+
+		/// <summary>
+		/// Registers a scene whose objects also get the settings that configure gives them (the rest
+		/// of the scene's data), after the serialized fields are filled and before Awake.
+		/// </summary>
+		public static void RegisterScene(string name, Action<Scene> configure, params Type[] rootComponents)
+		{
 			table.RemoveAll(e => e.Key == name);
 			table.Add(new KeyValuePair<string, Type[]>(name, rootComponents));
+			configurations[name] = configure;
 		}
 
 		/// <summary>Clears the scene table and the loaded scenes.</summary>
 		public static void ClearTable()
 		{
 			table.Clear();
+			configurations.Clear();
 		}
 
 		internal static void Reset()
@@ -274,6 +286,9 @@ namespace UnityEngine.SceneManagement
 				List<Component> rootComponents = roots.SelectMany(g => g.GetComponents<Component>()).ToList();
 				foreach (Component c in rootComponents)
 					FillSerializedFields(c, c.transform, rootComponents, 0);
+				Action<Scene> configure;
+				if (configurations.TryGetValue(newScene.name, out configure) && configure != null)
+					configure(newScene);
 			}
 			finally
 			{

@@ -7,6 +7,7 @@ namespace UnityEngine
 	{
 		public int sortingOrder { get; set; }
 		public string sortingLayerName { get; set; } = "Default";
+		public bool overrideSorting { get; set; }
 	}
 
 	public sealed class CanvasGroup : Behaviour

@@ -1,0 +1,19 @@
+using System;
+
+namespace Models
+{
+	/// <summary>
+	/// A lesson of the lesson master; lesson_type 0 is a free lesson, any other a rare one
+	/// </summary>
+	[Serializable]
+	public class MasterData_Lesson : WebModelBase
+	{
+		public int lesson_id;
+		public int lesson_type;
+
+		/// <summary>
+		/// The master character id of the teacher
+		/// </summary>
+		public int teacher_id;
+	}
+}

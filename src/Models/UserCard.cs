@@ -1,0 +1,71 @@
+using System;
+
+namespace Models
+{
+	/// <summary>
+	/// A card the player owns; id is the user's own id for it, card_id the master id. Its level
+	/// and luck are the PlayerCharacterModel's
+	/// </summary>
+	[Serializable]
+	public class UserCard : PlayerCharacterModel
+	{
+		public int id;
+		public int card_id;
+		public long exp;
+
+		/// <summary>
+		/// The element of this card (ApiConstants.CardElements)
+		/// </summary>
+		public int element_id;
+
+		/// <summary>
+		/// When the player got the card, Unix seconds
+		/// </summary>
+		public long created_at;
+
+		/// <summary>
+		/// The master row of card_id in the loaded master data, null when it has none
+		/// </summary>
+		public override MasterData_Card Card
+		{
+			get { return MonoSingleton<WebModelData>.GetInstance.MasterData.Cards.GetCardForCardId(card_id); }
+		}
+
+		/// <summary>
+		/// How far exp fills the current level, 0 to 1 (1 at the cap)
+		/// </summary>
+		public float ExpRatio
+		{
+			get { return GetExpRatioForExp(exp); }
+		}
+
+		/// <summary>
+		/// The exp still missing for the next level, 0 at the cap
+		/// </summary>
+		public int ExpUntilNextLevel
+		{
+			get { return GetExpUntilNextLevelForExp(exp); }
+		}
+
+		/// <summary>
+		/// True once luck has reached the card's max_luck
+		/// </summary>
+		public bool IsLuckMax
+		{
+			get
+			{
+				MasterData_Card card = Card;
+				return card != null && luck >= card.max_luck;
+			}
+		}
+
+		/// <summary>
+		/// Marked by the player to keep the card from being sold or used up; kept on the device
+		/// </summary>
+		public bool IsFavorite
+		{
+			get { return PlayerPrefsHelper.IsCardFavorite(this); }
+			set { PlayerPrefsHelper.SetCardFavorite(this, value); }
+		}
+	}
+}

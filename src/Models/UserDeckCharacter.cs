@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+
+namespace Models
+{
+	/// <summary>
+	/// One character slot of a deck: the user card in it and the user gadgets it holds
+	/// </summary>
+	[Serializable]
+	public class UserDeckCharacter : WebModelBase
+	{
+		public int user_card_id;
+		public List<int> gadget_id = new List<int>();
+	}
+}

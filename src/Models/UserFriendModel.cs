@@ -1,0 +1,63 @@
+using System;
+
+namespace Models
+{
+	/// <summary>
+	/// A player in the friend list, and which way the follow goes: follow is this user following
+	/// them, follower them following this user
+	/// </summary>
+	[Serializable]
+	public class UserFriendModel : WebModelBase
+	{
+		/// <summary>
+		/// Values match UserInfos.FollowingState: 0 none, 1 follow, 2 follower, 3 both
+		/// </summary>
+		public enum UserState
+		{
+			None = 0,
+			Follow = 1,
+			Follower = 2,
+			FollowEachOther = 3,
+		}
+
+		public UserProfileModel user = new UserProfileModel();
+		public bool follow;
+		public bool follower;
+
+		public UserState GetUserState
+		{
+			get
+			{
+				if (follow && follower)
+				{
+					return UserState.FollowEachOther;
+				}
+				if (follow)
+				{
+					return UserState.Follow;
+				}
+				if (follower)
+				{
+					return UserState.Follower;
+				}
+				return UserState.None;
+			}
+		}
+
+		/// <summary>
+		/// This user now follows them: None becomes Follow, Follower becomes FollowEachOther
+		/// </summary>
+		public void Follow()
+		{
+			follow = true;
+		}
+
+		/// <summary>
+		/// This user no longer follows them: Follow becomes None, FollowEachOther becomes Follower
+		/// </summary>
+		public void UnFollow()
+		{
+			follow = false;
+		}
+	}
+}

@@ -1,0 +1,93 @@
+// Stand-in for the game server: the users of one server, their credentials, sessions and state in memory.
+using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	/// <summary>One user: credentials, the session of the last login, and the state sent at login.</summary>
+	class User
+	{
+		public string AuthId;
+		public string Password;
+		public string Uuid;
+		public string AdId;
+		public string Session;
+		/// <summary>The days (server day) the user logged in on, and the last of them.</summary>
+		public int LoginDays;
+		public string LastLoginDay;
+		/// <summary>The login reply's keys (except session): nickname, level, item, card, deck...</summary>
+		public JsonObject State = new JsonObject();
+
+		public JsonArray Rows(string key)
+		{
+			return Json.ArrayOf(State, key);
+		}
+	}
+
+	class Users
+	{
+		readonly Dictionary<string, User> byAuthId = new Dictionary<string, User>();
+		readonly Dictionary<string, User> bySession = new Dictionary<string, User>();
+		readonly HashSet<string> viewIds = new HashSet<string>();
+		int lastRowId;
+
+		public static string Token(int length)
+		{
+			return RandomNumberGenerator.GetHexString(length, true);
+		}
+
+		/// <summary>A new 9-digit view id, unique on this server.</summary>
+		public string NewViewId()
+		{
+			string viewId;
+			do
+			{
+				viewId = RandomNumberGenerator.GetInt32(100000000, 1000000000).ToString();
+			}
+			while (!viewIds.Add(viewId));
+			return viewId;
+		}
+
+		/// <summary>A new id for an owned row (card, gadget, character...), unique on this server.</summary>
+		public int NewRowId()
+		{
+			return ++lastRowId;
+		}
+
+		/// <summary>Registers a user under a new random auth id and password.</summary>
+		public void Add(User user)
+		{
+			do
+			{
+				user.AuthId = Token(16);
+			}
+			while (byAuthId.ContainsKey(user.AuthId));
+			user.Password = Token(32);
+			byAuthId[user.AuthId] = user;
+		}
+
+		/// <summary>The user with those credentials, given a new session (the old one ends); null if none.</summary>
+		public User Login(string authId, string password)
+		{
+			User user;
+			if (authId == null || !byAuthId.TryGetValue(authId, out user) || user.Password != password)
+			{
+				return null;
+			}
+			if (user.Session != null)
+			{
+				bySession.Remove(user.Session);
+			}
+			user.Session = Token(32);
+			bySession[user.Session] = user;
+			return user;
+		}
+
+		public User FindBySession(string session)
+		{
+			User user;
+			return session != null && bySession.TryGetValue(session, out user) ? user : null;
+		}
+	}
+}
