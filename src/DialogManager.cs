@@ -21,6 +21,7 @@ public class DialogManager : MonoSingleton<DialogManager>
 	public DialogDownloadGaugeController DownloadGaugeController;
 	public DialogCardDetailController CardDetailController;
 	public DialogGadgetDetailController GadgetDetailController;
+	public DialogLoginBonusController LoginBonusDialog;
 
 	#region OK
 
@@ -108,6 +109,19 @@ public class DialogManager : MonoSingleton<DialogManager>
 	public static void CloseDialog_Tips()
 	{
 		GetInstance.TipsController.Close();
+	}
+
+	#endregion
+
+	#region Login bonus
+
+	/// <summary>
+	/// The bonus windows of this login, one after another; LoginBonusDialog.IsOpen stays true until
+	/// the player has tapped through them.
+	/// </summary>
+	public static void OpenDialog_LoginBonus()
+	{
+		GetInstance.LoginBonusDialog.OpenDialog();
 	}
 
 	#endregion

@@ -88,6 +88,7 @@ public class MainSceneBGController : SimpleSingleton<MainSceneBGController>
 	{
 		StopAllCoroutines();
 		QuestBGTweener.PlayReverse();
+		IsBGVisible = false;
 		currentBG = 0;
 	}
 
@@ -130,6 +131,7 @@ public class MainSceneBGController : SimpleSingleton<MainSceneBGController>
 			// Show BG
 			QuestBGTweener.gameObject.SetActive(true);
 			QuestBGTweener.PlayForward();
+			IsBGVisible = true;
 
 		}
 		else

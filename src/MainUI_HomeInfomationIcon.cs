@@ -87,6 +87,7 @@ public class MainUI_HomeInfomationIcon : MonoBehaviour
 	{
 		m_NewsNotificationAnimation = true;
 		_news_icon.gameObject.SetActive(true);
+		_news_icon.enabled = true;
 		_news_icon_anim.SetTrigger("Move");
 	}
 

@@ -123,6 +123,18 @@ where T : UnityEngine.Component
 		return found;
 	}
 
+	/// <summary>
+	/// Deactivates every object of the pool, so that each can be taken again by Get.
+	/// </summary>
+	public void DeactivateAll()
+	{
+		Pool.RemoveAll(x => x == null);
+		for (int i = 0; i < Pool.Count; i++)
+		{
+			Pool[i].gameObject.SetActive(false);
+		}
+	}
+
 	public int GetCount() 
 	{
 	    return Pool.Count;

@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -37,5 +38,35 @@ public class TutorialManager : SimpleSingleton<TutorialManager>
 	{
 		if (!IsFinished)
 			PlayerPrefsHelper.SetTutorialStep((int)CurrentStep + 1);
+	}
+
+	/// <summary>
+	/// Launches the content of the step the player is now on, when it is launched from here: for a
+	/// download step, the slideshow of the bundle scene's AssetBundleLoadingADVController, after
+	/// which the step is finished. The other steps' tutorials start themselves in their own scenes
+	/// (each ATutorialController checks the step). Yield it to wait until the content has played.
+	/// </summary>
+	public Coroutine TryLaunchNextTutorial()
+	{
+		return StartCoroutine(TryLaunchNextTutorial_IE());
+	}
+
+	IEnumerator TryLaunchNextTutorial_IE()
+	{
+		TutorialSteps step = CurrentStep;
+		if (step != TutorialSteps.Download_01 && step != TutorialSteps.Download_02)
+			yield break;
+
+		AssetBundleSceneController bundleScene = FindObjectOfType<AssetBundleSceneController>();
+		if (bundleScene == null || bundleScene.ADVController == null)
+			yield break;
+
+		AssetBundleLoadingADVController slideshow = bundleScene.ADVController;
+		slideshow.LaunchAnim();
+		while (slideshow != null && slideshow.IsPlaying)
+			yield return null;
+
+		if (CurrentStep == step)
+			SetCurrentStepFinished();
 	}
 }

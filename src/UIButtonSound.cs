@@ -26,7 +26,7 @@ public class UIButtonSound : MonoBehaviour ,IPointerClickHandler
 		{ClickSounds.Validate,Constants.UISEType.Validate},
 		{ClickSounds.Invalidate,Constants.UISEType.Invalidate},
 		{ClickSounds.Warning,Constants.UISEType.Warning},
-		{ClickSounds.GetItems,Constants.UISEType.GetItems},
+		{ClickSounds.GetItems,Constants.UISEType.GetItem},
 		{ClickSounds.Change,Constants.UISEType.Change},
 		{ClickSounds.Sell,Constants.UISEType.Sell},
 		{ClickSounds.LevelUp,Constants.UISEType.LevelUp},

@@ -2,6 +2,24 @@ using System.Collections;
 using UnityEngine;
 
 public class UISoundHelper : MonoBehaviour{
+	/// <summary>
+	/// Voice lines of the menus; each value is the number of the line, as for VoicePlay(int, int).
+	/// </summary>
+	public enum VoiceType
+	{
+		START = 4,
+	}
+
+	public static void VoicePlay(int charaID, VoiceType voiceType)
+	{
+		VoicePlay(charaID, (int)voiceType);
+	}
+
+	public static void VoicePlay(int charaID, AudioEnum_Voice voice)
+	{
+		VoicePlay(charaID, (int)voice);
+	}
+
 	public static void VoicePlay(int charaID, int voicetype)
 	{
 		SoundManager.StopAllVoice();

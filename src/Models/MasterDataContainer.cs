@@ -35,6 +35,10 @@ namespace Models
 		public MasterData_Tips Tips { get; private set; }
 		public MasterData_CardLevels CardLevels { get; private set; }
 		public MasterData_PassiveSkills PassiveSkills { get; private set; }
+		public MasterData_Advs Advs { get; private set; }
+		public MasterData_LoginBonuses LoginBonuses { get; private set; }
+		public MasterData_Quest_Missions QuestMissions { get; private set; }
+		public MasterData_Quest_Campaigns QuestCampaigns { get; private set; }
 
 		public MasterDataContainer()
 		{
@@ -52,6 +56,10 @@ namespace Models
 			Tips = new MasterData_Tips();
 			CardLevels = new MasterData_CardLevels();
 			PassiveSkills = new MasterData_PassiveSkills();
+			Advs = new MasterData_Advs();
+			LoginBonuses = new MasterData_LoginBonuses();
+			QuestMissions = new MasterData_Quest_Missions();
+			QuestCampaigns = new MasterData_Quest_Campaigns();
 		}
 
 		/// <summary>
@@ -163,6 +171,10 @@ namespace Models
 			Tips.LoadData(GetTable(data, "Tips"));
 			CardLevels.LoadData(GetTable(data, "CardLevels"));
 			PassiveSkills.LoadData(GetTable(data, "PassiveSkills"));
+			Advs.LoadData(GetTable(data, "Advs"));
+			LoginBonuses.LoadData(GetTable(data, "LoginBonuses"));
+			QuestMissions.LoadData(GetTable(data, "QuestMissions"));
+			QuestCampaigns.LoadData(GetTable(data, "QuestCampaigns"));
 		}
 
 		static ArrayList GetTable(Hashtable data, string key)

@@ -1,13 +1,80 @@
 using System;
+using System.Collections.Generic;
 
 namespace Models
 {
 	/// <summary>
-	/// A quest of the quest master
+	/// A quest of the quest master: its name, its stamina cost, its difficulty, whether it is
+	/// played solo, online or both, and its main mission (main_mission_id in the quest mission
+	/// master)
 	/// </summary>
 	[Serializable]
 	public class MasterData_Quest : WebModelBase
 	{
+		public enum Difficulties
+		{
+			Normal = 1,
+			Hard = 2,
+		}
+
+		public enum MultiTypes
+		{
+			ALL = 0,
+			SoloOnly = 1,
+			MultiOnly = 2,
+		}
+
 		public int quest_id;
+		public string name;
+		public int cost;
+		public int difficulty = (int)Difficulties.Normal;
+		public int multi_type;
+		public int main_mission_id;
+
+		public Difficulties Difficulty
+		{
+			get { return (Difficulties)difficulty; }
+		}
+
+		public MultiTypes MultiType
+		{
+			get { return (MultiTypes)multi_type; }
+		}
+
+		/// <summary>
+		/// Null when the quest mission master has no such mission
+		/// </summary>
+		public MasterData_Quest_Mission QuestMission
+		{
+			get { return MonoSingleton<WebModelData>.GetInstance.MasterData.QuestMissions.GetMissionForMissionID(main_mission_id); }
+		}
+
+		/// <summary>
+		/// The campaigns set on this quest, running or not (see MasterData_Quest_Campaign.IsValid)
+		/// </summary>
+		public List<MasterData_Quest_Campaign> Campaigns
+		{
+			get { return MonoSingleton<WebModelData>.GetInstance.MasterData.QuestCampaigns.GetCampaignsForQuestID(quest_id); }
+		}
+
+		/// <summary>
+		/// True while the player has never played the quest
+		/// </summary>
+		public bool IsNew
+		{
+			get { return MonoSingleton<WebModelData>.GetInstance.UserInfos.GetUserQuestFromQuestID(quest_id) == null; }
+		}
+
+		/// <summary>
+		/// True once the player has won the quest
+		/// </summary>
+		public bool IsCleared
+		{
+			get
+			{
+				UserQuestModel userQuest = MonoSingleton<WebModelData>.GetInstance.UserInfos.GetUserQuestFromQuestID(quest_id);
+				return userQuest != null && userQuest.win_cnt > 0;
+			}
+		}
 	}
 }

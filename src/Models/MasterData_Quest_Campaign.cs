@@ -3,7 +3,7 @@ using System;
 namespace Models
 {
 	/// <summary>
-	/// A campaign running on a quest: its kind (type_id) and its value
+	/// A campaign running on a quest: its kind (type_id), its value and its period
 	/// </summary>
 	[Serializable]
 	public class MasterData_Quest_Campaign : WebModelBase
@@ -23,9 +23,35 @@ namespace Models
 		public int type_id;
 		public int val;
 
+		/// <summary>
+		/// When the campaign runs, in server unix seconds, both ends included
+		/// </summary>
+		public long opened_at;
+		public long closed_at;
+
 		public Types Type
 		{
 			get { return (Types)type_id; }
+		}
+
+		/// <summary>
+		/// True while the campaign runs, at the server's time
+		/// </summary>
+		public bool IsValid
+		{
+			get
+			{
+				long now = ApiManager.GetCurrentServerTimeStamp();
+				return opened_at <= now && now <= closed_at;
+			}
+		}
+
+		/// <summary>
+		/// The end of the campaign, closed_at as a UTC time
+		/// </summary>
+		public DateTime CloseTime
+		{
+			get { return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(closed_at); }
 		}
 	}
 }

@@ -11,5 +11,13 @@ namespace Models
 	{
 		public int user_card_id;
 		public List<int> gadget_id = new List<int>();
+
+		/// <summary>
+		/// The user card in the slot, null when the player does not own it (or the slot is empty)
+		/// </summary>
+		public UserCard MainCard
+		{
+			get { return MonoSingleton<WebModelData>.GetInstance.UserInfos.GetUserCardForID(user_card_id); }
+		}
 	}
 }

@@ -17,10 +17,12 @@ namespace GameServer
 		static readonly Regex BundlePathRoute = new Regex(@"^([A-Za-z0-9_]+)\.(\d+\.\d+\.\d+)\.txt$");
 		static readonly Regex MasterRoute = new Regex(@"^master/(\d+)\.json$");
 		static readonly Regex InitRoute = new Regex(@"^([A-Za-z0-9_]+)\.init\.json$");
+		static readonly Regex AssetRoute = new Regex(@"^asset/([A-Za-z0-9_]+)/\d+\.\d+\.\d+/([^/]+)$");
 
 		readonly object gate = new object();
 		readonly HttpListener listener;
 		readonly MasterData master;
+		readonly Bundles bundles;
 		readonly Api api;
 		readonly List<string> requestLog = new List<string>();
 		readonly Dictionary<string, int> failNext = new Dictionary<string, int>();
@@ -34,6 +36,7 @@ namespace GameServer
 			this.master = master;
 			BaseUrl = "http://127.0.0.1:" + port + "/";
 			MasterVersion = master.Version;
+			bundles = Bundles.Load(master);
 			api = new Api(master);
 			thread = new Thread(Listen) { IsBackground = true, Name = "GameServer" };
 			thread.Start();
@@ -73,6 +76,12 @@ namespace GameServer
 
 		/// <summary>"http://127.0.0.1:&lt;port&gt;/".</summary>
 		public string BaseUrl { get; private set; }
+
+		/// <summary>The asset bundles served under the init JSON's "asset" ("a/b"; files "a+b.u3dcrypt").</summary>
+		public IReadOnlyList<string> BundleNames
+		{
+			get { return bundles.Names; }
+		}
 
 		/// <summary>Makes the init JSON report maintenance.</summary>
 		public bool Maintenance { get; set; }
@@ -126,9 +135,10 @@ namespace GameServer
 			}
 		}
 
+		/// <summary>The path without its leading '/' and its escapes ("%2B" is "+").</summary>
 		static string Normalize(string path)
 		{
-			return (path ?? string.Empty).TrimStart('/');
+			return Uri.UnescapeDataString(path ?? string.Empty).TrimStart('/');
 		}
 
 		/// <summary>Takes the hook set for a request path, under its full path or, for the API, its path after "api/".</summary>
@@ -253,6 +263,14 @@ namespace GameServer
 				if ((match = MasterRoute.Match(key)).Success && match.Groups[1].Value == MasterVersion.ToString())
 				{
 					return new Reply { Body = master.ToJson(MasterVersion) };
+				}
+				if ((match = AssetRoute.Match(key)).Success)
+				{
+					string file = bundles.Serve(match.Groups[1].Value, match.Groups[2].Value);
+					if (file != null)
+					{
+						return new Reply { ContentType = "application/octet-stream", Body = file };
+					}
 				}
 			}
 			else if (method == "POST" && key.StartsWith("api/", StringComparison.Ordinal) && api.Has(key.Substring(4)))

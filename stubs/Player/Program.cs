@@ -25,6 +25,9 @@ namespace Player
 			{
 				server = GameServer.Server.Start();
 				Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
+				// A new server knows no user: without a data folder given, start with a new one too.
+				if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_DATA_DIR")))
+					Environment.SetEnvironmentVariable("GAME_DATA_DIR", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-player-" + Guid.NewGuid().ToString("N")));
 				Console.WriteLine("[player] game server stand-in at " + server.BaseUrl);
 			}
 			foreach (string name in SceneTable.Register())
@@ -93,14 +96,27 @@ namespace Player
 				Console.WriteLine("[player] no active " + typeName);
 				return;
 			}
-			MethodInfo method = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
-				.FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length);
+			MethodInfo method = null;
+			object[] values = null;
+			foreach (MethodInfo candidate in component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
+			{
+				if (candidate.Name != methodName || candidate.GetParameters().Length != args.Length)
+					continue;
+				try
+				{
+					values = candidate.GetParameters().Select((p, i) => Parse(args[i], p.ParameterType)).ToArray();
+					method = candidate;
+					break;
+				}
+				catch (Exception)
+				{
+				}
+			}
 			if (method == null)
 			{
-				Console.WriteLine("[player] no public " + target + " taking " + args.Length + " argument(s)");
+				Console.WriteLine("[player] no public " + target + " taking these " + args.Length + " argument(s)");
 				return;
 			}
-			object[] values = method.GetParameters().Select((p, i) => Parse(args[i], p.ParameterType)).ToArray();
 			object result = method.Invoke(component, values);
 			if (result is System.Collections.IEnumerator)
 				component.StartCoroutine((System.Collections.IEnumerator)result);
@@ -112,6 +128,8 @@ namespace Player
 				return text;
 			if (type.IsEnum)
 				return Enum.Parse(type, text);
+			if (!type.IsPrimitive)
+				throw new ArgumentException("no script form for " + type.Name);
 			return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 		}
 

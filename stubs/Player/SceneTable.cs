@@ -3,6 +3,7 @@
 // yet in the build is named here and reported when the table is read.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -13,42 +14,114 @@ namespace Player
 		static readonly string[][] Scenes =
 		{
 			new[] { "TopScene", "UnityEngine.Camera", "LoginSceneController", "AdIDManager", "AdjustStarter", "SmartBeatManager" },
-			new[] { "BaseScene", "BaseContainer", "ApplicationManager", "ScreenManager", "InputLocker", "InputManager", "TutorialManager", "WorldManager" },
+			new[] { "BaseScene", "BaseContainer+TutorialManager+AssetBundleDownloader", "ApplicationManager", "ScreenManager", "InputLocker", "InputManager", "WorldManager", "UIMenuManager" },
 			new[] { "BaseDialogScene", "DialogManager" },
 			new[] { "LoadingScene", "UnityEngine.Camera", "LoadingSceneController" },
 			new[] { "ResetScene", "UnityEngine.Camera", "ResetSceneController" },
 			new[] { "MaintenanceScene", "UnityEngine.Camera" },
 			new[] { "AssetBundleScene", "UnityEngine.Camera", "AssetBundleSceneController" },
-			new[] { "MainScene", "UnityEngine.Camera", "MainSceneController" },
+			new[] { "MainScene", "UnityEngine.Camera", "MainSceneController", "MainSceneSaveCheckController", "MainSceneBGController", "MainSceneAccessoryController", "BannerManager" },
+			new[] { "MainUI_HomeScene", "UIScene", "UIHomeAnimator", "Home3DController+MainUI_HomeTapController" },
 		};
 
 		static readonly Dictionary<string, Action<Scene>> Configurations = new Dictionary<string, Action<Scene>>
 		{
 			{ "BaseScene", ConfigureScreenFade },
 			{ "ResetScene", KeepResetController },
+			{ "MainUI_HomeScene", scene => SetMenuTypes(scene, new[] { UIMenuDefinitions.Menu.Home }) },
+		};
+
+		/// <summary>
+		/// The controller (the menu's AUIMenuEventListener) that each menu's object holds beside its
+		/// UIMenu, in the MainUI_*Scene that UIMenuDefinitions.SceneForMenus names for it.
+		/// </summary>
+		static readonly Dictionary<string, string> MenuControllers = new Dictionary<string, string>
+		{
+			{ "Inventory", "MainUI_InventoryController" },
+			{ "Sell", "MainUI_SellController" },
+			{ "SellRarityConfirm", "MainUI_SellRarityConfirmController" },
+			{ "CardBoxExtension", "MainUI_CardBoxExtensionController+APIGenericController" },
+			{ "GadgetBoxExtension", "MainUI_GadgetBoxExtensionController+APIGenericController" },
+			{ "Combine_BaseSelection", "MainUI_Combine_BaseSelectionController" },
+			{ "Evolution_BaseSelection", "MainUI_Evolution_BaseSelectionController" },
+			{ "SupportSelection", "MainUI_SupportSelectionController" },
+			{ "UserNameChange", "MainUI_UserNameChangeController" },
+			{ "CardCollection", "MainUI_CardCollectionController" },
+			{ "Combine_Combine", "MainUI_CombineController" },
+			{ "Combine_MaterialSelection", "MainUI_Combine_MaterialSelectionController" },
+			{ "Evolution", "MainUI_EvolutionController" },
+			{ "DeckSelection", "MainUI_DeckSelectionController" },
+			{ "Deck_ObjectSelection", "MainUI_Deck_ObjectSelectionController" },
+			{ "AreaSelection", "MainUI_AreaSelectionController" },
+			{ "QuestSelection", "MainUI_QuestSelectionController" },
+			{ "QuestConfirmation", "MainUI_QuestConfirmationController" },
+			{ "Matchmaking", "MainUI_MatchmakingController" },
+			{ "ADVSelection", "MainUI_ADVSelectionController" },
+			{ "Gasha", "MainUI_GachaController" },
+			{ "GashaResult", "MainUI_GachaResultController" },
+			{ "Shop", "MainUI_ShopController" },
+			{ "ExchangePoint", "MainUI_ExchangePointController+APIGenericController" },
+			{ "Friend", "MainUI_FriendController" },
+			{ "FriendList", "MainUI_FriendListController" },
 		};
 
 		/// <summary>Registers every scene with the engine; answers the classes not yet in the build.</summary>
 		public static List<string> Register()
 		{
 			var missing = new List<string>();
-			var game = typeof(SimpleSingleton<>).Assembly;
 			foreach (string[] scene in Scenes)
 			{
-				var roots = new List<Type>();
-				for (int i = 1; i < scene.Length; i++)
-				{
-					Type type = game.GetType(scene[i]) ?? typeof(Camera).Assembly.GetType(scene[i]);
-					if (type == null)
-						missing.Add(scene[0] + "/" + scene[i]);
-					else
-						roots.Add(type);
-				}
 				Action<Scene> configure;
 				Configurations.TryGetValue(scene[0], out configure);
-				SceneManager.RegisterScene(scene[0], configure, roots.ToArray());
+				SceneManager.RegisterScene(scene[0], configure, Resolve(scene[0], scene.Skip(1), missing));
+			}
+			foreach (var menuScene in UIMenuDefinitions.SceneForMenus.GroupBy(entry => entry.Value))
+			{
+				if (Scenes.Any(scene => scene[0] == menuScene.Key))
+					continue;
+				var roots = new List<string> { "UIScene" };
+				foreach (var entry in menuScene)
+				{
+					string controller;
+					roots.Add(MenuControllers.TryGetValue(entry.Key.ToString(), out controller) ? "UIMenu+" + controller : "UIMenu");
+				}
+				UIMenuDefinitions.Menu[] menus = menuScene.Select(entry => entry.Key).ToArray();
+				SceneManager.RegisterScene(menuScene.Key, scene => SetMenuTypes(scene, menus), Resolve(menuScene.Key, roots, missing));
 			}
 			return missing;
+		}
+
+		/// <summary>The components of each root ("A+B" is one object holding A and B); reports those not in the build.</summary>
+		static Type[][] Resolve(string scene, IEnumerable<string> roots, List<string> missing)
+		{
+			var game = typeof(SimpleSingleton<>).Assembly;
+			var resolved = new List<Type[]>();
+			foreach (string root in roots)
+			{
+				var components = new List<Type>();
+				foreach (string name in root.Split('+'))
+				{
+					Type type = game.GetType(name) ?? typeof(Camera).Assembly.GetType(name);
+					if (type == null)
+						missing.Add(scene + "/" + name);
+					else
+						components.Add(type);
+				}
+				if (components.Count > 0)
+					resolved.Add(components.ToArray());
+			}
+			return resolved.ToArray();
+		}
+
+		/// <summary>Each menu object of a MainUI_*Scene gets its menu type, in the order the table lists them.</summary>
+		static void SetMenuTypes(Scene scene, UIMenuDefinitions.Menu[] menus)
+		{
+			UIMenu[] uiMenus = scene.GetRootGameObjects().Select(root => root.GetComponent<UIMenu>()).Where(menu => menu != null).ToArray();
+			for (int i = 0; i < uiMenus.Length; i++)
+			{
+				uiMenus[i].MenuType = menus[i];
+				uiMenus[i].MenuEventListener = uiMenus[i].GetComponent<AUIMenuEventListener>();
+			}
 		}
 
 		/// <summary>The reset controller's own object is in its NotResetList, so that it survives to reload scene 0.</summary>

@@ -1,7 +1,11 @@
 // Stand-in for the Unity engine: asset bundles. A bundle here is a JSON document
-// {"assets": {"<name>": {"type": "TextAsset", "text": "..."} | {"type": "TextAsset", "base64": "..."} |
+// {"name": "<the bundle's name, as it was built; optional>",
+//  "assets": {"<name>": {"type": "TextAsset", "text": "..."} | {"type": "TextAsset", "base64": "..."} |
 //  {"type": "AssetBundleManifest", "bundles": {"<bundle>": {"hash": "...", "deps": ["..."]}}} |
-//  {"type": "<any other Object type>"} (a blank object of that type)}}.
+//  {"type": "<any other Object type>"} (a blank object of that type; a GameObject is a prefab)}}.
+// LoadAsset answers the asset of a name the bundle holds (names compared without case) as the type
+// asked for: the asset itself, a prefab's component, or, as for a texture imported as a sprite, a
+// Texture2D's Sprite and a Sprite's texture.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -101,6 +105,7 @@ namespace UnityEngine
 	public class AssetBundle : Object
 	{
 		readonly Dictionary<string, Object> assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
+		readonly Dictionary<string, Object> subAssets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 
 		public static AssetBundle LoadFromMemory(byte[] binary)
 		{
@@ -108,8 +113,13 @@ namespace UnityEngine
 			{
 				var bundle = new AssetBundle();
 				using (JsonDocument document = JsonDocument.Parse(binary))
+				{
+					JsonElement name;
+					if (document.RootElement.TryGetProperty("name", out name))
+						bundle.name = name.GetString();
 					foreach (JsonProperty entry in document.RootElement.GetProperty("assets").EnumerateObject())
 						bundle.assets[entry.Name] = ReadAsset(entry.Name, entry.Value);
+				}
 				return bundle;
 			}
 			catch (Exception e)
@@ -148,8 +158,7 @@ namespace UnityEngine
 				if (assetType == typeof(GameObject))
 				{
 					var prefab = new GameObject(name.Split('/').Last());
-					prefab.SetActive(false);
-					Object.DontDestroyOnLoad(prefab);
+					Resources.KeepAsPrefab(prefab);
 					asset = prefab;
 				}
 				else
@@ -177,7 +186,28 @@ namespace UnityEngine
 		public Object LoadAsset(string name, Type type)
 		{
 			Object asset;
-			return assets.TryGetValue(name, out asset) && type.IsInstanceOfType(asset) ? asset : null;
+			if (name == null || !assets.TryGetValue(name, out asset) || asset == null)
+				return null;
+			if (type.IsInstanceOfType(asset))
+				return asset;
+			var prefab = asset as GameObject;
+			if (prefab != null)
+				return typeof(Component).IsAssignableFrom(type) ? prefab.GetComponent(type) : null;
+
+			// A texture imported as a sprite gives both; the one made is kept.
+			Object sub;
+			string key = type.Name + ":" + name;
+			if (subAssets.TryGetValue(key, out sub))
+				return sub;
+			var texture = asset as Texture2D;
+			var sprite = asset as Sprite;
+			if (texture != null && type == typeof(Sprite))
+				sub = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+			else if (sprite != null && type.IsAssignableFrom(typeof(Texture2D)) && type != typeof(Object))
+				sub = sprite.texture ?? new Texture2D { name = sprite.name };
+			if (sub != null)
+				subAssets[key] = sub;
+			return sub;
 		}
 
 		public T LoadAsset<T>(string name) where T : Object
@@ -200,8 +230,17 @@ namespace UnityEngine
 			return assets.Values.ToArray();
 		}
 
+		/// <summary>With unloadAllLoadedObjects, the assets loaded from it are destroyed too.</summary>
 		public void Unload(bool unloadAllLoadedObjects)
 		{
+			if (unloadAllLoadedObjects)
+				foreach (Object asset in assets.Values.Concat(subAssets.Values))
+				{
+					if (asset is GameObject)
+						Object.DestroyImmediate(asset);
+					else if (asset != null)
+						asset.isDestroyed = true;
+				}
 			isDestroyed = true;
 		}
 	}

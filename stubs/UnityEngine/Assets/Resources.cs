@@ -1,8 +1,10 @@
 // Stand-in for the Unity engine: Resources. With no asset files here, Resources answers from a
 // registry that code fills with Resources.Register (path as under a Resources folder, without the
 // extension, compared without case), else from the text files shipped in a Resources folder beside
-// the program (<path>.txt, .json or .bytes, read as a TextAsset); any other path gives null, as a
-// missing file does.
+// the program (<path>.txt, .json or .bytes, read as a TextAsset), else, for art, sound and models
+// (any asset type but TextAsset), with a blank placeholder of the requested type named after the
+// path's last part (the same one for the same path and type). A text file that is not shipped
+// gives null, as a missing file does, and so does an untyped Load of a path nothing holds.
 // Loading is immediate: LoadAsync's request is already done.
 using System;
 using System.Collections.Generic;
@@ -23,6 +25,7 @@ namespace UnityEngine
 	public static class Resources
 	{
 		static readonly Dictionary<string, Object> registry = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
+		static readonly Dictionary<string, Object> placeholders = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 		static GameObject prefabHolder;
 
 		static string Normalize(string path)
@@ -43,16 +46,23 @@ namespace UnityEngine
 				asset.name = path.Split('/').Last();
 			var prefab = asset as GameObject;
 			if (prefab != null)
-			{
-				if (prefabHolder == null)
-				{
-					prefabHolder = new GameObject("Resources (prefabs)");
-					prefabHolder.SetActive(false);
-					Object.DontDestroyOnLoad(prefabHolder);
-				}
-				prefab.transform.SetParent(prefabHolder.transform, false);
-			}
+				KeepAsPrefab(prefab);
 			registry[path] = asset;
+		}
+
+		/// <summary>
+		/// Keeps a GameObject as a prefab (of Resources or of an asset bundle): under an inactive
+		/// holder that survives scene loads, so that it never runs, nor is found.
+		/// </summary>
+		internal static void KeepAsPrefab(GameObject prefab)
+		{
+			if (prefabHolder == null)
+			{
+				prefabHolder = new GameObject("Resources (prefabs)");
+				prefabHolder.SetActive(false);
+				Object.DontDestroyOnLoad(prefabHolder);
+			}
+			prefab.transform.SetParent(prefabHolder.transform, false);
 		}
 
 		/// <summary>The asset, or for a prefab the component of that type on it; null when it is neither.</summary>
@@ -76,9 +86,52 @@ namespace UnityEngine
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			Object asset;
-			if (!registry.TryGetValue(Normalize(path), out asset))
-				asset = LoadShippedText(Normalize(path));
-			return AsType(asset, systemTypeInstance);
+			if (registry.TryGetValue(Normalize(path), out asset))
+				return AsType(asset, systemTypeInstance);
+			asset = LoadShippedText(Normalize(path));
+			if (asset != null)
+				return AsType(asset, systemTypeInstance);
+			return Placeholder(Normalize(path), systemTypeInstance);
+		}
+
+		/// <summary>
+		/// The blank asset of the type for a path nothing holds: a prefab (kept as Register keeps
+		/// one) for a GameObject or a component, a Texture2D for a Texture; null for a TextAsset, an
+		/// untyped load or a type that cannot be made blank.
+		/// </summary>
+		static Object Placeholder(string path, Type type)
+		{
+			if (type == null || type == typeof(Object) || typeof(TextAsset).IsAssignableFrom(type) || string.IsNullOrEmpty(path))
+				return null;
+			string key = type.FullName + ":" + path;
+			Object asset;
+			if (placeholders.TryGetValue(key, out asset) && asset != null)
+				return asset;
+
+			string name = path.Split('/').Last();
+			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+			{
+				if (type.IsAbstract || typeof(Transform).IsAssignableFrom(type) && type != typeof(Transform))
+					return null;
+				var prefab = new GameObject(name);
+				KeepAsPrefab(prefab);
+				if (type == typeof(GameObject))
+					asset = prefab;
+				else if (type == typeof(Transform))
+					asset = prefab.transform;
+				else
+					asset = prefab.AddComponent(type);
+			}
+			else
+			{
+				Type made = type == typeof(Texture) ? typeof(Texture2D) : type;
+				if (made.IsAbstract || made.GetConstructor(Type.EmptyTypes) == null)
+					return null;
+				asset = (Object)Activator.CreateInstance(made);
+				asset.name = name;
+			}
+			placeholders[key] = asset;
+			return asset;
 		}
 
 		static TextAsset LoadShippedText(string path)

@@ -1,5 +1,8 @@
 // Stand-in for the Unity engine: UnityWebRequest and its download handlers, sent for real (see HttpTransport).
+// GetAssetBundle with a valid hash goes through the cache, as Unity's does: a bundle downloaded once
+// for that file name and hash is kept under persistentDataPath/UnityCache and answered from there.
 using System;
+using System.IO;
 using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
@@ -42,6 +45,7 @@ namespace UnityEngine.Networking
 	{
 		Task<HttpTransport.Result> task;
 		bool aborted;
+		string cacheFile;
 
 		public UnityWebRequest(string url, string method)
 		{
@@ -60,12 +64,29 @@ namespace UnityEngine.Networking
 
 		public static UnityWebRequest GetAssetBundle(string uri, Hash128 hash, uint crc)
 		{
-			return new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerAssetBundle() };
+			var request = new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerAssetBundle() };
+			if (hash.isValid)
+				request.cacheFile = CacheFile(uri, hash);
+			return request;
+		}
+
+		/// <summary>persistentDataPath/UnityCache/&lt;the URL's file name&gt;/&lt;hash&gt;.</summary>
+		static string CacheFile(string uri, Hash128 hash)
+		{
+			Uri parsed;
+			string file = Uri.TryCreate(uri, UriKind.Absolute, out parsed) ? Uri.UnescapeDataString(parsed.AbsolutePath) : uri;
+			file = file.Substring(file.LastIndexOf('/') + 1);
+			foreach (char c in Path.GetInvalidFileNameChars())
+				file = file.Replace(c, '_');
+			return Path.Combine(Application.persistentDataPath, "UnityCache", file, hash.ToString());
 		}
 
 		public AsyncOperation Send()
 		{
-			task = HttpTransport.Send(method, url, null, null);
+			if (cacheFile != null && File.Exists(cacheFile))
+				task = Task.FromResult(new HttpTransport.Result { StatusCode = 200, Data = File.ReadAllBytes(cacheFile) });
+			else
+				task = HttpTransport.Send(method, url, null, null);
 			return new AsyncOperation { doneCheck = () => isDone };
 		}
 
@@ -83,7 +104,14 @@ namespace UnityEngine.Networking
 				if (task == null || !task.IsCompleted)
 					return false;
 				if (downloadHandler != null && downloadHandler.received == null)
+				{
 					downloadHandler.received = task.Result.Data;
+					if (cacheFile != null && task.Result.Error == null && task.Result.Data != null && !File.Exists(cacheFile))
+					{
+						Directory.CreateDirectory(Path.GetDirectoryName(cacheFile));
+						File.WriteAllBytes(cacheFile, task.Result.Data);
+					}
+				}
 				return true;
 			}
 		}

@@ -63,7 +63,7 @@ namespace UnityEngine.SceneManagement
 			public Scene scene;
 		}
 
-		static readonly List<KeyValuePair<string, Type[]>> table = new List<KeyValuePair<string, Type[]>>();
+		static readonly List<KeyValuePair<string, Type[][]>> table = new List<KeyValuePair<string, Type[][]>>();
 		static readonly Dictionary<string, Action<Scene>> configurations = new Dictionary<string, Action<Scene>>();
 		static readonly List<Scene> loaded = new List<Scene>();
 		static readonly List<Load> pending = new List<Load>();
@@ -82,17 +82,18 @@ namespace UnityEngine.SceneManagement
 		/// <summary>Registers a scene (in build order) with the components its root objects hold.</summary>
 		public static void RegisterScene(string name, params Type[] rootComponents)
 		{
-			RegisterScene(name, null, rootComponents);
+			RegisterScene(name, null, rootComponents.Select(t => new[] { t }).ToArray());
 		}
 
 		/// <summary>
 		/// Registers a scene whose objects also get the settings that configure gives them (the rest
-		/// of the scene's data), after the serialized fields are filled and before Awake.
+		/// of the scene's data), after the serialized fields are filled and before Awake. Each root
+		/// object holds the components listed for it and is named after the first.
 		/// </summary>
-		public static void RegisterScene(string name, Action<Scene> configure, params Type[] rootComponents)
+		public static void RegisterScene(string name, Action<Scene> configure, params Type[][] rootObjects)
 		{
 			table.RemoveAll(e => e.Key == name);
-			table.Add(new KeyValuePair<string, Type[]>(name, rootComponents));
+			table.Add(new KeyValuePair<string, Type[][]>(name, rootObjects));
 			configurations[name] = configure;
 		}
 
@@ -277,10 +278,11 @@ namespace UnityEngine.SceneManagement
 			LoadingScene = newScene;
 			try
 			{
-				foreach (Type type in table[index].Value)
+				foreach (Type[] components in table[index].Value)
 				{
-					var go = new GameObject(type.Name);
-					go.AddComponent(type);
+					var go = new GameObject(components[0].Name);
+					foreach (Type type in components)
+						go.AddComponent(type);
 					roots.Add(go);
 				}
 				List<Component> rootComponents = roots.SelectMany(g => g.GetComponents<Component>()).ToList();

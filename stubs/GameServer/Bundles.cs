@@ -1,0 +1,210 @@
+// Stand-in for the game server: the asset bundle files (data/bundles.json), made once at start as the
+// engine stand-in reads bundles (JSON documents, see stubs/UnityEngine/AssetBundles/AssetBundle.cs).
+// Under "{asset}{platform}/{version}/" it serves:
+// - "{platform}": the encrypted bundles' manifest, a bundle holding "AssetBundleManifest" that lists
+//   each bundle as "a+b.u3dcrypt" with the hash of that file (no dependencies);
+// - "{platform}_uncrypted": the real bundles' manifest, "a+b.u3d" with the hash of the real bundle
+//   and its dependencies (also as "x+y.u3d");
+// - "a+b.u3dcrypt" (bundle "a/b"): a bundle named so, holding one TextAsset whose bytes are the real
+//   bundle (named "a+b.u3d", holding blank assets by name and type) encrypted as AesEncryptor
+//   (src/AesEncryptor.cs) decrypts: AES-128-CBC, PKCS7, the 16-byte IV first, then the cipher text.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public class Bundles
+	{
+		public const string FileName = "bundles.json";
+		public const string CryptExtension = ".u3dcrypt";
+		public const string PlainExtension = ".u3d";
+		public const string UncryptedManifestSuffix = "_uncrypted";
+
+		/// <summary>The same key as src/AesEncryptor.cs: this project's own, not the game's.</summary>
+		const string BundleKey = "MarbleBundles-01";
+
+		class Bundle
+		{
+			public readonly JsonObject Assets = new JsonObject();
+			public readonly List<string> Deps = new List<string>();
+			public string Hash;
+			public string CryptFile;
+			public string CryptHash;
+		}
+
+		readonly SortedDictionary<string, Bundle> bundles = new SortedDictionary<string, Bundle>(StringComparer.Ordinal);
+
+		Bundles()
+		{
+		}
+
+		/// <summary>Reads data/bundles.json beside this assembly and makes every bundle file.</summary>
+		public static Bundles Load(MasterData master)
+		{
+			string folder = Path.GetDirectoryName(typeof(Bundles).Assembly.Location);
+			var root = (JsonObject)JsonNode.Parse(System.IO.File.ReadAllText(Path.Combine(folder, "data", FileName)));
+			var data = new Bundles();
+			foreach (KeyValuePair<string, JsonNode> pair in Json.GetObject(root, "bundles"))
+			{
+				data.Add(pair.Key, pair.Value as JsonObject, null);
+			}
+			foreach (JsonNode node in Json.GetArray(root, "from_master"))
+			{
+				var template = node as JsonObject;
+				string key = Json.GetString(template, "key");
+				foreach (long id in Json.Ids(master.Table(Json.GetString(template, "table")), key))
+				{
+					data.Add(Json.GetString(template, "bundle"), template, id.ToString());
+				}
+			}
+			data.Make();
+			return data;
+		}
+
+		/// <summary>Adds the assets and dependencies of entry to the bundle, {0} standing for value.</summary>
+		void Add(string name, JsonObject entry, string value)
+		{
+			Func<string, string> fill = text => value == null ? text : text.Replace("{0}", value);
+			name = fill(name).ToLowerInvariant();
+			Bundle bundle;
+			if (!bundles.TryGetValue(name, out bundle))
+			{
+				bundle = new Bundle();
+				bundles[name] = bundle;
+			}
+			foreach (KeyValuePair<string, JsonNode> asset in Json.GetObject(entry, "assets"))
+			{
+				JsonNode description = asset.Value is JsonObject
+					? Json.Clone(asset.Value)
+					: new JsonObject { ["type"] = asset.Value.GetValue<string>() };
+				bundle.Assets[fill(asset.Key)] = description;
+			}
+			foreach (JsonNode dep in Json.GetArray(entry, "deps"))
+			{
+				string depName = fill(dep.GetValue<string>()).ToLowerInvariant();
+				if (!bundle.Deps.Contains(depName))
+				{
+					bundle.Deps.Add(depName);
+				}
+			}
+		}
+
+		/// <summary>Makes each bundle's two files and their hashes; every dependency must be a bundle.</summary>
+		void Make()
+		{
+			foreach (KeyValuePair<string, Bundle> pair in bundles)
+			{
+				foreach (string dep in pair.Value.Deps)
+				{
+					if (!bundles.ContainsKey(dep))
+					{
+						throw new InvalidDataException(FileName + ": " + pair.Key + " depends on " + dep + ", which is not a bundle");
+					}
+				}
+
+				byte[] plain = Encoding.UTF8.GetBytes(new JsonObject
+				{
+					["name"] = URLName(pair.Key, PlainExtension),
+					["assets"] = Json.Clone(pair.Value.Assets)
+				}.ToJsonString());
+				pair.Value.Hash = Hash(plain);
+
+				string urlName = URLName(pair.Key, CryptExtension);
+				var crypt = new JsonObject
+				{
+					["name"] = urlName,
+					["assets"] = new JsonObject
+					{
+						["assets/assetbundle/resources/" + URLName(pair.Key, ".bytes")] = new JsonObject
+						{
+							["type"] = "TextAsset",
+							["base64"] = Convert.ToBase64String(Encrypt(plain))
+						}
+					}
+				};
+				pair.Value.CryptFile = crypt.ToJsonString();
+				pair.Value.CryptHash = Hash(Encoding.UTF8.GetBytes(pair.Value.CryptFile));
+			}
+		}
+
+		/// <summary>"a/b" -> "a+b" + extension, as the client's AssetBundleDownloader names the files.</summary>
+		public static string URLName(string bundleName, string extension)
+		{
+			return bundleName.Replace("/", "+") + extension;
+		}
+
+		static string Hash(byte[] data)
+		{
+			return Convert.ToHexString(MD5.HashData(data)).ToLowerInvariant();
+		}
+
+		/// <summary>AES-128-CBC, PKCS7; the IV (from the data's hash, so that a file stays the same) comes first.</summary>
+		public static byte[] Encrypt(byte[] plain)
+		{
+			using (Aes aes = Aes.Create())
+			{
+				aes.Key = Encoding.ASCII.GetBytes(BundleKey);
+				byte[] iv = MD5.HashData(plain);
+				byte[] cipher = aes.EncryptCbc(plain, iv, PaddingMode.PKCS7);
+				return iv.Concat(cipher).ToArray();
+			}
+		}
+
+		/// <summary>The bundle names ("a/b"), in order.</summary>
+		public IReadOnlyList<string> Names
+		{
+			get { return bundles.Keys.ToArray(); }
+		}
+
+		/// <summary>The file served under that name for the platform; null for an unknown name.</summary>
+		public string Serve(string platform, string file)
+		{
+			if (file == platform)
+			{
+				return Manifest(platform, true);
+			}
+			if (file == platform + UncryptedManifestSuffix)
+			{
+				return Manifest(platform + UncryptedManifestSuffix, false);
+			}
+			Bundle bundle;
+			if (file.EndsWith(CryptExtension, StringComparison.Ordinal)
+				&& bundles.TryGetValue(file.Substring(0, file.Length - CryptExtension.Length).Replace("+", "/"), out bundle))
+			{
+				return bundle.CryptFile;
+			}
+			return null;
+		}
+
+		string Manifest(string name, bool encrypted)
+		{
+			var list = new JsonObject();
+			foreach (KeyValuePair<string, Bundle> pair in bundles)
+			{
+				var entry = new JsonObject { ["hash"] = encrypted ? pair.Value.CryptHash : pair.Value.Hash };
+				if (!encrypted)
+				{
+					entry["deps"] = new JsonArray(pair.Value.Deps.Select(dep => (JsonNode)URLName(dep, PlainExtension)).ToArray());
+				}
+				list[URLName(pair.Key, encrypted ? CryptExtension : PlainExtension)] = entry;
+			}
+			return new JsonObject
+			{
+				["name"] = name,
+				["assets"] = new JsonObject
+				{
+					["AssetBundleManifest"] = new JsonObject
+					{
+						["type"] = "AssetBundleManifest",
+						["bundles"] = list
+					}
+				}
+			}.ToJsonString();
+		}
+	}
+}
