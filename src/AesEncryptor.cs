@@ -13,7 +13,7 @@ public static class AesEncryptor
 {
 	const int IVSize = 16;
 	const int keySize = 128;
-	const string BundleKey = "MarbleBundles-01";
+	const string BundleKey = "StandInBundleKey";
 
 	static Aes GetAESObject()
 	{

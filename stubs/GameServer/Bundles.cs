@@ -26,7 +26,7 @@ namespace GameServer
 		public const string UncryptedManifestSuffix = "_uncrypted";
 
 		/// <summary>The same key as src/AesEncryptor.cs: this project's own, not the game's.</summary>
-		const string BundleKey = "MarbleBundles-01";
+		const string BundleKey = "StandInBundleKey";
 
 		class Bundle
 		{
