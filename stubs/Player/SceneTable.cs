@@ -14,7 +14,7 @@ namespace Player
 		static readonly string[][] Scenes =
 		{
 			new[] { "TopScene", "UnityEngine.Camera", "LoginSceneController", "AdIDManager", "AdjustStarter", "SmartBeatManager" },
-			new[] { "BaseScene", "BaseContainer+TutorialManager+AssetBundleDownloader", "ApplicationManager", "ScreenManager", "InputLocker", "InputManager", "WorldManager", "UIMenuManager" },
+			new[] { "BaseScene", "BaseContainer+TutorialManager+AssetBundleDownloader", "ApplicationManager", "ScreenManager", "InputLocker", "InputManager", "WorldManager", "UIMenuManager", "SoundManager" },
 			new[] { "BaseDialogScene", "DialogManager" },
 			new[] { "LoadingScene", "UnityEngine.Camera", "LoadingSceneController" },
 			new[] { "ResetScene", "UnityEngine.Camera", "ResetSceneController" },

@@ -1,0 +1,68 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Menu = UIMenuDefinitions.Menu;
+
+namespace Game.Tests
+{
+	public class MenuAndSoundTests
+	{
+		/// <summary>A fresh player with the Player's scene table and BaseScene's managers loaded.</summary>
+		static void BaseSceneLoaded()
+		{
+			Fresh.Player();
+			Player.SceneTable.Register();
+			SceneManager.LoadScene("BaseScene");
+			EngineLoop.RunFrames(5);
+		}
+
+		static Menu Current
+		{
+			get { return UIMenuManager.GetInstance.CurrentMenu.MenuType; }
+		}
+
+		[Fact]
+		public void OpenReplaceAndBackKeepTheMenuHistory()
+		{
+			BaseSceneLoaded();
+			UIMenuManager menus = UIMenuManager.GetInstance;
+
+			menus.OpenMenu(Menu.Collections);
+			Started.Until(() => menus.CurrentMenu != null && !menus.IsBusy, "Collections opens");
+			Assert.True(SceneHelper.IsSceneLoaded("MainUI_CollectionsScene"));
+			Assert.False(menus.CanGoBack());
+
+			menus.ReplaceMenu(Menu.UserStatus);
+			Started.Until(() => Current == Menu.UserStatus && !menus.IsBusy, "UserStatus replaces it");
+			Assert.Equal(2, menus.CurrentMenuHistory.Count);
+			Assert.True(menus.CanGoBack());
+
+			menus.Back();
+			Started.Until(() => Current == Menu.Collections && !menus.IsBusy, "Back returns to Collections");
+			Assert.Single(menus.CurrentMenuHistory);
+			Assert.False(menus.GetLoadedUIMenu(Menu.UserStatus).IsMenuActive);
+
+			menus.CloseCurrentMenu();
+			Started.Until(() => menus.CurrentMenu == null && !menus.IsBusy, "the last menu closes");
+		}
+
+		[Fact]
+		public void BgmPlaysAtTheStoredVolumeAndAVolumeChangeIsKept()
+		{
+			Fresh.Player();
+			PlayerPrefsHelper.SetBGMVolume(0.25f);
+			Player.SceneTable.Register();
+			SceneManager.LoadScene("BaseScene");
+			EngineLoop.RunFrames(5);
+
+			SoundManager.PlayBGM("2");
+			Assert.True(SoundManager.PlayingBGMNameCheck("2"));
+			Assert.Equal(0.25f, SoundManager.GetInstance.BGMAudioSource.volume);
+			Assert.True(SoundManager.GetInstance.BGMAudioSource.isPlaying);
+
+			SoundManager.GetInstance.BGMVolume = 0.5f;
+			Assert.Equal(0.5f, SoundManager.GetInstance.BGMAudioSource.volume);
+			Assert.Equal(0.5f, PlayerPrefsHelper.GetBGMVolume());
+		}
+	}
+}
