@@ -198,7 +198,10 @@ namespace UnityEngine
 						continue;
 					object value = field.GetValue(target);
 					Object mapped;
-					if (value is Object && map.TryGetValue((Object)value, out mapped))
+					// A copy's events start without the listeners added at run time, as in Unity.
+					if (value is Events.UnityEventBase)
+						field.SetValue(target, Activator.CreateInstance(value.GetType()));
+					else if (value is Object && map.TryGetValue((Object)value, out mapped))
 						field.SetValue(target, mapped);
 					else if (value is Array && typeof(Object).IsAssignableFrom(value.GetType().GetElementType()))
 					{
