@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Constants;
+using static Constants;
 using System;
 
 /// <summary>

@@ -26,6 +26,18 @@ public static class ApiConstants
 		NO_SESSION = 1001,
 		INVALID_UUID = 1002,
 		LOGIN_FAILED = 1003,
+		/// <summary>The user holds too little of what the request costs.</summary>
+		ERROR_NOT_ENOUGH_ITEMS = 1006,
+		/// <summary>The request would take a count past its limit (a shop's purchases, an item's max_count).</summary>
+		ERROR_OVER_MAX_LIMIT = 1007,
+		/// <summary>gacha/draw: the box drawn into already holds more than its size.</summary>
+		ERROR_BOX_FULL = 1101,
+		/// <summary>shop/buy of stamina: stamina is already full.</summary>
+		ERROR_STAMINA_FULL = 1102,
+		/// <summary>friend/*: no other user has that view id.</summary>
+		ERROR_USER_NOT_FOUND = 1103,
+		/// <summary>friend/follow: the follows already reach the user's max_friend_num.</summary>
+		ERROR_FOLLOW_LIMIT = 1104,
 	}
 
 	public enum ObjectTypes
@@ -81,4 +93,32 @@ public static class ApiConstants
 	/// Request and reply bodies are MessagePack when true, JSON otherwise.
 	/// </summary>
 	public static bool UseMsgPack = false;
+
+	/// <summary>
+	/// The in-game currency selling the card pays: its master row's sell_price (0 without a row).
+	/// The server pays by the same rule.
+	/// </summary>
+	public static int GetSellPrice(Models.UserCard card)
+	{
+		return card.Card != null ? card.Card.sell_price : 0;
+	}
+
+	public static int GetSellPrice(Models.UserGadget gadget)
+	{
+		return gadget.Gadget != null ? gadget.Gadget.sell_price : 0;
+	}
+
+	/// <summary>
+	/// The hero points (MasterData_Item.Items.HeroPoint) selling the card pays: its master row's
+	/// sell_point. The server pays by the same rule, up to the item's max_count.
+	/// </summary>
+	public static int GetSellHeroPointValue(Models.UserCard card)
+	{
+		return card.Card != null ? card.Card.sell_point : 0;
+	}
+
+	public static int GetSellHeroPointValue(Models.UserGadget gadget)
+	{
+		return gadget.Gadget != null ? gadget.Gadget.sell_point : 0;
+	}
 }

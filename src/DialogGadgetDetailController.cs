@@ -81,8 +81,8 @@ public class DialogGadgetDetailController : ADialog
 
 	public void Open(UIGadgetEntry gadgetEntry, bool playAnim)
 	{
-		this.CardEntry = gadgetEntry;
 		this.Open(gadgetEntry.Gadget, playAnim, false);
+		this.CardEntry = gadgetEntry;
 	}
 
 	public void Open(GadgetDataModel gadget)
@@ -113,6 +113,7 @@ public class DialogGadgetDetailController : ADialog
 	{
 		float num = 0f;
 		int num2 = 0;
+		this.CardEntry = null;
 		// Playing forward and then resetting leaves the tweener at its start, so the UI is
 		// restored in case it was hidden before.
 		this.UITweener.PlayForward();
@@ -231,10 +232,10 @@ public class DialogGadgetDetailController : ADialog
 			if (this.CardEntry != null)
 			{
 				this.CardEntry.Refresh();
-			}
-			if (this.OnChangeStatus != null)
-			{
-				this.OnChangeStatus(this.CardEntry);
+				if (this.OnChangeStatus != null)
+				{
+					this.OnChangeStatus(this.CardEntry);
+				}
 			}
 		}
 	}

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -22,6 +23,17 @@ public class DialogManager : MonoSingleton<DialogManager>
 	public DialogCardDetailController CardDetailController;
 	public DialogGadgetDetailController GadgetDetailController;
 	public DialogLoginBonusController LoginBonusDialog;
+	public DialogInventoryExpandController InventoryExpandController;
+	public DialogShopController ShopController;
+	public DialogStaminaController StaminaController;
+	public DialogWebViewController WebViewController;
+	public DialogSearchUserController SearchUserController;
+	public DialogFriendController FriendController;
+	public DialogConfirmRewardController ConfirmRewardController;
+	public DialogNotificationChallengeController NotificationChallengeController;
+	public DialogAgeConfirmationController AgeConfirmationController;
+	public DialodOptionController OptionController;
+	public DialogLoading_NetworkConnect LoadingNetworkConnectController;
 
 	#region OK
 
@@ -57,6 +69,16 @@ public class DialogManager : MonoSingleton<DialogManager>
 	public static void OpenDialog_YESNO(string title, string content, string buttonYESText, string buttonNOText, Action onTapYES, Action onTapNO, bool forceInFront)
 	{
 		GetInstance.YESNOController.OpenDialog(title, content, buttonYESText, buttonNOText, onTapYES, onTapNO, forceInFront);
+	}
+
+	public static void OpenDialog_YESNO(string content, Action onTapYES)
+	{
+		OpenDialog_YESNO(content, onTapYES, null);
+	}
+
+	public static void OpenDialog_YESNO(string title, string content, Action onTapYES, Action onTapNO)
+	{
+		GetInstance.YESNOController.OpenDialog(title, content, Localization.Get("Generic_Button_YES"), Localization.Get("Generic_Button_NO"), onTapYES, onTapNO);
 	}
 
 	public static void CloseDialog_YESNO()
@@ -171,6 +193,109 @@ public class DialogManager : MonoSingleton<DialogManager>
 	public static void OpenDialog_GadgetDetails(Models.GadgetDataModel gadgetModel, bool playAnim, bool skipTransition)
 	{
 		GetInstance.GadgetDetailController.Open(gadgetModel, playAnim, skipTransition);
+	}
+
+	#endregion
+
+	#region Inventory expand
+
+	public static void CloseDialog_InventoryExpand()
+	{
+		GetInstance.InventoryExpandController.Close();
+	}
+
+	#endregion
+
+	#region Shops
+
+	/// <summary>
+	/// The orb shop; its OnShopActionFinished tells the orb counters to read the orbs again.
+	/// </summary>
+	public static void OpenDialog_Shop()
+	{
+		GetInstance.ShopController.Open();
+	}
+
+	public static void OpenDialog_Stamina(DialogStaminaController.StaminaMode mode)
+	{
+		GetInstance.StaminaController.Open(mode);
+	}
+
+	public static void CloseDialog_Stamina()
+	{
+		GetInstance.StaminaController.Close();
+	}
+
+	/// <summary>
+	/// What an exchange gives, with the question; onYes runs once the player says YES.
+	/// </summary>
+	public static void OpenDialog_ConfirmReward(Models.IRewardInfo reward, string message, Action onYes)
+	{
+		GetInstance.ConfirmRewardController.Open(reward, message, onYes);
+	}
+
+	/// <summary>
+	/// The birthday, kept once given; onTapYES runs when an accepted one was given.
+	/// </summary>
+	public static void OpenDialog_AgeConfirmation(Action onTapYES, Action onTapNO)
+	{
+		GetInstance.AgeConfirmationController.Open(onTapYES, onTapNO);
+	}
+
+	#endregion
+
+	#region Friends
+
+	/// <summary>
+	/// Finds a player by id: sends it to url under key, and hands the reply to onOK.
+	/// </summary>
+	public static void OpenDialog_SearchUser(string description, Action<Hashtable> onOK, Action onNG, string url, string key)
+	{
+		GetInstance.SearchUserController.Open(description, onOK, onNG, url, key);
+	}
+
+	public static void OpenDialog_Friend(Models.UserFriendModel model, string message, Action onOK, Action onNG, DialogFriendController.RequestType requestType)
+	{
+		OpenDialog_Friend(model, message, onOK, onNG, requestType, null);
+	}
+
+	public static void OpenDialog_Friend(Models.UserFriendModel model, string message, Action onOK, Action onNG, DialogFriendController.RequestType requestType, Action onClose)
+	{
+		GetInstance.FriendController.Open(model, message, onOK, onNG, requestType, onClose);
+	}
+
+	#endregion
+
+	#region Web view, options, challenges, network
+
+	public static void OpenDialog_WebView(string url, string title)
+	{
+		OpenDialog_WebView(url, title, false);
+	}
+
+	public static void OpenDialog_WebView(string url, string title, bool isNews)
+	{
+		GetInstance.WebViewController.Open(url, title, isNews);
+	}
+
+	public static void OpenDialog_Option()
+	{
+		GetInstance.OptionController.OpenDialog();
+	}
+
+	public static void OpenDialog_NotificationChallenge(Models.MasterData_Challenge challenge)
+	{
+		GetInstance.NotificationChallengeController.Open(challenge);
+	}
+
+	public static void OpenDialog_LoadingNetworkConnect(Action onTapCancel)
+	{
+		GetInstance.LoadingNetworkConnectController.Open(onTapCancel);
+	}
+
+	public static void CloseDialog_LoadingNetworkConnect()
+	{
+		GetInstance.LoadingNetworkConnectController.Close();
 	}
 
 	#endregion

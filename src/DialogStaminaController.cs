@@ -1,4 +1,4 @@
-using ApiConstants;
+using static ApiConstants;
 using MiniJSON;
 using Models;
 using System.Collections;

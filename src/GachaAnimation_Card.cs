@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Constants;
+using static Constants;
 
 /// <summary>
 /// Card draw sequence; always has a pattern cut-in chosen by the highest rarity among the new

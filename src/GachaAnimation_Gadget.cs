@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Constants;
+using static Constants;
 
 /// <summary>
 /// Gadget draw sequence; same rules as the card one but with no pattern step, because it passes

@@ -64,6 +64,7 @@ public class MainUI_CardBoxExtensionController : AUIMenuEventListener
             newModel.shopID = sentence.shop_id;
             newEntry.Initialize(newModel);
 
+            newEntry.OnTapEntry -= OnTap_Entry;
             newEntry.OnTapEntry += OnTap_Entry;
 
             entries.Add(newEntry);

@@ -48,13 +48,13 @@ public class MainUI_CardCollectionController : AUIMenuEventListener
 			// get new entry else get entry
 			MainUI_CardCollectionEntry entry = null;
 			bool foundEntry = EntryForCard.TryGetValue(cards[i], out entry);
-			// A destroyed entry compares equal to null in Unity, but Add would throw for an
-			// existing key in that case.
+			// A destroyed entry compares equal to null in Unity; the new entry replaces it under
+			// the same key.
 			if (!foundEntry || entry == null)
 			{
 				// Not initialized, generate new entry
 				entry = GenerateNewEntry();
-				EntryForCard.Add(cards[i], entry);
+				EntryForCard[cards[i]] = entry;
 			}
 			// if found entry, show with card data.
 			entry.Initialize(cards[i], cards[i].IsObtained);

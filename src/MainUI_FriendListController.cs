@@ -202,7 +202,7 @@ public class MainUI_FriendListController : AUIMenuEventListener
                 this.userList.Count,
                     MonoSingleton<WebModelData>.GetInstance.MasterData.Configs.GetInt(Models.MasterData_Configs.ConfigKeys.MaxFollowerNum));
         }
-        else
+        else if (listType != ListType.SearchUser)
         {
             countText.text =
             string.Format(Localization.Get("FriendList_FriendCount"),

@@ -97,6 +97,7 @@ public class MainUI_GachaController : AUIMenuEventListener {
     void generateGachaEntry(Models.MasterData_Gacha gacha) {
         var entry = gachaEntryPool.Get();
         entry.Initialize(gacha);
+        entry.OnTap_GachaButton -= OnTap_PlayButton;
         entry.OnTap_GachaButton += OnTap_PlayButton;
         entry.gameObject.SetActive(true);
 

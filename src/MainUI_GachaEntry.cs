@@ -30,6 +30,7 @@ public class MainUI_GachaEntry : MonoBehaviour {
     void generateButton(MasterData_GachaPrice gachaPrice) {
         var entry = entryPool.Get();
         entry.Initialize(gachaPrice);
+        entry.OnTapEntry -= Entry_OnTapEntry;
         entry.OnTapEntry += Entry_OnTapEntry;
         entry.gameObject.SetActive(true);
 

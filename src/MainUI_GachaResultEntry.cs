@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Constants;
+using static Constants;
 using Models;
 
 /// <summary>

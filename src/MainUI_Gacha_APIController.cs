@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Models;
+using UnityEngine;
 /// <summary>
 /// Sends gacha/draw and keeps the cards, gadgets, stones and bonuses it returns for the reveal and
 /// result screens.

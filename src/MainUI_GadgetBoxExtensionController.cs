@@ -68,6 +68,7 @@ public class MainUI_GadgetBoxExtensionController : AUIMenuEventListener {
 
             // Pooled entries come back with the handler from their last use still attached.
             // Subscribing again could fire OnTap_Entry more than once per tap.
+            newEntry.OnTapEntry -= OnTap_Entry;
             newEntry.OnTapEntry += OnTap_Entry;
 
             entries.Add(newEntry);

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Core;
 
 /// <summary>
 /// Confirmation dialog listing the entries about to be sold; callers poll IsOpen and read
@@ -53,6 +52,7 @@ public class MainUI_SellRarityConfirmController : AUIMenuEventListener
 	public void DoDialog(List<UICardEntry> cards, List<UIGadgetEntry> gadgets, bool in_rarity)
 	{
 		IsOpen = true;
+		LastResult = false;
 		scroll_rect.enabled = true;
 		m_LayoutSettingFlag = false;
 		m_PrevSize = 0;
@@ -108,6 +108,7 @@ public class MainUI_SellRarityConfirmController : AUIMenuEventListener
 		// Entries built for the dialog are hidden when it closes so they do not pile up under
 		// Holder.
 		Clear();
+		IsOpen = false;
 		base.OnMenuDeactivate();
 	}
 

@@ -3,6 +3,7 @@ using UnityEngine.UI;
 
 public class UIChangeUserTitleEntry : UIEntry<Models.AchievementModel>{
 	[SerializeField] private Text achievement;
+	[SerializeField] private GameObject currentMark;
 
 	public override void OnInitialize(Models.AchievementModel model){
         // An id of 0 means no title is set, so a localized "none" label is shown instead.
@@ -14,5 +15,6 @@ public class UIChangeUserTitleEntry : UIEntry<Models.AchievementModel>{
 	}
 
 	public void SetCurrent( bool current ){
+		currentMark.SetActiveSafe(current);
 	}
 }

@@ -54,7 +54,7 @@ public class UIPresentEntry : UIEntry<UserPresentModel>
 		}
 		else if (timeSpan.TotalSeconds > 0.0)
 		{
-			time.text = string.Format(Localization.Get("PresentEntry_RemainingHours"), timeSpan.Hours);
+			time.text = string.Format(Localization.Get("PresentEntry_RemainingHours"), (int)timeSpan.TotalHours);
 		}
 		else
 		{

@@ -21,4 +21,6 @@ public class WebModelData : MonoSingleton<WebModelData>
 	/// The support players offered for the quest being chosen.
 	/// </summary>
 	public List<UserFriendModel> CurrentSupports { get; set; } = new List<UserFriendModel>();
+
+	public CurrentQuestModel CurrentQuestModel { get; private set; } = new CurrentQuestModel();
 }

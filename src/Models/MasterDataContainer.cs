@@ -39,6 +39,17 @@ namespace Models
 		public MasterData_LoginBonuses LoginBonuses { get; private set; }
 		public MasterData_Quest_Missions QuestMissions { get; private set; }
 		public MasterData_Quest_Campaigns QuestCampaigns { get; private set; }
+		public MasterData_Shops Shops { get; private set; }
+		public MasterData_ShopObjects ShopObjects { get; private set; }
+		public MasterData_Gachas Gachas { get; private set; }
+		public MasterData_GachaPrices GachaPrices { get; private set; }
+		public MasterData_GachaBonuses GachaBonuses { get; private set; }
+		public MasterData_GachaEffects GachaEffects { get; private set; }
+		public MasterData_Periods Periods { get; private set; }
+		public MasterData_ChallengeRewards ChallengeRewards { get; private set; }
+		public MasterData_Achievements Achievements { get; private set; }
+		public MasterData_Achievement_Conjunctions Achievement_Conjunctions { get; private set; }
+		public MasterData_PurchaseItems PurchaseItems { get; private set; }
 
 		public MasterDataContainer()
 		{
@@ -60,6 +71,17 @@ namespace Models
 			LoginBonuses = new MasterData_LoginBonuses();
 			QuestMissions = new MasterData_Quest_Missions();
 			QuestCampaigns = new MasterData_Quest_Campaigns();
+			Shops = new MasterData_Shops();
+			ShopObjects = new MasterData_ShopObjects();
+			Gachas = new MasterData_Gachas();
+			GachaPrices = new MasterData_GachaPrices();
+			GachaBonuses = new MasterData_GachaBonuses();
+			GachaEffects = new MasterData_GachaEffects();
+			Periods = new MasterData_Periods();
+			ChallengeRewards = new MasterData_ChallengeRewards();
+			Achievements = new MasterData_Achievements();
+			Achievement_Conjunctions = new MasterData_Achievement_Conjunctions();
+			PurchaseItems = new MasterData_PurchaseItems();
 		}
 
 		/// <summary>
@@ -175,6 +197,17 @@ namespace Models
 			LoginBonuses.LoadData(GetTable(data, "LoginBonuses"));
 			QuestMissions.LoadData(GetTable(data, "QuestMissions"));
 			QuestCampaigns.LoadData(GetTable(data, "QuestCampaigns"));
+			Shops.LoadData(GetTable(data, "Shops"));
+			ShopObjects.LoadData(GetTable(data, "ShopObjects"));
+			Gachas.LoadData(GetTable(data, "Gachas"));
+			GachaPrices.LoadData(GetTable(data, "GachaPrices"));
+			GachaBonuses.LoadData(GetTable(data, "GachaBonuses"));
+			GachaEffects.LoadData(GetTable(data, "GachaEffects"));
+			Periods.LoadData(GetTable(data, "Periods"));
+			ChallengeRewards.LoadData(GetTable(data, "ChallengeRewards"));
+			Achievements.LoadData(GetTable(data, "Achievements"));
+			Achievement_Conjunctions.LoadData(GetTable(data, "Achievement_Conjunctions"));
+			PurchaseItems.LoadData(GetTable(data, "PurchaseItems"));
 		}
 
 		static ArrayList GetTable(Hashtable data, string key)

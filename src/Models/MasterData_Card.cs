@@ -48,6 +48,18 @@ namespace Models
 		/// </summary>
 		public int max_luck = 99;
 
+		/// <summary>
+		/// The card's passive skill in the PassiveSkills master, 0 for none
+		/// </summary>
+		public int passive_skill_id;
+
+		/// <summary>
+		/// What selling one of these cards pays: sell_price in-game currency and sell_point hero
+		/// points (ApiConstants.GetSellPrice, GetSellHeroPointValue)
+		/// </summary>
+		public int sell_price;
+		public int sell_point;
+
 		public ApiConstants.CardElements Element
 		{
 			get { return (ApiConstants.CardElements)element_id; }

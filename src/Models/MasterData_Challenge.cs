@@ -13,6 +13,16 @@ namespace Models
 		public int challenge_id;
 		public int type_id;
 		public int count;
+		public string name;
+		public string description;
+
+		/// <summary>
+		/// What clearing it gives, from the challenge reward master
+		/// </summary>
+		public System.Collections.Generic.List<MasterData_ChallengeReward> ChallengeRewards
+		{
+			get { return MonoSingleton<WebModelData>.GetInstance.MasterData.ChallengeRewards.GetRewardsForChallengeID(challenge_id); }
+		}
 
 		public bool IsCleared
 		{

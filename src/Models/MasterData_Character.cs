@@ -10,5 +10,13 @@ namespace Models
 	{
 		public int character_id;
 		public int default_model_id;
+
+		/// <summary>
+		/// Asset path of the character's icon picture, in the "Textures/CharacterPortraits" bundle
+		/// </summary>
+		public string PortraitPath
+		{
+			get { return string.Format("Textures/CharacterPortraits/chp{0}", character_id); }
+		}
 	}
 }

@@ -36,6 +36,13 @@ namespace Models
 		public int min_sp;
 		public int max_sp;
 
+		/// <summary>
+		/// What selling one of these gadgets pays: sell_price in-game currency and sell_point
+		/// hero points (ApiConstants.GetSellPrice, GetSellHeroPointValue)
+		/// </summary>
+		public int sell_price;
+		public int sell_point;
+
 		public MasterData_Rarity Rarity
 		{
 			get { return new MasterData_Rarity(rarity_id); }

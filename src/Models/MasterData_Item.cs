@@ -31,5 +31,15 @@ namespace Models
 		/// The most that can be held, 0 for no limit
 		/// </summary>
 		public int max_count;
+
+		public string name;
+
+		/// <summary>
+		/// The item as the code names it
+		/// </summary>
+		public Items Item
+		{
+			get { return (Items)item_id; }
+		}
 	}
 }

@@ -18,5 +18,10 @@ namespace Models
 		{
 			return rows.Find(x => x.item_id == itemID);
 		}
+
+		public MasterData_Item GetItemForItemID(MasterData_Item.Items item)
+		{
+			return GetItemForItemID((int)item);
+		}
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Models
 {
@@ -11,5 +12,15 @@ namespace Models
 		public int passive_skill_id;
 		public string skill_name;
 		public string description;
+
+		/// <summary>
+		/// What the skill does, one effect a row
+		/// </summary>
+		public List<MasterData_PassiveSkillEffect> effects = new List<MasterData_PassiveSkillEffect>();
+
+		public List<MasterData_PassiveSkillEffect> SkillEffects
+		{
+			get { return effects; }
+		}
 	}
 }

@@ -14,5 +14,7 @@ namespace Models
 		/// The most that can be held, 0 for no limit
 		/// </summary>
 		public int limit_num;
+
+		public string name;
 	}
 }

@@ -9,5 +9,7 @@ namespace Models
 	public class MasterData_Ticket : WebModelBase
 	{
 		public int ticket_id;
+
+		public string name;
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Models
 {
@@ -47,6 +48,36 @@ namespace Models
 		public virtual MasterData_Card Card
 		{
 			get { return card; }
+		}
+
+		/// <summary>
+		/// The card's element; None when there is no master row
+		/// </summary>
+		public virtual ApiConstants.CardElements Element
+		{
+			get { return Card != null ? Card.Element : ApiConstants.CardElements.None; }
+		}
+
+		/// <summary>
+		/// The card's passive skills: its master row's passive_skill_id, when it has one and the
+		/// passive skill master holds it
+		/// </summary>
+		public List<MasterData_PassiveSkill> PassiveSkills
+		{
+			get
+			{
+				var skills = new List<MasterData_PassiveSkill>();
+				MasterData_Card master = Card;
+				if (master != null && master.passive_skill_id != 0)
+				{
+					MasterData_PassiveSkill skill = MonoSingleton<WebModelData>.GetInstance.MasterData.PassiveSkills.GetPassiveSkillForID(master.passive_skill_id);
+					if (skill != null)
+					{
+						skills.Add(skill);
+					}
+				}
+				return skills;
+			}
 		}
 
 		/// <summary>

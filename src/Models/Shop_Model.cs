@@ -9,5 +9,13 @@ namespace Models
 	public class Shop_Model : WebModelBase
 	{
 		public int shopID;
+
+		/// <summary>
+		/// The shop's row in the loaded shop master, null when it has none
+		/// </summary>
+		public MasterData_Shop MasterShop
+		{
+			get { return MonoSingleton<WebModelData>.GetInstance.MasterData.Shops.GetShopForShopID(shopID); }
+		}
 	}
 }

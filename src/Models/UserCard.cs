@@ -7,7 +7,7 @@ namespace Models
 	/// and luck are the PlayerCharacterModel's
 	/// </summary>
 	[Serializable]
-	public class UserCard : PlayerCharacterModel
+	public class UserCard : PlayerCharacterModel, IUserObject
 	{
 		public int id;
 		public int card_id;
@@ -29,6 +29,14 @@ namespace Models
 		public override MasterData_Card Card
 		{
 			get { return MonoSingleton<WebModelData>.GetInstance.MasterData.Cards.GetCardForCardId(card_id); }
+		}
+
+		/// <summary>
+		/// The element of this card (element_id); the master card's when it has none
+		/// </summary>
+		public override ApiConstants.CardElements Element
+		{
+			get { return element_id > 0 ? (ApiConstants.CardElements)element_id : base.Element; }
 		}
 
 		/// <summary>

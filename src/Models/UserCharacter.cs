@@ -12,5 +12,13 @@ namespace Models
 		public int character_id;
 		public int level = 1;
 		public long exp;
+
+		/// <summary>
+		/// The character's row in the loaded character master, null when it has none
+		/// </summary>
+		public MasterData_Character Character
+		{
+			get { return MonoSingleton<WebModelData>.GetInstance.MasterData.Characters.GetCharacterForCharacterID(character_id); }
+		}
 	}
 }

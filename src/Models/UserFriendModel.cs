@@ -24,6 +24,11 @@ namespace Models
 		public bool follow;
 		public bool follower;
 
+		/// <summary>
+		/// The user's leader card, as the friend and support lists show it
+		/// </summary>
+		public UserCard main;
+
 		public UserState GetUserState
 		{
 			get

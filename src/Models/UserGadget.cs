@@ -7,7 +7,7 @@ namespace Models
 	/// is the GadgetDataModel's
 	/// </summary>
 	[Serializable]
-	public class UserGadget : GadgetDataModel
+	public class UserGadget : GadgetDataModel, IUserObject
 	{
 		public int id;
 		public int gadget_id;

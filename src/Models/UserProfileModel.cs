@@ -15,5 +15,7 @@ namespace Models
 		/// Unix time (seconds) of the player's last login
 		/// </summary>
 		public int login_ts;
+
+		public int level;
 	}
 }

@@ -10,5 +10,13 @@ namespace Models
 	{
 		public int id;
 		public int num;
+
+		/// <summary>
+		/// The stone's row in the loaded stone master, null when it has none
+		/// </summary>
+		public MasterData_Stone Stone
+		{
+			get { return MonoSingleton<WebModelData>.GetInstance.MasterData.Stones.GetStoneForStoneID(id); }
+		}
 	}
 }

@@ -5,7 +5,7 @@ using System.Text.Json.Nodes;
 
 namespace GameServer
 {
-	class Api
+	partial class Api
 	{
 		delegate int Handler(User user, JsonObject body, JsonObject reply);
 
@@ -40,6 +40,9 @@ namespace GameServer
 			Add("user/login", false, UserLogin);
 			Add("card/list", true, CardList);
 			Add("challenge/info", true, ChallengeInfo);
+			Add("object/sale", true, ObjectSale);
+			Add("shop/buy", true, ShopBuyAny);
+			AddMenuRoutes();
 		}
 
 		void Add(string path, bool needsSession, Handler handler)
@@ -99,7 +102,9 @@ namespace GameServer
 				user.AdId = adId;
 			}
 			user.State["login"] = LoginBonus(user);
-			CountChallenges(user, LoginDaysChallenge, user.LoginDays);
+			user.LoginTs = Json.Now();
+			user.State["friend"] = FriendRows(user);
+			CountChallengesInReply(user, LoginDaysChallenge, user.LoginDays, new JsonObject());
 			foreach (string key in LoginKeys)
 			{
 				reply[key] = key == "session" ? user.Session : Json.Clone(user.State[key]);

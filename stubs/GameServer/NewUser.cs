@@ -36,6 +36,7 @@ namespace GameServer
 			state["stamina"] = Json.GetInt(master.Row("UserLevels", "level", level), "max_stamina");
 			state["stamina_ts"] = Json.Now();
 
+			long now = Json.Now();
 			foreach (string key in OwnedRows)
 			{
 				JsonArray rows = Json.ArrayOf(state, key);
@@ -45,6 +46,16 @@ namespace GameServer
 					foreach (KeyValuePair<string, JsonNode> member in (JsonObject)rows[i])
 					{
 						row[member.Key] = Json.Clone(member.Value);
+					}
+					if (key != "character")
+					{
+						// Got in the template's order, one second apart (Models.UserCard.created_at).
+						row["created_at"] = now - (rows.Count - 1 - i);
+					}
+					if (key == "card" && row["element_id"] == null)
+					{
+						// A card is of its master card's element unless the row says otherwise.
+						row["element_id"] = Json.GetInt(master.Row("Cards", CardIdKey, Json.GetLong(row, CardIdKey)), "element_id");
 					}
 					rows[i] = row;
 				}

@@ -135,6 +135,15 @@ namespace GameServer
 			}
 		}
 
+		/// <summary>Changes the state (the login reply's keys) of the user of that view id, as a test needs it.</summary>
+		public void EditUser(string viewId, Action<JsonObject> edit)
+		{
+			lock (gate)
+			{
+				api.EditUser(viewId, edit);
+			}
+		}
+
 		/// <summary>The path without its leading '/' and its escapes ("%2B" is "+").</summary>
 		static string Normalize(string path)
 		{

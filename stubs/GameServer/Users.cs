@@ -18,6 +18,16 @@ namespace GameServer
 		public string LastLoginDay;
 		/// <summary>The login reply's keys (except session): nickname, level, item, card, deck...</summary>
 		public JsonObject State = new JsonObject();
+		/// <summary>Unix time of the last login (a friend row's login_ts).</summary>
+		public long LoginTs;
+		/// <summary>The users this one follows, in order.</summary>
+		public readonly List<User> Follows = new List<User>();
+		/// <summary>Draws made in all gachas (the draw challenges' count).</summary>
+		public int GachaDraws;
+		/// <summary>Purchases made of each limited shop, by shop_id.</summary>
+		public readonly Dictionary<long, int> ShopPurchases = new Dictionary<long, int>();
+		/// <summary>The store transactions already paid out (shop/purchase).</summary>
+		public readonly HashSet<string> Transactions = new HashSet<string>();
 
 		public JsonArray Rows(string key)
 		{
@@ -82,6 +92,23 @@ namespace GameServer
 			user.Session = Token(32);
 			bySession[user.Session] = user;
 			return user;
+		}
+
+		public IEnumerable<User> All
+		{
+			get { return byAuthId.Values; }
+		}
+
+		public User FindByViewId(string viewId)
+		{
+			foreach (User user in byAuthId.Values)
+			{
+				if (viewId != null && Json.GetString(user.State, "view_id") == viewId)
+				{
+					return user;
+				}
+			}
+			return null;
 		}
 
 		public User FindBySession(string session)

@@ -14,13 +14,13 @@ namespace Player
 		static readonly string[][] Scenes =
 		{
 			new[] { "TopScene", "UnityEngine.Camera", "LoginSceneController", "AdIDManager", "AdjustStarter", "SmartBeatManager" },
-			new[] { "BaseScene", "BaseContainer+TutorialManager+AssetBundleDownloader", "ApplicationManager", "ScreenManager", "InputLocker", "InputManager", "WorldManager", "UIMenuManager", "SoundManager" },
+			new[] { "BaseScene", "BaseContainer+TutorialManager+AssetBundleDownloader+InputManager", "ApplicationManager", "ScreenManager", "InputLocker", "WorldManager", "UIMenuManager", "SoundManager", "ChallengeManager" },
 			new[] { "BaseDialogScene", "DialogManager" },
 			new[] { "LoadingScene", "UnityEngine.Camera", "LoadingSceneController" },
 			new[] { "ResetScene", "UnityEngine.Camera", "ResetSceneController" },
 			new[] { "MaintenanceScene", "UnityEngine.Camera" },
 			new[] { "AssetBundleScene", "UnityEngine.Camera", "AssetBundleSceneController" },
-			new[] { "MainScene", "UnityEngine.Camera", "MainSceneController", "MainSceneSaveCheckController", "MainSceneBGController", "MainSceneAccessoryController", "BannerManager" },
+			new[] { "MainScene", "UnityEngine.Camera", "MainSceneController", "MainSceneSaveCheckController", "MainSceneBGController", "MainSceneAccessoryController", "BannerManager", "CommonRessourceHolder", "MainUI_CardEntryContainer", "MainUI_GadgetEntryContainer", "MainUI_UserInfoController" },
 			new[] { "MainUI_HomeScene", "UIScene", "UIHomeAnimator", "Home3DController+MainUI_HomeTapController" },
 		};
 
@@ -28,7 +28,13 @@ namespace Player
 		{
 			{ "BaseScene", ConfigureScreenFade },
 			{ "ResetScene", KeepResetController },
+			{ "MainScene", ConfigureBoxEntries },
+			{ "MainUI_CardBoxExtensionScene", KeepPrefabsInactive },
+			{ "MainUI_GadgetBoxExtensionScene", KeepPrefabsInactive },
+			{ "MainUI_CardCollectionScene", KeepPrefabsInactive },
 			{ "MainUI_HomeScene", scene => SetMenuTypes(scene, new[] { UIMenuDefinitions.Menu.Home }) },
+			{ "MainUI_GashaScene", ConfigureGachaEntries },
+			{ "MainUI_GashaResultScene", scene => AddToEach<MainUI_GachaResultEntry>(scene, entry => entry.gameObject.AddComponent<Animator>()) },
 		};
 
 		/// <summary>
@@ -38,6 +44,8 @@ namespace Player
 		static readonly Dictionary<string, string> MenuControllers = new Dictionary<string, string>
 		{
 			{ "Inventory", "MainUI_InventoryController" },
+			{ "SortCard", "MainUI_CardSortController" },
+			{ "SortGadget", "MainUI_GadgetSortController" },
 			{ "Sell", "MainUI_SellController" },
 			{ "SellRarityConfirm", "MainUI_SellRarityConfirmController" },
 			{ "CardBoxExtension", "MainUI_CardBoxExtensionController+APIGenericController" },
@@ -63,6 +71,9 @@ namespace Player
 			{ "ExchangePoint", "MainUI_ExchangePointController+APIGenericController" },
 			{ "Friend", "MainUI_FriendController" },
 			{ "FriendList", "MainUI_FriendListController" },
+			{ "Present", "MainUI_PresentController" },
+			{ "Challenge", "MainUI_ChallengeController" },
+			{ "UserStatus", "MainUI_UserStatusController" },
 		};
 
 		/// <summary>Registers every scene with the engine; answers the classes not yet in the build.</summary>
@@ -86,7 +97,9 @@ namespace Player
 					roots.Add(MenuControllers.TryGetValue(entry.Key.ToString(), out controller) ? "UIMenu+" + controller : "UIMenu");
 				}
 				UIMenuDefinitions.Menu[] menus = menuScene.Select(entry => entry.Key).ToArray();
-				SceneManager.RegisterScene(menuScene.Key, scene => SetMenuTypes(scene, menus), Resolve(menuScene.Key, roots, missing));
+				Action<Scene> configure;
+				Configurations.TryGetValue(menuScene.Key, out configure);
+				SceneManager.RegisterScene(menuScene.Key, scene => { SetMenuTypes(scene, menus); configure?.Invoke(scene); }, Resolve(menuScene.Key, roots, missing));
 			}
 			return missing;
 		}
@@ -122,6 +135,53 @@ namespace Player
 				uiMenus[i].MenuType = menus[i];
 				uiMenus[i].MenuEventListener = uiMenus[i].GetComponent<AUIMenuEventListener>();
 			}
+		}
+
+		/// <summary>Calls add on each component of that type in the scene's objects.</summary>
+		static void AddToEach<T>(Scene scene, Action<T> add) where T : Component
+		{
+			foreach (GameObject root in scene.GetRootGameObjects())
+				foreach (T component in root.GetComponentsInChildren<T>(true))
+					add(component);
+		}
+
+		/// <summary>
+		/// A root's field named "...Prefab" holds a prefab, which is no object of the scene: its blank
+		/// object stays inactive, and only what the code instantiates from it is shown.
+		/// </summary>
+		static void KeepPrefabsInactive(Scene scene)
+		{
+			foreach (GameObject root in scene.GetRootGameObjects())
+				foreach (Component component in root.GetComponents<Component>())
+					foreach (System.Reflection.FieldInfo field in component.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+					{
+						var prefab = field.Name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase) ? field.GetValue(component) as Component : null;
+						if (prefab != null)
+							prefab.gameObject.SetActive(false);
+					}
+		}
+
+		/// <summary>The card and gadget icons' lock overlays are Images (they catch the taps on a locked icon).</summary>
+		static void ConfigureBoxEntries(Scene scene)
+		{
+			KeepPrefabsInactive(scene);
+			AddToEach<UICardEntry>(scene, entry =>
+			{
+				foreach (GameObject overlay in new[] { entry.Lock_InDeck, entry.Lock_InFavorite, entry.Lock_Base, entry.Lock_Material, entry.Lock_Luck, entry.Lock_Same })
+					overlay.AddComponent<UnityEngine.UI.Image>();
+			});
+			AddToEach<UIGadgetEntry>(scene, entry =>
+			{
+				foreach (GameObject overlay in new[] { entry.Lock_InDeck, entry.Lock_InFavorite, entry.Lock_Base, entry.Lock_Material })
+					overlay.AddComponent<UnityEngine.UI.Image>();
+			});
+		}
+
+		/// <summary>A gacha page's period label has its Text child; a price button shows an Image.</summary>
+		static void ConfigureGachaEntries(Scene scene)
+		{
+			AddToEach<MainUI_GachaEntry>(scene, entry => new GameObject("Text", typeof(UnityEngine.UI.Text)).transform.SetParent(entry.GachaPeriod.transform, false));
+			AddToEach<MainUI_GachaButtonEntry>(scene, entry => entry.Button.gameObject.AddComponent<UnityEngine.UI.Image>());
 		}
 
 		/// <summary>The reset controller's own object is in its NotResetList, so that it survives to reload scene 0.</summary>

@@ -11,6 +11,8 @@ namespace Game.Tests
 		{
 			EngineLoop.Reset();
 			UnityEngine.SceneManagement.SceneManager.ClearTable();
+			// The game keeps its loaded bundles in statics: a new run starts without an earlier one's.
+			AssetBundleManager.UnloadAllAssetBundles();
 			string folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 			Environment.SetEnvironmentVariable("GAME_DATA_DIR", folder);
 			return folder;
@@ -51,6 +53,36 @@ namespace Game.Tests
 		{
 			if (!EngineLoop.RunUntil(condition, maxFrames))
 				throw new Xunit.Sdk.XunitException("never happened: " + what);
+		}
+
+		/// <summary>From TopScene to MainScene with the tutorial marked finished, as BundleTests does.</summary>
+		public static void ToMainScene()
+		{
+			DialogManager dialogs = null;
+			Until(() => (dialogs = Find<DialogManager>()) != null && dialogs.AgreementController.IsOpen, "the agreement dialog opens");
+			dialogs.AgreementController.OnTap_YES();
+			WebModelData data = WebModelData.GetInstance;
+			Until(() => data.UserAccount.IsLoggedIn && data.MasterData.IsLoaded && data.UserInfos.deck.Count > 0, "logged in with master data and decks");
+			PlayerPrefsHelper.SetTutorialStep((int)TutorialManager.TutorialSteps.Finished);
+			EngineLoop.RunSeconds(1.5f);
+			Input.Tap(Vector2.zero);
+			Until(() => WorldManager.NextScene == "MainScene" && SceneHelper.IsSceneLoaded("MainScene"), "MainScene loads", 20000);
+			EngineLoop.RunSeconds(0.5f);
+		}
+
+		/// <summary>Opens a menu as the game's buttons do and runs until it is shown.</summary>
+		public static T OpenMenu<T>(UIMenuDefinitions.Menu menu) where T : AUIMenuEventListener
+		{
+			UIMenuManager.GetInstance.OpenMenu(menu);
+			return Shown<T>(menu);
+		}
+
+		/// <summary>Runs until the menu is the current one, and answers its controller.</summary>
+		public static T Shown<T>(UIMenuDefinitions.Menu menu) where T : AUIMenuEventListener
+		{
+			UIMenuManager menus = UIMenuManager.GetInstance;
+			Until(() => menus.CurrentMenu != null && menus.CurrentMenu.MenuType == menu && !menus.IsBusy, menu + " is shown");
+			return (T)menus.CurrentMenu.MenuEventListener;
 		}
 
 		public void Dispose()

@@ -2,7 +2,8 @@
 // {"name": "<the bundle's name, as it was built; optional>",
 //  "assets": {"<name>": {"type": "TextAsset", "text": "..."} | {"type": "TextAsset", "base64": "..."} |
 //  {"type": "AssetBundleManifest", "bundles": {"<bundle>": {"hash": "...", "deps": ["..."]}}} |
-//  {"type": "<any other Object type>"} (a blank object of that type; a GameObject is a prefab)}}.
+//  {"type": "<any other Object type>"} (a blank object of that type; a GameObject is a prefab, with
+//  the engine components its "components" names, e.g. ["Animator"])}}.
 // LoadAsset answers the asset of a name the bundle holds (names compared without case) as the type
 // asked for: the asset itself, a prefab's component, or, as for a texture imported as a sprite, a
 // Texture2D's Sprite and a Sprite's texture.
@@ -158,6 +159,9 @@ namespace UnityEngine
 				if (assetType == typeof(GameObject))
 				{
 					var prefab = new GameObject(name.Split('/').Last());
+					if (json.TryGetProperty("components", out value))
+						foreach (JsonElement component in value.EnumerateArray())
+							prefab.AddComponent(typeof(Object).Assembly.GetTypes().First(t => t.Name == component.GetString() && typeof(Component).IsAssignableFrom(t)));
 					Resources.KeepAsPrefab(prefab);
 					asset = prefab;
 				}

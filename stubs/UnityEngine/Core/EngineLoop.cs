@@ -24,6 +24,8 @@ namespace UnityEngine
 
 		static readonly List<GameObject> gameObjects = new List<GameObject>();
 		static readonly List<Component> pendingStart = new List<Component>();
+		/// <summary>The same components as pendingStart, for the per-frame lookups.</summary>
+		static readonly HashSet<Component> pendingStartSet = new HashSet<Component>(ReferenceEqualityComparer.Instance);
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
 		static readonly List<Object> destroyQueue = new List<Object>();
@@ -59,6 +61,7 @@ namespace UnityEngine
 					DestroyNow(go);
 			gameObjects.Clear();
 			pendingStart.Clear();
+			pendingStartSet.Clear();
 			coroutines.Clear();
 			invokes.Clear();
 			destroyQueue.Clear();
@@ -141,6 +144,7 @@ namespace UnityEngine
 				if (component is MonoBehaviour)
 				{
 					pendingStart.Add(component);
+					pendingStartSet.Add(component);
 					Call(component, "Awake");
 				}
 			}
@@ -268,6 +272,7 @@ namespace UnityEngine
 			}
 			c.isDestroyed = true;
 			pendingStart.Remove(c);
+			pendingStartSet.Remove(c);
 		}
 
 		#endregion
@@ -484,13 +489,14 @@ namespace UnityEngine
 				if (!c.isDestroyed && ((Behaviour)c).isActiveAndEnabled)
 				{
 					pendingStart.Remove(c);
+					pendingStartSet.Remove(c);
 					Call(c, "Start");
 				}
 			}
 
 			foreach (GameObject go in AllGameObjects())
 				foreach (Component c in go.components.ToList())
-					if (c is MonoBehaviour && ((MonoBehaviour)c).isActiveAndEnabled && !pendingStart.Contains(c) && c.awoken)
+					if (c is MonoBehaviour && ((MonoBehaviour)c).isActiveAndEnabled && !pendingStartSet.Contains(c) && c.awoken)
 						Call(c, "FixedUpdate");
 			RunCoroutines(new WaitForFixedUpdate());
 
@@ -529,7 +535,7 @@ namespace UnityEngine
 		{
 			foreach (GameObject go in AllGameObjects())
 				foreach (Component c in go.components.ToList())
-					if (c is MonoBehaviour && !c.isDestroyed && ((MonoBehaviour)c).isActiveAndEnabled && !pendingStart.Contains(c) && c.awoken)
+					if (c is MonoBehaviour && !c.isDestroyed && ((MonoBehaviour)c).isActiveAndEnabled && !pendingStartSet.Contains(c) && c.awoken)
 						Call(c, message);
 		}
 

@@ -188,41 +188,77 @@ namespace UnityEngine
 			return clone;
 		}
 
+		/// <summary>
+		/// Makes the copy's fields what Unity's copy of a scene object gets: references into the
+		/// copied hierarchy point at their copies, serialized lists, arrays and [Serializable]
+		/// objects of a script are copies of their own, and a script's fields that Unity does not
+		/// serialize (private ones, events, dictionaries...) start as a new instance's.
+		/// </summary>
 		static void RemapFields(Object target, Dictionary<Object, Object> map)
 		{
-			for (Type type = target.GetType(); type != null && type != typeof(Object); type = type.BaseType)
+			bool script = target is MonoBehaviour && target.GetType().Assembly != typeof(Object).Assembly;
+			RemapMembers(target, script ? Activator.CreateInstance(target.GetType(), true) : null, map);
+		}
+
+		/// <summary>With fresh (a new instance of a script type), the fields Unity does not serialize take its values.</summary>
+		static void RemapMembers(object target, object fresh, Dictionary<Object, Object> map)
+		{
+			for (Type type = target.GetType(); type != typeof(object) && type != typeof(Object) && (fresh == null || type.Assembly != typeof(Object).Assembly); type = type.BaseType)
 			{
 				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (field.DeclaringType == typeof(Transform) || field.DeclaringType == typeof(GameObject) || field.DeclaringType == typeof(Component))
 						continue;
-					object value = field.GetValue(target);
-					Object mapped;
-					// A copy's events start without the listeners added at run time, as in Unity.
-					if (value is Events.UnityEventBase)
-						field.SetValue(target, Activator.CreateInstance(value.GetType()));
-					else if (value is Object && map.TryGetValue((Object)value, out mapped))
-						field.SetValue(target, mapped);
-					else if (value is Array && typeof(Object).IsAssignableFrom(value.GetType().GetElementType()))
-					{
-						var array = (Array)((Array)value).Clone();
-						for (int i = 0; i < array.Length; i++)
-						{
-							var item = array.GetValue(i) as Object;
-							if (item != null && map.TryGetValue(item, out mapped))
-								array.SetValue(mapped, i);
-						}
-						field.SetValue(target, array);
-					}
-					else if (value is IList && value.GetType().IsGenericType && typeof(Object).IsAssignableFrom(value.GetType().GetGenericArguments()[0]))
-					{
-						var list = (IList)Activator.CreateInstance(value.GetType());
-						foreach (object item in (IList)value)
-							list.Add(item is Object && map.TryGetValue((Object)item, out mapped) ? mapped : item);
-						field.SetValue(target, list);
-					}
+					if (fresh != null && !IsSerializedByUnity(field))
+						field.SetValue(target, field.GetValue(fresh));
+					else
+						field.SetValue(target, CopyValue(field.GetValue(target), map, fresh != null));
 				}
 			}
+		}
+
+		static bool IsSerializedByUnity(FieldInfo field)
+		{
+			Type type = field.FieldType;
+			if (field.IsInitOnly || field.IsNotSerialized || !(field.IsPublic || field.IsDefined(typeof(SerializeField), true)))
+				return false;
+			if (typeof(Delegate).IsAssignableFrom(type) || type.IsInterface)
+				return false;
+			return !type.IsGenericType || type.GetGenericTypeDefinition() == typeof(List<>);
+		}
+
+		static object CopyValue(object value, Dictionary<Object, Object> map, bool deep)
+		{
+			if (value == null)
+				return null;
+			Object mapped;
+			// A copy's events start without the listeners added at run time, as in Unity.
+			if (value is Events.UnityEventBase)
+				return Activator.CreateInstance(value.GetType());
+			if (value is Object)
+				return map.TryGetValue((Object)value, out mapped) ? mapped : value;
+			if (value is Array && (deep || typeof(Object).IsAssignableFrom(value.GetType().GetElementType())))
+			{
+				var array = (Array)((Array)value).Clone();
+				for (int i = 0; i < array.Length; i++)
+					array.SetValue(CopyValue(array.GetValue(i), map, deep), i);
+				return array;
+			}
+			if (value is IList && value.GetType().IsGenericType && (deep || typeof(Object).IsAssignableFrom(value.GetType().GetGenericArguments()[0])))
+			{
+				var list = (IList)Activator.CreateInstance(value.GetType());
+				foreach (object item in (IList)value)
+					list.Add(CopyValue(item, map, deep));
+				return list;
+			}
+			Type type = value.GetType();
+			if (deep && type.IsClass && type.IsSerializable && type.Assembly != typeof(object).Assembly && !(value is string) && !(value is Delegate))
+			{
+				object copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(value, null);
+				RemapMembers(copy, type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : null, map);
+				return copy;
+			}
+			return value;
 		}
 
 		#endregion

@@ -8,6 +8,17 @@ namespace UnityEngine.Purchasing
 			metadata = new ProductMetadata();
 		}
 
+		public Product(ProductDefinition definition) : this()
+		{
+			this.definition = definition;
+			availableToPurchase = true;
+		}
+
+		public ProductDefinition definition { get; private set; }
+
+		/// <summary>Every product the store was initialised with can be bought.</summary>
+		public bool availableToPurchase { get; private set; }
+
 		public ProductMetadata metadata { get; set; }
 
 		/// <summary>The store's receipt id of the last purchase; null or empty when none.</summary>

@@ -287,7 +287,7 @@ namespace UnityEngine.SceneManagement
 				}
 				List<Component> rootComponents = roots.SelectMany(g => g.GetComponents<Component>()).ToList();
 				foreach (Component c in rootComponents)
-					FillSerializedFields(c, c.transform, rootComponents, 0);
+					FillSerializedFields(c, c.transform, rootComponents, new List<Type> { c.GetType() });
 				Action<Scene> configure;
 				if (configurations.TryGetValue(newScene.name, out configure) && configure != null)
 					configure(newScene);
@@ -304,7 +304,11 @@ namespace UnityEngine.SceneManagement
 				sceneLoaded(newScene, mode);
 		}
 
-		const int MaxFillDepth = 3;
+		/// <summary>
+		/// How deep blank objects are made in blank objects (a prefab's prefab's field...); a type
+		/// already being filled further up is not made again in itself.
+		/// </summary>
+		const int MaxFillDepth = 6;
 
 		static bool IsSerialized(FieldInfo field)
 		{
@@ -316,7 +320,7 @@ namespace UnityEngine.SceneManagement
 		}
 
 		/// <summary>Gives each serialized field that holds nothing a blank object of its type.</summary>
-		static void FillSerializedFields(object target, Transform parent, List<Component> roots, int depth)
+		static void FillSerializedFields(object target, Transform parent, List<Component> roots, List<Type> chain)
 		{
 			for (Type type = target.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
 			{
@@ -327,14 +331,14 @@ namespace UnityEngine.SceneManagement
 					object value = field.GetValue(target);
 					if (value != null && !(value is Object && !(Object)value))
 						continue;
-					object blank = MakeBlank(field.FieldType, field.Name, parent, roots, depth);
+					object blank = MakeBlank(field.FieldType, field.Name, parent, roots, chain);
 					if (blank != null)
 						field.SetValue(target, blank);
 				}
 			}
 		}
 
-		static object MakeBlank(Type type, string name, Transform parent, List<Component> roots, int depth)
+		static object MakeBlank(Type type, string name, Transform parent, List<Component> roots, List<Type> chain)
 		{
 			if (type == typeof(string))
 				return "";
@@ -353,12 +357,12 @@ namespace UnityEngine.SceneManagement
 				Component root = typeof(Transform).IsAssignableFrom(type) ? null : roots.FirstOrDefault(c => type.IsInstanceOfType(c));
 				if (root != null)
 					return root;
-				if (type.IsAbstract || depth >= MaxFillDepth)
+				if (type.IsAbstract || chain.Count > MaxFillDepth || chain.Contains(type))
 					return null;
 				var go = new GameObject(name);
 				go.transform.SetParent(parent, false);
 				Component component = typeof(Transform).IsAssignableFrom(type) ? go.transform : go.AddComponent(type);
-				FillSerializedFields(component, go.transform, roots, depth + 1);
+				FillSerializedFields(component, go.transform, roots, new List<Type>(chain) { type });
 				return component;
 			}
 			if (typeof(Object).IsAssignableFrom(type))
@@ -369,10 +373,10 @@ namespace UnityEngine.SceneManagement
 				asset.name = name;
 				return asset;
 			}
-			if (type.IsClass && !type.IsAbstract && type.IsSerializable && !typeof(Delegate).IsAssignableFrom(type) && depth < MaxFillDepth && type.GetConstructor(Type.EmptyTypes) != null)
+			if (type.IsClass && !type.IsAbstract && type.IsSerializable && !typeof(Delegate).IsAssignableFrom(type) && chain.Count <= MaxFillDepth && !chain.Contains(type) && type.GetConstructor(Type.EmptyTypes) != null)
 			{
 				object instance = Activator.CreateInstance(type);
-				FillSerializedFields(instance, parent, roots, depth + 1);
+				FillSerializedFields(instance, parent, roots, new List<Type>(chain) { type });
 				return instance;
 			}
 			return null;
