@@ -121,4 +121,90 @@ public static class ApiConstants
 	{
 		return gadget.Gadget != null ? gadget.Gadget.sell_point : 0;
 	}
+
+	/// <summary>
+	/// The exp a material card, a material gadget or one stone gives in a combine, per level of
+	/// the material (a stone counts as level 1).
+	/// </summary>
+	public const int CombineExpPerMaterialLevel = 100;
+
+	/// <summary>
+	/// The in-game currency a combine costs per level of the base and per material (each stone
+	/// counts once per unit).
+	/// </summary>
+	public const int CombinePricePerLevel = 100;
+
+	/// <summary>
+	/// The in-game currency a combine costs: CombinePricePerLevel x the base's level x the number
+	/// of materials (cards, gadgets and every stone unit); e.g. a level 3 base with two cards and
+	/// two stones costs 1200. The server takes the same.
+	/// </summary>
+	public static int GetCombinePrice(Models.IUserObject baseObject, List<UICardEntry> cards, List<UIGadgetEntry> gadgets, List<UIStoneEntry> stones)
+	{
+		if (baseObject == null)
+		{
+			return 0;
+		}
+		int count = cards.Count + gadgets.Count;
+		foreach (UIStoneEntry stone in stones)
+		{
+			count += stone.SelectedCount;
+		}
+		return CombinePricePerLevel * baseObject.level * count;
+	}
+
+	/// <summary>
+	/// The exp a combine gives the base: CombineExpPerMaterialLevel x each material card's and
+	/// gadget's level, plus CombineExpPerMaterialLevel per stone unit; e.g. two level 1 cards and
+	/// one stone give 300. The server gives the same.
+	/// </summary>
+	public static int GetCombineExpGain(Models.IUserObject baseObject, List<UICardEntry> cards, List<UIGadgetEntry> gadgets, List<UIStoneEntry> stones)
+	{
+		if (baseObject == null)
+		{
+			return 0;
+		}
+		int exp = 0;
+		foreach (UICardEntry card in cards)
+		{
+			exp += CombineExpPerMaterialLevel * card.Card.level;
+		}
+		foreach (UIGadgetEntry gadget in gadgets)
+		{
+			exp += CombineExpPerMaterialLevel * gadget.Gadget.level;
+		}
+		foreach (UIStoneEntry stone in stones)
+		{
+			exp += CombineExpPerMaterialLevel * stone.SelectedCount;
+		}
+		return exp;
+	}
+
+	/// <summary>
+	/// The base card's luck after a combine: one more for each material card of the same
+	/// character (MasterData_Card.character_id), up to the card's max_luck. The server gives the
+	/// same.
+	/// </summary>
+	public static int GetSimulatedLuck(Models.UserCard card, List<UICardEntry> cards)
+	{
+		if (card == null)
+		{
+			return 0;
+		}
+		int luck = card.luck;
+		Models.MasterData_Card master = card.Card;
+		foreach (UICardEntry entry in cards)
+		{
+			Models.MasterData_Card material = entry.Card.Card;
+			if (master != null && material != null && material.character_id == master.character_id)
+			{
+				luck++;
+			}
+		}
+		if (master != null && luck > master.max_luck)
+		{
+			luck = master.max_luck;
+		}
+		return luck;
+	}
 }

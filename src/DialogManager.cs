@@ -76,7 +76,7 @@ public class DialogManager : MonoSingleton<DialogManager>
 		OpenDialog_YESNO(content, onTapYES, null);
 	}
 
-	public static void OpenDialog_YESNO(string title, string content, Action onTapYES, Action onTapNO)
+	public static void OpenDialog_YESNO(string title, string content, Action onTapYES, Action onTapNO = null)
 	{
 		GetInstance.YESNOController.OpenDialog(title, content, Localization.Get("Generic_Button_YES"), Localization.Get("Generic_Button_NO"), onTapYES, onTapNO);
 	}

@@ -375,7 +375,7 @@ public class MainUI_CombineController : AUIMenuEventListener
             UserGadget userGadget = traget as UserGadget;
             baseData = new GadgetDataModel(userGadget.Gadget, level);
 
-            SimulationCardDetails.Initialize(baseData);
+            SimulationCardDetails.Initialize((GadgetDataModel)baseData);
 
             LuckContainer.SetActiveSafe(false);
         }

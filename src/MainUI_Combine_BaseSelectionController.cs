@@ -29,7 +29,8 @@ internal class MainUI_Combine_BaseSelectionController : MainUI_InventoryControll
 
     /// <summary>
     /// Sets lock flags as a side effect, but only when there is one; the shown result depends only
-    /// on CanBeCombineBase, so locked cards are still listed.
+    /// on CanBeCombineBase, so locked cards are still listed, and tappable: a deck or favorite card
+    /// may be a base.
     /// </summary>
     private bool cardDisplayFilter(UICardEntry userCard)
     {
@@ -46,7 +47,7 @@ internal class MainUI_Combine_BaseSelectionController : MainUI_InventoryControll
 
         if (lockInfo != UICardEntry.LockMask.None)
         {
-            userCard.SetLockMask(lockInfo);
+            userCard.SetLockMask(lockInfo, false);
         }
 
         return combineDisplayFilter(userCard);
@@ -67,7 +68,7 @@ internal class MainUI_Combine_BaseSelectionController : MainUI_InventoryControll
 
         if (lockInfo != UIGadgetEntry.LockMask.None)
         {
-            userGadget.SetLockMask(lockInfo);
+            userGadget.SetLockMask(lockInfo, false);
         }
 
         return combineDisplayFilter(userGadget);

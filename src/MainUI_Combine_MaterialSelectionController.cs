@@ -282,10 +282,9 @@ public class MainUI_Combine_MaterialSelectionController : AUIMenuEventListener
             cardEntry.SetSelectedIcon(true);
             SelectedCards.Add(cardEntry);
             m_SelectIconList.Add(cardEntry);
-            // The new entry is numbered by the total count, which includes stones, so with two
-            // stone kinds selected the first card shows 3; UpdateSelectNumber later numbers only
-            // cards and gadgets.
-            cardEntry.SetSelectNumbger(currentSelectionCount());
+            // Numbered by its place among the cards and gadgets, as UpdateSelectNumber numbers
+            // them; stones are not counted.
+            cardEntry.SetSelectNumbger(m_SelectIconList.Count);
 
             return true;
         }
@@ -299,7 +298,7 @@ public class MainUI_Combine_MaterialSelectionController : AUIMenuEventListener
             gadgetEntry.SetSelectedIcon(true);
             SelectedGadgets.Add(gadgetEntry);
             m_SelectIconList.Add(gadgetEntry);
-            gadgetEntry.SetSelectNumbger(currentSelectionCount());
+            gadgetEntry.SetSelectNumbger(m_SelectIconList.Count);
 
             return true;
         }

@@ -62,6 +62,7 @@ public static class UIMenuDefinitions
 		{ Menu.SubGame_SlotSelection,			"MainUI_SubGame_SlotSelectionScene" },
 		{ Menu.SubGame_SlotDetail,				"MainUI_SubGame_SlotDetailScene" },
 		{ Menu.SubGame_Result,					"MainUI_SubGame_ResultScene" },
+		{ Menu.SubGame_TimeSelection,			"MainUI_SubGame_TimeSelectionScene" },
 	};
 
 	/// <summary>

@@ -23,4 +23,14 @@ public class WebModelData : MonoSingleton<WebModelData>
 	public List<UserFriendModel> CurrentSupports { get; set; } = new List<UserFriendModel>();
 
 	public CurrentQuestModel CurrentQuestModel { get; private set; } = new CurrentQuestModel();
+
+	/// <summary>
+	/// The card or gadget chosen as the combine base, null outside the combine menus
+	/// </summary>
+	public IUserObject CurrentCombineBase { get; set; }
+
+	/// <summary>
+	/// The card or gadget chosen as the evolution base, null outside the evolution menus
+	/// </summary>
+	public IUserObject CurrentEvolutionBase { get; set; }
 }

@@ -7,6 +7,29 @@ namespace Models
 	public interface IUserObject
 	{
 		int MaxLevel { get; }
+
+		/// <summary>
+		/// Card or Gadget
+		/// </summary>
+		ApiConstants.ObjectTypes ObjectType { get; }
+
+		/// <summary>
+		/// The user's own id for the object
+		/// </summary>
+		int id { get; }
+
+		int level { get; }
+
+		/// <summary>
+		/// The exp gained inside the current level
+		/// </summary>
+		long exp { get; }
+
+		int level_type { get; }
+		bool IsMaxLevel { get; }
+		float ExpRatio { get; }
+		int GetExpUntilNextLevelForExp(long exp);
+		float GetExpRatioForExp(long exp);
 		int Natural_HP { get; }
 		int Natural_ATK { get; }
 		int Natural_DEF { get; }

@@ -50,6 +50,11 @@ namespace Models
 		public MasterData_Achievements Achievements { get; private set; }
 		public MasterData_Achievement_Conjunctions Achievement_Conjunctions { get; private set; }
 		public MasterData_PurchaseItems PurchaseItems { get; private set; }
+		public MasterData_Areas Areas { get; private set; }
+		public MasterData_Chapters Chapters { get; private set; }
+		public MasterData_Quest_SubMissions QuestSubMissions { get; private set; }
+		public MasterData_LessonTimes LessonTimes { get; private set; }
+		public MasterData_CharacterLevels CharacterLevels { get; private set; }
 
 		public MasterDataContainer()
 		{
@@ -82,6 +87,11 @@ namespace Models
 			Achievements = new MasterData_Achievements();
 			Achievement_Conjunctions = new MasterData_Achievement_Conjunctions();
 			PurchaseItems = new MasterData_PurchaseItems();
+			Areas = new MasterData_Areas();
+			Chapters = new MasterData_Chapters();
+			QuestSubMissions = new MasterData_Quest_SubMissions();
+			LessonTimes = new MasterData_LessonTimes();
+			CharacterLevels = new MasterData_CharacterLevels();
 		}
 
 		/// <summary>
@@ -208,6 +218,11 @@ namespace Models
 			Achievements.LoadData(GetTable(data, "Achievements"));
 			Achievement_Conjunctions.LoadData(GetTable(data, "Achievement_Conjunctions"));
 			PurchaseItems.LoadData(GetTable(data, "PurchaseItems"));
+			Areas.LoadData(GetTable(data, "Areas"));
+			Chapters.LoadData(GetTable(data, "Chapters"));
+			QuestSubMissions.LoadData(GetTable(data, "QuestSubMissions"));
+			LessonTimes.LoadData(GetTable(data, "LessonTimes"));
+			CharacterLevels.LoadData(GetTable(data, "CharacterLevels"));
 		}
 
 		static ArrayList GetTable(Hashtable data, string key)

@@ -11,6 +11,9 @@ namespace Models
 	{
 		public int adv_id;
 		public int quest_id;
+		public int chapter_id;
+		public int sort;
+		public string title;
 
 		public bool IsUnlocked
 		{

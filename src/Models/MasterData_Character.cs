@@ -10,6 +10,8 @@ namespace Models
 	{
 		public int character_id;
 		public int default_model_id;
+		public string name;
+		public string name_ruby;
 
 		/// <summary>
 		/// Asset path of the character's icon picture, in the "Textures/CharacterPortraits" bundle

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace Models
 {
@@ -15,5 +16,14 @@ namespace Models
 		/// The master character id of the teacher
 		/// </summary>
 		public int teacher_id;
+		public string lesson_name;
+
+		/// <summary>
+		/// The lesson's times (lesson time master), in lesson_time_id order
+		/// </summary>
+		public MasterData_LessonTime[] LessonTimes
+		{
+			get { return MonoSingleton<WebModelData>.GetInstance.MasterData.LessonTimes.GetLessonTimesForLessonID(lesson_id).ToArray(); }
+		}
 	}
 }

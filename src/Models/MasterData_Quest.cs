@@ -30,6 +30,59 @@ namespace Models
 		public int difficulty = (int)Difficulties.Normal;
 		public int multi_type;
 		public int main_mission_id;
+		public int chapter_id;
+		public int sort;
+
+		/// <summary>
+		/// The quest whose first win unlocks this one, 0 for a quest open from the start
+		/// </summary>
+		public int unlock_quest_id;
+
+		/// <summary>
+		/// When the quest is open, in server unix seconds; 0 for no limit
+		/// </summary>
+		public long opened_at;
+		public long closed_at;
+
+		public bool IsUnlocked
+		{
+			get { return IsQuestCleared(unlock_quest_id); }
+		}
+
+		public bool IsOpen
+		{
+			get { return IsInPeriod(opened_at, closed_at); }
+		}
+
+		/// <summary>
+		/// The quest's sub-missions, in sub_mission_id order
+		/// </summary>
+		public List<MasterData_Quest_SubMission> QuestSubMissions
+		{
+			get { return MonoSingleton<WebModelData>.GetInstance.MasterData.QuestSubMissions.GetSubMissionsForQuestID(quest_id); }
+		}
+
+		/// <summary>
+		/// True for 0 (no quest) or a quest the player has won
+		/// </summary>
+		public static bool IsQuestCleared(int questID)
+		{
+			if (questID <= 0)
+			{
+				return true;
+			}
+			UserQuestModel userQuest = MonoSingleton<WebModelData>.GetInstance.UserInfos.GetUserQuestFromQuestID(questID);
+			return userQuest != null && userQuest.win_cnt > 0;
+		}
+
+		/// <summary>
+		/// True when the server's time is within the period; an end of 0 has no limit
+		/// </summary>
+		public static bool IsInPeriod(long openedAt, long closedAt)
+		{
+			long now = ApiManager.GetCurrentServerTimeStamp();
+			return openedAt <= now && (closedAt <= 0 || now <= closedAt);
+		}
 
 		public Difficulties Difficulty
 		{

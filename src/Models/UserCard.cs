@@ -56,6 +56,24 @@ namespace Models
 		}
 
 		/// <summary>
+		/// The user's character of the card's master character_id; one at level 1 when the user has
+		/// none (null without a master row)
+		/// </summary>
+		public UserCharacter UserCharacter
+		{
+			get
+			{
+				MasterData_Card card = Card;
+				if (card == null)
+				{
+					return null;
+				}
+				UserCharacter character = MonoSingleton<WebModelData>.GetInstance.UserInfos.GetUserCharacterForCharacterID(card.character_id);
+				return character ?? new UserCharacter { character_id = card.character_id };
+			}
+		}
+
+		/// <summary>
 		/// True once luck has reached the card's max_luck
 		/// </summary>
 		public bool IsLuckMax
@@ -70,6 +88,34 @@ namespace Models
 		/// <summary>
 		/// Marked by the player to keep the card from being sold or used up; kept on the device
 		/// </summary>
+		public ApiConstants.ObjectTypes ObjectType
+		{
+			get { return ApiConstants.ObjectTypes.Card; }
+		}
+
+		int IUserObject.id
+		{
+			get { return id; }
+		}
+
+		int IUserObject.level
+		{
+			get { return level; }
+		}
+
+		long IUserObject.exp
+		{
+			get { return exp; }
+		}
+
+		/// <summary>
+		/// Below max level or max luck: a combine can still raise one of them
+		/// </summary>
+		public bool CanBeCombineBase
+		{
+			get { return !(IsMaxLevel && IsLuckMax); }
+		}
+
 		public bool IsFavorite
 		{
 			get { return PlayerPrefsHelper.IsCardFavorite(this); }

@@ -15,6 +15,26 @@ namespace Models
 		/// <summary>
 		/// The user card in the slot, null when the player does not own it (or the slot is empty)
 		/// </summary>
+		/// <summary>
+		/// The user's gadgets of gadget_id, in order; ids the user does not hold are left out
+		/// </summary>
+		public List<UserGadget> Gadgets
+		{
+			get
+			{
+				List<UserGadget> gadgets = new List<UserGadget>();
+				foreach (int id in gadget_id)
+				{
+					UserGadget gadget = MonoSingleton<WebModelData>.GetInstance.UserInfos.GetUserGadgetForID(id);
+					if (gadget != null)
+					{
+						gadgets.Add(gadget);
+					}
+				}
+				return gadgets;
+			}
+		}
+
 		public UserCard MainCard
 		{
 			get { return MonoSingleton<WebModelData>.GetInstance.UserInfos.GetUserCardForID(user_card_id); }

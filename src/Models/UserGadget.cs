@@ -45,6 +45,34 @@ namespace Models
 		/// <summary>
 		/// Marked by the player to keep the gadget from being sold or used up; kept on the device
 		/// </summary>
+		public ApiConstants.ObjectTypes ObjectType
+		{
+			get { return ApiConstants.ObjectTypes.Gadget; }
+		}
+
+		int IUserObject.id
+		{
+			get { return id; }
+		}
+
+		int IUserObject.level
+		{
+			get { return level; }
+		}
+
+		long IUserObject.exp
+		{
+			get { return exp; }
+		}
+
+		/// <summary>
+		/// Below max level: a combine can still raise it
+		/// </summary>
+		public bool CanBeCombineBase
+		{
+			get { return !IsMaxLevel; }
+		}
+
 		public bool IsFavorite
 		{
 			get { return PlayerPrefsHelper.IsGadgetFavorite(this); }

@@ -51,6 +51,22 @@ namespace Models
 		/// <summary>
 		/// A started lesson whose end time has passed on the server clock
 		/// </summary>
+		/// <summary>
+		/// Seconds until end_time at the server's time, 0 once over or before the start
+		/// </summary>
+		public long RemainingTime
+		{
+			get { return end_time > 0 ? Math.Max(0, end_time - ApiManager.GetCurrentServerTimeStamp()) : 0; }
+		}
+
+		/// <summary>
+		/// True from the start until end_time
+		/// </summary>
+		public bool IsDuringLesson()
+		{
+			return end_time > 0 && ApiManager.GetCurrentServerTimeStamp() < end_time;
+		}
+
 		public bool IsFinishLesson()
 		{
 			return end_time > 0 && ApiManager.GetCurrentServerTimeStamp() >= end_time;

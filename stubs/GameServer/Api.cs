@@ -43,6 +43,8 @@ namespace GameServer
 			Add("object/sale", true, ObjectSale);
 			Add("shop/buy", true, ShopBuyAny);
 			AddMenuRoutes();
+			AddCombineRoutes();
+			AddQuestRoutes();
 		}
 
 		void Add(string path, bool needsSession, Handler handler)

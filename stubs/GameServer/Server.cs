@@ -17,6 +17,7 @@ namespace GameServer
 		static readonly Regex BundlePathRoute = new Regex(@"^([A-Za-z0-9_]+)\.(\d+\.\d+\.\d+)\.txt$");
 		static readonly Regex MasterRoute = new Regex(@"^master/(\d+)\.json$");
 		static readonly Regex InitRoute = new Regex(@"^([A-Za-z0-9_]+)\.init\.json$");
+		static readonly Regex AdvRoute = new Regex(@"^text/adv/ADV_(\d+)\.json$");
 		static readonly Regex AssetRoute = new Regex(@"^asset/([A-Za-z0-9_]+)/\d+\.\d+\.\d+/([^/]+)$");
 
 		readonly object gate = new object();
@@ -272,6 +273,10 @@ namespace GameServer
 				if ((match = MasterRoute.Match(key)).Success && match.Groups[1].Value == MasterVersion.ToString())
 				{
 					return new Reply { Body = master.ToJson(MasterVersion) };
+				}
+				if ((match = AdvRoute.Match(key)).Success && api.AdvScript(int.Parse(match.Groups[1].Value)) is string script)
+				{
+					return new Reply { Body = script };
 				}
 				if ((match = AssetRoute.Match(key)).Success)
 				{

@@ -20,7 +20,7 @@ namespace Player
 			new[] { "ResetScene", "UnityEngine.Camera", "ResetSceneController" },
 			new[] { "MaintenanceScene", "UnityEngine.Camera" },
 			new[] { "AssetBundleScene", "UnityEngine.Camera", "AssetBundleSceneController" },
-			new[] { "MainScene", "UnityEngine.Camera", "MainSceneController", "MainSceneSaveCheckController", "MainSceneBGController", "MainSceneAccessoryController", "BannerManager", "CommonRessourceHolder", "MainUI_CardEntryContainer", "MainUI_GadgetEntryContainer", "MainUI_UserInfoController" },
+			new[] { "MainScene", "UnityEngine.Camera", "MainSceneController", "MainSceneSaveCheckController", "MainSceneBGController", "MainSceneAccessoryController", "BannerManager", "CommonRessourceHolder", "MainUI_CardEntryContainer", "MainUI_GadgetEntryContainer", "MainUI_UserInfoController", "ADVCheckController", "SubGameManager", "MainUI_PortalController" },
 			new[] { "MainUI_HomeScene", "UIScene", "UIHomeAnimator", "Home3DController+MainUI_HomeTapController" },
 		};
 
@@ -32,8 +32,17 @@ namespace Player
 			{ "MainUI_CardBoxExtensionScene", KeepPrefabsInactive },
 			{ "MainUI_GadgetBoxExtensionScene", KeepPrefabsInactive },
 			{ "MainUI_CardCollectionScene", KeepPrefabsInactive },
+			{ "MainUI_AreaSelectionScene", KeepPrefabsInactive },
+			{ "MainUI_ChapterSelectionScene", KeepPrefabsInactive },
+			{ "MainUI_QuestSelectionScene", KeepPrefabsInactive },
+			{ "MainUI_ADVSelectionScene", KeepPrefabsInactive },
 			{ "MainUI_HomeScene", scene => SetMenuTypes(scene, new[] { UIMenuDefinitions.Menu.Home }) },
 			{ "MainUI_GashaScene", ConfigureGachaEntries },
+			{ "MainUI_Combine_BaseSelectionScene", WireObjectConfirmations },
+			{ "MainUI_Combine_MaterialSelectionScene", KeepPrefabsInactiveInChildren },
+			{ "MainUI_Evolution_BaseSelectionScene", WireObjectConfirmations },
+			{ "MainUI_Deck_ObjectSelectionScene", WireObjectConfirmations },
+			{ "MainUI_DeckEditionScene", KeepPrefabsInactiveInChildren },
 			{ "MainUI_GashaResultScene", scene => AddToEach<MainUI_GachaResultEntry>(scene, entry => entry.gameObject.AddComponent<Animator>()) },
 		};
 
@@ -60,6 +69,8 @@ namespace Player
 			{ "Evolution", "MainUI_EvolutionController" },
 			{ "DeckSelection", "MainUI_DeckSelectionController" },
 			{ "Deck_ObjectSelection", "MainUI_Deck_ObjectSelectionController" },
+			{ "QuestCategory", "MainUI_QuestCategoryController" },
+			{ "ChapterSelection", "MainUI_ChapterSelectionController" },
 			{ "AreaSelection", "MainUI_AreaSelectionController" },
 			{ "QuestSelection", "MainUI_QuestSelectionController" },
 			{ "QuestConfirmation", "MainUI_QuestConfirmationController" },
@@ -74,6 +85,12 @@ namespace Player
 			{ "Present", "MainUI_PresentController" },
 			{ "Challenge", "MainUI_ChallengeController" },
 			{ "UserStatus", "MainUI_UserStatusController" },
+			{ "SubGame_SlotSelection", "MainUI_SubGame_SlotSelectionController" },
+			{ "SubGame_TimeSelection", "MainUI_SubGame_TimeSelectionController" },
+			{ "SubGame_Result", "MainUI_SubGame_ResultController" },
+			{ "CombineEvolAnimation", "MainUI_CombineEvolAnimationController" },
+			{ "CardMenu", "MainUI_CardMenuController" },
+			{ "DeckEdition", "MainUI_DeckEditionController" },
 		};
 
 		/// <summary>Registers every scene with the engine; answers the classes not yet in the build.</summary>
@@ -153,6 +170,40 @@ namespace Player
 		{
 			foreach (GameObject root in scene.GetRootGameObjects())
 				foreach (Component component in root.GetComponents<Component>())
+					foreach (System.Reflection.FieldInfo field in component.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+					{
+						var prefab = field.Name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase) ? field.GetValue(component) as Component : null;
+						if (prefab != null)
+							prefab.gameObject.SetActive(false);
+					}
+		}
+
+		/// <summary>
+		/// A confirmation pop-up's OnConfirm calls the OnConfirmEntry(AEntityData_Leveled) of the
+		/// component holding it, as the inspector joins them.
+		/// </summary>
+		static void WireObjectConfirmations(Scene scene)
+		{
+			foreach (GameObject root in scene.GetRootGameObjects())
+				foreach (Component component in root.GetComponents<Component>())
+				{
+					var confirm = component.GetType().GetMethod("OnConfirmEntry", new[] { typeof(Models.AEntityData_Leveled) });
+					if (confirm == null)
+						continue;
+					foreach (System.Reflection.FieldInfo field in component.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public))
+					{
+						var popUp = field.GetValue(component) as UIObjectConfirmationPopUp;
+						if (popUp != null)
+							popUp.OnConfirm.AddListener((UnityEngine.Events.UnityAction<Models.AEntityData_Leveled>)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<Models.AEntityData_Leveled>), component, confirm));
+					}
+				}
+		}
+
+		/// <summary>KeepPrefabsInactive for the components of the roots' children too (a menu's sub-lists).</summary>
+		static void KeepPrefabsInactiveInChildren(Scene scene)
+		{
+			foreach (GameObject root in scene.GetRootGameObjects())
+				foreach (Component component in root.GetComponentsInChildren<Component>(true))
 					foreach (System.Reflection.FieldInfo field in component.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
 					{
 						var prefab = field.Name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase) ? field.GetValue(component) as Component : null;

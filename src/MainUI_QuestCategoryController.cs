@@ -1,0 +1,23 @@
+using UnityEngine;
+
+/// <summary>
+/// The quest category menu: the main story or the event areas, then the area list of that kind.
+/// </summary>
+public class MainUI_QuestCategoryController : AUIMenuEventListener
+{
+	public void OnTap_MainStory()
+	{
+		OpenAreas(Models.MasterData_Area.AreaTypes.Main);
+	}
+
+	public void OnTap_Event()
+	{
+		OpenAreas(Models.MasterData_Area.AreaTypes.Event);
+	}
+
+	private void OpenAreas(Models.MasterData_Area.AreaTypes type)
+	{
+		MonoSingleton<WebModelData>.GetInstance.CurrentQuestModel.SelectedAreaType = type;
+		MonoSingleton<UIMenuManager>.GetInstance.ReplaceMenu(UIMenuDefinitions.Menu.AreaSelection);
+	}
+}
