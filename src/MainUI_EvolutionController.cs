@@ -129,7 +129,7 @@ public class MainUI_EvolutionController : AUIMenuEventListener
 	{
 		// Marking a card as favorite makes the current entry redo its automatic material choice.
 		// The material menu is closed whatever the status change was.
-		if(cardEntry.Card.IsFavorite)
+		if(cardEntry.Card.IsFavorite && CurrentEvolutionIndex < CurrentEvolutions.Count)
 		{
 			CurrentEvolutions[CurrentEvolutionIndex].RefreshAutoSelect();
 		}
@@ -139,7 +139,7 @@ public class MainUI_EvolutionController : AUIMenuEventListener
 	
 	void onChangeGadgetStatus(UIGadgetEntry gadgetEntry)
 	{
-		if(gadgetEntry.Gadget.IsFavorite)
+		if(gadgetEntry.Gadget.IsFavorite && CurrentEvolutionIndex < CurrentEvolutions.Count)
 		{
 			CurrentEvolutions[CurrentEvolutionIndex].RefreshAutoSelect();
 		}

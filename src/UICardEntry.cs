@@ -176,7 +176,7 @@ public class UICardEntry : IconBase {
         Lock_Same.SetActiveSafe(false);
 
         // Only one lock overlay is shown, picked by priority: Base, then Material, then InDeck,
-        // then InFavorite, then Same. Lock_Luck is cleared above but never shown here.
+        // then InFavorite, then Luck, then Same.
         if ( ( lockMask & (int)LockMask.Lock_Base ) > 0 )
         {
             Lock_Base.SetActiveSafe( true );
@@ -213,6 +213,13 @@ public class UICardEntry : IconBase {
             if (Lock_InFavorite_Text != null)
             {
                 Lock_InFavorite_Text.raycastTarget = no_enabled_tap;
+            }
+        }else if(( lockMask & (int)LockMask.Lock_Luck ) > 0){
+            Lock_Luck.SetActiveSafe(true);
+            Lock_Luck.GetComponent<Image>().enabled = no_enabled_tap;
+            if(Lock_Luck_Text != null)
+            {
+                Lock_Luck_Text.raycastTarget = no_enabled_tap;
             }
         }else if(( lockMask & (int)LockMask.Lock_Same ) > 0){
             Lock_Same.SetActiveSafe(true);

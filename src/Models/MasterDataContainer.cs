@@ -34,6 +34,8 @@ namespace Models
 		public MasterData_Quests Quests { get; private set; }
 		public MasterData_Tips Tips { get; private set; }
 		public MasterData_CardLevels CardLevels { get; private set; }
+		public MasterData_CardEvolutions CardEvolutions { get; private set; }
+		public MasterData_GadgetEvolutions GadgetEvolutions { get; private set; }
 		public MasterData_PassiveSkills PassiveSkills { get; private set; }
 		public MasterData_Advs Advs { get; private set; }
 		public MasterData_LoginBonuses LoginBonuses { get; private set; }
@@ -71,6 +73,8 @@ namespace Models
 			Quests = new MasterData_Quests();
 			Tips = new MasterData_Tips();
 			CardLevels = new MasterData_CardLevels();
+			CardEvolutions = new MasterData_CardEvolutions();
+			GadgetEvolutions = new MasterData_GadgetEvolutions();
 			PassiveSkills = new MasterData_PassiveSkills();
 			Advs = new MasterData_Advs();
 			LoginBonuses = new MasterData_LoginBonuses();
@@ -202,6 +206,8 @@ namespace Models
 			Quests.LoadData(GetTable(data, "Quests"));
 			Tips.LoadData(GetTable(data, "Tips"));
 			CardLevels.LoadData(GetTable(data, "CardLevels"));
+			CardEvolutions.LoadData(GetTable(data, "CardEvolutions"));
+			GadgetEvolutions.LoadData(GetTable(data, "GadgetEvolutions"));
 			PassiveSkills.LoadData(GetTable(data, "PassiveSkills"));
 			Advs.LoadData(GetTable(data, "Advs"));
 			LoginBonuses.LoadData(GetTable(data, "LoginBonuses"));

@@ -116,6 +116,14 @@ namespace Models
 			get { return !(IsMaxLevel && IsLuckMax); }
 		}
 
+		/// <summary>
+		/// The master has at least one evolution route from this card
+		/// </summary>
+		public bool CanBeEvolutionBase
+		{
+			get { return MonoSingleton<WebModelData>.GetInstance.MasterData.CardEvolutions.GetCardEvolutionsForCardIDAsItem(card_id).Count > 0; }
+		}
+
 		public bool IsFavorite
 		{
 			get { return PlayerPrefsHelper.IsCardFavorite(this); }

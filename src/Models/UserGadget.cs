@@ -73,6 +73,14 @@ namespace Models
 			get { return !IsMaxLevel; }
 		}
 
+		/// <summary>
+		/// The master has at least one evolution route from this gadget
+		/// </summary>
+		public bool CanBeEvolutionBase
+		{
+			get { return MonoSingleton<WebModelData>.GetInstance.MasterData.GadgetEvolutions.GetGadgetEvolutionsForGadgetIDAsItem(gadget_id).Count > 0; }
+		}
+
 		public bool IsFavorite
 		{
 			get { return PlayerPrefsHelper.IsGadgetFavorite(this); }

@@ -1,5 +1,5 @@
 // Stand-in for the game server: the combine, evolution and deck calls (card/combine,
-// gadget/combine, deck/update), computed from the request, the user's state and the master data by the rules
+// gadget/combine, card/evolution, gadget/evolution, deck/update), computed from the request, the user's state and the master data by the rules
 // the client previews (ApiConstants.GetCombinePrice, GetCombineExpGain, GetSimulatedLuck).
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -23,6 +23,8 @@ namespace GameServer
 			Add("card/combine", true, CardCombine);
 			Add("gadget/combine", true, GadgetCombine);
 			Add("deck/update", true, DeckUpdate);
+			Add("card/evolution", true, CardEvolution);
+			Add("gadget/evolution", true, GadgetEvolution);
 		}
 
 		int CardCombine(User user, JsonObject body, JsonObject reply)
@@ -294,6 +296,100 @@ namespace GameServer
 			}
 			deck["characters"] = characters;
 			reply["deck"] = Json.Clone(user.Rows("deck"));
+			return ResultCodes.Success;
+		}
+
+		int CardEvolution(User user, JsonObject body, JsonObject reply)
+		{
+			return Evolution(user, body, reply, "card", "base_card_id", "Cards", NewUser.CardIdKey, "CardEvolutions");
+		}
+
+		int GadgetEvolution(User user, JsonObject body, JsonObject reply)
+		{
+			return Evolution(user, body, reply, "gadget", "base_gadget_id", "Gadgets", NewUser.GadgetIdKey, "GadgetEvolutions");
+		}
+
+		/// <summary>
+		/// {base_card_id | base_gadget_id, evolution_id, material_card: [id...], material_gadget:
+		/// [id...]} -> {result, item}: the route (CardEvolutions / GadgetEvolutions row of
+		/// evolution_id, from the base's master id) turns the base into result_card_id /
+		/// result_gadget_id at level 1 with no exp (a card keeps its luck and takes the result's
+		/// element); the materials leave the user and the route's price is taken in currency.
+		/// Refused whole when the route is not the base's or an object is not the user's
+		/// (UnknownObject), the base is below its max level or among the materials
+		/// (CombineNotAllowed), a material is in a deck (ObjectInDeck), the materials are not the
+		/// route's (master ids, count, a card's required_luck: MissingParameter), or the currency is
+		/// short (NotEnoughItems).
+		/// </summary>
+		int Evolution(User user, JsonObject body, JsonObject reply, string kind, string baseKey, string table, string masterKey, string routeTable)
+		{
+			JsonObject baseRow = FindRow(user.Rows(kind), Json.GetLong(body, baseKey, -1)) as JsonObject;
+			JsonObject route = master.Row(routeTable, "evolution_id", Json.GetLong(body, "evolution_id", -1));
+			if (baseRow == null || route == null || Json.GetLong(route, masterKey) != Json.GetLong(baseRow, masterKey))
+			{
+				return ResultCodes.UnknownObject;
+			}
+			JsonObject baseMaster = master.Row(table, masterKey, Json.GetLong(baseRow, masterKey));
+			if (Json.GetInt(baseRow, "level", 1) < Json.GetInt(baseMaster, "max_level", 1))
+			{
+				return ResultCodes.CombineNotAllowed;
+			}
+
+			var used = new List<KeyValuePair<JsonArray, JsonNode>>();
+			foreach (string material in new[] { "card", "gadget" })
+			{
+				List<long> ids = Numbers(Json.GetArray(body, "material_" + material));
+				JsonArray wanted = Json.GetArray(route, "material_" + material);
+				if (ids.Count != wanted.Count)
+				{
+					return ResultCodes.MissingParameter;
+				}
+				string idKey = material == "card" ? NewUser.CardIdKey : NewUser.GadgetIdKey;
+				for (int i = 0; i < ids.Count; i++)
+				{
+					if (material == kind && ids[i] == Json.GetLong(baseRow, "id"))
+					{
+						return ResultCodes.CombineNotAllowed;
+					}
+					JsonObject row = FindRow(user.Rows(material), ids[i]) as JsonObject;
+					if (row == null)
+					{
+						return ResultCodes.UnknownObject;
+					}
+					if (InAnyDeck(user, material == "card" ? "user_card_id" : "gadget_id", ids[i]))
+					{
+						return ResultCodes.ObjectInDeck;
+					}
+					JsonObject want = wanted[i] as JsonObject;
+					if (Json.GetLong(row, idKey) != Json.GetLong(want, "object_id") || Json.GetLong(row, "luck") < Json.GetLong(want, "required_luck"))
+					{
+						return ResultCodes.MissingParameter;
+					}
+					used.Add(new KeyValuePair<JsonArray, JsonNode>(user.Rows(material), row));
+				}
+			}
+			long price = Json.GetLong(route, "price");
+			if (ItemCount(user, CurrencyItem) < price)
+			{
+				return ResultCodes.NotEnoughItems;
+			}
+
+			foreach (KeyValuePair<JsonArray, JsonNode> entry in used)
+			{
+				entry.Key.Remove(entry.Value);
+			}
+			SetItem(user, CurrencyItem, ItemCount(user, CurrencyItem) - price);
+			long result = Json.GetLong(route, "result_" + masterKey);
+			baseRow[masterKey] = result;
+			baseRow["level"] = 1;
+			baseRow["exp"] = 0;
+			if (kind == "card")
+			{
+				baseRow["element_id"] = Json.GetInt(master.Row(table, masterKey, result), "element_id");
+			}
+
+			reply["result"] = Json.Clone(baseRow);
+			reply["item"] = ItemRows(user, CurrencyItem);
 			return ResultCodes.Success;
 		}
 	}

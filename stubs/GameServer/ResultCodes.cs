@@ -26,7 +26,7 @@ namespace GameServer
 		public const int UserNotFound = 1103;
 		/// <summary>friend/follow: the follows already reach the level's max_friend_num.</summary>
 		public const int FollowLimit = 1104;
-		/// <summary>card/combine, gadget/combine: the base can gain nothing (max level, and max luck for a card) or is among the materials.</summary>
+		/// <summary>card/combine, gadget/combine: the base can gain nothing (max level, and max luck for a card) or is among the materials; card/evolution, gadget/evolution: the base is below its max level or among the materials.</summary>
 		public const int CombineNotAllowed = 1201;
 	}
 }

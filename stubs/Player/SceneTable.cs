@@ -43,6 +43,7 @@ namespace Player
 			{ "MainUI_Evolution_BaseSelectionScene", WireObjectConfirmations },
 			{ "MainUI_Deck_ObjectSelectionScene", WireObjectConfirmations },
 			{ "MainUI_DeckEditionScene", KeepPrefabsInactiveInChildren },
+			{ "MainUI_EvolutionScene", KeepPrefabsInactiveInChildren },
 			{ "MainUI_GashaResultScene", scene => AddToEach<MainUI_GachaResultEntry>(scene, entry => entry.gameObject.AddComponent<Animator>()) },
 		};
 

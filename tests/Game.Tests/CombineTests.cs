@@ -204,5 +204,144 @@ namespace Game.Tests
 				Assert.True(Data.UserInfos.AnyDeckContainsUserCard(newCard.id));
 			}
 		}
+
+		[Fact]
+		public void EvolvingAMaxLevelCardTurnsItIntoTheRoutesResultAndUsesTheMaterial()
+		{
+			using (var game = new Started())
+			{
+				ToMainScene();
+				// Route 1 of CardEvolutions: 1002 (max level 30) becomes 1006 for card 1004 and 500 currency.
+				UserCard baseCard = Data.UserInfos.card.First(c => c.card_id == 1002);
+				UserCard material = Data.UserInfos.card.First(c => c.card_id == 1004);
+				int money = Data.UserInfos.GetInGameCurrency();
+				baseCard.level = 30;
+				game.Server.EditUser(Data.UserInfos.view_id, state => state["card"].AsArray().First(c => Number(c["id"]) == baseCard.id)["level"] = 30);
+
+				var selection = Started.OpenMenu<MainUI_InventoryController>(Menu.Evolution_BaseSelection);
+				// Only cards with a route are listed: 1002, in a deck, is marked but can be tapped.
+				Assert.Equal(new[] { 1002 }, selection.CardInventory.cardEntries.Where(e => e.transform.parent == selection.CardInventory.Holder).Select(e => e.Card.card_id).ToArray());
+				Entry(selection.CardInventory, 1002).OnTap();
+				BaseConfirmation(selection).ConfirmButton.onClick.Invoke();
+				var evolution = Started.Shown<MainUI_EvolutionController>(Menu.Evolution);
+				Assert.Same(baseCard, Data.CurrentEvolutionBase);
+				Assert.False(evolution.LevelNotEnoughContainer.activeSelf);
+				MainUI_EvolutionEntry route = evolution.Holder.GetComponentsInChildren<MainUI_EvolutionEntry>().Single();
+				// The material slot is filled with the first usable 1004.
+				Assert.Equal(new[] { material }, route.SelectedUserCards);
+				Assert.Equal("500", route.PriceText.text);
+				Assert.True(evolution.EvolveButton.interactable);
+
+				evolution.OnTap_Evolution();
+				Started.Find<DialogManager>().YESNOController.OnTap_YES();
+				Started.Until(() => game.Server.RequestLog.Any(line => line.Contains("/api/card/evolution")) && !evolution.APIController.IsProcessingRequest, "card/evolution is answered");
+				Assert.True(evolution.APIController.Succeeded);
+				Started.Until(() => !UIMenuManager.GetInstance.IsMenuOpen(Menu.Evolution), "the menu goes back after the result");
+
+				UserCard evolved = Data.UserInfos.GetUserCardForID(baseCard.id);
+				Assert.Equal(1006, evolved.card_id);
+				Assert.Equal(1, evolved.level);
+				Assert.Null(Data.UserInfos.GetUserCardForID(material.id));
+				Assert.Equal(money - 500, Data.UserInfos.GetInGameCurrency());
+				var row = ServerState(game)["card"].AsArray().First(c => Number(c["id"]) == baseCard.id);
+				Assert.Equal(1006, Number(row["card_id"]));
+				Assert.Equal(1, Number(row["level"]));
+				Assert.Equal(money - 500, ServerItem(game, MasterData_Item.Items.InGameCurrency));
+				Assert.Equal(5, ServerState(game)["card"].AsArray().Count);
+			}
+		}
+
+		[Fact]
+		public void ACardAtMaxLevelAndMaxLuckIsNoCombineBaseAndTheMaterialCapCountsStoneKinds()
+		{
+			using (var game = new Started())
+			{
+				ToMainScene();
+				// 1004 at its max level 40 and max luck 50 can gain nothing; 1006 at max level can still gain luck.
+				UserCard full = Data.UserInfos.card.First(c => c.card_id == 1004);
+				full.level = 40;
+				full.luck = 50;
+				Data.UserInfos.card.First(c => c.card_id == 1006).level = 50;
+				var selection = Started.OpenMenu<MainUI_InventoryController>(Menu.Combine_BaseSelection);
+				int[] listed = selection.CardInventory.cardEntries.Where(e => e.transform.parent == selection.CardInventory.Holder).Select(e => e.Card.card_id).ToArray();
+				Assert.DoesNotContain(1004, listed);
+				Assert.Contains(1006, listed);
+				// Deck cards are listed and can be bases.
+				Assert.Contains(1001, listed);
+				Entry(selection.CardInventory, 1001).OnTap();
+				Assert.True(BaseConfirmation(selection).IsOpen);
+				BaseConfirmation(selection).OnTap_Close();
+
+				// Eight more cards of the client's own, then a base: two stone kinds and eight cards make ten.
+				for (int i = 0; i < 8; i++)
+					Data.UserInfos.AddUserCard(new UserCard { id = 900000 + i, card_id = 1004, level = 1 });
+				MainUI_CombineController combine = ChooseCombineBase(1005);
+				combine.OnTap_MaterialEntry(null);
+				var materials = Started.Shown<MainUI_Combine_MaterialSelectionController>(Menu.Combine_MaterialSelection);
+				foreach (int stoneId in new[] { 1, 2 })
+				{
+					materials.StoneMenu.GetEntryForStoneID(stoneId).OnTap_Entry();
+					materials.StoneMenu.StoneCountController.OnTap_Plus();
+					materials.StoneMenu.StoneCountController.OnTap_Confirm();
+				}
+				Assert.Equal(2, materials.SelectedStones.Count);
+				Assert.Equal("2 / 10", materials.SelectedEntriesCount.text);
+				UICardEntry[] free = materials.CardMenu.CardInventory.cardEntries.Where(e => e.transform.parent == materials.CardMenu.CardInventory.Holder && e.Card.id >= 900000).ToArray();
+				foreach (UICardEntry entry in free)
+					entry.OnTap();
+				Assert.Equal(8, materials.SelectedCards.Count);
+				Assert.Equal("10 / 10", materials.SelectedEntriesCount.text);
+				// The eleventh is refused.
+				Entry(materials.CardMenu.CardInventory, 1006).OnTap();
+				Assert.Equal(8, materials.SelectedCards.Count);
+				// Two stones and eight level 1 cards: 1000 exp; the price counts stone units (10 x 100).
+				Assert.Equal("1000", materials.ReceiveExpText.text);
+				Assert.Equal("1000", materials.PriceText.text);
+			}
+		}
+
+		[Fact]
+		public void CombiningStonesIntoAGadgetSendsGadgetCombineAndUsesTheStones()
+		{
+			using (var game = new Started())
+			{
+				ToMainScene();
+				MainUI_InventoryController.SetMenuTypeToOpen(MainUI_InventoryController.MenuTypes.Gadget);
+				UserGadget baseGadget = Data.UserInfos.gadget.First(g => g.gadget_id == 2003);
+				int money = Data.UserInfos.GetInGameCurrency();
+
+				var selection = Started.OpenMenu<MainUI_InventoryController>(Menu.Combine_BaseSelection);
+				selection.GadgetInventory.gadgetEntries.First(e => e.Gadget != null && e.Gadget.id == baseGadget.id).OnTap();
+				BaseConfirmation(selection).ConfirmButton.onClick.Invoke();
+				var combine = Started.Shown<MainUI_CombineController>(Menu.Combine_Combine);
+				combine.OnTap_MaterialEntry(null);
+				var materials = Started.Shown<MainUI_Combine_MaterialSelectionController>(Menu.Combine_MaterialSelection);
+				// Two of stone 1 (held: 3): one kind, 200 exp, 200 currency.
+				materials.StoneMenu.GetEntryForStoneID(1).OnTap_Entry();
+				materials.StoneMenu.StoneCountController.OnTap_Plus();
+				materials.StoneMenu.StoneCountController.OnTap_Plus();
+				materials.StoneMenu.StoneCountController.OnTap_Confirm();
+				Assert.Equal("1 / 10", materials.SelectedEntriesCount.text);
+				materials.OnTap_Confirm();
+				Started.Shown<MainUI_CombineController>(Menu.Combine_Combine);
+				Assert.Equal("200", combine.ExpGain.text);
+				Assert.Equal("2", combine.ResultLevelText.text);
+
+				combine.OnTap_Confirm();
+				Started.Find<DialogManager>().YESNOController.OnTap_YES();
+				Started.Until(() => game.Server.RequestLog.Any(line => line.Contains("/api/gadget/combine")) && !combine.APIController.IsProcessingRequest, "gadget/combine is answered");
+				Assert.True(combine.APIController.Succeeded);
+				Started.Until(() => !UIMenuManager.GetInstance.IsMenuOpen(Menu.CombineEvolAnimation) && Data.CurrentCombineBase != baseGadget, "the result is shown");
+
+				UserGadget combined = Data.UserInfos.GetUserGadgetForID(baseGadget.id);
+				Assert.Equal(2, combined.level);
+				Assert.Equal(100, combined.exp);
+				Assert.Equal(1, Data.UserInfos.GetUserStone(1).num);
+				Assert.Equal(money - 200, Data.UserInfos.GetInGameCurrency());
+				var state = ServerState(game);
+				Assert.Equal(2, Number(state["gadget"].AsArray().First(g => Number(g["id"]) == baseGadget.id)["level"]));
+				Assert.Equal(1, Number(state["stone"].AsArray().First(row => Number(row["id"]) == 1)["num"]));
+			}
+		}
 	}
 }
