@@ -85,12 +85,22 @@ namespace Player
 			return true;
 		}
 
-		/// <summary>Calls a public method of the active component of that type, as a scene's button would.</summary>
+		/// <summary>
+		/// Calls a public method of the active component of that type, as a scene's button would;
+		/// "Type#N.Method" takes the N-th (from 0) of several, in the order their objects were made.
+		/// </summary>
 		public static void Call(string target, string[] args)
 		{
 			int dot = target.LastIndexOf('.');
 			string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
-			MonoBehaviour component = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(c => c.GetType().Name == typeName && c.isActiveAndEnabled);
+			int index = 0;
+			int hash = typeName.IndexOf('#');
+			if (hash >= 0)
+			{
+				index = int.Parse(typeName.Substring(hash + 1));
+				typeName = typeName.Substring(0, hash);
+			}
+			MonoBehaviour component = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(c => c.GetType().Name == typeName && c.isActiveAndEnabled).Skip(index).FirstOrDefault();
 			if (component == null)
 			{
 				Console.WriteLine("[player] no active " + typeName);
