@@ -45,6 +45,27 @@ namespace GameServer
 			AddMenuRoutes();
 			AddCombineRoutes();
 			AddQuestRoutes();
+			SeedPlayers();
+		}
+
+		/// <summary>
+		/// The other players of the master file's "players" list ({name, view_id}), made at start
+		/// as user/create makes a new user, under the view id given, so that friend/find finds them
+		/// (they join the other users' lists when first found: see Users.AddSeeded).
+		/// </summary>
+		void SeedPlayers()
+		{
+			foreach (JsonNode row in master.Table("players"))
+			{
+				var player = new User { Uuid = Guid.NewGuid().ToString() };
+				player.State = NewUser.Make(master, users, Json.GetString(row as JsonObject, "name"));
+				string viewId = Json.GetString(row as JsonObject, "view_id");
+				if (viewId != null && users.ClaimViewId(viewId))
+				{
+					player.State["view_id"] = viewId;
+				}
+				users.AddSeeded(player);
+			}
 		}
 
 		void Add(string path, bool needsSession, Handler handler)

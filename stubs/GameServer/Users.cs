@@ -40,6 +40,7 @@ namespace GameServer
 		readonly Dictionary<string, User> byAuthId = new Dictionary<string, User>();
 		readonly Dictionary<string, User> bySession = new Dictionary<string, User>();
 		readonly HashSet<string> viewIds = new HashSet<string>();
+		readonly List<User> seeded = new List<User>();
 		int lastRowId;
 
 		public static string Token(int length)
@@ -57,6 +58,12 @@ namespace GameServer
 			}
 			while (!viewIds.Add(viewId));
 			return viewId;
+		}
+
+		/// <summary>Claims a given view id (a seeded player's); false if it is taken.</summary>
+		public bool ClaimViewId(string viewId)
+		{
+			return viewIds.Add(viewId);
 		}
 
 		/// <summary>A new id for an owned row (card, gadget, character...), unique on this server.</summary>
@@ -94,6 +101,16 @@ namespace GameServer
 			return user;
 		}
 
+		/// <summary>
+		/// A seeded player (the master file's "players"): made at server start, but joins the users
+		/// (All, the support lists) only once looked up by view id (friend/find), so that a fresh
+		/// server's lists stay as a client's own accounts make them.
+		/// </summary>
+		public void AddSeeded(User user)
+		{
+			seeded.Add(user);
+		}
+
 		public IEnumerable<User> All
 		{
 			get { return byAuthId.Values; }
@@ -105,6 +122,15 @@ namespace GameServer
 			{
 				if (viewId != null && Json.GetString(user.State, "view_id") == viewId)
 				{
+					return user;
+				}
+			}
+			foreach (User user in seeded)
+			{
+				if (viewId != null && Json.GetString(user.State, "view_id") == viewId)
+				{
+					seeded.Remove(user);
+					Add(user);
 					return user;
 				}
 			}
