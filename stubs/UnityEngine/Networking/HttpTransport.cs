@@ -39,6 +39,8 @@ namespace UnityEngine.Networking
 				try
 				{
 					var request = new HttpRequestMessage(new HttpMethod(method), Resolve(url));
+					// One connection a request: no idle connection the server may have closed is reused.
+					request.Headers.ConnectionClose = true;
 					if (body != null)
 						request.Content = new ByteArrayContent(body);
 					if (headers != null)
