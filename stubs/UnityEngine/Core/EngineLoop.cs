@@ -36,7 +36,7 @@ namespace UnityEngine
 		static readonly object ioLock = new object();
 
 		/// <summary>Longest real time a frame waits for outstanding network I/O.</summary>
-		public static int IOTimeoutMilliseconds = 10000;
+		public static int IOTimeoutMilliseconds = 30000;
 
 		/// <summary>Called once per frame after LateUpdate (the immediate-mode GUI hooks here).</summary>
 		public static event Action OnFrameEnd;
