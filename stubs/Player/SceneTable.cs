@@ -169,14 +169,18 @@ namespace Player
 		/// </summary>
 		static void KeepPrefabsInactive(Scene scene)
 		{
-			foreach (GameObject root in scene.GetRootGameObjects())
-				foreach (Component component in root.GetComponents<Component>())
-					foreach (System.Reflection.FieldInfo field in component.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
-					{
-						var prefab = field.Name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase) ? field.GetValue(component) as Component : null;
-						if (prefab != null)
-							prefab.gameObject.SetActive(false);
-					}
+			KeepPrefabsInactive(scene.GetRootGameObjects().SelectMany(root => root.GetComponents<Component>()).ToList());
+		}
+
+		static void KeepPrefabsInactive(List<Component> components)
+		{
+			foreach (Component component in components)
+				foreach (System.Reflection.FieldInfo field in component.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+				{
+					var prefab = field.Name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase) ? field.GetValue(component) as Component : null;
+					if (prefab != null)
+						prefab.gameObject.SetActive(false);
+				}
 		}
 
 		/// <summary>
@@ -203,14 +207,7 @@ namespace Player
 		/// <summary>KeepPrefabsInactive for the components of the roots' children too (a menu's sub-lists).</summary>
 		static void KeepPrefabsInactiveInChildren(Scene scene)
 		{
-			foreach (GameObject root in scene.GetRootGameObjects())
-				foreach (Component component in root.GetComponentsInChildren<Component>(true))
-					foreach (System.Reflection.FieldInfo field in component.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
-					{
-						var prefab = field.Name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase) ? field.GetValue(component) as Component : null;
-						if (prefab != null)
-							prefab.gameObject.SetActive(false);
-					}
+			KeepPrefabsInactive(scene.GetRootGameObjects().SelectMany(root => root.GetComponentsInChildren<Component>(true)).ToList());
 		}
 
 		/// <summary>The card and gadget icons' lock overlays are Images (they catch the taps on a locked icon).</summary>
