@@ -62,8 +62,21 @@ namespace Player
 					EngineLoop.RunSeconds(float.Parse(words[1], CultureInfo.InvariantCulture));
 					break;
 				case "tap":
-					Input.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
+					Input.Tap(words.Length >= 3 ? Point(words, 1) : new Vector2(Screen.width / 2f, Screen.height / 2f));
 					EngineLoop.Step();
+					break;
+				case "hold":
+					Hold(Point(words, 1), Number(words[3]));
+					break;
+				case "drag":
+					Drag(Point(words, 1), Point(words, 3), Number(words[5]));
+					break;
+				case "press":
+					string label = line.Substring(5).Trim();
+					GUIRecord.Press(label);
+					EngineLoop.Step();
+					if (!GUIRecord.LastPressFound)
+						Console.WriteLine("[player] no GUI button or toggle \"" + label + "\"");
 					break;
 				case "key":
 					Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
@@ -83,6 +96,48 @@ namespace Player
 					break;
 			}
 			return true;
+		}
+
+		static float Number(string word)
+		{
+			return float.Parse(word, CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>The screen point (pixels from the bottom-left) given by the two words from index.</summary>
+		static Vector2 Point(string[] words, int index)
+		{
+			return new Vector2(Number(words[index]), Number(words[index + 1]));
+		}
+
+		/// <summary>Frames that many seconds take (at least one).</summary>
+		static int FramesFor(float seconds)
+		{
+			return Math.Max(1, (int)Math.Ceiling(seconds / Time.FrameStep - 0.001f));
+		}
+
+		/// <summary>Puts the pointer down at the point, keeps it there for that long, then lifts it.</summary>
+		public static void Hold(Vector2 point, float seconds)
+		{
+			Input.PointerDown(point);
+			EngineLoop.Step();
+			EngineLoop.RunFrames(FramesFor(seconds));
+			Input.PointerUp(point);
+			EngineLoop.Step();
+		}
+
+		/// <summary>Puts the pointer down at from, moves it to to over that long (a step a frame), then lifts it.</summary>
+		public static void Drag(Vector2 from, Vector2 to, float seconds)
+		{
+			Input.PointerDown(from);
+			EngineLoop.Step();
+			int frames = FramesFor(seconds);
+			for (int i = 1; i <= frames; i++)
+			{
+				Input.PointerMove(Vector2.Lerp(from, to, (float)i / frames));
+				EngineLoop.Step();
+			}
+			Input.PointerUp(to);
+			EngineLoop.Step();
 		}
 
 		/// <summary>
@@ -143,11 +198,17 @@ namespace Player
 			return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 		}
 
-		/// <summary>Prints each active object that shows a text, an image, a button or a toggle.</summary>
+		/// <summary>
+		/// Prints each active object that shows a text, an image, a button, a toggle or a GUI text,
+		/// then what the immediate-mode GUI drew in the last frame.
+		/// </summary>
 		public static void PrintScreen()
 		{
 			foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
 			{
+				var guiText = go.GetComponent<GUIText>();
+				if (guiText != null && guiText.isActiveAndEnabled)
+					Console.WriteLine("[screen] " + Path(go.transform) + ": gui text \"" + guiText.text + "\"");
 				var text = go.GetComponent<Text>();
 				var toggle = go.GetComponent<Toggle>();
 				var button = go.GetComponent<Button>();
@@ -160,6 +221,8 @@ namespace Player
 				if (shown != null)
 					Console.WriteLine("[screen] " + Path(go.transform) + ": " + shown);
 			}
+			foreach (string drawn in GUIRecord.Lines)
+				Console.WriteLine("[gui] " + drawn);
 		}
 
 		static string Path(Transform t)

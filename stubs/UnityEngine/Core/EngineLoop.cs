@@ -70,6 +70,7 @@ namespace UnityEngine
 			OnFrameEnd = null;
 			Time.Reset();
 			Input.Reset();
+			GUIRecord.Reset();
 			SceneManager.Reset();
 			pendingIO = 0;
 		}
@@ -506,6 +507,7 @@ namespace UnityEngine
 			ForEachEnabled("LateUpdate");
 			if (OnFrameEnd != null)
 				OnFrameEnd();
+			GUIRecord.RunPass(() => ForEachEnabled("OnGUI"));
 			RunCoroutines(EndOfFramePhase);
 			foreach (Action action in endOfFrameActions.ToList())
 			{

@@ -1,5 +1,7 @@
-// Stand-in for the Unity engine: Input, set by the Player's script (a tap is mouse button 0 and one
-// touch, down for one frame and up the next; a key is down for one frame).
+// Stand-in for the Unity engine: Input, set by the Player's script. The pointer is mouse button 0
+// and one touch (finger 0) together: a tap is down for one frame and up the next; a held pointer
+// stays down (Stationary, or Moved when moved) until it is released; a key is down for one frame.
+// Positions are screen pixels from the bottom-left corner, as Input.mousePosition gives them.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -54,6 +56,7 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
 		static readonly List<Touch> touchList = new List<Touch>();
+		static bool releaseNextFrame;
 
 		public static Vector3 mousePosition { get; set; }
 		public static bool multiTouchEnabled { get; set; } = true;
@@ -62,11 +65,47 @@ namespace UnityEngine
 		/// <summary>Presses mouse button 0 (and one touch) at the given screen point for this frame.</summary>
 		public static void Tap(Vector2 position)
 		{
+			PointerDown(position);
+			releaseNextFrame = true;
+		}
+
+		/// <summary>Puts the pointer down at the point; it stays down until PointerUp.</summary>
+		public static void PointerDown(Vector2 position)
+		{
 			mousePosition = position;
 			keysDown.Add(KeyCode.Mouse0);
 			keysHeld.Add(KeyCode.Mouse0);
+			releaseNextFrame = false;
 			touchList.Clear();
 			touchList.Add(new Touch { fingerId = 0, position = position, phase = TouchPhase.Began, tapCount = 1 });
+		}
+
+		/// <summary>Moves the held pointer to the point for the next frame.</summary>
+		public static void PointerMove(Vector2 position)
+		{
+			if (touchList.Count == 0)
+				return;
+			Touch touch = touchList[0];
+			touch.deltaPosition = position - touch.position;
+			touch.position = position;
+			if (touch.phase != TouchPhase.Began)
+				touch.phase = touch.deltaPosition == Vector2.zero ? TouchPhase.Stationary : TouchPhase.Moved;
+			touchList[0] = touch;
+			mousePosition = position;
+		}
+
+		/// <summary>Lifts the held pointer at the point: the next frame sees it end.</summary>
+		public static void PointerUp(Vector2 position)
+		{
+			if (touchList.Count == 0)
+				return;
+			PointerMove(position);
+			Touch touch = touchList[0];
+			touch.phase = TouchPhase.Ended;
+			touchList[0] = touch;
+			keysDown.Remove(KeyCode.Mouse0);
+			keysHeld.Remove(KeyCode.Mouse0);
+			keysUp.Add(KeyCode.Mouse0);
 		}
 
 		/// <summary>Presses a key for this frame.</summary>
@@ -81,18 +120,31 @@ namespace UnityEngine
 			keysUp.Clear();
 			foreach (KeyCode key in keysDown)
 			{
+				if (key == KeyCode.Mouse0 && touchList.Count > 0)
+					continue;
 				keysHeld.Remove(key);
 				keysUp.Add(key);
 			}
 			keysDown.Clear();
-			if (touchList.Count > 0 && touchList[0].phase == TouchPhase.Began)
+			if (touchList.Count == 0)
+				return;
+			Touch touch = touchList[0];
+			if (touch.phase == TouchPhase.Ended)
 			{
-				Touch touch = touchList[0];
+				touchList.Clear();
+				return;
+			}
+			if (releaseNextFrame)
+			{
+				releaseNextFrame = false;
 				touch.phase = TouchPhase.Ended;
-				touchList[0] = touch;
+				keysHeld.Remove(KeyCode.Mouse0);
+				keysUp.Add(KeyCode.Mouse0);
 			}
 			else
-				touchList.Clear();
+				touch.phase = TouchPhase.Stationary;
+			touch.deltaPosition = Vector2.zero;
+			touchList[0] = touch;
 		}
 
 		internal static void Reset()
@@ -101,6 +153,7 @@ namespace UnityEngine
 			keysUp.Clear();
 			keysHeld.Clear();
 			touchList.Clear();
+			releaseNextFrame = false;
 		}
 
 		public static int touchCount

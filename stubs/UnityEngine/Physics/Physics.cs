@@ -1,6 +1,11 @@
 // Stand-in for the Unity engine: the scene queries of Physics, tested against the world bounds
 // (axis-aligned boxes) of the live colliders. A collider is known from the moment it is added;
-// the queries see it while it is enabled and its object active. No simulation runs.
+// the queries see it while it is enabled and its object active. No simulation runs, but at the end
+// of each frame the trigger contacts are found: a pair of live colliders whose bounds overlap, at
+// least one a trigger and at least one with a Rigidbody (not the same one), touches. A pair that
+// starts touching gets OnTriggerEnter, one that stops OnTriggerExit (none when a collider is
+// disabled or destroyed, as in Unity); each collider's object, and its Rigidbody's object, is sent
+// the message with the other collider.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -34,13 +39,86 @@ namespace UnityEngine
 		public const int AllLayers = -1;
 
 		static readonly List<Collider> colliders = new List<Collider>();
+		static Dictionary<long, Collider[]> touching = new Dictionary<long, Collider[]>();
+
+		/// <summary>Whether queries see trigger colliders when they ask UseGlobal (the default).</summary>
+		public static bool queriesHitTriggers { get; set; } = true;
 
 		internal static void Register(Collider collider)
 		{
 			colliders.Add(collider);
+			// The loop's frame-end hook is cleared when the loop resets, so a collider renews it.
+			EngineLoop.OnFrameEnd -= UpdateTriggers;
+			EngineLoop.OnFrameEnd += UpdateTriggers;
 		}
 
-		/// <summary>The colliders a query with this mask and trigger rule sees (triggers count under UseGlobal, as by default).</summary>
+		#region Triggers
+
+		static void UpdateTriggers()
+		{
+			colliders.RemoveAll(c => c.isDestroyed);
+			var live = new List<Collider>();
+			var bodies = new List<Rigidbody>();
+			var boxes = new List<Bounds>();
+			foreach (Collider c in colliders)
+			{
+				if (!c.IsLive)
+					continue;
+				Rigidbody body = c.attachedRigidbody;
+				if (body != null && !body.detectCollisions)
+					continue;
+				live.Add(c);
+				bodies.Add(body);
+				boxes.Add(c.bounds);
+			}
+			var now = new Dictionary<long, Collider[]>();
+			for (int i = 0; i < live.Count; i++)
+			{
+				for (int j = i + 1; j < live.Count; j++)
+				{
+					if (!live[i].isTrigger && !live[j].isTrigger)
+						continue;
+					if (bodies[i] == null ? bodies[j] == null : bodies[i] == bodies[j])
+						continue;
+					if (boxes[i].Intersects(boxes[j]))
+						now[PairKey(live[i], live[j])] = new[] { live[i], live[j] };
+				}
+			}
+			Dictionary<long, Collider[]> before = touching;
+			touching = now;
+			foreach (KeyValuePair<long, Collider[]> pair in now)
+				if (!before.ContainsKey(pair.Key))
+					SendTrigger("OnTriggerEnter", pair.Value[0], pair.Value[1]);
+			foreach (KeyValuePair<long, Collider[]> pair in before)
+				if (!now.ContainsKey(pair.Key) && pair.Value[0].IsLive && pair.Value[1].IsLive)
+					SendTrigger("OnTriggerExit", pair.Value[0], pair.Value[1]);
+		}
+
+		static long PairKey(Collider a, Collider b)
+		{
+			int x = a.GetInstanceID(), y = b.GetInstanceID();
+			return x < y ? ((long)x << 32) | (uint)y : ((long)y << 32) | (uint)x;
+		}
+
+		static void SendTrigger(string message, Collider a, Collider b)
+		{
+			SendTriggerTo(message, a, b);
+			SendTriggerTo(message, b, a);
+		}
+
+		static void SendTriggerTo(string message, Collider self, Collider other)
+		{
+			if (self.isDestroyed || other.isDestroyed)
+				return;
+			EngineLoop.SendMessage(self.gameObject, message, other, false);
+			Rigidbody body = self.attachedRigidbody;
+			if (body != null && body.gameObject != self.gameObject)
+				EngineLoop.SendMessage(body.gameObject, message, other, false);
+		}
+
+		#endregion
+
+		/// <summary>The colliders a query with this mask and trigger rule sees (under UseGlobal, triggers count while queriesHitTriggers).</summary>
 		static List<Collider> Candidates(int layerMask, QueryTriggerInteraction queryTriggerInteraction)
 		{
 			colliders.RemoveAll(c => c.isDestroyed);
@@ -49,7 +127,7 @@ namespace UnityEngine
 			{
 				if (!c.IsLive || (layerMask & (1 << c.gameObject.layer)) == 0)
 					continue;
-				if (c.isTrigger && queryTriggerInteraction == QueryTriggerInteraction.Ignore)
+				if (c.isTrigger && (queryTriggerInteraction == QueryTriggerInteraction.Ignore || queryTriggerInteraction == QueryTriggerInteraction.UseGlobal && !queriesHitTriggers))
 					continue;
 				found.Add(c);
 			}
