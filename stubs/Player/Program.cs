@@ -189,6 +189,8 @@ namespace Player
 
 		static object Parse(string text, Type type)
 		{
+			if (text == "null" && !type.IsValueType)
+				return null;
 			if (type == typeof(string))
 				return text;
 			if (type.IsEnum)
