@@ -35,10 +35,11 @@ class APIItemWatcher : ADebugWatcher {
 	private int CurrentItemType = 0;
 	private int CurrentItemCount = 0;
 	/// <summary>
-	/// Shared by items and stones: the first toggle that runs claims it, so only that one loads its
-	/// count from UserInfos on the first draw.
+	/// False until the selected item's count is first loaded from UserInfos; stonesInitialized is
+	/// the same for the stones.
 	/// </summary>
 	private bool initialized = false;
+	private bool stonesInitialized = false;
 	private int ItemStep = 100;
 
 	private int CurrentStoneType = 0;
@@ -167,8 +168,8 @@ class APIItemWatcher : ADebugWatcher {
 			}
 
 			if (GUILayout.Toggle(CurrentStoneType == i, WebModelData.GetInstance.MasterData.Stones.Stones[i].name)){
-				if (i != CurrentStoneType || initialized == false){
-					initialized = true;
+				if (i != CurrentStoneType || stonesInitialized == false){
+					stonesInitialized = true;
 
 					CurrentStoneType = i;
 					CurrentStoneCount = WebModelData.GetInstance.UserInfos.GetStoneCount(WebModelData.GetInstance.MasterData.Stones.Stones[i].stone_id);

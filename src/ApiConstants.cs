@@ -40,6 +40,20 @@ public static class ApiConstants
 		ERROR_FOLLOW_LIMIT = 1104,
 	}
 
+	/// <summary>
+	/// What debug/user sets on the user (sent as its int "action", with the new "value").
+	/// </summary>
+	public enum Debug_SetUserActions
+	{
+		UserLevel = 1,
+		UserStamina = 2,
+	}
+
+	/// <summary>
+	/// The tutorial step a user is on once every tutorial is done (TutorialManager's Finished).
+	/// </summary>
+	public const int TUTORIAL_END_STEP = (int)TutorialManager.TutorialSteps.Finished;
+
 	public enum ObjectTypes
 	{
 		Card = 1,

@@ -7,7 +7,8 @@ public static class AssetBundleSettings
     {
         Android = 1,
         iOS = 2,
-        Custom = 3
+        Custom = 3,
+        WebGL = 4
     }
 
     public enum AssetBundleURLType

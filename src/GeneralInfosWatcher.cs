@@ -108,7 +108,7 @@ public class GeneralInfosWatcher : ADebugWatcher
     private void updateFPS()
     {
         frameCount++;
-        dt += Time.deltaTime;
+        dt += Time.unscaledDeltaTime;
         // Averages over windows of 1/updateRate, which is 0.25 s. For example, 16 frames in 0.26 s
         // gives about 61.5 fps. Subtracting the window keeps the 0.01 s overshoot for the next
         // window.

@@ -23,6 +23,15 @@ public class MainUI_DeckController : AUIMenuEventListener
 		}
 	}
 
+	/// <summary>
+	/// The entries are built as soon as the menu's scene is loaded, so that they can be reached
+	/// (the deck-edit tutorial points at them) before the menu is first shown.
+	/// </summary>
+	void Awake()
+	{
+		RefreshDecks();
+	}
+
 	public override void OnMenuActivate()
 	{
 		base.OnMenuActivate();

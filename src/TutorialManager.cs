@@ -32,6 +32,15 @@ public class TutorialManager : SimpleSingleton<TutorialManager>
 	}
 
 	/// <summary>
+	/// Whether the step the player is on is played in a battle (Battle_001 to Battle_003).
+	/// </summary>
+	public bool IsBattle()
+	{
+		TutorialSteps step = CurrentStep;
+		return step == TutorialSteps.Battle_001 || step == TutorialSteps.Battle_002 || step == TutorialSteps.Battle_003;
+	}
+
+	/// <summary>
 	/// Moves on to the next step.
 	/// </summary>
 	public void SetCurrentStepFinished()

@@ -74,6 +74,19 @@ namespace Models
 		}
 
 		/// <summary>
+		/// The voice set of the card: the voices are filed by character ("VOICE/CHARACTER_{id}"), so
+		/// it is the master character_id (0 without a master row)
+		/// </summary>
+		public int voice_id
+		{
+			get
+			{
+				MasterData_Card card = Card;
+				return card != null ? card.character_id : 0;
+			}
+		}
+
+		/// <summary>
 		/// True once luck has reached the card's max_luck
 		/// </summary>
 		public bool IsLuckMax

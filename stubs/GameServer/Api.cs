@@ -45,6 +45,7 @@ namespace GameServer
 			AddMenuRoutes();
 			AddCombineRoutes();
 			AddQuestRoutes();
+			AddDebugRoutes();
 			SeedPlayers();
 		}
 

@@ -14,13 +14,13 @@ namespace Player
 		static readonly string[][] Scenes =
 		{
 			new[] { "TopScene", "UnityEngine.Camera", "LoginSceneController", "AdIDManager", "AdjustStarter", "SmartBeatManager" },
-			new[] { "BaseScene", "BaseContainer+TutorialManager+AssetBundleDownloader+InputManager", "ApplicationManager", "ScreenManager", "InputLocker", "WorldManager", "UIMenuManager", "SoundManager", "ChallengeManager" },
+			new[] { "BaseScene", "BaseContainer+TutorialManager+AssetBundleDownloader+InputManager", "ApplicationManager", "ScreenManager", "InputLocker", "WorldManager", "UIMenuManager", "SoundManager", "ChallengeManager", "DebugMenu+HUDFPS+UnityEngine.GUIText" },
 			new[] { "BaseDialogScene", "DialogManager" },
 			new[] { "LoadingScene", "UnityEngine.Camera", "LoadingSceneController" },
 			new[] { "ResetScene", "UnityEngine.Camera", "ResetSceneController" },
 			new[] { "MaintenanceScene", "UnityEngine.Camera" },
 			new[] { "AssetBundleScene", "UnityEngine.Camera", "AssetBundleSceneController" },
-			new[] { "MainScene", "UnityEngine.Camera", "MainSceneController", "MainSceneSaveCheckController", "MainSceneBGController", "MainSceneAccessoryController", "BannerManager", "CommonRessourceHolder", "MainUI_CardEntryContainer", "MainUI_GadgetEntryContainer", "MainUI_UserInfoController", "ADVCheckController", "SubGameManager", "MainUI_PortalController" },
+			new[] { "MainScene", "UnityEngine.Camera", "MainSceneController", "MainSceneSaveCheckController", "MainSceneBGController", "MainSceneAccessoryController", "BannerManager", "CommonRessourceHolder", "MainUI_CardEntryContainer", "MainUI_GadgetEntryContainer", "MainUI_UserInfoController", "ADVCheckController", "SubGameManager", "MainUI_PortalController", "TutorialUIController", "SubTutorial_DeckEdit" },
 			new[] { "MainUI_HomeScene", "UIScene", "UIHomeAnimator", "Home3DController+MainUI_HomeTapController" },
 		};
 
@@ -42,7 +42,7 @@ namespace Player
 			{ "MainUI_Combine_MaterialSelectionScene", KeepPrefabsInactiveInChildren },
 			{ "MainUI_Evolution_BaseSelectionScene", WireObjectConfirmations },
 			{ "MainUI_Deck_ObjectSelectionScene", WireObjectConfirmations },
-			{ "MainUI_DeckEditionScene", KeepPrefabsInactiveInChildren },
+			{ "MainUI_DeckEditionScene", ConfigureDeckEdition },
 			{ "MainUI_EvolutionScene", KeepPrefabsInactiveInChildren },
 			{ "MainUI_GashaResultScene", scene => AddToEach<MainUI_GachaResultEntry>(scene, entry => entry.gameObject.AddComponent<Animator>()) },
 		};
@@ -223,6 +223,28 @@ namespace Player
 			{
 				foreach (GameObject overlay in new[] { entry.Lock_InDeck, entry.Lock_InFavorite, entry.Lock_Base, entry.Lock_Material })
 					overlay.AddComponent<UnityEngine.UI.Image>();
+			});
+			// The tutorial's tap targets: an icon's tap and the bar's character button.
+			AddToEach<UIGadgetEntry>(scene, entry => PersistentClick.Join(entry.gameObject, entry, "OnTap"));
+			AddToEach<MainUI_PortalController>(scene, portal => PersistentClick.Join(portal.CharacterButton.gameObject, portal, "OnTap_Character"));
+		}
+
+		/// <summary>
+		/// A deck slot's gadget places (the tutorial's tap targets), each calling OnTap_SubCard with
+		/// its index.
+		/// </summary>
+		static void ConfigureDeckEdition(Scene scene)
+		{
+			KeepPrefabsInactiveInChildren(scene);
+			AddToEach<MainUI_Deck_CharacterEntry>(scene, entry =>
+			{
+				for (int i = entry.SubCardEntryHolders.Count; i < MainUI_Deck_CharacterEntry.MaxSubCards; i++)
+				{
+					var holder = new GameObject("SubCardEntryHolder" + i);
+					holder.transform.SetParent(entry.transform, false);
+					PersistentClick.Join(holder, entry, "OnTap_SubCard", i);
+					entry.SubCardEntryHolders.Add(holder.transform);
+				}
 			});
 		}
 

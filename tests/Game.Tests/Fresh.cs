@@ -55,15 +55,15 @@ namespace Game.Tests
 				throw new Xunit.Sdk.XunitException("never happened: " + what);
 		}
 
-		/// <summary>From TopScene to MainScene with the tutorial marked finished, as BundleTests does.</summary>
-		public static void ToMainScene()
+		/// <summary>From TopScene to MainScene with the tutorial marked finished (or at the step given), as BundleTests does.</summary>
+		public static void ToMainScene(TutorialManager.TutorialSteps step = TutorialManager.TutorialSteps.Finished)
 		{
 			DialogManager dialogs = null;
 			Until(() => (dialogs = Find<DialogManager>()) != null && dialogs.AgreementController.IsOpen, "the agreement dialog opens");
 			dialogs.AgreementController.OnTap_YES();
 			WebModelData data = WebModelData.GetInstance;
 			Until(() => data.UserAccount.IsLoggedIn && data.MasterData.IsLoaded && data.UserInfos.deck.Count > 0, "logged in with master data and decks");
-			PlayerPrefsHelper.SetTutorialStep((int)TutorialManager.TutorialSteps.Finished);
+			PlayerPrefsHelper.SetTutorialStep((int)step);
 			EngineLoop.RunSeconds(1.5f);
 			Input.Tap(Vector2.zero);
 			Until(() => WorldManager.NextScene == "MainScene" && SceneHelper.IsSceneLoaded("MainScene"), "MainScene loads", 20000);
