@@ -1,4 +1,3 @@
-using Photon;
 using UnityEngine;
 
 [RequireComponent(typeof(EntityContainer_Loader), typeof(EntityContainer_Input))]

@@ -45,7 +45,7 @@ public class BattleNetworkManager : SimpleSingleton<BattleNetworkManager>
     void OnPhotonPlayerDisconnected(PhotonPlayer player)
     {
         // Once results are being prepared, a leaving player is not marked offline.
-        if (SimpleSingleton<BattlePhaseManager>.GetInstance.CurrentState < BattlePhaseManager.BattleState.PrepareResults)
+        if (SimpleSingleton<BattlePhaseManager>.GetInstance.CurrentState < BattlePhaseManager.States.Outro)
         {
             var networkPlayer = NetworkPlayerLoader.GetNetworkPlayerDeck(player);
             if (networkPlayer != null)
@@ -58,7 +58,7 @@ public class BattleNetworkManager : SimpleSingleton<BattleNetworkManager>
 	void DoNetworkDisconnectMessage(string error)
 	{
         // Errors during or after result preparation are ignored so the result flow is not cut off.
-        if (SimpleSingleton<BattlePhaseManager>.GetInstance.CurrentState < BattlePhaseManager.BattleState.PrepareResults)
+        if (SimpleSingleton<BattlePhaseManager>.GetInstance.CurrentState < BattlePhaseManager.States.Outro)
         {
             NetworkManager.LeaveRoomAndDisconnect();
 

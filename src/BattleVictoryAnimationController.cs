@@ -65,7 +65,7 @@ public class BattleVictoryAnimationController : MonoBehaviour
 			string voicePath = EntityVoiceController.GetVoicePathForVoiceID(voiceID);
 			// The sound type is padded to two digits and appended to the voice path; a type of 3
 			// gives "...03".
-			string assetPath = string.Format( "{0}{1:00}", voicePath, (int)EntityVoiceController.SoundType.Victory );
+			string assetPath = string.Format( "{0}{1:00}", voicePath, (int)EntityVoiceController.eBattle.Victory );
 
 			var operation = AssetLoader.LoadAssetAsync<AudioClip>(assetPath);
 			yield return operation;

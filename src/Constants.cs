@@ -50,4 +50,15 @@ public static class Constants
 		Lose,
 		RankUp,
 	}
+
+	/// <summary>
+	/// Kinds of character, by the thousands of their voice id (1000s students, 3000s teachers);
+	/// the others count as enemies.
+	/// </summary>
+	public enum CharaType
+	{
+		Students,
+		Teacher,
+		Enemy,
+	}
 }

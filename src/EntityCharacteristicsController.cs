@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System;
 using UnityEngine;
 using DelayedCall;
-using Constants;
+using static Constants;
 using Models;
 
 /// <summary>

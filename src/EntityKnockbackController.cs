@@ -324,7 +324,7 @@ public class EntityKnockbackController : MonoBehaviour
             bool loop = true;
             float curveTime = 0f;
 
-            entityController.VoiceController.SetBattleVoice(EntityVoiceController.eBattle.FlyAway, EntityVoiceController.VoicePriorities.None);
+            entityController.VoiceController.SetBattleVoice((int)EntityVoiceController.eBattle.FlyAway, EntityVoiceController.VoicePriorities.None);
 
             while (loop)
             {

@@ -23,7 +23,7 @@ public class EntityPlayerChargeReleaseCommand : EntityAttackCommand
 
     public override ActionResult ExecuteCommand(EntityController entity, CommandParameters param)
     {
-        if (entity.AttackController.State != AttackController.States.StartUp && entity.ChargeController != null)
+        if (entity.AttackController.State != EntityAttackController.AttackStates.Attack && entity.ChargeController != null)
         {
             entity.ChargeController.ReleaseCharge();
         }

@@ -27,6 +27,24 @@ public class EntityVoiceController : MonoBehaviour
         Death,
     }
 
+    /// <summary>
+    /// Battle line numbers (the NN of b_&lt;id&gt;NN); other callers pass 1, 6-9 and 11-13 as numbers.
+    /// </summary>
+    public enum eBattle
+    {
+        Start = 1,
+        FlyAway = 4,
+        Death = 5,
+        SwitchIn = 6,
+        SwitchInFromTeacher = 7,
+        SwitchOut = 8,
+        SwitchOutToTeacher = 9,
+        Victory = 10,
+        Lose = 11,
+        Continue = 12,
+        RankUp = 13,
+    }
+
     EntityController entity;
     string VoicePath = string.Empty;
     string SkillVoicePath = string.Empty;

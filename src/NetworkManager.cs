@@ -64,6 +64,7 @@ public class NetworkManager : MonoSingleton<NetworkManager>
 	#endregion
 
 	PhotonView managerView;
+	RPCMessagingQueueController queueController;
 
 	/// <summary>
 	/// The room waiting to be created after a failed random join, or a taken code
@@ -97,6 +98,23 @@ public class NetworkManager : MonoSingleton<NetworkManager>
 		{
 			return PhotonNetwork.connectionStateDetailed == ClientState.ConnectedToMaster
 				|| PhotonNetwork.connectionStateDetailed == ClientState.JoinedLobby;
+		}
+	}
+
+	/// <summary>
+	/// Pauses Photon's messages while a world loads
+	/// </summary>
+	public RPCMessagingQueueController QueueController
+	{
+		get
+		{
+			if (queueController == null)
+			{
+				queueController = GetComponent<RPCMessagingQueueController>();
+				if (queueController == null)
+					queueController = gameObject.AddComponent<RPCMessagingQueueController>();
+			}
+			return queueController;
 		}
 	}
 
@@ -139,7 +157,7 @@ public class NetworkManager : MonoSingleton<NetworkManager>
 		manager.PublishPlayerProperties();
 
 		// Messages run from the connection on; a world load pauses them again.
-		PhotonNetwork.isMessageQueueRunning = true;
+		manager.QueueController.SetQueueRunning(true);
 
 		if (!PhotonNetwork.connected && PhotonNetwork.connectionStateDetailed != ClientState.ConnectingToMasterserver)
 			PhotonNetwork.ConnectUsingSettings(Application.version);
@@ -151,7 +169,7 @@ public class NetworkManager : MonoSingleton<NetworkManager>
 	void PublishPlayerProperties()
 	{
 		UserInfos user = MonoSingleton<WebModelData>.GetInstance.UserInfos;
-		PlayerInfoModel info = MyPlayerInfo();
+		PlayerInfoModel info = PlayerInfoModel.GenerateMyModel();
 
 		PhotonNetwork.playerName = user.nickname ?? string.Empty;
 
@@ -160,18 +178,6 @@ public class NetworkManager : MonoSingleton<NetworkManager>
 		properties[PhotonPlayerExtension.KEY_API_ViewID] = user.view_id ?? "0";
 		properties[PhotonPlayerExtension.KEY_PlayerInfo] = HTTP.JsonSerializer.Encode(info);
 		PhotonNetwork.player.SetCustomProperties(properties);
-	}
-
-	/// <summary>
-	/// The local user as a quest member
-	/// </summary>
-	static PlayerInfoModel MyPlayerInfo()
-	{
-		UserInfos user = MonoSingleton<WebModelData>.GetInstance.UserInfos;
-		var info = new PlayerInfoModel();
-		info.view_id = user.view_id;
-		info.nickname = user.nickname;
-		return info;
 	}
 
 	/// <summary>

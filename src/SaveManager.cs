@@ -51,11 +51,11 @@ public class SaveManager : SimpleSingleton<SaveManager>
         bool result = false;
         // These key strings must stay identical to the ones DoSaveProcess, ValidateSave and
         // ClearSave write.
-        bool boolValue = PlayerPrefsHelper.GetBoolValue("KEY_SAVE_IS_VALID");
-        bool boolValue2 = PlayerPrefsHelper.GetBoolValue("KEY_SAVE_EXIST");
+        bool boolValue = PlayerPrefsHelper.GetBoolValue("KEY_SAVE_IS_VALID", false);
+        bool boolValue2 = PlayerPrefsHelper.GetBoolValue("KEY_SAVE_EXIST", false);
         if (boolValue && boolValue2)
         {
-            long longValue = PlayerPrefsHelper.GetlongValue("KEY_SAVE_SERVER_TIME");
+            long longValue = PlayerPrefsHelper.GetlongValue("KEY_SAVE_SERVER_TIME", 0);
             long @long = MonoSingleton<WebModelData>.GetInstance.MasterData.Configs.GetLong(Models.MasterData_Configs.ConfigKeys.QuestLifeTime);
             if (longValue > 0 && @long > 0 && ApiManager.GetCurrentServerTimeStamp() - longValue < @long)
             {
@@ -305,7 +305,7 @@ public class SaveManager : SimpleSingleton<SaveManager>
 
     public int GetSavedBattleMapIndex()
     {
-        return PlayerPrefsHelper.GetIntValue("KEY_SAVE_BATTLE_MAP_INDEX");
+        return PlayerPrefsHelper.GetIntValue("KEY_SAVE_BATTLE_MAP_INDEX", 0);
     }
 
     /// <summary>
@@ -346,7 +346,7 @@ public class SaveManager : SimpleSingleton<SaveManager>
 
     public int GetSavedObjectiveItemCount()
     {
-        return PlayerPrefsHelper.GetIntValue("KEY_SAVE_DROP_OBJ_COUNT");
+        return PlayerPrefsHelper.GetIntValue("KEY_SAVE_DROP_OBJ_COUNT", 0);
     }
 
     public List<Models.MasterData_Quest_Campaign> GetSavedCampaigns()

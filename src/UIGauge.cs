@@ -8,6 +8,15 @@ public class UIGauge : MonoBehaviour
 {
 	public Image Fill;
 
+	/// <summary>
+	/// The shown value, 0 to 1
+	/// </summary>
+	public float Value
+	{
+		get { return Fill != null ? Fill.fillAmount : 0f; }
+		set { SetValue(value); }
+	}
+
 	public void SetValue(float value)
 	{
 		if (Fill != null)

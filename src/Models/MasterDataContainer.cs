@@ -37,6 +37,7 @@ namespace Models
 		public MasterData_CardEvolutions CardEvolutions { get; private set; }
 		public MasterData_GadgetEvolutions GadgetEvolutions { get; private set; }
 		public MasterData_PassiveSkills PassiveSkills { get; private set; }
+		public MasterData_ActiveSkills ActiveSkills { get; private set; }
 		public MasterData_Advs Advs { get; private set; }
 		public MasterData_LoginBonuses LoginBonuses { get; private set; }
 		public MasterData_Quest_Missions QuestMissions { get; private set; }
@@ -57,6 +58,8 @@ namespace Models
 		public MasterData_Quest_SubMissions QuestSubMissions { get; private set; }
 		public MasterData_LessonTimes LessonTimes { get; private set; }
 		public MasterData_CharacterLevels CharacterLevels { get; private set; }
+		public MasterData_MapGroups MapGroups { get; private set; }
+		public MasterData_Enemies Enemies { get; private set; }
 
 		public MasterDataContainer()
 		{
@@ -76,6 +79,7 @@ namespace Models
 			CardEvolutions = new MasterData_CardEvolutions();
 			GadgetEvolutions = new MasterData_GadgetEvolutions();
 			PassiveSkills = new MasterData_PassiveSkills();
+			ActiveSkills = new MasterData_ActiveSkills();
 			Advs = new MasterData_Advs();
 			LoginBonuses = new MasterData_LoginBonuses();
 			QuestMissions = new MasterData_Quest_Missions();
@@ -96,6 +100,8 @@ namespace Models
 			QuestSubMissions = new MasterData_Quest_SubMissions();
 			LessonTimes = new MasterData_LessonTimes();
 			CharacterLevels = new MasterData_CharacterLevels();
+			MapGroups = new MasterData_MapGroups();
+			Enemies = new MasterData_Enemies();
 		}
 
 		/// <summary>
@@ -209,6 +215,7 @@ namespace Models
 			CardEvolutions.LoadData(GetTable(data, "CardEvolutions"));
 			GadgetEvolutions.LoadData(GetTable(data, "GadgetEvolutions"));
 			PassiveSkills.LoadData(GetTable(data, "PassiveSkills"));
+			ActiveSkills.LoadData(GetTable(data, "ActiveSkills"));
 			Advs.LoadData(GetTable(data, "Advs"));
 			LoginBonuses.LoadData(GetTable(data, "LoginBonuses"));
 			QuestMissions.LoadData(GetTable(data, "QuestMissions"));
@@ -229,6 +236,8 @@ namespace Models
 			QuestSubMissions.LoadData(GetTable(data, "QuestSubMissions"));
 			LessonTimes.LoadData(GetTable(data, "LessonTimes"));
 			CharacterLevels.LoadData(GetTable(data, "CharacterLevels"));
+			MapGroups.LoadData(GetTable(data, "MapGroups"));
+			Enemies.LoadData(GetTable(data, "Enemies"));
 		}
 
 		static ArrayList GetTable(Hashtable data, string key)

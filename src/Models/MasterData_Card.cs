@@ -87,6 +87,14 @@ namespace Models
 		}
 
 		/// <summary>
+		/// Asset path of the card's picture in the skill cut-in, in the "Textures/SkillCardCutins" bundle
+		/// </summary>
+		public string SkillBustPath
+		{
+			get { return string.Format("Textures/SkillCardCutins/sc{0}", card_id); }
+		}
+
+		/// <summary>
 		/// True until the player has seen the card's details once, kept on the device; it can only
 		/// be cleared
 		/// </summary>

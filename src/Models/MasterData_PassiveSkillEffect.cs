@@ -11,9 +11,19 @@ namespace Models
 		public int effect_type;
 		public int effect_value;
 
+		/// <summary>
+		/// Seconds between two ticks of a kind that acts again and again (regen, poison...)
+		/// </summary>
+		public float effect_tick = 1f;
+
 		public PassiveEffectData.PassiveEffects EffectType
 		{
 			get { return (PassiveEffectData.PassiveEffects)effect_type; }
+		}
+
+		public float EffectTick
+		{
+			get { return effect_tick; }
 		}
 	}
 }

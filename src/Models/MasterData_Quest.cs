@@ -34,6 +34,27 @@ namespace Models
 		public int sort;
 
 		/// <summary>
+		/// The level of the quest's enemies
+		/// </summary>
+		public int level = 1;
+
+		/// <summary>
+		/// The victory stage played after the last map (BattleScenes/VictoryStages/win_id); 0 for
+		/// the default one
+		/// </summary>
+		public int win_id;
+
+		/// <summary>
+		/// How many times the player may continue after losing
+		/// </summary>
+		public int continue_cnt;
+
+		/// <summary>
+		/// The hero points a win gives before the rates
+		/// </summary>
+		public int base_hero_point;
+
+		/// <summary>
 		/// The quest whose first win unlocks this one, 0 for a quest open from the start
 		/// </summary>
 		public int unlock_quest_id;
@@ -108,6 +129,36 @@ namespace Models
 		public List<MasterData_Quest_Campaign> Campaigns
 		{
 			get { return MonoSingleton<WebModelData>.GetInstance.MasterData.QuestCampaigns.GetCampaignsForQuestID(quest_id); }
+		}
+
+		/// <summary>
+		/// Players a room of the quest takes: 1 for a solo-only quest, else MultiPlayerCount
+		/// </summary>
+		public int MaxPlayerCount
+		{
+			get { return MultiType == MultiTypes.SoloOnly ? 1 : MultiPlayerCount; }
+		}
+		public const int MultiPlayerCount = 4;
+
+		/// <summary>
+		/// The area of the quest's chapter, null when either is missing from the master
+		/// </summary>
+		public MasterData_Area Area
+		{
+			get
+			{
+				MasterDataContainer master = MonoSingleton<WebModelData>.GetInstance.MasterData;
+				MasterData_Chapter chapter = master.Chapters.GetChapterForID(chapter_id);
+				return chapter == null ? null : master.Areas.GetAreaForID(chapter.area_id);
+			}
+		}
+
+		/// <summary>
+		/// The maps of the quest in play order (the map group master's rows of this quest)
+		/// </summary>
+		public List<MasterData_MapGroup> MapGroups
+		{
+			get { return MonoSingleton<WebModelData>.GetInstance.MasterData.MapGroups.GetMapGroupsForQuestID(quest_id); }
 		}
 
 		/// <summary>

@@ -43,6 +43,14 @@ namespace Models
 		}
 
 		/// <summary>
+		/// A copy of that character's card, level and luck (a user card as a plain character)
+		/// </summary>
+		public PlayerCharacterModel(PlayerCharacterModel character)
+			: this(character.Card, character.level, character.CharacterLevel, character.luck)
+		{
+		}
+
+		/// <summary>
 		/// The master row of the card; a subclass may look it up instead of keeping it
 		/// </summary>
 		public virtual MasterData_Card Card

@@ -1,0 +1,22 @@
+using System;
+
+namespace Models
+{
+	/// <summary>
+	/// A drop picked up in a quest: its drop id (id, sent back at quest/end) and num of the object
+	/// (object_type, object_id)
+	/// </summary>
+	[Serializable]
+	public class MasterData_DropObject : WebModelBase, IRewardInfo
+	{
+		public int id;
+		public int object_type;
+		public int object_id { get; set; }
+		public int num { get; set; }
+
+		public ApiConstants.ObjectTypes ObjectType
+		{
+			get { return (ApiConstants.ObjectTypes)object_type; }
+		}
+	}
+}
