@@ -46,6 +46,25 @@ public class ConsoleWatcher : ADebugWatcher {
         get { return "CONSOLE"; }
     }
 
+    /// <summary>
+    /// The engine's log messages are gathered while the debug menu lives.
+    /// </summary>
+    protected override void OnAwake()
+    {
+        Application.logMessageReceived += OnLogMessageReceived;
+    }
+
+    public override void OnDestroy()
+    {
+        base.OnDestroy();
+        Application.logMessageReceived -= OnLogMessageReceived;
+    }
+
+    private static void OnLogMessageReceived(string condition, string stackTrace, LogType type)
+    {
+        AddLog(condition, type == LogType.Log ? LogMessageMode.None : type == LogType.Warning ? LogMessageMode.Warning : LogMessageMode.Error);
+    }
+
     protected override void OnDisplayGUI()
     {
         scrollPos = GUILayout.BeginScrollView(scrollPos);

@@ -96,11 +96,11 @@ namespace Game.Tests
 		{
 			using (var game = new Started())
 			{
+				Menu();
 				for (int i = 0; i < 51; i++)
 				{
-					ConsoleWatcher.AddLog("message " + i, ConsoleWatcher.LogMessageMode.Warning);
+					UnityEngine.Debug.LogWarning("message " + i);
 				}
-				Menu();
 				Player.Program.Hold(Corner, 1f);
 				// PREV from the first page wraps to the last, CONSOLE.
 				Press("PREV");
