@@ -42,6 +42,28 @@ public static class Constants
 	}
 
 	/// <summary>
+	/// Hero point rate by the quest party's total rarity: the rate of the first key not below the
+	/// total (keys ascending).
+	/// </summary>
+	public static readonly Dictionary<int, float> RarityRate = new Dictionary<int, float>()
+	{
+		{ 6, 2f },
+		{ 9, 1.5f },
+		{ 12, 1.2f },
+		{ 999, 1f },
+	};
+
+	/// <summary>
+	/// Hero point rate by the number of players who ended the quest together (2 to 4).
+	/// </summary>
+	public static readonly Dictionary<int, float> MultiRate = new Dictionary<int, float>()
+	{
+		{ 2, 1.2f },
+		{ 3, 1.5f },
+		{ 4, 2f },
+	};
+
+	/// <summary>
 	/// Jingles; each value is the number of its file, Sounds/SE/JINGLE/jin_&lt;N&gt;.
 	/// </summary>
 	public enum JingleType

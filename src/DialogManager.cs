@@ -29,6 +29,10 @@ public class DialogManager : MonoSingleton<DialogManager>
 	public DialogWebViewController WebViewController;
 	public DialogSearchUserController SearchUserController;
 	public DialogFriendController FriendController;
+	/// <summary>
+	/// The follow dialog, as the battle result names it (FriendController)
+	/// </summary>
+	public DialogFriendController FriendDialog { get { return FriendController; } }
 	public DialogConfirmRewardController ConfirmRewardController;
 	public DialogNotificationChallengeController NotificationChallengeController;
 	public DialogAgeConfirmationController AgeConfirmationController;

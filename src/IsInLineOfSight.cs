@@ -22,7 +22,7 @@ public class IsInLineOfSight : MarbleCondition
         if (Target.value != null)
         {
             ray.origin = Self.Entity.LocalTransform.position + Vector3.up * HeightOffset.value;
-            ray.direction = Target.value.position - Self.Entity.LocalTransform.position + Vector3.up * HeightOffset.value;
+            ray.direction = Target.value.position - Self.Entity.LocalTransform.position;
             // The ray has no length limit here, so MaxDistance does not restrict the check.
             var RayCastResult = Physics.Raycast(ray, out rayHit);
             if(RayCastResult)

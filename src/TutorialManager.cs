@@ -1,4 +1,6 @@
 using System.Collections;
+using System.Collections.Generic;
+using Models;
 using UnityEngine;
 
 /// <summary>
@@ -20,6 +22,17 @@ public class TutorialManager : SimpleSingleton<TutorialManager>
 		Battle_003,
 		Finished,
 	}
+
+	/// <summary>
+	/// The quest of each battle step: its maps are the stages of the tutorial's bundle pack
+	/// (AssetBundleBatchDownloader.BundlePack_Tutorial, "battlescenes/stages/{quest_id}{map, 2 digits}").
+	/// </summary>
+	static readonly Dictionary<TutorialSteps, int> BattleQuestIDs = new Dictionary<TutorialSteps, int>
+	{
+		{ TutorialSteps.Battle_001, 1010001 },
+		{ TutorialSteps.Battle_002, 1010002 },
+		{ TutorialSteps.Battle_003, 1010003 },
+	};
 
 	public TutorialSteps CurrentStep
 	{
@@ -52,8 +65,10 @@ public class TutorialManager : SimpleSingleton<TutorialManager>
 	/// <summary>
 	/// Launches the content of the step the player is now on, when it is launched from here: for a
 	/// download step, the slideshow of the bundle scene's AssetBundleLoadingADVController, after
-	/// which the step is finished. The other steps' tutorials start themselves in their own scenes
-	/// (each ATutorialController checks the step). Yield it to wait until the content has played.
+	/// which the step is finished; for a battle step, its quest, as a solo quest is started (the
+	/// battle scene then loads, its tutorial starting itself there). The deck-edit step's tutorial
+	/// starts itself in the main scene (each ATutorialController checks the step). Yield it to wait
+	/// until the content has played or the quest has been started.
 	/// </summary>
 	public Coroutine TryLaunchNextTutorial()
 	{
@@ -63,6 +78,11 @@ public class TutorialManager : SimpleSingleton<TutorialManager>
 	IEnumerator TryLaunchNextTutorial_IE()
 	{
 		TutorialSteps step = CurrentStep;
+		if (IsBattle())
+		{
+			yield return StartCoroutine(LaunchBattle_IE(step));
+			yield break;
+		}
 		if (step != TutorialSteps.Download_01 && step != TutorialSteps.Download_02)
 			yield break;
 
@@ -77,5 +97,28 @@ public class TutorialManager : SimpleSingleton<TutorialManager>
 
 		if (CurrentStep == step)
 			SetCurrentStepFinished();
+	}
+
+	/// <summary>
+	/// Starts the step's quest alone, with no support, from whatever scene the player is in (a
+	/// quest starter of its own is made in that scene when it has none), then goes to the battle.
+	/// </summary>
+	IEnumerator LaunchBattle_IE(TutorialSteps step)
+	{
+		MasterData_Quest quest = MonoSingleton<WebModelData>.GetInstance.MasterData.Quests.GetQuestForID(BattleQuestIDs[step]);
+		if (quest == null)
+		{
+			Debug.LogError("No quest for the tutorial step " + step);
+			yield break;
+		}
+
+		CurrentQuestModel questModel = MonoSingleton<WebModelData>.GetInstance.CurrentQuestModel;
+		questModel.Clear();
+		questModel.SelectedQuest = quest;
+
+		BattleQuestStarter starter = BattleQuestStarter.HasInstance() ? BattleQuestStarter.GetInstance : new GameObject("BattleQuestStarter").AddComponent<BattleQuestStarter>();
+		yield return starter.LaunchBattleQuest(false);
+		if (starter.IsSuccess)
+			starter.GoToBattleScene();
 	}
 }

@@ -29,6 +29,14 @@ namespace Models
 		public long opened_at;
 		public long closed_at;
 
+		/// <summary>
+		/// The kind as a number (type_id), as the hero point bonus compares it
+		/// </summary>
+		public int type
+		{
+			get { return type_id; }
+		}
+
 		public Types Type
 		{
 			get { return (Types)type_id; }

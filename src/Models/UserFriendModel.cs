@@ -50,6 +50,20 @@ namespace Models
 		}
 
 		/// <summary>
+		/// A friend row for a player met in a quest, with the follow state UserInfos.FollowingState gives
+		/// </summary>
+		public static UserFriendModel GenerateFromPlayerInfo(PlayerInfoModel player, int followingState)
+		{
+			var friend = new UserFriendModel();
+			friend.user.view_id = player.view_id;
+			friend.user.nickname = player.nickname;
+			friend.main = player.main;
+			friend.follow = (followingState & (int)UserState.Follow) != 0;
+			friend.follower = (followingState & (int)UserState.Follower) != 0;
+			return friend;
+		}
+
+		/// <summary>
 		/// This user now follows them: None becomes Follow, Follower becomes FollowEachOther
 		/// </summary>
 		public void Follow()

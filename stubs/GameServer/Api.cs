@@ -45,6 +45,8 @@ namespace GameServer
 			AddMenuRoutes();
 			AddCombineRoutes();
 			AddQuestRoutes();
+			AddQuestEndRoute();
+			AddBattleRoutes();
 			AddDebugRoutes();
 			SeedPlayers();
 		}

@@ -28,6 +28,8 @@ namespace GameServer
 		public readonly Dictionary<long, int> ShopPurchases = new Dictionary<long, int>();
 		/// <summary>The store transactions already paid out (shop/purchase).</summary>
 		public readonly HashSet<string> Transactions = new HashSet<string>();
+		/// <summary>The quest runs started (quest/start) and not ended yet: quest_uuid -> quest_id.</summary>
+		public readonly Dictionary<string, long> RunningQuests = new Dictionary<string, long>();
 
 		public JsonArray Rows(string key)
 		{

@@ -14,14 +14,18 @@ namespace Player
 		static readonly string[][] Scenes =
 		{
 			new[] { "TopScene", "UnityEngine.Camera", "LoginSceneController", "AdIDManager", "AdjustStarter", "SmartBeatManager" },
-			new[] { "BaseScene", "BaseContainer+TutorialManager+AssetBundleDownloader+InputManager", "ApplicationManager", "ScreenManager", "InputLocker", "WorldManager", "UIMenuManager", "SoundManager", "ChallengeManager", "DebugMenu+HUDFPS+UnityEngine.GUIText" },
+			new[] { "BaseScene", "BaseContainer+SaveManager+TutorialManager+AssetBundleDownloader+InputManager", "ApplicationManager", "ScreenManager", "InputLocker", "WorldManager", "UIMenuManager", "SoundManager", "ChallengeManager", "DebugMenu+HUDFPS+UnityEngine.GUIText" },
 			new[] { "BaseDialogScene", "DialogManager" },
 			new[] { "LoadingScene", "UnityEngine.Camera", "LoadingSceneController" },
 			new[] { "ResetScene", "UnityEngine.Camera", "ResetSceneController" },
 			new[] { "MaintenanceScene", "UnityEngine.Camera" },
 			new[] { "AssetBundleScene", "UnityEngine.Camera", "AssetBundleSceneController" },
-			new[] { "MainScene", "UnityEngine.Camera", "MainSceneController", "MainSceneSaveCheckController", "MainSceneBGController", "MainSceneAccessoryController", "BannerManager", "CommonRessourceHolder", "MainUI_CardEntryContainer", "MainUI_GadgetEntryContainer", "MainUI_UserInfoController", "ADVCheckController", "SubGameManager", "MainUI_PortalController", "TutorialUIController", "SubTutorial_DeckEdit" },
+			new[] { "MainScene", "UnityEngine.Camera", "MainSceneController", "MainSceneSaveCheckController", "MainSceneBGController", "MainSceneAccessoryController", "BannerManager", "CommonRessourceHolder", "MainUI_CardEntryContainer", "MainUI_GadgetEntryContainer", "MainUI_UserInfoController", "ADVCheckController", "SubGameManager", "MainUI_PortalController", "TutorialUIController", "SubTutorial_DeckEdit", "BattleQuestStarter+APIGenericController" },
+			new[] { "BattleScene", "UnityEngine.Camera", "BattleSceneController", "BattleGameManager", "BattlePhaseManager", "BattleMapLoader", "PlayerManager", "PlayerLoader", "EnemyLoader", "EnemyManager", "NetworkPlayerLoader", "NetworkEnemyLoader", "BattleNetworkManager", "BattleCameraController", "BattleUIController", "BattleCutInManager", "BattleFXManager", "BattleStatisticsManager", "BattleDropManager", "BattleSubMissionManager", "BattleLogManager+BattleLogWriter", "EndGameWatcher", "ContinueController", "BattleQuestEnder+APIGenericController", "BattleVictoryAnimationController", "DamageManager", "SkyboxLoader", "DirectionalArrowController", "TutorialUIController", "BattleTutorialManager", "PlayerDeck", "EntityContainer+EntityContainer_Loader+EntityContainer_Input" },
+			new[] { "BattleUIDebugScene", "BattleDebugUIController" },
 			new[] { "MainUI_HomeScene", "UIScene", "UIHomeAnimator", "Home3DController+MainUI_HomeTapController" },
+			new[] { "BattleResultScene", "UnityEngine.Camera", "BattleResultSceneController", "DropController", "SubMissionResultController", "HeroPointController", "PlayerLuckRewardEntry", "TutorialUIController", "CommonRessourceHolder" },
+			new[] { "RefreshAPIScene", "UnityEngine.Camera", "AssetBundleSceneController" },
 		};
 
 		static readonly Dictionary<string, Action<Scene>> Configurations = new Dictionary<string, Action<Scene>>
@@ -29,6 +33,8 @@ namespace Player
 			{ "BaseScene", ConfigureScreenFade },
 			{ "ResetScene", KeepResetController },
 			{ "MainScene", ConfigureBoxEntries },
+			{ "BattleScene", ConfigureBattleScene },
+			{ "BattleResultScene", ConfigureResultEntries },
 			{ "MainUI_CardBoxExtensionScene", KeepPrefabsInactive },
 			{ "MainUI_GadgetBoxExtensionScene", KeepPrefabsInactive },
 			{ "MainUI_CardCollectionScene", KeepPrefabsInactive },
@@ -38,6 +44,7 @@ namespace Player
 			{ "MainUI_ADVSelectionScene", KeepPrefabsInactive },
 			{ "MainUI_HomeScene", scene => SetMenuTypes(scene, new[] { UIMenuDefinitions.Menu.Home }) },
 			{ "MainUI_GashaScene", ConfigureGachaEntries },
+			{ "MainUI_MatchmakingScene", ConfigureMatchmakingEntries },
 			{ "MainUI_Combine_BaseSelectionScene", WireObjectConfirmations },
 			{ "MainUI_Combine_MaterialSelectionScene", KeepPrefabsInactiveInChildren },
 			{ "MainUI_Evolution_BaseSelectionScene", WireObjectConfirmations },
@@ -104,6 +111,7 @@ namespace Player
 				Configurations.TryGetValue(scene[0], out configure);
 				SceneManager.RegisterScene(scene[0], configure, Resolve(scene[0], scene.Skip(1), missing));
 			}
+			RegisterStages(missing);
 			foreach (var menuScene in UIMenuDefinitions.SceneForMenus.GroupBy(entry => entry.Value))
 			{
 				if (Scenes.Any(scene => scene[0] == menuScene.Key))
@@ -248,11 +256,57 @@ namespace Player
 			});
 		}
 
+		/// <summary>
+		/// The result screen's rows as its prefab holds them: three sub-mission rows (made like the drop
+		/// row) and four player luck rows, under their controller; the prefabs it instantiates kept
+		/// under an inactive holder, as prefab assets are; the no-drop icon hidden until shown.
+		/// </summary>
+		static void ConfigureResultEntries(Scene scene)
+		{
+			GameObject[] roots = scene.GetRootGameObjects();
+			var missions = roots.Select(root => root.GetComponent<SubMissionResultController>()).First(c => c != null);
+			var drops = roots.Select(root => root.GetComponent<DropController>()).First(c => c != null);
+			var luck = roots.Select(root => root.GetComponent<PlayerLuckRewardEntry>()).First(c => c != null);
+			roots.Select(root => root.GetComponent<BattleResultSceneController>()).First(c => c != null).NoDropIcon.SetActive(false);
+			var prefabs = new GameObject("Prefabs");
+			prefabs.SetActive(false);
+			foreach (Component prefab in new Component[] { drops.BattleResultEntryPrefab, luck.CardEntryPrefab, luck.LuckRewardEntry })
+				prefab.transform.SetParent(prefabs.transform, false);
+			for (int i = 0; i < 3; i++)
+			{
+				var row = new GameObject("SubMissionResultEntry").AddComponent<SubMissionResultEntry>();
+				row.transform.SetParent(missions.transform, false);
+				row.GenericEntryPrefab = drops.BattleResultEntryPrefab.GenericEntryPrefab;
+				row.EntryHolder = row.transform;
+				missions.SubMissionsEntries.Add(row);
+			}
+			luck.transform.SetParent(missions.transform, false);
+			missions.PlayerLuckEntries.Add(luck);
+			for (int i = 1; i < 4; i++)
+				missions.PlayerLuckEntries.Add(UnityEngine.Object.Instantiate(luck, missions.transform));
+		}
+
 		/// <summary>A gacha page's period label has its Text child; a price button shows an Image.</summary>
 		static void ConfigureGachaEntries(Scene scene)
 		{
 			AddToEach<MainUI_GachaEntry>(scene, entry => new GameObject("Text", typeof(UnityEngine.UI.Text)).transform.SetParent(entry.GachaPeriod.transform, false));
 			AddToEach<MainUI_GachaButtonEntry>(scene, entry => entry.Button.gameObject.AddComponent<UnityEngine.UI.Image>());
+		}
+
+		/// <summary>The matchmaking menu's four player slots, each with its name text.</summary>
+		static void ConfigureMatchmakingEntries(Scene scene)
+		{
+			AddToEach<MainUI_MatchmakingController>(scene, menu =>
+			{
+				for (int i = 0; i < 4; i++)
+				{
+					var entry = new GameObject("MatchmakingEntry" + i).AddComponent<MatchmakingEntryController>();
+					entry.transform.SetParent(menu.transform, false);
+					entry.NameText = new GameObject("Name", typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+					entry.NameText.transform.SetParent(entry.transform, false);
+					menu.MatchmakingEntries.Add(entry);
+				}
+			});
 		}
 
 		/// <summary>The reset controller's own object is in its NotResetList, so that it survives to reload scene 0.</summary>
@@ -280,5 +334,83 @@ namespace Player
 				screen.ScreenAnimator.runtimeAnimatorController = controller;
 			}
 		}
-	}
+	
+		/// <summary>
+		/// The battle scene's prefabs (the deck and entity container roots are the loaders' prefabs) are
+		/// held under an inactive object, so they run nothing while their clones (which the loaders never
+		/// activate) start active, as clones of a prefab asset do; the deck prefab has its PhotonView. The
+		/// camera object has its Rigidbody and the clip camera's target its Camera, as in the scene; the
+		/// loaders' objects hold scene views with fixed view ids (NetworkManager's is 1).
+		/// </summary>
+		static void ConfigureBattleScene(Scene scene)
+		{
+			foreach (Component component in scene.GetRootGameObjects().SelectMany(root => root.GetComponentsInChildren<Component>(true)).ToList())
+				foreach (System.Reflection.FieldInfo field in component.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public))
+				{
+					if (!field.Name.EndsWith("Prefab", StringComparison.Ordinal) || !typeof(Component).IsAssignableFrom(field.FieldType))
+						continue;
+					var prefab = field.GetValue(component) as Component;
+					if (prefab == null)
+						continue;
+					Transform holder = component.transform.Find("Prefabs");
+					if (holder == null)
+					{
+						holder = new GameObject("Prefabs").transform;
+						holder.SetParent(component.transform, false);
+						holder.gameObject.SetActive(false);
+					}
+					prefab.transform.SetParent(holder, false);
+					prefab.gameObject.SetActive(true);
+				}
+			AddToEach<PlayerDeck>(scene, deck => deck.gameObject.AddComponent<PhotonView>());
+			AddToEach<EntityContainer_Loader>(scene, loader =>
+			{
+				// The entity prefab holds the controllers EntityController finds on its object.
+				GameObject entity = loader.EntityPrefab.gameObject;
+				foreach (System.Reflection.PropertyInfo property in typeof(EntityController).GetProperties())
+					if (typeof(Component).IsAssignableFrom(property.PropertyType) && !property.PropertyType.IsAbstract && property.PropertyType != typeof(Transform) && entity.GetComponent(property.PropertyType) == null)
+						entity.AddComponent(property.PropertyType);
+			});
+			AddToEach<BattleCameraController>(scene, camera => camera.BattleCameraObject.AddComponent<Rigidbody>().isKinematic = true);
+			AddToEach<CameraBehaviour_Animation>(scene, clip => clip.CameraTargetTransform.gameObject.AddComponent<Camera>());
+			AddToEach<NetworkPlayerLoader>(scene, loader => loader.gameObject.AddComponent<PhotonView>().viewID = 2);
+			AddToEach<NetworkEnemyLoader>(scene, loader => loader.gameObject.AddComponent<PhotonView>().viewID = 3);
+		}
+
+		/// <summary>
+		/// A stage scene per row of the server master's "Maps" (scene name = map_id, as
+		/// BattleScenes/Stages/{map_id}/{map_id} or BattleScenes/VictoryStages/{id}/{id} name it): four
+		/// hero spawn points, one enemy spawn point per "enemies" entry ({model_id, essential}), and on a
+		/// victory stage the victory point.
+		/// </summary>
+		static void RegisterStages(List<string> missing)
+		{
+			foreach (System.Text.Json.Nodes.JsonNode node in GameServer.MasterData.Load().Table("Maps"))
+			{
+				var map = node.AsObject();
+				string name = map["map_id"].ToString();
+				var enemies = map["enemies"].AsArray().Select(enemy => enemy.AsObject()).ToList();
+				var roots = Enumerable.Repeat("SpawnPoint_Player", 4).Concat(Enumerable.Repeat("SpawnPoint_Enemy", enemies.Count)).ToList();
+				if (map.ContainsKey("victory") && (bool)map["victory"])
+					roots.Add("SpawnPoint_Victory");
+				SceneManager.RegisterScene(name, scene =>
+				{
+					GameObject[] objects = scene.GetRootGameObjects();
+					SpawnPoint_Player[] heroes = objects.Select(o => o.GetComponent<SpawnPoint_Player>()).Where(c => c != null).ToArray();
+					for (int i = 0; i < heroes.Length; i++)
+					{
+						heroes[i].Index = i;
+						heroes[i].transform.position = new Vector3(i * 2f, 0f, 0f);
+					}
+					SpawnPoint_Enemy[] points = objects.Select(o => o.GetComponent<SpawnPoint_Enemy>()).Where(c => c != null).ToArray();
+					for (int i = 0; i < points.Length; i++)
+					{
+						points[i].ModelId = (int)enemies[i]["model_id"];
+						points[i].IsEssential = !enemies[i].ContainsKey("essential") || (bool)enemies[i]["essential"];
+						points[i].transform.position = new Vector3(i * 2f, 0f, 10f);
+					}
+				}, Resolve(name, roots, missing));
+			}
+		}
+}
 }

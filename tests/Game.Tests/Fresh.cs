@@ -56,7 +56,18 @@ namespace Game.Tests
 		}
 
 		/// <summary>From TopScene to MainScene with the tutorial marked finished (or at the step given), as BundleTests does.</summary>
-		public static void ToMainScene(TutorialManager.TutorialSteps step = TutorialManager.TutorialSteps.Finished)
+		/// <param name="closeLoginBonus">Taps away the day's login bonus that MainScene shows (and closes the presents menu it opens).</param>
+		public static void ToMainScene(TutorialManager.TutorialSteps step = TutorialManager.TutorialSteps.Finished, bool closeLoginBonus = true)
+		{
+			TapToStart(step);
+			Until(() => WorldManager.NextScene == "MainScene" && SceneHelper.IsSceneLoaded("MainScene"), "MainScene loads", 20000);
+			EngineLoop.RunSeconds(0.5f);
+			if (closeLoginBonus)
+				CloseLoginBonus();
+		}
+
+		/// <summary>From TopScene through the agreement and the log-in to the tap that leaves it, with the tutorial at the step given.</summary>
+		public static void TapToStart(TutorialManager.TutorialSteps step)
 		{
 			DialogManager dialogs = null;
 			Until(() => (dialogs = Find<DialogManager>()) != null && dialogs.AgreementController.IsOpen, "the agreement dialog opens");
@@ -66,8 +77,23 @@ namespace Game.Tests
 			PlayerPrefsHelper.SetTutorialStep((int)step);
 			EngineLoop.RunSeconds(1.5f);
 			Input.Tap(Vector2.zero);
-			Until(() => WorldManager.NextScene == "MainScene" && SceneHelper.IsSceneLoaded("MainScene"), "MainScene loads", 20000);
-			EngineLoop.RunSeconds(0.5f);
+		}
+
+		static void CloseLoginBonus()
+		{
+			DialogLoginBonusController bonus = DialogManager.GetInstance.LoginBonusDialog;
+			Models.UserLoginInfos login = WebModelData.GetInstance.UserInfos.login;
+			Until(() => !login.HaveToViewLoginBonusWindow || bonus.IsOpen, "the login bonus shows");
+			if (!bonus.IsOpen)
+				return;
+			bonus.OnTap_Button();
+			UIMenuManager menus = UIMenuManager.GetInstance;
+			if (WebModelData.GetInstance.UserInfos.present.total > 0)
+			{
+				Until(() => menus.CurrentMenu != null && !menus.IsBusy, "the presents menu opens");
+				menus.CloseAllMenus();
+			}
+			Until(() => !login.HaveToViewLoginBonusWindow && menus.CurrentMenu == null && !menus.IsBusy, "the login bonus closes");
 		}
 
 		/// <summary>Opens a menu as the game's buttons do and runs until it is shown.</summary>

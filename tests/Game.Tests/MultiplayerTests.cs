@@ -46,52 +46,60 @@ namespace Game.Tests
 			});
 		}
 
-		[Fact]
-		public void TheHostCreatesAQuestRoomThatAClientJoinsByItsCode()
+		/// <summary>The other device's NetworkManager: it answers the host's quest data with its own.</summary>
+		class OtherDevicesManager : MonoBehaviour
 		{
-			Fresh.Player();
-			Connect();
-			var joined = new List<PhotonPlayer>();
-			NetworkManager.GetInstance.OnPhotonPlayerConnectedAction += joined.Add;
-			NetworkManager.CreateRoomForQuest(new MasterData_Quest { quest_id = 201 }, false);
-			Started.Until(() => PhotonNetwork.inRoom, "the room is created");
-			string code = PhotonNetwork.room.name;
-			Assert.Matches("^[1-9][0-9]{5}$", code);
-			Assert.True(NetworkManager.IsMasterClient);
+			public readonly List<Actions> Received = new List<Actions>();
 
-			NetworkingPeer client = Other("client");
-			As(client, () => PhotonNetwork.JoinRoom(code));
-			Started.Until(() => joined.Count == 1, "the host sees the client join");
-			Assert.Equal(2, PhotonNetwork.room.playerCount);
-			Assert.Equal(201, As(client, () => PhotonNetwork.room.GetQuestID()));
-			Assert.False(As(client, () => NetworkManager.IsMasterClient));
+			[PunRPC]
+			void ReceiveRPCAction(int actionID, PhotonMessageInfo info)
+			{
+				Received.Add((Actions)actionID);
+				if ((Actions)actionID == Actions.FROMMASTER_QuestDataReady)
+					GetComponent<PhotonView>().RPC("ReceiveRPCAction", PhotonTargets.MasterClient, (int)Actions.FROMCLIENT_QuestDataReady);
+			}
 		}
 
 		[Fact]
-		public void AClientsActionReachesTheHostAndTheHostsReachesTheClient()
+		public void TheHostsRoomShowsItsCodeAndIsLaunchedOnceTheClientWhoJoinedIsReady()
 		{
-			Fresh.Player();
-			Connect();
-			NetworkManager.CreateRoomForQuest(new MasterData_Quest { quest_id = 201 }, false);
-			Started.Until(() => PhotonNetwork.inRoom, "the room is created");
-			NetworkingPeer client = Other("client");
-			PhotonView clientView = ManagerViewOf(client);
-			string code = PhotonNetwork.room.name;
-			As(client, () => PhotonNetwork.JoinRoom(code));
-			Started.Until(() => PhotonNetwork.room.playerCount == 2, "the client joins");
+			using (var game = new Started())
+			{
+				Started.ToMainScene();
+				WebModelData.GetInstance.CurrentQuestModel.SelectedQuest = WebModelData.GetInstance.MasterData.Quests.GetQuestForID(201);
+				WebModelData.GetInstance.CurrentQuestModel.IsOnlineQuest = true;
+				// As the deck selection does for a multiplayer quest: the open menu is replaced.
+				Started.OpenMenu<MainUI_QuestCategoryController>(UIMenuDefinitions.Menu.QuestCategory);
+				MainUI_MatchmakingController.ReplaceMenu(MainUI_MatchmakingController.InitializeModes.CreateRoomForSelectedQuest);
+				var menu = Started.Shown<MainUI_MatchmakingController>(UIMenuDefinitions.Menu.Matchmaking);
+				Started.Until(() => menu.RoomNameText.text != string.Empty, "the room code shows");
+				string code = PhotonNetwork.room.name;
+				Assert.Equal(code, menu.RoomNameText.text);
+				Assert.False(menu.LaunchQuestButton.interactable);
 
-			var received = new List<KeyValuePair<PhotonPlayer, Actions>>();
-			NetworkManager.GetInstance.OnReceiveRPCAction += (from, id) => received.Add(new KeyValuePair<PhotonPlayer, Actions>(from, id));
-			clientView.RPC("ReceiveRPCAction", PhotonTargets.MasterClient, (int)Actions.FROMCLIENT_QuestDataReady);
-			Started.Until(() => received.Count == 1, "the host receives the action");
-			Assert.Equal(Actions.FROMCLIENT_QuestDataReady, received[0].Value);
-			Assert.Same(PhotonNetwork.otherPlayers[0], received[0].Key);
+				// The other player: a second client of the same user, joining by the code.
+				var client = new NetworkingPeer("client");
+				OtherDevicesManager other = As(client, () => ManagerViewOf(client).gameObject.AddComponent<OtherDevicesManager>());
+				As(client, () => { NetworkManager.Connect(); return true; });
+				Started.Until(() => As(client, () => NetworkManager.IsConnectedToMasterServer), "the client connects");
+				As(client, () => { NetworkManager.JoinRoom(code); return true; });
+				Started.Until(() => menu.LaunchQuestButton.interactable, "the host may launch");
+				string nickname = WebModelData.GetInstance.UserInfos.nickname;
+				Assert.Equal(new[] { nickname, nickname, "", "" }, menu.MatchmakingEntries.ConvertAll(e => e.NameText.text));
+				Assert.True(menu.MatchmakingEntries[0].Player.isLocal);
+				// The client's player info came through its properties: its deck and leader card.
+				UserDeck deck = WebModelData.GetInstance.UserInfos.CurrentDeck;
+				Assert.Equal(deck.deck_id, menu.MatchmakingEntries[1].Model.deck_id);
+				Assert.Equal(deck.characters[0].MainCard.card_id, menu.MatchmakingEntries[1].Model.main.card_id);
 
-			// Sent to all via the server, the host's own copy gets it too; the client's copy has no
-			// receiver, so only the host counts it.
-			NetworkManager.GetInstance.SendRPCAction(Actions.FROMMASTER_StartQuest, PhotonTargets.AllViaServer);
-			Started.Until(() => received.Count == 2, "the host's action comes back");
-			Assert.True(received[1].Key.isLocal);
+				menu.OnTap_LaunchQuest();
+				Started.Until(() => other.Received.Contains(Actions.FROMMASTER_StartQuest), "the host starts the quest", 6000);
+				Assert.Equal(new[] { Actions.FROMMASTER_QuestDataReady, Actions.FROMMASTER_StartQuest }, other.Received);
+				Assert.False(PhotonNetwork.room.open);
+				Assert.Equal(201, As(client, () => PhotonNetwork.room.GetQuestID()));
+				Assert.Equal(WebModelData.GetInstance.CurrentQuestModel.Data.QuestUUID, As(client, () => PhotonNetwork.room.GetQuestUUID()));
+				Started.Until(() => WorldManager.NextScene == "BattleScene", "the battle scene loads");
+			}
 		}
 
 		[Fact]

@@ -3,7 +3,7 @@
 //  "assets": {"<name>": {"type": "TextAsset", "text": "..."} | {"type": "TextAsset", "base64": "..."} |
 //  {"type": "AssetBundleManifest", "bundles": {"<bundle>": {"hash": "...", "deps": ["..."]}}} |
 //  {"type": "<any other Object type>"} (a blank object of that type; a GameObject is a prefab, with
-//  the engine components its "components" names, e.g. ["Animator"])}}.
+//  the components its "components" names, engine or game types, e.g. ["Animator"])}}.
 // LoadAsset answers the asset of a name the bundle holds (names compared without case) as the type
 // asked for: the asset itself, a prefab's component, or, as for a texture imported as a sprite, a
 // Texture2D's Sprite and a Sprite's texture.
@@ -161,7 +161,7 @@ namespace UnityEngine
 					var prefab = new GameObject(name.Split('/').Last());
 					if (json.TryGetProperty("components", out value))
 						foreach (JsonElement component in value.EnumerateArray())
-							prefab.AddComponent(typeof(Object).Assembly.GetTypes().First(t => t.Name == component.GetString() && typeof(Component).IsAssignableFrom(t)));
+							prefab.AddComponent(ComponentType(component.GetString()));
 					Resources.KeepAsPrefab(prefab);
 					asset = prefab;
 				}
@@ -170,6 +170,15 @@ namespace UnityEngine
 			}
 			asset.name = name.Split('/').Last();
 			return asset;
+		}
+
+		/// <summary>A component type by its name: the engine's, else one of the loaded game assemblies'.</summary>
+		static Type ComponentType(string name)
+		{
+			return AppDomain.CurrentDomain.GetAssemblies()
+				.OrderBy(a => a == typeof(Object).Assembly ? 0 : 1)
+				.SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+				.First(t => t.Name == name && typeof(Component).IsAssignableFrom(t));
 		}
 
 		public bool Contains(string name)

@@ -1,0 +1,115 @@
+using System.Linq;
+using Models;
+using UnityEngine;
+using Xunit;
+using Menu = UIMenuDefinitions.Menu;
+using States = BattlePhaseManager.States;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The battle flow (jobs 34, 36, 37, 41). master.json: quest 101 (cost 5 with a 50 % stamina
+	/// campaign, one continue) plays map 101000101, whose stage holds two essential enemies 5001.
+	/// </summary>
+	public class BattleFlowTests
+	{
+		static CurrentQuestModel Quest
+		{
+			get { return WebModelData.GetInstance.CurrentQuestModel; }
+		}
+
+		/// <summary>Quest 101 picked as the quest menus pick it, launched from the deck menu.</summary>
+		static void Launch(bool withSupport)
+		{
+			Quest.SelectedQuest = WebModelData.GetInstance.MasterData.Quests.GetQuestForID(101);
+			if (withSupport)
+			{
+				var friend = new UserFriendModel { main = WebModelData.GetInstance.UserInfos.card[0] };
+				friend.user.view_id = "900000001";
+				Quest.SelectedSupports.Add(PlayerInfoModel.GenerateFromFriendModel(friend));
+			}
+			Started.OpenMenu<MainUI_DeckSelectionController>(Menu.DeckSelection).OnTap_LaunchQuest();
+		}
+
+		static void UntilPhase(States state)
+		{
+			Started.Until(() => BattlePhaseManager.HasInstance() && BattlePhaseManager.GetInstance.CurrentState == state, state + " phase", 20000);
+		}
+
+		static void Kill(System.Collections.Generic.IEnumerable<AEntityContainer> entities)
+		{
+			foreach (AEntityContainer entity in entities.ToList())
+				entity.Entity.DeathController.SetDead(false, Vector3.zero);
+		}
+
+		[Fact]
+		public void ASoloQuestLoadsItsMapDeckSupportAndEnemiesAndReachesBattle()
+		{
+			using (new Started())
+			{
+				Started.ToMainScene();
+				Launch(true);
+				UntilPhase(States.Battle);
+
+				Assert.Equal(48, WebModelData.GetInstance.UserInfos.stamina);
+				Assert.False(string.IsNullOrEmpty(Quest.Data.QuestUUID));
+				Assert.Equal("101000101", BattleMapLoader.GetInstance.CurrentMapName);
+				Assert.Equal(2, PlayerManager.GetInstance.LocalDecks.Count);
+				Assert.True(PlayerManager.GetInstance.MyPlayer.IsValid());
+				Assert.Equal(2, EnemyManager.GetInstance.EssentialEnemies.Count);
+			}
+		}
+
+		[Fact]
+		public void DefeatingEveryEssentialEnemyWins()
+		{
+			using (new Started())
+			{
+				Started.ToMainScene();
+				Launch(false);
+				UntilPhase(States.Battle);
+				Kill(EnemyManager.GetInstance.EssentialEnemies);
+				Started.Until(() => BattlePhaseManager.GetInstance.Result == BattlePhaseManager.Results.Win, "the win");
+			}
+		}
+
+		[Fact]
+		public void LosingEveryHeroOffersTheContinueThatRevivesThem()
+		{
+			using (new Started())
+			{
+				Started.ToMainScene();
+				Launch(true);
+				UntilPhase(States.Battle);
+				Kill(PlayerManager.GetInstance.Players);
+				UntilPhase(States.AskForContinue);
+				ContinueController continues = Started.Find<ContinueController>();
+				Assert.True(continues.IsOpen);
+
+				continues.OnTap_Continue();
+				UntilPhase(States.Battle);
+				Assert.True(PlayerManager.GetInstance.HasAnyValidEntity());
+				Assert.Equal(1, BattleStatisticsManager.GetInstance.Statistics.ContinueUsedCount);
+			}
+		}
+
+		[Fact]
+		public void NoQuestStartsWithoutItsStaminaOrResumesWithoutASavedQuestUuid()
+		{
+			using (var game = new Started())
+			{
+				Started.ToMainScene();
+				game.Server.EditUser(WebModelData.GetInstance.UserInfos.view_id, state => { state["stamina"] = 1; state["stamina_ts"] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds(); });
+				Launch(false);
+				Started.Until(() => !BattleQuestStarter.GetInstance.IsInProcess, "quest/start answered");
+				Assert.False(BattleQuestStarter.GetInstance.IsSuccess);
+
+				BattleQuestStarter.GetInstance.LaunchBattleFromSave();
+				Started.Until(() => !BattleQuestStarter.GetInstance.IsInProcess, "quest/status answered");
+				Assert.False(BattleQuestStarter.GetInstance.IsSuccess);
+				EngineLoop.RunSeconds(2f);
+				Assert.False(SceneHelper.IsSceneLoaded("BattleScene"));
+			}
+		}
+	}
+}

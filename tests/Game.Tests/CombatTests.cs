@@ -1,0 +1,200 @@
+using System.Linq;
+using NodeCanvas.StateMachines;
+using UnityEngine;
+using Xunit;
+using Menu = UIMenuDefinitions.Menu;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Hits, skills, passive effects and the graph tasks (jobs 39, 40), in quest 101's battle: my
+	/// hero (card 1001, ATK 50) against an enemy 5001. The engine's part, done by hand, is what the
+	/// prefabs and animation events would do: an attack object on the hero's hitbox, a collider on
+	/// the enemy, the graph assets.
+	/// </summary>
+	public class CombatTests
+	{
+		static EntityController hero, enemy;
+
+		static void ToBattle()
+		{
+			Started.ToMainScene();
+			WebModelData.GetInstance.CurrentQuestModel.SelectedQuest = WebModelData.GetInstance.MasterData.Quests.GetQuestForID(101);
+			Started.OpenMenu<MainUI_DeckSelectionController>(Menu.DeckSelection).OnTap_LaunchQuest();
+			Started.Until(() => BattlePhaseManager.HasInstance() && BattlePhaseManager.GetInstance.CurrentState == BattlePhaseManager.States.Battle, "the battle", 20000);
+			// Past the second of invincibility a spawn gives.
+			EngineLoop.RunSeconds(1.5f);
+			hero = PlayerManager.GetInstance.MyPlayer.Entity;
+			enemy = EnemyManager.GetInstance.EssentialEnemies[0].Entity;
+			hero.ModelCharacter.critical_rate = 0;
+			if (enemy.GetComponent<Collider>() == null)
+				enemy.gameObject.AddComponent<CapsuleCollider>();
+		}
+
+		/// <summary>The hero's box hitbox, with an attack of that damage effect, as StartHitAttack arms it.</summary>
+		static void Hit(System.Action<HitEffect_Damage> setUp)
+		{
+			var attackObject = new GameObject("Attack_Combo_01");
+			setUp(attackObject.AddComponent<HitEffect_Damage>());
+			AAttack attack = attackObject.AddComponent<Attack_HitBox>();
+			attack.Target = AAttack.AttackTargets.Enemies;
+			enemy.WarpToPosition(hero.LocalTransform.position + hero.LocalTransform.forward * 0.5f, -hero.LocalTransform.forward);
+			hero.HitboxController.GetAvailableHitbox(EntityHitboxController.Hitboxes.BoxCollider_01).Activate(attack, EntityHitboxController.Hitboxes.BoxCollider_01);
+			EngineLoop.Step();
+			EngineLoop.Step();
+		}
+
+		[Fact]
+		public void AHitLowersTheTargetsHPByTheFormulaOnceAndBreaksItsPoiseIntoAKnockback()
+		{
+			using (new Started())
+			{
+				ToBattle();
+				EntityCharacteristicsController target = enemy.CharacteristicsController;
+				int expected = Mathf.RoundToInt(hero.CharacteristicsController.ATK * 2f - target.DEF * 0.5f);
+
+				Hit(damage => { damage.DamageFactor = 2f; damage.PoiseDamage = target.MaxPOISE; });
+
+				Assert.Equal(target.MaxHP - expected, target.CurrHP);
+				Assert.True(enemy.KnockbackController.IsInKnockback);
+				EngineLoop.Step();
+				Assert.Equal(target.MaxHP - expected, target.CurrHP);
+			}
+		}
+
+		[Fact]
+		public void ALethalSmashKillsASmashableEnemyAndSendsItFlying()
+		{
+			using (new Started())
+			{
+				ToBattle();
+				enemy.ModelLoader.ModelInfos.CanBeSmashed = true;
+				Hit(damage => { damage.DamageFactor = 100f; damage.IsSmashAttack = true; });
+
+				Assert.Equal(0, enemy.CharacteristicsController.CurrHP);
+				Assert.True(enemy.DeathController.IsDead);
+				Assert.True(Vector3.Dot(enemy.CharacteristicsController.LastSmashDamageDirection, hero.LocalTransform.forward) > 0.9f);
+				Assert.True(enemy.KnockbackController.IsFlying);
+			}
+		}
+
+		[Fact]
+		public void ASkillTakesItsSPAndMakesTheUserInvincibleUntilItEnds()
+		{
+			using (new Started())
+			{
+				ToBattle();
+				EntityCharacteristicsController stats = hero.CharacteristicsController;
+				SkillTimer skill = hero.SkillController.GetSkillForIndex(0);
+				int sp = stats.CurrSP;
+
+				PlayerManager.GetInstance.MyPlayer.Input.Input.DoSkill(0, skill.SkillData.AnimationID, false);
+				EngineLoop.Step();
+
+				Assert.Equal(sp - skill.SP, stats.CurrSP);
+				Assert.True(hero.SkillController.IsInSkill);
+				Assert.True(stats.IsInvincible);
+				hero.ModelLoader.ModelInfos.AnimatorEventDispatcher.EndCommand_Skill(null);
+				EngineLoop.Step();
+				EngineLoop.Step();
+				Assert.False(stats.IsInvincible);
+			}
+		}
+
+		[Fact]
+		public void ATimedPoisonTicksEverySecondThenEnds()
+		{
+			using (new Started())
+			{
+				ToBattle();
+				EntityCharacteristicsController target = enemy.CharacteristicsController;
+				int tick = Mathf.RoundToInt(target.MaxHP * 0.1f);
+
+				DamageManager.GetInstance.DoStatusEffect(hero, enemy, PassiveEffectData.PassiveEffects.Poison, 3f, 1f, 10f);
+				// A poison does not stack: the second one is dropped.
+				DamageManager.GetInstance.DoStatusEffect(hero, enemy, PassiveEffectData.PassiveEffects.Poison, 3f, 1f, 10f);
+				EngineLoop.RunSeconds(1.5f);
+				Assert.Equal(target.MaxHP - tick, target.CurrHP);
+				Assert.True(enemy.PassiveController.HasEffect(PassiveEffectData.PassiveEffects.Poison));
+
+				EngineLoop.RunSeconds(2f);
+				Assert.Equal(target.MaxHP - 3 * tick, target.CurrHP);
+				Assert.False(enemy.PassiveController.HasEffect(PassiveEffectData.PassiveEffects.Poison));
+			}
+		}
+
+		[Fact]
+		public void StatBonusesStackAndAreTakenBackWhenTheyEnd()
+		{
+			using (new Started())
+			{
+				ToBattle();
+				int atk = hero.CharacteristicsController.ATK;
+				DamageManager.GetInstance.DoStatusEffect(hero, hero, PassiveEffectData.PassiveEffects.PARAM_ATK_Up, 1f, 1f, 25f);
+				DamageManager.GetInstance.DoStatusEffect(hero, hero, PassiveEffectData.PassiveEffects.PARAM_ATK_Up, 2f, 1f, 25f);
+				Assert.Equal(Mathf.RoundToInt(atk * 1.5f), hero.CharacteristicsController.ATK);
+
+				EngineLoop.RunSeconds(1.5f);
+				Assert.Equal(Mathf.RoundToInt(atk * 1.25f), hero.CharacteristicsController.ATK);
+				EngineLoop.RunSeconds(1f);
+				Assert.Equal(atk, hero.CharacteristicsController.ATK);
+			}
+		}
+
+		[Fact]
+		public void AnAIConditionAnswersForATargetInRangeAndALevelGraphUnlocksItsDoor()
+		{
+			using (new Started())
+			{
+				ToBattle();
+				// The level graph: when my player comes within 3 of the point, unlock the door.
+				var door = new GameObject("Door").AddComponent<WallElement>();
+				door.Lock();
+				var point = new GameObject("Point").transform;
+				point.position = hero.LocalTransform.position + Vector3.forward * 10f;
+				var level = new GameObject("LevelGraph").AddComponent<FSMOwner>();
+				level.tasks.Add(new IsPlayerInRange { Target = point, Range = 3f });
+				level.tasks.Add(new UnlockDoor { Door = door.transform });
+				level.StartBehaviour();
+				// The enemy's AI: while my hero is within 3, it shows a marker.
+				var marker = new GameObject("Marker");
+				marker.SetActive(false);
+				var ai = new GameObject("AI").AddComponent<NodeCanvas.BehaviourTrees.BehaviourTreeOwner>();
+				ai.blackboard.SetValue(MarbleAction.SelfName, enemy.Container);
+				ai.tasks.Add(new IsTargetInRange { TargetTransform = hero.LocalTransform, Range = 3f });
+				ai.tasks.Add(new SetGameObjectActive { GameObject = marker, Active = true });
+				ai.StartBehaviour();
+
+				EngineLoop.RunSeconds(0.5f);
+				Assert.True(door.IsLocked);
+				Assert.False(marker.activeSelf);
+
+				hero.WarpToPosition(point.position + Vector3.right, Vector3.forward);
+				enemy.WarpToPosition(point.position + Vector3.left, Vector3.forward);
+				EngineLoop.RunSeconds(0.5f);
+				Assert.False(door.IsLocked);
+				Assert.True(marker.activeSelf);
+			}
+		}
+
+		[Fact]
+		public void TheAISeesAHeroInTheOpenFromItsEyeHeight()
+		{
+			using (new Started())
+			{
+				ToBattle();
+				hero.gameObject.AddComponent<CapsuleCollider>().center = Vector3.up;
+				enemy.WarpToPosition(hero.LocalTransform.position + Vector3.forward * 6f, Vector3.back);
+				var marker = new GameObject("Marker");
+				marker.SetActive(false);
+				var ai = new GameObject("AI").AddComponent<NodeCanvas.BehaviourTrees.BehaviourTreeOwner>();
+				ai.blackboard.SetValue(MarbleAction.SelfName, enemy.Container);
+				ai.tasks.Add(new IsInLineOfSight { Target = hero.LocalTransform, HeightOffset = 1.5f });
+				ai.tasks.Add(new SetGameObjectActive { GameObject = marker, Active = true });
+
+				EngineLoop.RunSeconds(0.2f);
+				Assert.True(marker.activeSelf);
+			}
+		}
+	}
+}
