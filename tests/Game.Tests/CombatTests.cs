@@ -8,9 +8,8 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// Hits, skills, passive effects and the graph tasks (jobs 39, 40), in quest 101's battle: my
-	/// hero (card 1001, ATK 50) against an enemy 5001. The engine's part, done by hand, is what the
-	/// prefabs and animation events would do: an attack object on the hero's hitbox, a collider on
-	/// the enemy, the graph assets.
+	/// hero (card 1001, ATK 50) against an enemy 5001. The engine's part is done by hand: the
+	/// prefabs' contents (an attack, colliders, the graphs) and the animation events.
 	/// </summary>
 	public class CombatTests
 	{
@@ -31,15 +30,24 @@ namespace Game.Tests
 				enemy.gameObject.AddComponent<CapsuleCollider>();
 		}
 
-		/// <summary>The hero's box hitbox, with an attack of that damage effect, as StartHitAttack arms it.</summary>
+		/// <summary>
+		/// The hero's model holds an attack with that damage effect (as its prefab would), and its
+		/// animation sends the event that strikes with it through box hitbox 1, the enemy in front.
+		/// </summary>
 		static void Hit(System.Action<HitEffect_Damage> setUp)
 		{
-			var attackObject = new GameObject("Attack_Combo_01");
-			setUp(attackObject.AddComponent<HitEffect_Damage>());
-			AAttack attack = attackObject.AddComponent<Attack_HitBox>();
-			attack.Target = AAttack.AttackTargets.Enemies;
+			var attackPrefab = new GameObject("Attack_Combo_01");
+			setUp(attackPrefab.AddComponent<HitEffect_Damage>());
+			attackPrefab.AddComponent<Attack_HitBox>().Target = AAttack.AttackTargets.Enemies;
+			var holderObject = new GameObject("AttackHolder");
+			holderObject.SetActive(false);
+			AttackHolder holder = holderObject.AddComponent<AttackHolder>();
+			holder.Attack_Combo_01 = attackPrefab.GetComponent<AAttack>();
+			holderObject.SetActive(true);
+			hero.ModelLoader.ModelInfos.ModelAttackInfos.AttackHolder = holder;
 			enemy.WarpToPosition(hero.LocalTransform.position + hero.LocalTransform.forward * 0.5f, -hero.LocalTransform.forward);
-			hero.HitboxController.GetAvailableHitbox(EntityHitboxController.Hitboxes.BoxCollider_01).Activate(attack, EntityHitboxController.Hitboxes.BoxCollider_01);
+
+			hero.ModelLoader.ModelInfos.AnimatorEventDispatcher.StartHitAttack(new AnimationEvent { intParameter = 0, floatParameter = 1f });
 			EngineLoop.Step();
 			EngineLoop.Step();
 		}
