@@ -2,14 +2,15 @@ using System.Linq;
 using NodeCanvas.StateMachines;
 using UnityEngine;
 using Xunit;
+using Actions = EntityCommandController.PlayerActions;
 using Menu = UIMenuDefinitions.Menu;
 
 namespace Game.Tests
 {
 	/// <summary>
-	/// Hits, skills, passive effects and the graph tasks (jobs 39, 40), in quest 101's battle: my
-	/// hero (card 1001, ATK 50) against an enemy 5001. The engine's part is done by hand: the
-	/// prefabs' contents (an attack, colliders, the graphs) and the animation events.
+	/// Combos, charges, hits, skills, passive effects and the graph tasks (jobs 38-40), in quest
+	/// 101's battle: my hero (card 1001, ATK 50) against an enemy 5001. The engine's part is done by
+	/// hand: the prefabs' contents (an attack, colliders, the graphs) and the animation events.
 	/// </summary>
 	public class CombatTests
 	{
@@ -50,6 +51,66 @@ namespace Game.Tests
 			hero.ModelLoader.ModelInfos.AnimatorEventDispatcher.StartHitAttack(new AnimationEvent { intParameter = 0, floatParameter = 1f });
 			EngineLoop.Step();
 			EngineLoop.Step();
+		}
+
+		[Fact]
+		public void TapsInTheComboWindowRunTheComboToItsCountUntilItResets()
+		{
+			using (new Started())
+			{
+				ToBattle();
+				hero.ModelLoader.ModelInfos.ModelAttackInfos.AttackHolder = new GameObject("AttackHolder").AddComponent<AttackHolder>();
+				EntityCommandController commands = PlayerManager.GetInstance.MyPlayer.Input.Input.CommandController;
+				AnimatorEventDispatcher events = hero.ModelLoader.ModelInfos.AnimatorEventDispatcher;
+				for (int step = 0; step < 3; step++)
+				{
+					commands.AddCommand(Actions.Attack);
+					EngineLoop.Step();
+					Assert.Equal(step, hero.AnimationController.Animator.GetInteger("AttackIndex"));
+					Assert.Equal(EntityAttackController.AttackStates.Attack, hero.AttackController.State);
+					events.AllowCommandOverride(null);
+				}
+
+				// Past the holder's count of 3 a tap fails until the animation resets the combo.
+				commands.AddCommand(Actions.Attack);
+				EngineLoop.Step();
+				Assert.False(commands.HasCommand);
+				Assert.Equal(2, hero.AnimationController.Animator.GetInteger("AttackIndex"));
+				events.ResetCombo(null);
+				commands.AddCommand(Actions.Attack);
+				EngineLoop.Step();
+				Assert.Equal(0, hero.AnimationController.Animator.GetInteger("AttackIndex"));
+
+				events.EndCommand_Attack(null);
+				EngineLoop.Step();
+				Assert.False(commands.HasCommand);
+			}
+		}
+
+		[Fact]
+		public void AChargeRisesALevelAfterTheModelsTimeAndItsReleaseAttacks()
+		{
+			using (new Started())
+			{
+				ToBattle();
+				hero.ModelLoader.ModelInfos.ModelAbilityInfos.ChargeTimePerLevel[0] = 0.5f;
+				hero.ModelLoader.ModelInfos.ModelAttackInfos.AttackHolder = new GameObject("AttackHolder").AddComponent<AttackHolder>();
+				EntityCommandController commands = PlayerManager.GetInstance.MyPlayer.Input.Input.CommandController;
+				commands.AddCommand(Actions.Charge);
+				EngineLoop.Step();
+				Assert.Equal(1, hero.ChargeController.ChargeLevel);
+
+				EngineLoop.RunSeconds(0.4f);
+				Assert.Equal(1, hero.ChargeController.ChargeLevel);
+				EngineLoop.RunSeconds(0.2f);
+				Assert.Equal(2, hero.ChargeController.ChargeLevel);
+				Assert.Equal(2f, hero.AnimationController.Animator.GetFloat("ChargeLevel"));
+
+				commands.AddCommand(Actions.ReleaseCharge);
+				EngineLoop.Step();
+				Assert.False(hero.ChargeController.IsCharging);
+				Assert.Equal(EntityAttackController.AttackStates.Attack, hero.AttackController.State);
+			}
 		}
 
 		[Fact]
@@ -182,6 +243,31 @@ namespace Game.Tests
 				EngineLoop.RunSeconds(0.5f);
 				Assert.False(door.IsLocked);
 				Assert.True(marker.activeSelf);
+			}
+		}
+
+		[Fact]
+		public void ALevelGraphSpawnsTheEnemyOfEachPointUnderItsTransformThere()
+		{
+			using (new Started())
+			{
+				ToBattle();
+				int enemies = EnemyManager.GetInstance.EssentialEnemies.Count;
+				var wave = new GameObject("Wave").transform;
+				var point = new GameObject("SpawnPoint").AddComponent<SpawnPoint_Enemy>();
+				point.transform.SetParent(wave);
+				point.transform.position = hero.LocalTransform.position + Vector3.forward * 8f;
+				point.ModelId = 5001;
+				point.SpawnOnInit = false;
+				var level = new GameObject("LevelGraph").AddComponent<FSMOwner>();
+				level.tasks.Add(new ExecuteSpawn { SpawnPoint = wave });
+				level.StartBehaviour();
+
+				Started.Until(() => EnemyManager.GetInstance.EssentialEnemies.Count > enemies, "the spawn");
+				EngineLoop.RunSeconds(0.5f);
+				Assert.Equal(enemies + 1, EnemyManager.GetInstance.EssentialEnemies.Count);
+				Assert.Same(point.Enemy, EnemyManager.GetInstance.EssentialEnemies.Last());
+				Assert.True(Vector3.Distance(point.transform.position, point.Enemy.Entity.LocalTransform.position) < 0.1f);
 			}
 		}
 
