@@ -34,6 +34,7 @@ namespace Player
 			{ "ResetScene", KeepResetController },
 			{ "MainScene", ConfigureBoxEntries },
 			{ "BattleScene", ConfigureBattleScene },
+			{ "BattleUIDebugScene", ConfigureBattleDebugUI },
 			{ "BattleResultScene", ConfigureResultEntries },
 			{ "MainUI_CardBoxExtensionScene", KeepPrefabsInactive },
 			{ "MainUI_GadgetBoxExtensionScene", KeepPrefabsInactive },
@@ -375,6 +376,20 @@ namespace Player
 			AddToEach<CameraBehaviour_Animation>(scene, clip => clip.CameraTargetTransform.gameObject.AddComponent<Camera>());
 			AddToEach<NetworkPlayerLoader>(scene, loader => loader.gameObject.AddComponent<PhotonView>().viewID = 2);
 			AddToEach<NetworkEnemyLoader>(scene, loader => loader.gameObject.AddComponent<PhotonView>().viewID = 3);
+			// The battle tutorials' tap targets: the input mode button and the skill buttons.
+			BattleGameManager game = scene.GetRootGameObjects().Select(root => root.GetComponent<BattleGameManager>()).First(c => c != null);
+			AddToEach<BattleUIController>(scene, ui => PersistentClick.Join(ui.InputModeContainer.gameObject, game, "SwitchToNextInputType"));
+			AddToEach<SkillUIController>(scene, skill => PersistentClick.Join(skill.gameObject, skill, "OnTap_Skill"));
+		}
+
+		/// <summary>The debug overlay has its command display on; the console shows it (CommandQueueConsole).</summary>
+		static void ConfigureBattleDebugUI(Scene scene)
+		{
+			AddToEach<BattleDebugUIController>(scene, overlay =>
+			{
+				overlay.IsCommandDisplayActive = true;
+				overlay.gameObject.AddComponent<CommandQueueConsole>();
+			});
 		}
 
 		/// <summary>

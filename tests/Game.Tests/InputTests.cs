@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Battle input (job 38) through the engine's Input as the Player's script drives it: BaseScene's
+	/// InputManager, the EntityInput_Player of the player's entity, its command queue and the debug
+	/// overlay that lists the queue (on in the scene table's BattleUIDebugScene).
+	/// </summary>
+	public class InputTests
+	{
+		[Fact]
+		public void ATapQueuesAnAttackAndADragQueuesMovesBehindIt()
+		{
+			using (new Started())
+			{
+				Started.ToMainScene();
+				WebModelData.GetInstance.CurrentQuestModel.SelectedQuest = WebModelData.GetInstance.MasterData.Quests.GetQuestForID(101);
+				Started.OpenMenu<MainUI_DeckSelectionController>(UIMenuDefinitions.Menu.DeckSelection).OnTap_LaunchQuest();
+				Started.Until(() => BattlePhaseManager.HasInstance() && BattlePhaseManager.GetInstance.IsInBattle, "the Battle phase", 20000);
+				EntityCommandController commands = PlayerManager.GetInstance.MyPlayer.Input.Input.CommandController;
+				var overlay = new List<string>();
+				EngineLoop.OnFrameEnd += () => overlay.Add(BattleDebugUIController.GetInstance.CommandString);
+
+				// Manual mode: a tap attacks, in progress until its animation's events end it.
+				Player.Program.Run("tap 667 375");
+				EngineLoop.Step();
+				Assert.IsType<EntityAttackCommand>(commands.CurrentCommand.EntityCommand);
+				Assert.StartsWith("0\tAttack\t\tInProgress", overlay[overlay.Count - 1]);
+
+				// A drag of 200 px (3.2 cm at 160 dpi) moves each frame: queued behind the attack.
+				Player.Program.Drag(new Vector2(667, 375), new Vector2(667, 575), 0.5f);
+				Assert.Contains(overlay, shown => shown.Contains("1\tMove\t\tNone"));
+				// Moves are not buffered: once the finger is up, the last one is dropped.
+				EngineLoop.Step();
+				Assert.Equal(EntityCommandController.PlayerActions.Attack, Assert.Single(commands.Commands).playerAction);
+			}
+		}
+	}
+}
