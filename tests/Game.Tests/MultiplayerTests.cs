@@ -42,6 +42,8 @@ namespace Game.Tests
 			{
 				var view = new GameObject("NetworkManager of " + client.Name).AddComponent<PhotonView>();
 				view.viewID = 1;
+				// Kept as the game keeps its own manager: the other device loads no scene here.
+				UnityEngine.Object.DontDestroyOnLoad(view.gameObject);
 				return view;
 			});
 		}
@@ -57,6 +59,9 @@ namespace Game.Tests
 				Received.Add((Actions)actionID);
 				if ((Actions)actionID == Actions.FROMMASTER_QuestDataReady)
 					GetComponent<PhotonView>().RPC("ReceiveRPCAction", PhotonTargets.MasterClient, (int)Actions.FROMCLIENT_QuestDataReady);
+				// Its map is ready and started as soon as the host's.
+				if (info.sender.isMasterClient && ((Actions)actionID == Actions.BattleMapReady || (Actions)actionID == Actions.BattleMapStart))
+					GetComponent<PhotonView>().RPC("ReceiveRPCAction", PhotonTargets.AllViaServer, actionID);
 			}
 		}
 
@@ -99,6 +104,8 @@ namespace Game.Tests
 				Assert.Equal(201, As(client, () => PhotonNetwork.room.GetQuestID()));
 				Assert.Equal(WebModelData.GetInstance.CurrentQuestModel.Data.QuestUUID, As(client, () => PhotonNetwork.room.GetQuestUUID()));
 				Started.Until(() => WorldManager.NextScene == "BattleScene", "the battle scene loads");
+				// The host's map waits for the client's before its enemies spawn and their loading is released.
+				Started.Until(() => other.Received.Contains(Actions.FROMMASTER_StartEnemyLoading), "the client's map is ready too", 20000);
 			}
 		}
 
