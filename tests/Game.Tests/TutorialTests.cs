@@ -48,14 +48,16 @@ namespace Game.Tests
 		}
 			/// <summary>
 		/// The result screen's panel (its DropController calls DoRankUp on a level rise), in a scene
-		/// of its own over MainScene; the tutorial is at a battle step, which no main menu plays.
+		/// of its own over MainScene, once the tutorial is back at an unfinished step (as after a
+		/// tutorial battle).
 		/// </summary>
 		[Fact]
 		public void RankUpPanelShowsTheRiseWithTheRankUpDialogUntilOK()
 		{
 			using (new Started())
 			{
-				Started.ToMainScene(Steps.Battle_002);
+				Started.ToMainScene();
+				PlayerPrefsHelper.SetTutorialStep((int)Steps.DeckEdit);
 				UnityEngine.SceneManagement.SceneManager.RegisterScene("RankUpPanel", typeof(RankUpController));
 				UnityEngine.SceneManagement.SceneManager.LoadScene("RankUpPanel", UnityEngine.SceneManagement.LoadSceneMode.Additive);
 				EngineLoop.Step();
@@ -101,6 +103,73 @@ namespace Game.Tests
 				TapThrough("tutorial_deckedit_004");
 				Assert.Single(WebModelData.GetInstance.UserInfos.CurrentDeck.characters[0].gadget_id);
 				Assert.Equal(Steps.Battle_002, TutorialManager.GetInstance.CurrentStep);
+			}
+		}
+
+		/// <summary>
+		/// The first battle tutorial, started from the bundle scene: the move and the attack end when
+		/// reported done (as the level design's SetTutorialStepCleared reports them), the dodge when
+		/// the hero has dodged.
+		/// </summary>
+		[Fact]
+		public void FirstBattleTutorialAdvancesAsItsActionsComplete()
+		{
+			using (new Started())
+			{
+				// Battle_001 follows the downloads: the bundle scene starts its quest.
+				Started.TapToStart(Steps.Battle_001);
+				Started.Until(() => BattlePhaseManager.HasInstance() && BattlePhaseManager.GetInstance.IsInBattle, "the tutorial's battle", 20000);
+				Assert.Equal(1010001, WebModelData.GetInstance.CurrentQuestModel.SelectedQuest.quest_id);
+				EntityAbilityController abilities = PlayerManager.GetInstance.MyPlayer.Entity.AbilityController;
+				BattleTutorialManager tutorial = BattleTutorialManager.GetInstance;
+
+				for (int i = 1; i <= 5; i++)
+					TapThrough("tutorial_battle001_intro_00" + i);
+				TapThrough("tutorial_battle001_move_001");
+				TapThrough("tutorial_battle001_move_002");
+				Started.Until(() => tutorial.GetCurrentAction() == BattleTutorialManager.Actions.Move, "the move is taught");
+				tutorial.SetActionCompleted(BattleTutorialManager.Actions.Move);
+				TapThrough("tutorial_battle001_move_003");
+				TapThrough("tutorial_battle001_swipe_001");
+				Started.Until(() => tutorial.GetCurrentAction() == BattleTutorialManager.Actions.Swipe, "the dodge is taught");
+				Assert.False(abilities.CanAttack);
+
+				// A swipe on the battle's input panel, as a finger makes it, dodges.
+				Input.PointerDown(new Vector2(400, 300));
+				EngineLoop.Step();
+				Input.PointerMove(new Vector2(800, 300));
+				EngineLoop.Step();
+				Input.PointerUp(new Vector2(800, 300));
+				EntityController hero = PlayerManager.GetInstance.MyPlayer.Entity;
+				Started.Until(() => hero.DodgeController.IsDodging, "the dodge");
+				// The engine's part: the model's swipe animation ends.
+				new AnimatorSwipeActionBehaviour().OnStateMachineExit(hero.ModelLoader.ModelInfos.Animator, 0);
+				TapThrough("tutorial_battle001_swipe_002");
+				for (int i = 1; i <= 3; i++)
+					TapThrough("tutorial_battle001_attack_00" + i);
+				Started.Until(() => tutorial.GetCurrentAction() == BattleTutorialManager.Actions.Attack, "the attack is taught");
+				tutorial.SetActionCompleted(BattleTutorialManager.Actions.Attack);
+				TapThrough("tutorial_battle001_attack_004");
+				Started.Until(() => tutorial.GetCurrentAction() == BattleTutorialManager.Actions.Skill, "the skill is taught");
+				Assert.True(abilities.CanAttack && abilities.CanMove);
+			}
+		}
+		/// <summary>The second battle tutorial points at the input mode button; the tap switches the mode.</summary>
+		[Fact]
+		public void SecondBattleTutorialsTapReachesTheInputModeButton()
+		{
+			using (new Started())
+			{
+				Started.TapToStart(Steps.Battle_002);
+				Started.Until(() => BattlePhaseManager.HasInstance() && BattlePhaseManager.GetInstance.IsInBattle, "the tutorial's battle", 20000);
+				Assert.Equal(1010002, WebModelData.GetInstance.CurrentQuestModel.SelectedQuest.quest_id);
+				BattleGameManager.PlayerInputTypes mode = BattleGameManager.GetInstance.CurrentInputType;
+
+				TapThrough("tutorial_battle002_input_001");
+				Started.Until(() => UI.TapTarget == BattleUIController.GetInstance.InputModeContainer, "the input mode button is pointed at");
+				TapThrough("tutorial_battle002_input_002");
+				Assert.NotEqual(mode, BattleGameManager.GetInstance.CurrentInputType);
+				TapThrough("tutorial_battle002_input_003");
 			}
 		}
 	}
