@@ -19,7 +19,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>Quest 101 picked as the quest menus pick it, launched from the deck menu.</summary>
-		static void Launch(bool withSupport)
+		internal static void Launch(bool withSupport)
 		{
 			Quest.SelectedQuest = WebModelData.GetInstance.MasterData.Quests.GetQuestForID(101);
 			if (withSupport)
@@ -31,12 +31,12 @@ namespace Game.Tests
 			Started.OpenMenu<MainUI_DeckSelectionController>(Menu.DeckSelection).OnTap_LaunchQuest();
 		}
 
-		static void UntilPhase(States state)
+		internal static void UntilPhase(States state)
 		{
 			Started.Until(() => BattlePhaseManager.HasInstance() && BattlePhaseManager.GetInstance.CurrentState == state, state + " phase", 20000);
 		}
 
-		static void Kill(System.Collections.Generic.IEnumerable<AEntityContainer> entities)
+		internal static void Kill(System.Collections.Generic.IEnumerable<AEntityContainer> entities)
 		{
 			foreach (AEntityContainer entity in entities.ToList())
 				entity.Entity.DeathController.SetDead(false, Vector3.zero);
@@ -60,16 +60,29 @@ namespace Game.Tests
 			}
 		}
 
-		[Fact]
-		public void DefeatingEveryEssentialEnemyWins()
+		/// <summary>Quest 101 from the deck menu to its result screen, won by defeating its essential enemies.</summary>
+		/// <param name="pickedUp">The drops that the drops' pickups hand the drop manager.</param>
+		internal static BattleResultSceneController Win(params MasterData_DropObject[] pickedUp)
 		{
-			using (new Started())
+			Started.ToMainScene();
+			Launch(false);
+			UntilPhase(States.Battle);
+			BattleDropManager.GetInstance.ObtainedDrops.AddRange(pickedUp);
+			Kill(EnemyManager.GetInstance.EssentialEnemies);
+			BattleResultSceneController result = null;
+			Started.Until(() => (result = Started.Find<BattleResultSceneController>()) != null, "the result screen", 20000);
+			return result;
+		}
+
+		[Fact]
+		public void DefeatingEveryEssentialEnemyWinsAndEndsTheQuestOnTheResultScreen()
+		{
+			using (var game = new Started())
 			{
-				Started.ToMainScene();
-				Launch(false);
-				UntilPhase(States.Battle);
-				Kill(EnemyManager.GetInstance.EssentialEnemies);
-				Started.Until(() => BattlePhaseManager.GetInstance.Result == BattlePhaseManager.Results.Win, "the win");
+				DropController drops = Win().dropController;
+				Assert.Contains(game.Server.RequestLog, line => line.Contains("/api/quest/end -> 200 res=0"));
+				Started.Until(() => drops.ExpText.text == "150", "the exp shows");
+				Assert.Equal("300", drops.CoinText.text);
 			}
 		}
 

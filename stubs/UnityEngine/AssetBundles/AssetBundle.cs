@@ -3,7 +3,8 @@
 //  "assets": {"<name>": {"type": "TextAsset", "text": "..."} | {"type": "TextAsset", "base64": "..."} |
 //  {"type": "AssetBundleManifest", "bundles": {"<bundle>": {"hash": "...", "deps": ["..."]}}} |
 //  {"type": "<any other Object type>"} (a blank object of that type; a GameObject is a prefab, with
-//  the components its "components" names, engine or game types, e.g. ["Animator"])}}.
+//  the components its "components" names, engine or game types, e.g. ["Animator"], their fields of
+//  each other's types set)}}.
 // LoadAsset answers the asset of a name the bundle holds (names compared without case) as the type
 // asked for: the asset itself, a prefab's component, or, as for a texture imported as a sprite, a
 // Texture2D's Sprite and a Sprite's texture.
@@ -159,9 +160,15 @@ namespace UnityEngine
 				if (assetType == typeof(GameObject))
 				{
 					var prefab = new GameObject(name.Split('/').Last());
+					var held = new List<Component>();
 					if (json.TryGetProperty("components", out value))
 						foreach (JsonElement component in value.EnumerateArray())
-							prefab.AddComponent(ComponentType(component.GetString()));
+							held.Add(prefab.AddComponent(ComponentType(component.GetString())));
+					// A field taking the type of another of these components points at it, as the prefab's saved references do.
+					foreach (Component component in held)
+						foreach (System.Reflection.FieldInfo field in component.GetType().GetFields())
+							if (field.GetValue(component) == null && held.Exists(other => field.FieldType.IsInstanceOfType(other)))
+								field.SetValue(component, held.Find(other => field.FieldType.IsInstanceOfType(other)));
 					Resources.KeepAsPrefab(prefab);
 					asset = prefab;
 				}

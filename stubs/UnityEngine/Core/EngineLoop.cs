@@ -229,6 +229,8 @@ namespace UnityEngine
 			var go = obj as GameObject;
 			if (go != null)
 			{
+				// As in the engine, the whole hierarchy is disabled before any of it is destroyed.
+				Disable(go);
 				foreach (Transform child in go.transform.children.ToList())
 					DestroyNow(child.gameObject);
 				foreach (Component c in go.components.ToList())
@@ -252,6 +254,19 @@ namespace UnityEngine
 				return;
 			}
 			obj.isDestroyed = true;
+		}
+
+		static void Disable(GameObject go)
+		{
+			foreach (Component c in go.components.ToList())
+				if (c.enableSent && !c.isDestroyed)
+				{
+					c.enableSent = false;
+					if (c is MonoBehaviour)
+						Call(c, "OnDisable");
+				}
+			foreach (Transform child in go.transform.children.ToList())
+				Disable(child.gameObject);
 		}
 
 		static void DestroyComponent(Component c)
