@@ -36,10 +36,19 @@ namespace Game.Tests
 			Started.Until(() => BattlePhaseManager.HasInstance() && BattlePhaseManager.GetInstance.CurrentState == state, state + " phase", 20000);
 		}
 
-		internal static void Kill(System.Collections.Generic.IEnumerable<AEntityContainer> entities)
+		/// <summary>My hero strikes each enemy until it dies; the attack's clip ends and goes back to idle.</summary>
+		internal static void Kill(System.Collections.Generic.IEnumerable<AEntityContainer> enemies)
 		{
-			foreach (AEntityContainer entity in entities.ToList())
-				entity.Entity.DeathController.SetDead(false, Vector3.zero);
+			AnimatorEventDispatcher events = PlayerManager.GetInstance.MyPlayer.Entity.ModelLoader.ModelInfos.AnimatorEventDispatcher;
+			foreach (AEntityContainer enemy in enemies.ToList())
+				Started.Until(() =>
+				{
+					CombatTests.Hit(enemy.Entity, damage => { });
+					events.StopHitAttack(new AnimationEvent { floatParameter = 1f });
+					events.EndCommand_Attack(null);
+					events.ResetCombo(null);
+					return enemy.Entity.DeathController.IsDead;
+				}, "the enemy's death", 20);
 		}
 
 		[Fact]
@@ -94,7 +103,8 @@ namespace Game.Tests
 				Started.ToMainScene();
 				Launch(true);
 				UntilPhase(States.Battle);
-				Kill(PlayerManager.GetInstance.Players);
+				foreach (AEntityContainer player in PlayerManager.GetInstance.Players.ToList())
+					player.Entity.DeathController.SetDead(false, Vector3.zero);
 				UntilPhase(States.AskForContinue);
 				ContinueController continues = Started.Find<ContinueController>();
 				Assert.True(continues.IsOpen);

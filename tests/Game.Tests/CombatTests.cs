@@ -27,16 +27,16 @@ namespace Game.Tests
 			hero = PlayerManager.GetInstance.MyPlayer.Entity;
 			enemy = EnemyManager.GetInstance.EssentialEnemies[0].Entity;
 			hero.ModelCharacter.critical_rate = 0;
-			if (enemy.GetComponent<Collider>() == null)
-				enemy.gameObject.AddComponent<CapsuleCollider>();
 		}
 
 		/// <summary>
-		/// The hero's model holds an attack with that damage effect (as its prefab would), and its
-		/// animation sends the event that strikes with it through box hitbox 1, the enemy in front.
+		/// My hero's model holds an attack with that damage effect (as its prefab would); my hero taps
+		/// attack, the target (with its prefab's collider) is warped in front, standing in for the
+		/// player walking there, and the animation sends the event that strikes through box hitbox 1.
 		/// </summary>
-		static void Hit(System.Action<HitEffect_Damage> setUp)
+		internal static void Hit(EntityController target, System.Action<HitEffect_Damage> setUp)
 		{
+			EntityController hero = PlayerManager.GetInstance.MyPlayer.Entity;
 			var attackPrefab = new GameObject("Attack_Combo_01");
 			setUp(attackPrefab.AddComponent<HitEffect_Damage>());
 			attackPrefab.AddComponent<Attack_HitBox>().Target = AAttack.AttackTargets.Enemies;
@@ -46,8 +46,12 @@ namespace Game.Tests
 			holder.Attack_Combo_01 = attackPrefab.GetComponent<AAttack>();
 			holderObject.SetActive(true);
 			hero.ModelLoader.ModelInfos.ModelAttackInfos.AttackHolder = holder;
-			enemy.WarpToPosition(hero.LocalTransform.position + hero.LocalTransform.forward * 0.5f, -hero.LocalTransform.forward);
+			if (target.GetComponent<Collider>() == null)
+				target.gameObject.AddComponent<CapsuleCollider>();
 
+			PlayerManager.GetInstance.MyPlayer.Input.Input.CommandController.AddCommand(Actions.Attack);
+			EngineLoop.Step();
+			target.WarpToPosition(hero.LocalTransform.position + hero.LocalTransform.forward * 0.5f, -hero.LocalTransform.forward);
 			hero.ModelLoader.ModelInfos.AnimatorEventDispatcher.StartHitAttack(new AnimationEvent { intParameter = 0, floatParameter = 1f });
 			EngineLoop.Step();
 			EngineLoop.Step();
@@ -122,7 +126,7 @@ namespace Game.Tests
 				EntityCharacteristicsController target = enemy.CharacteristicsController;
 				int expected = Mathf.RoundToInt(hero.CharacteristicsController.ATK * 2f - target.DEF * 0.5f);
 
-				Hit(damage => { damage.DamageFactor = 2f; damage.PoiseDamage = target.MaxPOISE; });
+				Hit(enemy, damage => { damage.DamageFactor = 2f; damage.PoiseDamage = target.MaxPOISE; });
 
 				Assert.Equal(target.MaxHP - expected, target.CurrHP);
 				Assert.True(enemy.KnockbackController.IsInKnockback);
@@ -138,7 +142,7 @@ namespace Game.Tests
 			{
 				ToBattle();
 				enemy.ModelLoader.ModelInfos.CanBeSmashed = true;
-				Hit(damage => { damage.DamageFactor = 100f; damage.IsSmashAttack = true; });
+				Hit(enemy, damage => { damage.DamageFactor = 100f; damage.IsSmashAttack = true; });
 
 				Assert.Equal(0, enemy.CharacteristicsController.CurrHP);
 				Assert.True(enemy.DeathController.IsDead);
