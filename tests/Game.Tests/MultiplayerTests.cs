@@ -8,8 +8,8 @@ using Actions = NetworkManager.GenericActionIDs;
 namespace Game.Tests
 {
 	/// <summary>
-	/// Rooms (job 45) through NetworkManager over the Photon stand-in: the game is one local client,
-	/// the other players are further local clients in the same process.
+	/// Rooms (job 45) and the online battle through NetworkManager over the Photon stand-in: the game
+	/// is one local client, the other players are further local clients in the same process.
 	/// </summary>
 	public class MultiplayerTests
 	{
@@ -59,9 +59,28 @@ namespace Game.Tests
 				Received.Add((Actions)actionID);
 				if ((Actions)actionID == Actions.FROMMASTER_QuestDataReady)
 					GetComponent<PhotonView>().RPC("ReceiveRPCAction", PhotonTargets.MasterClient, (int)Actions.FROMCLIENT_QuestDataReady);
+				// Its PlayerLoader broadcasts its deck through NetworkPlayerLoader's view (2).
+				if ((Actions)actionID == Actions.FROMMASTER_StartQuest)
+				{
+					var loader = new GameObject("loader").AddComponent<PhotonView>();
+					loader.viewID = 2;
+					loader.RPC("SpawnPlayerDeckOnNetwork", PhotonTargets.OthersBuffered, PhotonNetwork.player, PhotonNetwork.AllocateViewID(), PhotonNetwork.AllocateViewID(), -1);
+				}
 				// Its map is ready and started as soon as the host's.
 				if (info.sender.isMasterClient && ((Actions)actionID == Actions.BattleMapReady || (Actions)actionID == Actions.BattleMapStart))
 					GetComponent<PhotonView>().RPC("ReceiveRPCAction", PhotonTargets.AllViaServer, actionID);
+			}
+		}
+
+		/// <summary>The other device's copy of the game's hero.</summary>
+		class HeroCopy : MonoBehaviour
+		{
+			public readonly List<int> Attacks = new List<int>();
+
+			[PunRPC]
+			void ReceiveAction_Attack(Vector3 pos, Vector3 forward, int attackIndex)
+			{
+				Attacks.Add(attackIndex);
 			}
 		}
 
@@ -106,6 +125,113 @@ namespace Game.Tests
 				Started.Until(() => WorldManager.NextScene == "BattleScene", "the battle scene loads");
 				// The host's map waits for the client's before its enemies spawn and their loading is released.
 				Started.Until(() => other.Received.Contains(Actions.FROMMASTER_StartEnemyLoading), "the client's map is ready too", 20000);
+				BattleFlowTests.UntilPhase(BattlePhaseManager.States.Battle);
+				Assert.Single(PlayerManager.GetInstance.NetworkDecks);
+
+				// The game's hero attacks (its model's attacks as the prefab holds them): the other device's copy attacks too.
+				AEntityContainer hero = PlayerManager.GetInstance.MyPlayer;
+				HeroCopy copy = As(client, () =>
+				{
+					var view = new GameObject("hero copy").AddComponent<PhotonView>();
+					view.viewID = hero.Input.NetworkInput.PhotonView.viewID;
+					return view.gameObject.AddComponent<HeroCopy>();
+				});
+				hero.Entity.ModelLoader.ModelInfos.ModelAttackInfos.AttackHolder = new GameObject("AttackHolder").AddComponent<AttackHolder>();
+				hero.Input.Input.CommandController.AddCommand(EntityCommandController.PlayerActions.Attack);
+				Started.Until(() => copy.Attacks.Count > 0, "the copy attacks");
+				Assert.Equal(0, copy.Attacks[0]);
+			}
+		}
+
+		/// <summary>The host device's NetworkManager: it starts the quest and every map sync once the game is ready.</summary>
+		class HostsManager : MonoBehaviour
+		{
+			[PunRPC]
+			void ReceiveRPCAction(int actionID, PhotonMessageInfo info)
+			{
+				var action = (Actions)actionID;
+				if (info.sender.isLocal)
+					return;
+				if (action == Actions.FROMCLIENT_QuestDataReady)
+				{
+					Send(Actions.FROMMASTER_StartQuest, PhotonTargets.AllBufferedViaServer);
+					// Its PlayerLoader broadcasts its deck (NetworkPlayerLoader's view is 2).
+					int deckViewID = PhotonNetwork.AllocateViewID();
+					HeroViewID = PhotonNetwork.AllocateViewID();
+					View(2).RPC("SpawnPlayerDeckOnNetwork", PhotonTargets.OthersBuffered, PhotonNetwork.player, deckViewID, HeroViewID, -1);
+				}
+				if (action == Actions.BattleMapReady || action == Actions.BattleMapStart)
+					Send(action, PhotonTargets.AllViaServer);
+				if (action == Actions.BattleMapReady)
+				{
+					// Its map's enemy, spawned and woken (NetworkEnemyLoader's view is 3).
+					View(3).RPC("SpawnEnemyOnNetwork", PhotonTargets.OthersBuffered, 500, true, PhotonNetwork.player, 5002, 1, Vector3.zero, Vector3.forward);
+					View(3).RPC("ActivateEnemyOnNetwork", PhotonTargets.OthersBuffered, 500, PhotonNetwork.player, Vector3.zero, Vector3.forward);
+					Send(Actions.FROMMASTER_StartEnemyLoading, PhotonTargets.AllViaServer);
+				}
+			}
+
+			/// <summary>The view of its deck's first character.</summary>
+			internal int HeroViewID;
+
+			internal PhotonView View(int id)
+			{
+				PhotonView view = PhotonView.Find(id);
+				if (view == null)
+				{
+					view = new GameObject("view " + id).AddComponent<PhotonView>();
+					view.viewID = id;
+				}
+				return view;
+			}
+
+			internal void Send(Actions action, PhotonTargets targets)
+			{
+				GetComponent<PhotonView>().RPC("ReceiveRPCAction", targets, (int)action);
+			}
+		}
+
+		[Fact]
+		public void TheClientJoinsByCodeAndReachesTheBattleWithTheHost()
+		{
+			using (var game = new Started())
+			{
+				Started.ToMainScene();
+				// The game's client comes first: the first client made after a reset is the game's.
+				Connect();
+				var host = new NetworkingPeer("host");
+				As(host, () => { NetworkManager.Connect(); return true; });
+				Started.Until(() => As(host, () => NetworkManager.IsConnectedToMasterServer), "the host connects");
+				HostsManager hosts = As(host, () => ManagerViewOf(host).gameObject.AddComponent<HostsManager>());
+				As(host, () => PhotonNetwork.CreateRoom("345678", new RoomOptions { MaxPlayers = 4 }, TypedLobby.Default));
+				Started.Until(() => As(host, () => PhotonNetwork.inRoom), "the host's room opens");
+				As(host, () =>
+				{
+					PhotonNetwork.room.SetQuestID(201);
+					PhotonNetwork.room.SetQuestUUID("uuid-of-the-host");
+					return true;
+				});
+				Started.OpenMenu<MainUI_QuestCategoryController>(UIMenuDefinitions.Menu.QuestCategory);
+				MainUI_MatchmakingController.ReplaceMenu("345678");
+				Started.Until(() => PhotonNetwork.inRoom, "the game joins");
+				As(host, () => { hosts.Send(Actions.FROMMASTER_QuestDataReady, PhotonTargets.Others); return true; });
+				BattleFlowTests.UntilPhase(BattlePhaseManager.States.Battle);
+				Assert.Equal("uuid-of-the-host", WebModelData.GetInstance.CurrentQuestModel.Data.QuestUUID);
+				Assert.Single(EnemyManager.GetInstance.Enemies);
+
+				// The host's hero warps: its copy here follows.
+				EntityController copy = PlayerManager.GetInstance.NetworkDecks[0].Players[0].Entity;
+				var to = new Vector3(3, 0, 4);
+				As(host, () => { hosts.View(hosts.HeroViewID).RPC("ReceiveAction_Warp", PhotonTargets.Others, to, Vector3.back); return true; });
+				Started.Until(() => copy.LocalTransform.position == to, "the copy warps");
+
+				// The host leaves: the battle ends with the dialog, and its OK leaves the battle.
+				As(host, () => PhotonNetwork.LeaveRoom());
+				Started.Until(() => DialogManager.GetInstance.OKController.IsOpen, "the dialog opens");
+				Assert.Equal(Localization.Get("ERROR_PHOTON_MASTERCLIENT_LEFT"), DialogManager.GetInstance.OKController.Content.text);
+				Assert.False(PhotonNetwork.inRoom);
+				DialogManager.GetInstance.OKController.OnTap_OK();
+				Started.Until(() => WorldManager.NextScene == "RefreshAPIScene", "the battle is left");
 			}
 		}
 
