@@ -63,6 +63,7 @@ public static class UIMenuDefinitions
 		{ Menu.SubGame_SlotDetail,				"MainUI_SubGame_SlotDetailScene" },
 		{ Menu.SubGame_Result,					"MainUI_SubGame_ResultScene" },
 		{ Menu.SubGame_TimeSelection,			"MainUI_SubGame_TimeSelectionScene" },
+		{ Menu.SubGame_CharacterSelection,		"MainUI_SubGame_CharacterSelectionScene" },
 	};
 
 	/// <summary>

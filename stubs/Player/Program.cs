@@ -73,7 +73,13 @@ namespace Player
 					break;
 				case "press":
 					string label = line.Substring(5).Trim();
-					GUIRecord.Press(label);
+					int hash = label.LastIndexOf('#');
+					int index = 0;
+					if (hash > 0 && int.TryParse(label.Substring(hash + 1), out index))
+						label = label.Substring(0, hash);
+					else
+						index = 0;
+					GUIRecord.Press(label, index);
 					EngineLoop.Step();
 					if (!GUIRecord.LastPressFound)
 						Console.WriteLine("[player] no GUI button or toggle \"" + label + "\"");

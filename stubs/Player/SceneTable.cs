@@ -20,6 +20,7 @@ namespace Player
 			new[] { "ResetScene", "UnityEngine.Camera", "ResetSceneController" },
 			new[] { "MaintenanceScene", "UnityEngine.Camera" },
 			new[] { "AssetBundleScene", "UnityEngine.Camera", "AssetBundleSceneController" },
+			new[] { "MainUI_SubGame_CharacterSelectionScene", "UIScene", "UIMenu+MainUI_CharacterSelectionController", "MainUI_CharacterStatusSettingController" },
 			new[] { "MainScene", "UnityEngine.Camera", "MainSceneController", "MainSceneSaveCheckController", "MainSceneBGController", "MainSceneAccessoryController", "BannerManager", "CommonRessourceHolder", "MainUI_CardEntryContainer", "MainUI_GadgetEntryContainer", "MainUI_UserInfoController", "ADVCheckController", "SubGameManager", "MainUI_PortalController", "TutorialUIController", "SubTutorial_DeckEdit", "BattleQuestStarter+APIGenericController" },
 			new[] { "BattleScene", "UnityEngine.Camera", "BattleSceneController", "BattleGameManager", "BattlePhaseManager", "BattleMapLoader", "PlayerManager", "PlayerLoader", "EnemyLoader", "EnemyManager", "NetworkPlayerLoader", "NetworkEnemyLoader", "BattleNetworkManager", "BattleCameraController", "BattleUIController", "BattleCutInManager", "BattleFXManager", "BattleStatisticsManager", "BattleDropManager", "BattleSubMissionManager", "BattleLogManager+BattleLogWriter", "EndGameWatcher", "ContinueController", "BattleQuestEnder+APIGenericController", "BattleVictoryAnimationController", "DamageManager", "SkyboxLoader", "DirectionalArrowController", "TutorialUIController", "BattleTutorialManager", "PlayerDeck", "EntityContainer+EntityContainer_Loader+EntityContainer_Input" },
 			new[] { "BattleUIDebugScene", "BattleDebugUIController" },
@@ -43,6 +44,9 @@ namespace Player
 			{ "MainUI_ChapterSelectionScene", KeepPrefabsInactive },
 			{ "MainUI_QuestSelectionScene", KeepPrefabsInactive },
 			{ "MainUI_ADVSelectionScene", KeepPrefabsInactive },
+			{ "MainUI_SubGame_CharacterSelectionScene", ConfigureLessonArea },
+			{ "MainUI_SubGame_SlotSelectionScene", scene => AddToEach<MainUI_SubGame_SlotSelectionController>(scene, slots => AddTexts(slots, slots.SlotTexts, 2)) },
+			{ "MainUI_SubGame_TimeSelectionScene", scene => AddToEach<MainUI_SubGame_TimeSelectionController>(scene, times => AddTexts(times, times.TimeTexts, 2)) },
 			{ "MainUI_HomeScene", scene => SetMenuTypes(scene, new[] { UIMenuDefinitions.Menu.Home }) },
 			{ "MainUI_GashaScene", ConfigureGachaEntries },
 			{ "MainUI_MatchmakingScene", ConfigureMatchmakingEntries },
@@ -161,6 +165,37 @@ namespace Player
 			{
 				uiMenus[i].MenuType = menus[i];
 				uiMenus[i].MenuEventListener = uiMenus[i].GetComponent<AUIMenuEventListener>();
+			}
+		}
+
+		/// <summary>
+		/// The lesson panel shared by the character and time menus (SubGame_CommonAreaController):
+		/// its canvas group and follow target, and the status model it copies (a
+		/// MainUI_CharacterStatusSettingController); the character entry prefab stays inactive.
+		/// </summary>
+		static void ConfigureLessonArea(Scene scene)
+		{
+			SetMenuTypes(scene, new[] { UIMenuDefinitions.Menu.SubGame_CharacterSelection });
+			// Only the entry prefab: the row holder prefab's copies are used as they are made.
+			AddToEach<MainUI_CharacterSelectionController>(scene, menu => ((Component)typeof(MainUI_CharacterSelectionController).GetField("entryPrefab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(menu)).gameObject.SetActive(false));
+			GameObject status = scene.GetRootGameObjects().First(root => root.GetComponent<MainUI_CharacterStatusSettingController>() != null);
+			status.SetActive(false);
+			AddToEach<SubGame_CommonAreaController>(scene, area =>
+			{
+				area.gameObject.AddComponent<CanvasGroup>();
+				area.gameObject.AddComponent<FollowTransform>();
+				typeof(SubGame_CommonAreaController).GetField("characterStatusModel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(area, status);
+			});
+		}
+
+		/// <summary>Gives a menu's list of texts (one per slot or time on its panel) that many texts.</summary>
+		static void AddTexts(Component menu, List<UnityEngine.UI.Text> texts, int count)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				var text = new GameObject("Text" + i).AddComponent<UnityEngine.UI.Text>();
+				text.transform.SetParent(menu.transform, false);
+				texts.Add(text);
 			}
 		}
 

@@ -15,6 +15,7 @@ namespace UnityEngine
 		static List<string> row;
 		static int rowDepth;
 		static string pendingPress;
+		static int pendingSkip;
 
 		/// <summary>The lines the last OnGUI pass drew; a horizontal group is one line.</summary>
 		public static IReadOnlyList<string> Lines
@@ -25,10 +26,11 @@ namespace UnityEngine
 		/// <summary>Whether the last press found its button or toggle.</summary>
 		public static bool LastPressFound { get; private set; }
 
-		/// <summary>Presses, in the next OnGUI pass, the first button or toggle with this label.</summary>
-		public static void Press(string label)
+		/// <summary>Presses, in the next OnGUI pass, the first button or toggle with this label (the index-th, from 0, of several).</summary>
+		public static void Press(string label, int index = 0)
 		{
 			pendingPress = label;
+			pendingSkip = index;
 			LastPressFound = false;
 		}
 
@@ -84,10 +86,10 @@ namespace UnityEngine
 			row = null;
 		}
 
-		/// <summary>Whether this control is the one pressed this pass (only the first with the label is).</summary>
+		/// <summary>Whether this control is the one pressed this pass (only the one named by Press is).</summary>
 		internal static bool TakePress(string label)
 		{
-			if (pendingPress == null || pendingPress != label)
+			if (pendingPress == null || pendingPress != label || pendingSkip-- > 0)
 				return false;
 			pendingPress = null;
 			LastPressFound = true;
