@@ -48,6 +48,27 @@ namespace Game.Tests
 			});
 		}
 
+		/// <summary>The game hosts a room for quest 201 from its matchmaking menu, as the deck selection opens it.</summary>
+		static MainUI_MatchmakingController HostsMenu()
+		{
+			Started.ToMainScene();
+			WebModelData.GetInstance.CurrentQuestModel.SelectedQuest = WebModelData.GetInstance.MasterData.Quests.GetQuestForID(201);
+			WebModelData.GetInstance.CurrentQuestModel.IsOnlineQuest = true;
+			Started.OpenMenu<MainUI_QuestCategoryController>(UIMenuDefinitions.Menu.QuestCategory);
+			MainUI_MatchmakingController.ReplaceMenu(MainUI_MatchmakingController.InitializeModes.CreateRoomForSelectedQuest);
+			var menu = Started.Shown<MainUI_MatchmakingController>(UIMenuDefinitions.Menu.Matchmaking);
+			Started.Until(() => menu.RoomNameText.text != string.Empty, "the room code shows");
+			return menu;
+		}
+
+		/// <summary>The client joins the room by its code through its NetworkManager.</summary>
+		static void Join(NetworkingPeer client, string code)
+		{
+			As(client, () => { NetworkManager.Connect(); return true; });
+			Started.Until(() => As(client, () => NetworkManager.IsConnectedToMasterServer), "the client connects");
+			As(client, () => { NetworkManager.JoinRoom(code); return true; });
+		}
+
 		/// <summary>The other device's NetworkManager: it answers the host's quest data with its own.</summary>
 		class OtherDevicesManager : MonoBehaviour
 		{
@@ -89,14 +110,7 @@ namespace Game.Tests
 		{
 			using (var game = new Started())
 			{
-				Started.ToMainScene();
-				WebModelData.GetInstance.CurrentQuestModel.SelectedQuest = WebModelData.GetInstance.MasterData.Quests.GetQuestForID(201);
-				WebModelData.GetInstance.CurrentQuestModel.IsOnlineQuest = true;
-				// As the deck selection does for a multiplayer quest: the open menu is replaced.
-				Started.OpenMenu<MainUI_QuestCategoryController>(UIMenuDefinitions.Menu.QuestCategory);
-				MainUI_MatchmakingController.ReplaceMenu(MainUI_MatchmakingController.InitializeModes.CreateRoomForSelectedQuest);
-				var menu = Started.Shown<MainUI_MatchmakingController>(UIMenuDefinitions.Menu.Matchmaking);
-				Started.Until(() => menu.RoomNameText.text != string.Empty, "the room code shows");
+				var menu = HostsMenu();
 				string code = PhotonNetwork.room.name;
 				Assert.Equal(code, menu.RoomNameText.text);
 				Assert.False(menu.LaunchQuestButton.interactable);
@@ -104,9 +118,7 @@ namespace Game.Tests
 				// The other player: a second client of the same user, joining by the code.
 				var client = new NetworkingPeer("client");
 				OtherDevicesManager other = As(client, () => ManagerViewOf(client).gameObject.AddComponent<OtherDevicesManager>());
-				As(client, () => { NetworkManager.Connect(); return true; });
-				Started.Until(() => As(client, () => NetworkManager.IsConnectedToMasterServer), "the client connects");
-				As(client, () => { NetworkManager.JoinRoom(code); return true; });
+				Join(client, code);
 				Started.Until(() => menu.LaunchQuestButton.interactable, "the host may launch");
 				string nickname = WebModelData.GetInstance.UserInfos.nickname;
 				Assert.Equal(new[] { nickname, nickname, "", "" }, menu.MatchmakingEntries.ConvertAll(e => e.NameText.text));
@@ -140,6 +152,43 @@ namespace Game.Tests
 				hero.Input.Input.CommandController.AddCommand(EntityCommandController.PlayerActions.Attack);
 				Started.Until(() => copy.Attacks.Count > 0, "the copy attacks");
 				Assert.Equal(0, copy.Attacks[0]);
+			}
+		}
+
+		/// <summary>The other device's NetworkManager: it leaves as the host's quest data comes.</summary>
+		class LeavingDevicesManager : MonoBehaviour
+		{
+			[PunRPC]
+			void ReceiveRPCAction(int actionID, PhotonMessageInfo info)
+			{
+				if ((Actions)actionID == Actions.FROMMASTER_QuestDataReady)
+					PhotonNetwork.LeaveRoom();
+			}
+		}
+
+		[Fact]
+		public void AClientLeavingWhileTheQuestIsPreparedCancelsTheLaunchAndReopensTheRoom()
+		{
+			using (var game = new Started())
+			{
+				var menu = HostsMenu();
+				string code = PhotonNetwork.room.name;
+				var client = new NetworkingPeer("client");
+				As(client, () => ManagerViewOf(client).gameObject.AddComponent<LeavingDevicesManager>());
+				Join(client, code);
+				Started.Until(() => menu.LaunchQuestButton.interactable, "the host may launch");
+
+				menu.OnTap_LaunchQuest();
+				Started.Until(() => DialogManager.GetInstance.OKController.IsOpen, "the launch is cancelled", 6000);
+				Assert.Equal("Player configuration changed. please confirm and launch again.", DialogManager.GetInstance.OKController.Content.text);
+				Assert.False(menu.IsLaunchingQuest);
+				Assert.True(PhotonNetwork.room.open);
+				Assert.False(menu.LaunchQuestButton.interactable);
+				Assert.NotEqual("BattleScene", WorldManager.NextScene);
+
+				// The room takes the client again, and the host may launch once more.
+				Join(client, code);
+				Started.Until(() => menu.LaunchQuestButton.interactable, "the host may launch again");
 			}
 		}
 
