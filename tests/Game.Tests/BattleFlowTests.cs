@@ -96,15 +96,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void LosingEveryHeroOffersTheContinueThatRevivesThem()
+		public void LosingEveryHeroOffersTheContinueThatRevivesThemOnceOnly()
 		{
 			using (new Started())
 			{
 				Started.ToMainScene();
 				Launch(true);
 				UntilPhase(States.Battle);
-				foreach (AEntityContainer player in PlayerManager.GetInstance.Players.ToList())
-					player.Entity.DeathController.SetDead(false, Vector3.zero);
+				System.Action wipe = () =>
+				{
+					foreach (AEntityContainer player in PlayerManager.GetInstance.Players.ToList())
+						player.Entity.DeathController.SetDead(false, Vector3.zero);
+				};
+				wipe();
 				UntilPhase(States.AskForContinue);
 				ContinueController continues = Started.Find<ContinueController>();
 				Assert.True(continues.IsOpen);
@@ -113,6 +117,11 @@ namespace Game.Tests
 				UntilPhase(States.Battle);
 				Assert.True(PlayerManager.GetInstance.HasAnyValidEntity());
 				Assert.Equal(1, BattleStatisticsManager.GetInstance.Statistics.ContinueUsedCount);
+
+				// The quest's one continue is used: the next wipe loses without asking.
+				wipe();
+				UntilPhase(States.OutroLose);
+				Assert.Equal(BattlePhaseManager.Results.Lose, BattlePhaseManager.GetInstance.Result);
 			}
 		}
 
