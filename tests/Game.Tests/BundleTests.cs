@@ -21,13 +21,7 @@ namespace Game.Tests
 		/// <summary>Start-up as in StartupTests, then the tap that loads AssetBundleScene.</summary>
 		static void TapToStart(bool tutorialFinished)
 		{
-			Started.Until(() => Dialogs != null && Dialogs.AgreementController.IsOpen, "the agreement dialog opens");
-			Dialogs.AgreementController.OnTap_YES();
-			Started.Until(() => Data.UserAccount.IsLoggedIn && Data.MasterData.IsLoaded && Data.UserInfos.deck.Count > 0, "logged in with master data and decks");
-			if (tutorialFinished)
-				PlayerPrefsHelper.SetTutorialStep((int)TutorialManager.TutorialSteps.Finished);
-			EngineLoop.RunSeconds(1.5f);
-			Input.Tap(Vector2.zero);
+			Started.TapToStart(tutorialFinished ? TutorialManager.TutorialSteps.Finished : TutorialManager.TutorialSteps.Download_01);
 			Started.Until(() => Started.Find<AssetBundleSceneController>() != null, "AssetBundleScene loads");
 		}
 

@@ -3,7 +3,6 @@ using NodeCanvas.StateMachines;
 using UnityEngine;
 using Xunit;
 using Actions = EntityCommandController.PlayerActions;
-using Menu = UIMenuDefinitions.Menu;
 
 namespace Game.Tests
 {
@@ -19,9 +18,8 @@ namespace Game.Tests
 		static void ToBattle()
 		{
 			Started.ToMainScene();
-			WebModelData.GetInstance.CurrentQuestModel.SelectedQuest = WebModelData.GetInstance.MasterData.Quests.GetQuestForID(101);
-			Started.OpenMenu<MainUI_DeckSelectionController>(Menu.DeckSelection).OnTap_LaunchQuest();
-			Started.Until(() => BattlePhaseManager.HasInstance() && BattlePhaseManager.GetInstance.CurrentState == BattlePhaseManager.States.Battle, "the battle", 20000);
+			BattleFlowTests.Launch(false);
+			BattleFlowTests.UntilPhase(BattlePhaseManager.States.Battle);
 			// Past the second of invincibility a spawn gives.
 			EngineLoop.RunSeconds(1.5f);
 			hero = PlayerManager.GetInstance.MyPlayer.Entity;

@@ -15,9 +15,8 @@ namespace Game.Tests
 		static void ToBattle()
 		{
 			Started.ToMainScene();
-			WebModelData.GetInstance.CurrentQuestModel.SelectedQuest = WebModelData.GetInstance.MasterData.Quests.GetQuestForID(101);
-			Started.OpenMenu<MainUI_DeckSelectionController>(UIMenuDefinitions.Menu.DeckSelection).OnTap_LaunchQuest();
-			Started.Until(() => BattlePhaseManager.HasInstance() && BattlePhaseManager.GetInstance.IsInBattle, "the battle", 20000);
+			BattleFlowTests.Launch(false);
+			BattleFlowTests.UntilPhase(BattlePhaseManager.States.Battle);
 		}
 
 		static void Fire(EntityController entity, string animEvent)
