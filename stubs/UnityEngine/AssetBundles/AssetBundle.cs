@@ -167,8 +167,11 @@ namespace UnityEngine
 					// A field taking the type of another of these components points at it, as the prefab's saved references do.
 					foreach (Component component in held)
 						foreach (System.Reflection.FieldInfo field in component.GetType().GetFields())
-							if (field.GetValue(component) == null && held.Exists(other => field.FieldType.IsInstanceOfType(other)))
-								field.SetValue(component, held.Find(other => field.FieldType.IsInstanceOfType(other)));
+						{
+							Component other = held.Find(candidate => field.FieldType.IsInstanceOfType(candidate));
+							if (other != null && field.GetValue(component) == null)
+								field.SetValue(component, other);
+						}
 					Resources.KeepAsPrefab(prefab);
 					asset = prefab;
 				}
