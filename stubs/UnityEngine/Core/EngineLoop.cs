@@ -72,7 +72,8 @@ namespace UnityEngine
 			Input.Reset();
 			GUIRecord.Reset();
 			SceneManager.Reset();
-			pendingIO = 0;
+			// pendingIO is left as it is: a request still in flight from before the reset ends with
+			// its EndIO, and zeroing the count here would leave it one short from then on.
 		}
 
 		#endregion
