@@ -30,6 +30,7 @@ namespace BestHTTP
 		readonly HTTPMethods methodType;
 		readonly Dictionary<string, string> headers = new Dictionary<string, string>();
 		volatile HTTPRequestStates state = HTTPRequestStates.Initial;
+		int sentFrame = -1;
 
 		public HTTPRequest(Uri uri) : this(uri, HTTPMethods.Get)
 		{
@@ -68,7 +69,9 @@ namespace BestHTTP
 
 		/// <summary>
 		/// Starts the request on a worker thread. The request counts as engine I/O until its State is
-		/// set, so the next frame sees it done. Sending a request that is still in progress does nothing.
+		/// set; a coroutine yielding it sees it done no sooner than the next frame, as the library hands
+		/// its results on from its update on the main thread. Sending a request that is still in progress
+		/// does nothing.
 		/// </summary>
 		public HTTPRequest Send()
 		{
@@ -77,6 +80,7 @@ namespace BestHTTP
 			Response = null;
 			Exception = null;
 			state = HTTPRequestStates.Processing;
+			sentFrame = Time.frameCount;
 			EngineLoop.BeginIO();
 			Task<HttpTransport.Result> task;
 			try
@@ -135,7 +139,7 @@ namespace BestHTTP
 
 		#region IEnumerator
 
-		/// <summary>A coroutine yielding the request waits a frame at a time while it is not done.</summary>
+		/// <summary>A coroutine yielding the request waits a frame at a time while it is not done, and at least the frame it was sent in.</summary>
 		public object Current
 		{
 			get { return null; }
@@ -143,7 +147,7 @@ namespace BestHTTP
 
 		public bool MoveNext()
 		{
-			return state < HTTPRequestStates.Finished;
+			return state < HTTPRequestStates.Finished || Time.frameCount == sentFrame;
 		}
 
 		public void Reset()

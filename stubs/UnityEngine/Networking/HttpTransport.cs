@@ -29,11 +29,11 @@ namespace UnityEngine.Networking
 			public Dictionary<string, string> Headers = new Dictionary<string, string>();
 		}
 
-		/// <summary>Sends the request on a worker thread; the engine's frames wait for it (EngineLoop I/O).</summary>
+		/// <summary>Sends the request on a worker thread; the engine's frames wait until its task has completed (EngineLoop I/O).</summary>
 		public static Task<Result> Send(string method, string url, byte[] body, IDictionary<string, string> headers)
 		{
 			EngineLoop.BeginIO();
-			return Task.Run(async () =>
+			Task<Result> task = Task.Run(async () =>
 			{
 				var result = new Result();
 				try
@@ -61,12 +61,10 @@ namespace UnityEngine.Networking
 				{
 					result.Error = e is TaskCanceledException ? "Request timeout" : e.GetBaseException().Message;
 				}
-				finally
-				{
-					EngineLoop.EndIO();
-				}
 				return result;
 			});
+			task.ContinueWith(_ => EngineLoop.EndIO(), TaskContinuationOptions.ExecuteSynchronously);
+			return task;
 		}
 	}
 }
