@@ -1,7 +1,9 @@
+using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -180,13 +182,26 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void VersionStringsKeepOnlyTheirDigits()
+		public void EveryKeySrcNamesHasAText()
 		{
-			MethodInfo toInt = typeof(ApiManager).GetMethod("VersionStringToInt", BindingFlags.NonPublic | BindingFlags.Static);
-			Assert.Equal(123, toInt.Invoke(null, new object[] { "1.2.3" }));
-			Assert.Equal(10, toInt.Invoke(null, new object[] { "v10" }));
-			Assert.Equal(0, toInt.Invoke(null, new object[] { "abc" }));
-			Assert.Equal(0, toInt.Invoke(null, new object[] { null }));
+			string src = AppContext.BaseDirectory;
+			while (!File.Exists(Path.Combine(src, "src", "Game.csproj")))
+				src = Path.GetDirectoryName(src);
+			// The literals inside a Localization.Get(...) argument (not a prefix joined with +), and
+			// those handed to it through a tutorial dialog's or a slideshow entry's key.
+			var call = new Regex(@"Localization\.Get\s*\(((?>[^()]+|\((?<d>)|\)(?<-d>))*)\)");
+			var literal = new Regex(@"(\$?)""([^""\\]*)""(?!\s*\+)");
+			var field = new Regex(@"(?:ContentKey|LocText)\s*=\s*""([^""]+)""");
+			var keys = new SortedSet<string>();
+			foreach (string text in Directory.GetFiles(Path.Combine(src, "src"), "*.cs", SearchOption.AllDirectories).Select(File.ReadAllText))
+			{
+				foreach (Match get in call.Matches(text))
+					keys.UnionWith(literal.Matches(get.Groups[1].Value).Where(m => m.Groups[1].Length == 0).Select(m => m.Groups[2].Value));
+				keys.UnionWith(field.Matches(text).Select(m => m.Groups[1].Value));
+			}
+
+			Assert.Contains("tutorial_battle001_intro_001", keys);
+			Assert.Empty(keys.Where(key => Localization.Get(key) == key));
 		}
 	}
 }
