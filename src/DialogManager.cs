@@ -304,6 +304,23 @@ public class DialogManager : MonoSingleton<DialogManager>
 
 	#endregion
 
+	/// <summary>
+	/// The back key goes to the dialog opened last (UIMenuManager leaves it alone while any is open);
+	/// a dialog that is not escapable keeps it.
+	/// </summary>
+	private void Update()
+	{
+		if (HasAnyDialogOpen() && InputManager.PressedBackButton())
+		{
+			ADialog dialog = OpenedDialogs[OpenedDialogs.Count - 1];
+			if (dialog.IsEscapable)
+			{
+				dialog.OnEscape();
+			}
+			InputManager.EatBackButtonEvent();
+		}
+	}
+
 	public static bool HasAnyDialogOpen()
 	{
 		return OpenedDialogs.Count > 0;

@@ -106,6 +106,9 @@ public class LoginSceneController : ASceneController
 
 		// Decks need master data and user infos, so they are built after both load.
 		MonoSingleton<WebModelData>.GetInstance.UserInfos.GenerateDecks();
+		// The cards and gadgets held at login count as obtained (the collection shows them).
+		MonoSingleton<WebModelData>.GetInstance.UserInfos.card.ForEach(x => x.Card.IsObtained = true);
+		MonoSingleton<WebModelData>.GetInstance.UserInfos.gadget.ForEach(x => x.Gadget.IsObtained = true);
 
         LoadingTweener.PlayReverse();
         // Waits for the overlay to finish fading before showing the tap prompt.

@@ -104,6 +104,8 @@ namespace Player
 			{ "CombineEvolAnimation", "MainUI_CombineEvolAnimationController" },
 			{ "CardMenu", "MainUI_CardMenuController" },
 			{ "DeckEdition", "MainUI_DeckEditionController" },
+			{ "Menu", "MainUI_MenuController" },
+			{ "Terms", "MainUI_TermsController" },
 		};
 
 		/// <summary>Registers every scene with the engine; answers the classes not yet in the build.</summary>

@@ -321,8 +321,7 @@ namespace Game.Tests
 		{
 			using (var game = new Started())
 			{
-				// A transferred account: the login syncs the obtained cards (card/list), here the new user's.
-				PlayerPrefsHelper.SetPostMigrationFlag();
+				// The cards held at login count as obtained.
 				ToMainScene();
 				Open<MainUI_CardCollectionController>(Menu.CardCollection);
 				var entries = Object.FindObjectsOfType<MainUI_CardCollectionEntry>().Where(e => e.Card != null).ToDictionary(e => e.Card.card_id);

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -44,6 +45,42 @@ namespace Game.Tests
 
 			menus.CloseCurrentMenu();
 			Started.Until(() => menus.CurrentMenu == null && !menus.IsBusy, "the last menu closes");
+		}
+
+		[Fact]
+		public void TheBackKeyGoesToTheTopDialog()
+		{
+			BaseSceneLoaded();
+			PlayerPrefsHelper.SetTutorialStep((int)TutorialManager.TutorialSteps.Finished);
+			SceneManager.LoadScene("BaseDialogScene", LoadSceneMode.Additive);
+			EngineLoop.RunFrames(5);
+			bool no = false;
+			DialogManager.OpenDialog_YESNO("Quit?", null, () => no = true);
+			EngineLoop.RunFrames(2);
+
+			Input.PressKey(KeyCode.Escape);
+			EngineLoop.Step();
+			Assert.True(no);
+			Started.Until(() => !DialogManager.HasAnyDialogOpen(), "the dialog closes");
+			Assert.Null(UIMenuManager.GetInstance.CurrentMenu);
+		}
+
+		[Fact]
+		public void TheMenuHubOpensTheOptionsWhereTheMusicIsTurnedOff()
+		{
+			BaseSceneLoaded();
+			SceneManager.LoadScene("BaseDialogScene", LoadSceneMode.Additive);
+			UIMenuManager menus = UIMenuManager.GetInstance;
+			menus.OpenMenu(Menu.Menu);
+			Started.Until(() => menus.CurrentMenu != null && !menus.IsBusy, "the Menu hub opens");
+
+			((MainUI_MenuController)menus.CurrentMenu.MenuEventListener).OnTap_Option();
+			DialodOptionController options = DialogManager.GetInstance.OptionController;
+			Assert.True(options.IsOpen);
+			// The BGM's buttons come first: its on button (the music plays) turns it off.
+			options.GetComponentsInChildren<UnityEngine.UI.Button>().First(b => b.name == "button_on").onClick.Invoke();
+			Assert.Equal(0f, SoundManager.GetInstance.BGMVolume);
+			Assert.Equal(0f, PlayerPrefsHelper.GetBGMVolume());
 		}
 
 		[Fact]
