@@ -15,6 +15,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 
 namespace GameServer
 {
@@ -56,20 +57,30 @@ namespace GameServer
 			foreach (JsonNode node in Json.GetArray(root, "from_master"))
 			{
 				var template = node as JsonObject;
-				string key = Json.GetString(template, "key");
-				foreach (long id in Json.Ids(master.Table(Json.GetString(template, "table")), key))
+				// "key" names a column, or several, whose values stand for {0}, {1}...
+				string[] keys = template["key"] is JsonArray list
+					? list.Select(key => key.GetValue<string>()).ToArray()
+					: new[] { Json.GetString(template, "key") };
+				var seen = new HashSet<string>();
+				foreach (JsonNode row in master.Table(Json.GetString(template, "table")))
 				{
-					data.Add(Json.GetString(template, "bundle"), template, id.ToString());
+					long[] values = keys.Select(key => Json.GetLong(row as JsonObject, key, -1)).ToArray();
+					if (values.All(value => value >= 0) && seen.Add(string.Join(",", values)))
+					{
+						data.Add(Json.GetString(template, "bundle"), template, values);
+					}
 				}
 			}
 			data.Make();
 			return data;
 		}
 
-		/// <summary>Adds the assets and dependencies of entry to the bundle, {0} standing for value.</summary>
-		void Add(string name, JsonObject entry, string value)
+		/// <summary>Adds the assets and dependencies of entry to the bundle, {0}, {1}... standing for values ({1:00}: two digits at least).</summary>
+		void Add(string name, JsonObject entry, long[] values)
 		{
-			Func<string, string> fill = text => value == null ? text : text.Replace("{0}", value);
+			Func<string, string> fill = text => values == null
+				? text
+				: Regex.Replace(text, @"\{(\d)(?::(0+))?\}", match => values[int.Parse(match.Groups[1].Value)].ToString(match.Groups[2].Value));
 			name = fill(name).ToLowerInvariant();
 			Bundle bundle;
 			if (!bundles.TryGetValue(name, out bundle))
@@ -80,7 +91,7 @@ namespace GameServer
 			foreach (KeyValuePair<string, JsonNode> asset in Json.GetObject(entry, "assets"))
 			{
 				JsonNode description = asset.Value is JsonObject
-					? Json.Clone(asset.Value)
+					? JsonNode.Parse(fill(asset.Value.ToJsonString()))
 					: new JsonObject { ["type"] = asset.Value.GetValue<string>() };
 				bundle.Assets[fill(asset.Key)] = description;
 			}

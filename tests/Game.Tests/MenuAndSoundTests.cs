@@ -101,5 +101,30 @@ namespace Game.Tests
 			Assert.Equal(0.5f, SoundManager.GetInstance.BGMAudioSource.volume);
 			Assert.Equal(0.5f, PlayerPrefsHelper.GetBGMVolume());
 		}
+
+		/// <summary>The clips the voice sources were last given (a source keeps its clip after it ends).</summary>
+		static string[] VoiceClips()
+		{
+			return SoundManager.GetInstance.GetComponentsInChildren<AudioSource>(true).Where(source => source.clip != null).Select(source => source.clip.name).ToArray();
+		}
+
+		[Fact]
+		public void TheLoginBonusAndATappedHomeModelSayTheirCharactersLines()
+		{
+			using (var game = new Started())
+			{
+				Started.ToMainScene();
+				int leader = WebModelData.GetInstance.UserInfos.CurrentDeck.DeckCharacters[0].MainCard.Card.character_id;
+				Assert.Contains("u_" + leader + "03", VoiceClips());
+
+				UIMenuManager.GetInstance.OpenMenu(Menu.Home);
+				Started.Until(() => Home3DController.Instance != null && Home3DController.Instance.ModelRoot.childCount > 1, "the home models load");
+				Transform place = Home3DController.Instance.ModelRoot.GetChild(1);
+				Home3DController.Instance.ChangeLeader(place.gameObject);
+				string character = place.name.Substring("HomeModel_".Length);
+				string[] homeLines = { "u_" + character + "05", "u_" + character + "06", "u_" + character + "07" };
+				Started.Until(() => VoiceClips().Intersect(homeLines).Any(), "a home line of the tapped character plays");
+			}
+		}
 	}
 }

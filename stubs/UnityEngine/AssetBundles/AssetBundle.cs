@@ -4,7 +4,8 @@
 //  {"type": "AssetBundleManifest", "bundles": {"<bundle>": {"hash": "...", "deps": ["..."]}}} |
 //  {"type": "<any other Object type>"} (a blank object of that type; a GameObject is a prefab, with
 //  the components its "components" names, engine or game types, e.g. ["Animator"], their fields of
-//  each other's types set)}}.
+//  each other's types set, and the array fields its "fields" names set to the bundle's assets listed,
+//  e.g. {"chara_launch": ["clip1", "clip2"]} for an AudioClip[] field)}}.
 // LoadAsset answers the asset of a name the bundle holds (names compared without case) as the type
 // asked for: the asset itself, a prefab's component, or, as for a texture imported as a sprite, a
 // Texture2D's Sprite and a Sprite's texture.
@@ -114,14 +115,17 @@ namespace UnityEngine
 			try
 			{
 				var bundle = new AssetBundle();
+				var links = new List<Action<AssetBundle>>();
 				using (JsonDocument document = JsonDocument.Parse(binary))
 				{
 					JsonElement name;
 					if (document.RootElement.TryGetProperty("name", out name))
 						bundle.name = name.GetString();
 					foreach (JsonProperty entry in document.RootElement.GetProperty("assets").EnumerateObject())
-						bundle.assets[entry.Name] = ReadAsset(entry.Name, entry.Value);
+						bundle.assets[entry.Name] = ReadAsset(entry.Name, entry.Value, links);
 				}
+				foreach (Action<AssetBundle> link in links)
+					link(bundle);
 				return bundle;
 			}
 			catch (Exception e)
@@ -136,7 +140,7 @@ namespace UnityEngine
 			return new AssetBundleCreateRequest { bundle = LoadFromMemory(binary), completed = true };
 		}
 
-		static Object ReadAsset(string name, JsonElement json)
+		static Object ReadAsset(string name, JsonElement json, List<Action<AssetBundle>> links)
 		{
 			string type = json.GetProperty("type").GetString();
 			Object asset;
@@ -172,6 +176,10 @@ namespace UnityEngine
 							if (other != null && field.GetValue(component) == null)
 								field.SetValue(component, other);
 						}
+					// Fields naming assets of the bundle point at them once all are read.
+					if (json.TryGetProperty("fields", out value))
+						foreach (JsonProperty names in value.Clone().EnumerateObject())
+							links.Add(bundle => Link(held, names.Name, names.Value, bundle));
 					Resources.KeepAsPrefab(prefab);
 					asset = prefab;
 				}
@@ -180,6 +188,23 @@ namespace UnityEngine
 			}
 			asset.name = name.Split('/').Last();
 			return asset;
+		}
+
+		/// <summary>Sets the array field of that name on the components that have one to the bundle's assets of those names.</summary>
+		static void Link(List<Component> held, string fieldName, JsonElement names, AssetBundle bundle)
+		{
+			foreach (Component component in held)
+			{
+				System.Reflection.FieldInfo field = component.GetType().GetField(fieldName);
+				if (field == null || !field.FieldType.IsArray)
+					continue;
+				Type type = field.FieldType.GetElementType();
+				Array list = Array.CreateInstance(type, names.GetArrayLength());
+				int i = 0;
+				foreach (JsonElement name in names.EnumerateArray())
+					list.SetValue(bundle.LoadAsset(name.GetString(), type), i++);
+				field.SetValue(component, list);
+			}
 		}
 
 		/// <summary>A component type by its name: the engine's, else one of the loaded game assemblies'.</summary>
