@@ -5,7 +5,11 @@
 //  {"type": "<any other Object type>"} (a blank object of that type; a GameObject is a prefab, with
 //  the components its "components" names, engine or game types, e.g. ["Animator"], their fields of
 //  each other's types set, and the array fields its "fields" names set to the bundle's assets listed,
-//  e.g. {"chara_launch": ["clip1", "clip2"]} for an AudioClip[] field)}}.
+//  e.g. {"chara_launch": ["clip1", "clip2"]} for an AudioClip[] field; a component given as
+//  {"type": "<name>", "<member>": value, ...} has those public fields or properties set: a JSON number, string or bool as that type (an enum by name), an
+//  array as an array or List, an object as a new instance of the member's type or of the subclass its
+//  "type" names, with its own members set so, and a string for an Object type (a GameObject or a
+//  component) names another asset of the bundle)}}.
 // LoadAsset answers the asset of a name the bundle holds (names compared without case) as the type
 // asked for: the asset itself, a prefab's component, or, as for a texture imported as a sprite, a
 // Texture2D's Sprite and a Sprite's texture.
@@ -167,7 +171,12 @@ namespace UnityEngine
 					var held = new List<Component>();
 					if (json.TryGetProperty("components", out value))
 						foreach (JsonElement component in value.EnumerateArray())
-							held.Add(prefab.AddComponent(ComponentType(component.GetString())));
+						{
+							bool described = component.ValueKind == JsonValueKind.Object;
+							held.Add(prefab.AddComponent(ComponentType(described ? component.GetProperty("type").GetString() : component.GetString())));
+							if (described)
+								SetMembers(held.Last(), component, links);
+						}
 					// A field taking the type of another of these components points at it, as the prefab's saved references do.
 					foreach (Component component in held)
 						foreach (System.Reflection.FieldInfo field in component.GetType().GetFields())
@@ -210,10 +219,67 @@ namespace UnityEngine
 		/// <summary>A component type by its name: the engine's, else one of the loaded game assemblies'.</summary>
 		static Type ComponentType(string name)
 		{
+			return TypeNamed(name, typeof(Component));
+		}
+
+		/// <summary>A type of that name deriving from baseType: the engine's, else one of the loaded assemblies'.</summary>
+		static Type TypeNamed(string name, Type baseType)
+		{
 			return AppDomain.CurrentDomain.GetAssemblies()
 				.OrderBy(a => a == typeof(Object).Assembly ? 0 : 1)
 				.SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
-				.First(t => t.Name == name && typeof(Component).IsAssignableFrom(t));
+				.First(t => t.Name == name && baseType.IsAssignableFrom(t));
+		}
+
+		static readonly JsonSerializerOptions scalarOptions = new JsonSerializerOptions { Converters = { new System.Text.Json.Serialization.JsonStringEnumConverter() } };
+
+		/// <summary>Sets the target's public fields or properties named in json (all but "type"), as the file's head says.</summary>
+		static void SetMembers(object target, JsonElement json, List<Action<AssetBundle>> links)
+		{
+			foreach (JsonProperty member in json.EnumerateObject())
+			{
+				if (member.Name == "type")
+					continue;
+				System.Reflection.FieldInfo field = target.GetType().GetField(member.Name);
+				System.Reflection.PropertyInfo property = field == null ? target.GetType().GetProperty(member.Name) : null;
+				if (field == null && property == null)
+					throw new ArgumentException(target.GetType().Name + " has no public member " + member.Name);
+				ReadValue(field != null ? field.FieldType : property.PropertyType, member.Value, links,
+					v => { if (field != null) field.SetValue(target, v); else property.SetValue(target, v); });
+			}
+		}
+
+		/// <summary>Reads a value of that type and hands it to set (an asset named, once the bundle's assets are all read).</summary>
+		static void ReadValue(Type type, JsonElement json, List<Action<AssetBundle>> links, Action<object> set)
+		{
+			if (typeof(Object).IsAssignableFrom(type) && json.ValueKind == JsonValueKind.String)
+			{
+				string assetName = json.GetString();
+				links.Add(bundle => set(bundle.LoadAsset(assetName, type)));
+			}
+			else if (json.ValueKind == JsonValueKind.Array)
+			{
+				Type itemType = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+				var items = type.IsArray ? Array.CreateInstance(itemType, json.GetArrayLength()) : (System.Collections.IList)Activator.CreateInstance(type);
+				for (int n = items.Count; n < json.GetArrayLength(); n++)
+					items.Add(itemType.IsValueType ? Activator.CreateInstance(itemType) : null);
+				int i = 0;
+				foreach (JsonElement item in json.EnumerateArray())
+				{
+					int index = i++;
+					ReadValue(itemType, item, links, v => items[index] = v);
+				}
+				set(items);
+			}
+			else if (json.ValueKind == JsonValueKind.Object)
+			{
+				JsonElement typeName;
+				object value = Activator.CreateInstance(json.TryGetProperty("type", out typeName) ? TypeNamed(typeName.GetString(), type) : type, true);
+				SetMembers(value, json, links);
+				set(value);
+			}
+			else
+				set(JsonSerializer.Deserialize(json.GetRawText(), type, scalarOptions));
 		}
 
 		public bool Contains(string name)
