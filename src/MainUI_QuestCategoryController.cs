@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The quest category menu: the main story or the event areas, then the area list of that kind.
+/// The quest category menu: the main story or the event areas, then the area list of that kind; or
+/// multiplayer, from its deck selection.
 /// </summary>
 public class MainUI_QuestCategoryController : AUIMenuEventListener
 {
@@ -13,6 +14,11 @@ public class MainUI_QuestCategoryController : AUIMenuEventListener
 	public void OnTap_Event()
 	{
 		OpenAreas(Models.MasterData_Area.AreaTypes.Event);
+	}
+
+	public void OnTap_Multiplayer()
+	{
+		MonoSingleton<UIMenuManager>.GetInstance.ReplaceMenu(UIMenuDefinitions.Menu.Multi_DeckSelection);
 	}
 
 	private void OpenAreas(Models.MasterData_Area.AreaTypes type)

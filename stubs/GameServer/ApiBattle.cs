@@ -2,6 +2,7 @@
 // request, the user's state and the master data. A started quest is kept in User.RunningQuests
 // until quest/end.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -9,6 +10,12 @@ namespace GameServer
 {
 	partial class Api
 	{
+		/// <summary>The quest multi_type that refuses others (Models.MasterData_Quest.MultiTypes.SoloOnly).</summary>
+		const int SoloOnly = 1;
+
+		/// <summary>Players of a multiplayer run, the user with the members (MasterData_Quest.MultiPlayerCount).</summary>
+		const int MaxMembers = 4;
+
 		void AddBattleRoutes()
 		{
 			Add("quest/start", true, QuestStart);
@@ -20,6 +27,10 @@ namespace GameServer
 		/// stamina_ts}: the quest's cost (StaminaCost) is taken from stamina (with what came back over time, up to
 		/// the level's max_stamina) and the run gets a new UUID. Refused for a quest that is not in
 		/// the master, locked or out of its period, a deck the user does not have, or too little stamina.
+		/// With multi_flg 1 (a quest not solo-only, no support) the run is also each member's (view_id
+		/// in members, their deck_id at the same index of decks), so that each one's quest/end is
+		/// answered; refused for an unknown member or a deck the member does not have. A support
+		/// (solo only) must be another user.
 		/// </summary>
 		int QuestStart(User user, JsonObject body, JsonObject reply)
 		{
@@ -34,6 +45,28 @@ namespace GameServer
 			{
 				return ResultCodes.UnknownObject;
 			}
+			bool multi = Json.GetInt(body, "multi_flg") == 1;
+			string supportId = Json.GetString(body, "support_id");
+			if (supportId != null && (multi || !users.All.Any(u => u != user && Json.GetString(u.State, "view_id") == supportId)))
+			{
+				return ResultCodes.UnknownObject;
+			}
+			JsonArray memberIds = Json.GetArray(body, "members");
+			List<long> deckIds = AllNumbers(Json.GetArray(body, "decks"));
+			var members = new List<User>();
+			if (multi && (Json.GetInt(quest, "multi_type") == SoloOnly || memberIds.Count != deckIds.Count || memberIds.Count >= MaxMembers))
+			{
+				return ResultCodes.UnknownObject;
+			}
+			for (int i = 0; multi && i < memberIds.Count; i++)
+			{
+				User member = users.FindByViewId(memberIds[i] is JsonValue ? memberIds[i].ToString() : null);
+				if (member == null || !member.Rows("deck").Any(row => Json.GetLong(row as JsonObject, "deck_id") == deckIds[i]))
+				{
+					return ResultCodes.UnknownObject;
+				}
+				members.Add(member);
+			}
 			long max = Json.GetLong(master.Row("UserLevels", "level", Json.GetInt(user.State, "level", 1)), "max_stamina");
 			long stamina = Math.Min(CurrentStamina(user), Math.Max(max, Json.GetLong(user.State, "stamina")));
 			long cost = StaminaCost(quest);
@@ -46,6 +79,10 @@ namespace GameServer
 
 			string uuid = Guid.NewGuid().ToString();
 			user.RunningQuests[uuid] = questId;
+			foreach (User member in members)
+			{
+				member.RunningQuests[uuid] = questId;
+			}
 			reply["quest_uuid"] = uuid;
 			reply["stamina"] = stamina - cost;
 			reply["stamina_ts"] = Json.GetLong(user.State, "stamina_ts");

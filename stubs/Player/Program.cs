@@ -17,7 +17,7 @@ namespace Player
 		{
 			if (args.Length < 1)
 			{
-				Console.Error.WriteLine("usage: Player SCRIPT");
+				Console.Error.WriteLine("usage: Player SCRIPT [ARG...]");
 				return 2;
 			}
 			GameServer.Server server = null;
@@ -40,6 +40,9 @@ namespace Player
 				string line = raw.Trim();
 				if (line.Length == 0 || line.StartsWith("#"))
 					continue;
+				// $1, $2... stand for the arguments given after the script.
+				for (int i = args.Length - 1; i >= 1; i--)
+					line = line.Replace("$" + i, args[i]);
 				Console.WriteLine("[player] > " + line);
 				if (!Run(line))
 					break;
@@ -92,6 +95,15 @@ namespace Player
 					Call(words[1], words.Skip(2).ToArray());
 					EngineLoop.Step();
 					break;
+				case "type":
+					Type(line.Substring(4).Trim());
+					EngineLoop.Step();
+					break;
+				case "realtime":
+					EngineLoop.OnFrameEnd += Pace;
+					break;
+				case "until":
+					return Until(words);
 				case "screen":
 					PrintScreen();
 					break;
@@ -206,17 +218,71 @@ namespace Player
 			return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 		}
 
+		/// <summary>Sets the text of the first active input field, as typing into it does.</summary>
+		static void Type(string text)
+		{
+			InputField field = UnityEngine.Object.FindObjectsOfType<InputField>().FirstOrDefault(f => f.isActiveAndEnabled);
+			if (field == null)
+				Console.WriteLine("[player] no active input field");
+			else
+				field.text = text;
+		}
+
+		static DateTime nextFrame;
+
+		/// <summary>Keeps frames to their length in real time, so that runs in other processes keep pace.</summary>
+		static void Pace()
+		{
+			DateTime now = DateTime.UtcNow;
+			if (nextFrame > now)
+				System.Threading.Thread.Sleep(nextFrame - now);
+			nextFrame = (nextFrame > now ? nextFrame : now).AddSeconds(Time.FrameStep);
+		}
+
+		/// <summary>
+		/// "until PATTERN [SECONDS]": runs frames until a line of the screen (as `screen` prints it)
+		/// matches the regular expression, at most SECONDS (60) of game time; the script ends if none does.
+		/// </summary>
+		static bool Until(string[] words)
+		{
+			float seconds = 60f;
+			int last = words.Length - 1;
+			bool timed = last >= 2 && float.TryParse(words[last], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds);
+			if (!timed)
+				seconds = 60f;
+			var pattern = new System.Text.RegularExpressions.Regex(string.Join(" ", words.Skip(1).Take(timed ? last - 1 : last)));
+			float end = Time.unscaledTime + seconds;
+			while (Time.unscaledTime < end)
+			{
+				string line = ScreenLines().FirstOrDefault(l => pattern.IsMatch(l));
+				if (line != null)
+				{
+					Console.WriteLine(line);
+					return true;
+				}
+				EngineLoop.Step();
+			}
+			Console.WriteLine("[player] never shown: " + pattern + "; the script ends");
+			return false;
+		}
+
 		/// <summary>
 		/// Prints each active object that shows a text, an image, a button, a toggle or a GUI text,
 		/// then what the immediate-mode GUI drew in the last frame.
 		/// </summary>
 		public static void PrintScreen()
 		{
+			foreach (string line in ScreenLines())
+				Console.WriteLine(line);
+		}
+
+		static System.Collections.Generic.IEnumerable<string> ScreenLines()
+		{
 			foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
 			{
 				var guiText = go.GetComponent<GUIText>();
 				if (guiText != null && guiText.isActiveAndEnabled)
-					Console.WriteLine("[screen] " + Path(go.transform) + ": gui text \"" + guiText.text + "\"");
+					yield return "[screen] " + Path(go.transform) + ": gui text \"" + guiText.text + "\"";
 				var text = go.GetComponent<Text>();
 				var toggle = go.GetComponent<Toggle>();
 				var button = go.GetComponent<Button>();
@@ -227,10 +293,10 @@ namespace Player
 					: go.GetComponent<RawImage>() != null ? "raw image"
 					: null;
 				if (shown != null)
-					Console.WriteLine("[screen] " + Path(go.transform) + ": " + shown);
+					yield return "[screen] " + Path(go.transform) + ": " + shown;
 			}
 			foreach (string drawn in GUIRecord.Lines)
-				Console.WriteLine("[gui] " + drawn);
+				yield return "[gui] " + drawn;
 		}
 
 		static string Path(Transform t)
