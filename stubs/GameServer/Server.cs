@@ -1,4 +1,5 @@
-// Stand-in for the game server: the HTTP host on 127.0.0.1, its routes, request log and test hooks.
+// Stand-in for the game server: the HTTP host on 127.0.0.1, its routes (and the Photon rooms at
+// /photon, see PhotonRooms), request log and test hooks.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,6 +26,7 @@ namespace GameServer
 		readonly MasterData master;
 		readonly Bundles bundles;
 		readonly Api api;
+		readonly PhotonRooms photon = new PhotonRooms();
 		readonly List<string> requestLog = new List<string>();
 		readonly Dictionary<string, int> failNext = new Dictionary<string, int>();
 		readonly Dictionary<string, List<string>> withoutNext = new Dictionary<string, List<string>>();
@@ -209,6 +211,11 @@ namespace GameServer
 		{
 			HttpListenerRequest request = context.Request;
 			string path = request.Url.AbsolutePath;
+			if (request.IsWebSocketRequest && path == "/photon")
+			{
+				photon.Serve(context);
+				return;
+			}
 			Reply reply;
 			try
 			{
@@ -304,7 +311,7 @@ namespace GameServer
 				["asset"] = BaseUrl + "asset/",
 				["image"] = BaseUrl + "image/",
 				["gacha"] = BaseUrl + "gacha/",
-				["photon"] = "127.0.0.1",
+				["photon"] = "ws://127.0.0.1:" + new Uri(BaseUrl).Port + "/photon",
 				["maintenance"] = Maintenance
 			};
 			return new JsonObject { ["1.0.X"] = entry };

@@ -1,6 +1,8 @@
-// Stand-in for Photon's cloud: the rooms, kept inside this process. It answers each local client's
-// operations (create, join by name, random join, leave, properties, RPCs, serialised views) at once
-// and puts what the clients receive into their queues, in the order Photon's server would send it.
+// Stand-in for Photon's cloud: the rooms, kept inside this process when no game server is set (with
+// one, the server keeps them: see CloudLink), and which client of the process gets which callbacks.
+// It answers each local client's operations (create, join by name, random join, leave, properties,
+// RPCs, serialised views) at once and puts what the clients receive into their queues, in the order
+// Photon's server would send it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -70,7 +72,7 @@ internal static class LocalCloud
 	}
 
 	/// <summary>A player carried in an RPC: the receiver gets its own object for the ID.</summary>
-	sealed class PlayerRef
+	internal sealed class PlayerRef
 	{
 		public int ID;
 	}
@@ -98,6 +100,8 @@ internal static class LocalCloud
 	/// <summary>Forgets every room and client (the engine was reset).</summary>
 	internal static void Reset()
 	{
+		foreach (NetworkingPeer peer in peers)
+			peer.CloseLink();
 		rooms.Clear();
 		peers.Clear();
 		DefaultPeer = null;

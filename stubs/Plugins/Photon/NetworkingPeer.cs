@@ -1,12 +1,14 @@
-// Stand-in for Photon PUN (classic): one local client. Photon's cloud is not rebuilt: LocalCloud
-// keeps the rooms inside this process, and every client of the process (the game's own, and any
-// other a test makes) joins them. What the cloud sends a client waits in the client's queue until
+// Stand-in for Photon PUN (classic): one local client. Photon's cloud is not rebuilt: with the
+// setting GAME_SERVER_URL the rooms are the game server stand-in's (CloudLink), which clients of
+// every process reach; without it LocalCloud keeps them inside this process. Every client of the
+// process (the game's own, and any other a test makes) joins them. What the cloud sends a client waits in the client's queue until
 // PhotonHandler dispatches it on a frame (while isMessageQueueRunning); the client is then the
 // current one, so PhotonNetwork answers as that client inside its callbacks and RPCs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using ExitGames.Client.Photon;
 using UnityEngine;
 
@@ -20,6 +22,8 @@ public class NetworkingPeer
 	internal readonly PhotonPlayer LocalPlayer;
 	internal Room Room;
 	internal LocalCloud.CloudRoom ServerRoom;
+	/// <summary>The connection to the rooms of the game server; null while they are this process's.</summary>
+	CloudLink link;
 	internal readonly Dictionary<int, PhotonPlayer> Players = new Dictionary<int, PhotonPlayer>();
 	internal int MasterID = -1;
 	internal bool IsMessageQueueRunning = true;
@@ -81,6 +85,12 @@ public class NetworkingPeer
 	#endregion
 
 	#region State
+
+	/// <summary>Whether the cloud counts this client in a room (it may not have been told yet).</summary>
+	bool Entered
+	{
+		get { return link != null ? link.InRoom : ServerRoom != null; }
+	}
 
 	internal bool InRoom
 	{
@@ -148,7 +158,7 @@ public class NetworkingPeer
 			Debug.LogError("Only the Master Client can AllocateSceneViewID(). Check PhotonNetwork.isMasterClient!");
 			return -1;
 		}
-		return ServerRoom.NextSceneViewID++;
+		return link != null ? link.NextSceneViewID++ : ServerRoom.NextSceneViewID++;
 	}
 
 	#endregion
@@ -164,6 +174,9 @@ public class NetworkingPeer
 	/// <summary>Runs the waiting messages as this client, until the queue is paused.</summary>
 	internal void Dispatch()
 	{
+		if (link != null)
+			foreach (JsonObject ev in link.Take())
+				Enqueue(() => Handle(ev));
 		while (IsMessageQueueRunning && incoming.Count > 0)
 		{
 			Action message = incoming.First.Value;
@@ -195,7 +208,10 @@ public class NetworkingPeer
 					CallSerialize(component, stream, info);
 			if (stream.Count == 0)
 				continue;
-			LocalCloud.Serialize(this, view.viewID, stream.ToArray());
+			if (link != null)
+				link.Send(new JsonObject { ["op"] = "ser", ["view"] = view.viewID, ["data"] = CloudLink.EncodeArgs(stream.ToArray()) });
+			else
+				LocalCloud.Serialize(this, view.viewID, stream.ToArray());
 		}
 	}
 
@@ -264,6 +280,12 @@ public class NetworkingPeer
 			Debug.LogWarning("ConnectUsingSettings() failed. Can only connect while in state 'Disconnected'. Current state: " + State);
 			return false;
 		}
+		Uri address = CloudLink.Address();
+		if (address != null && (link = CloudLink.Open(address)) == null)
+		{
+			State = ClientState.Disconnected;
+			return false;
+		}
 		State = ClientState.ConnectingToMasterserver;
 		IsInitialConnect = true;
 		Enqueue(() =>
@@ -285,8 +307,10 @@ public class NetworkingPeer
 	{
 		if (State == ClientState.PeerCreated || State == ClientState.Disconnected)
 			return;
-		bool wasInRoom = ServerRoom != null;
-		if (wasInRoom)
+		bool wasInRoom = Entered;
+		if (link != null)
+			CloseLink();
+		else if (wasInRoom)
 			LocalCloud.Leave(this);
 		incoming.Clear();
 		ClearRoom();
@@ -314,7 +338,12 @@ public class NetworkingPeer
 		if (!CanEnterRoom("CreateRoom"))
 			return false;
 		State = ClientState.Joining;
-		LocalCloud.CreateRoom(this, roomName, options ?? new RoomOptions());
+		options = options ?? new RoomOptions();
+		if (link != null)
+			link.Send(new JsonObject { ["op"] = "create", ["name"] = roomName, ["max"] = options.MaxPlayers, ["open"] = options.IsOpen,
+				["visible"] = options.IsVisible, ["props"] = CloudLink.EncodeTable(options.CustomRoomProperties), ["player"] = LocalPlayerJson() }, true);
+		else
+			LocalCloud.CreateRoom(this, roomName, options);
 		return true;
 	}
 
@@ -323,7 +352,10 @@ public class NetworkingPeer
 		if (!CanEnterRoom("JoinRoom"))
 			return false;
 		State = ClientState.Joining;
-		LocalCloud.JoinRoom(this, roomName);
+		if (link != null)
+			link.Send(new JsonObject { ["op"] = "join", ["name"] = roomName, ["player"] = LocalPlayerJson() }, true);
+		else
+			LocalCloud.JoinRoom(this, roomName);
 		return true;
 	}
 
@@ -332,18 +364,42 @@ public class NetworkingPeer
 		if (!CanEnterRoom("JoinRandomRoom"))
 			return false;
 		State = ClientState.Joining;
-		LocalCloud.JoinRandomRoom(this, expectedProperties, expectedMaxPlayers);
+		if (link != null)
+			link.Send(new JsonObject { ["op"] = "random", ["expected"] = CloudLink.EncodeTable(expectedProperties), ["max"] = expectedMaxPlayers, ["player"] = LocalPlayerJson() }, true);
+		else
+			LocalCloud.JoinRandomRoom(this, expectedProperties, expectedMaxPlayers);
 		return true;
+	}
+
+	/// <summary>The local player as the cloud gets it when this client enters a room.</summary>
+	JsonObject LocalPlayerJson()
+	{
+		return new JsonObject { ["name"] = LocalPlayer.name, ["props"] = CloudLink.EncodeTable(LocalPlayer.customProperties) };
+	}
+
+	/// <summary>Leaves the server's rooms: the server takes the player out of its room.</summary>
+	internal void CloseLink()
+	{
+		if (link == null)
+			return;
+		link.Close();
+		link = null;
 	}
 
 	internal bool LeaveRoom()
 	{
-		if (ServerRoom == null)
+		if (!Entered)
 		{
 			Debug.LogWarning("PhotonNetwork.room is null. You don't have to call LeaveRoom() when you're not in one.");
 			return false;
 		}
-		LocalCloud.Leave(this);
+		if (link != null)
+		{
+			link.InRoom = false;
+			link.Send(new JsonObject { ["op"] = "leave" });
+		}
+		else
+			LocalCloud.Leave(this);
 		State = ClientState.Leaving;
 		Enqueue(() =>
 		{
@@ -377,31 +433,42 @@ public class NetworkingPeer
 		}
 		if (player == null || player.isLocal)
 			return false;
-		LocalCloud.Kick(this, player.ID);
+		if (link != null)
+			link.Send(new JsonObject { ["op"] = "kick", ["id"] = player.ID });
+		else
+			LocalCloud.Kick(this, player.ID);
 		return true;
 	}
 
 	internal void SendLocalName()
 	{
-		if (ServerRoom != null && LocalPlayer.ID > 0)
+		if (link != null && link.InRoom && LocalPlayer.ID > 0)
+			link.Send(new JsonObject { ["op"] = "name", ["id"] = LocalPlayer.ID, ["name"] = LocalPlayer.name });
+		else if (ServerRoom != null && LocalPlayer.ID > 0)
 			LocalCloud.SetPlayerName(this, LocalPlayer.ID, LocalPlayer.name);
 	}
 
 	internal void SendPlayerProperties(int playerID, Hashtable changes)
 	{
-		if (ServerRoom != null)
+		if (link != null && link.InRoom)
+			link.Send(new JsonObject { ["op"] = "pprops", ["id"] = playerID, ["props"] = CloudLink.EncodeTable(changes) });
+		else if (ServerRoom != null)
 			LocalCloud.SetPlayerProperties(this, playerID, changes);
 	}
 
 	internal void SendRoomProperties(Hashtable changes)
 	{
-		if (ServerRoom != null)
+		if (link != null && link.InRoom)
+			link.Send(new JsonObject { ["op"] = "rprops", ["props"] = CloudLink.EncodeTable(changes) });
+		else if (ServerRoom != null)
 			LocalCloud.SetRoomProperties(this, changes);
 	}
 
 	internal void SendRoomFlags(bool? isOpen, bool? isVisible, byte? maxPlayers)
 	{
-		if (ServerRoom != null)
+		if (link != null && link.InRoom)
+			link.Send(new JsonObject { ["op"] = "flags", ["open"] = isOpen, ["visible"] = isVisible, ["max"] = maxPlayers });
+		else if (ServerRoom != null)
 			LocalCloud.SetRoomFlags(this, isOpen, isVisible, maxPlayers);
 	}
 
@@ -424,7 +491,7 @@ public class NetworkingPeer
 			if (targetPlayer.isLocal)
 				ExecuteRpc(view.viewID, methodName, args, LocalPlayer.ID);
 			else
-				LocalCloud.Rpc(this, view.viewID, methodName, args, targetPlayer.ID, false, false);
+				CloudRpc(view.viewID, methodName, args, targetPlayer.ID, false, false);
 			return;
 		}
 		switch (target)
@@ -433,28 +500,104 @@ public class NetworkingPeer
 			case PhotonTargets.AllBuffered:
 				// The sender runs its own call at once; the others get it through the cloud.
 				ExecuteRpc(view.viewID, methodName, args, LocalPlayer.ID);
-				LocalCloud.Rpc(this, view.viewID, methodName, args, 0, false, target == PhotonTargets.AllBuffered);
+				CloudRpc(view.viewID, methodName, args, 0, false, target == PhotonTargets.AllBuffered);
 				break;
 			case PhotonTargets.Others:
 			case PhotonTargets.OthersBuffered:
-				LocalCloud.Rpc(this, view.viewID, methodName, args, 0, false, target == PhotonTargets.OthersBuffered);
+				CloudRpc(view.viewID, methodName, args, 0, false, target == PhotonTargets.OthersBuffered);
 				break;
 			case PhotonTargets.AllViaServer:
 			case PhotonTargets.AllBufferedViaServer:
-				LocalCloud.Rpc(this, view.viewID, methodName, args, 0, true, target == PhotonTargets.AllBufferedViaServer);
+				CloudRpc(view.viewID, methodName, args, 0, true, target == PhotonTargets.AllBufferedViaServer);
 				break;
 			case PhotonTargets.MasterClient:
 				if (IsMasterClient)
 					ExecuteRpc(view.viewID, methodName, args, LocalPlayer.ID);
 				else
-					LocalCloud.Rpc(this, view.viewID, methodName, args, MasterID, false, false);
+					CloudRpc(view.viewID, methodName, args, MasterID, false, false);
 				break;
 		}
+	}
+
+	/// <summary>Sends an RPC through the cloud (see LocalCloud.Rpc).</summary>
+	void CloudRpc(int viewID, string method, object[] args, int targetID, bool viaServer, bool buffered)
+	{
+		if (link != null)
+			link.Send(new JsonObject { ["op"] = "rpc", ["view"] = viewID, ["method"] = method, ["args"] = CloudLink.EncodeArgs(args),
+				["target"] = targetID, ["via"] = viaServer, ["buffered"] = buffered });
+		else
+			LocalCloud.Rpc(this, viewID, method, args, targetID, viaServer, buffered);
 	}
 
 	#endregion
 
 	#region Messages from the cloud (run as this client)
+
+	/// <summary>A message of the game server's rooms, as LocalCloud would have sent it.</summary>
+	void Handle(JsonObject ev)
+	{
+		switch ((string)ev["ev"])
+		{
+			case "joined":
+				var snapshot = new LocalCloud.RoomSnapshot
+				{
+					Name = (string)ev["name"],
+					MaxPlayers = (byte)ev["max"],
+					IsOpen = (bool)ev["open"],
+					IsVisible = (bool)ev["visible"],
+					Properties = CloudLink.DecodeTable(ev["props"]),
+					Members = ev["members"].AsArray().Select(m => new LocalCloud.MemberSnapshot { ID = (int)m["id"], Name = (string)m["name"], Properties = CloudLink.DecodeTable(m["props"]) }).ToList(),
+					MasterID = (int)ev["master"],
+					LocalID = (int)ev["local"],
+					Buffered = ev["buffered"].AsArray().Select(r => new LocalCloud.CloudRpc { SenderID = (int)r["sender"], ViewID = (int)r["view"], Method = (string)r["method"], Args = CloudLink.DecodeArgs(r["args"]) }).ToList(),
+				};
+				OnJoined(null, snapshot, (bool)ev["created"]);
+				break;
+			case "failed":
+				OnEnterFailed((string)ev["callback"], (short)ev["code"], (string)ev["msg"]);
+				break;
+			case "pjoin":
+				OnPlayerJoined((int)ev["id"], (string)ev["name"], CloudLink.DecodeTable(ev["props"]));
+				break;
+			case "pleft":
+				OnPlayerLeft((int)ev["id"], (int)ev["master"]);
+				break;
+			case "kicked":
+				CloseLink();
+				OnKicked();
+				break;
+			case "pname":
+				OnPlayerName((int)ev["id"], (string)ev["name"]);
+				break;
+			case "pprops":
+				OnPlayerProperties((int)ev["id"], CloudLink.DecodeTable(ev["props"]));
+				break;
+			case "rprops":
+				OnRoomProperties(CloudLink.DecodeTable(ev["props"]));
+				break;
+			case "flags":
+				OnRoomFlags((bool?)ev["open"], (bool?)ev["visible"], (byte?)ev["max"]);
+				break;
+			case "rpc":
+				ExecuteRpc((int)ev["view"], (string)ev["method"], LocalCloud.Unpack(this, CloudLink.DecodeArgs(ev["args"])), (int)ev["sender"]);
+				break;
+			case "ser":
+				ReceiveSerialize((int)ev["view"], LocalCloud.Unpack(this, CloudLink.DecodeArgs(ev["data"])), (int)ev["sender"]);
+				break;
+			case "closed":
+				// The server went away: the connection is lost.
+				CloseLink();
+				bool wasInRoom = Room != null;
+				ClearRoom();
+				incoming.Clear();
+				State = ClientState.Disconnected;
+				if (wasInRoom)
+					SendMonoMessage("OnLeftRoom");
+				SendMonoMessage("OnConnectionFail", new object[] { "DisconnectByServer" });
+				SendMonoMessage("OnDisconnectedFromPhoton");
+				break;
+		}
+	}
 
 	internal void OnJoined(LocalCloud.CloudRoom serverRoom, LocalCloud.RoomSnapshot snapshot, bool created)
 	{
