@@ -94,6 +94,14 @@ public class MainUI_QuestSelectionController : AUIMenuEventListener
 		}
 	}
 
+	/// <summary>
+	/// The difficulty tabs (Normal, Hard): the list follows through OnDifficultySwitch.
+	/// </summary>
+	public void OnTap_Difficulty(MasterData_Quest.Difficulties difficulty)
+	{
+		MonoSingleton<WebModelData>.GetInstance.CurrentQuestModel.SelectedDifficulty = difficulty;
+	}
+
 	public void OnTap_AreaEntry(UIEntry<MasterData_Quest> entry)
 	{
 		MonoSingleton<WebModelData>.GetInstance.CurrentQuestModel.SelectedQuest = entry.Model;

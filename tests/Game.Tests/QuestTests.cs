@@ -82,17 +82,17 @@ namespace Game.Tests
 				var quests = Started.OpenMenu<MainUI_QuestSelectionController>(Menu.QuestSelection);
 				Assert.Equal(new[] { 101 }, quests.CurrentQuests.Select(e => e.Model.quest_id));
 
-				Quest.SelectedDifficulty = MasterData_Quest.Difficulties.Hard;
+				quests.OnTap_Difficulty(MasterData_Quest.Difficulties.Hard);
 				Assert.Empty(quests.CurrentQuests);
 
 				Win(101);
-				Quest.SelectedDifficulty = MasterData_Quest.Difficulties.Normal;
+				quests.OnTap_Difficulty(MasterData_Quest.Difficulties.Normal);
 				// Highest sort first.
 				Assert.Equal(new[] { 102, 101 }, quests.CurrentQuests.Select(e => e.Model.quest_id));
 				Assert.False(Quest.SelectedChapter.IsDifficultyUnlocked(MasterData_Quest.Difficulties.Hard));
 
 				Win(102);
-				Quest.SelectedDifficulty = MasterData_Quest.Difficulties.Hard;
+				quests.OnTap_Difficulty(MasterData_Quest.Difficulties.Hard);
 				Assert.Equal(new[] { 103 }, quests.CurrentQuests.Select(e => e.Model.quest_id));
 			}
 		}
