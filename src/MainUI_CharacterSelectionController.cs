@@ -188,6 +188,11 @@ public class MainUI_CharacterSelectionController : AUIMenuEventListener
 
     private void OnTapEntry(UIEntry<Models.UserCharacter> entry)
     {
+        // A padding slot past the last character has no model: it is locked, and picks nothing.
+        if (entry.Model == null)
+        {
+            return;
+        }
         // 選択したキャラクターのユーザーキャラクターIDを次回プレイに保存する（次のオブジェクトがレッスンデータで保存しているユーザーキャラクターIDを参照する）.
         SimpleSingleton<SubGameManager>.GetInstance.CurrentLesson.user_character_id = entry.Model.id;
         SimpleSingleton<SubGameManager>.GetInstance.CallEvent_ChangeCharacter();

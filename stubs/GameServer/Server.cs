@@ -19,6 +19,9 @@ namespace GameServer
 		static readonly Regex MasterRoute = new Regex(@"^master/(\d+)\.json$");
 		static readonly Regex InitRoute = new Regex(@"^([A-Za-z0-9_]+)\.init\.json$");
 		static readonly Regex AdvRoute = new Regex(@"^text/adv/ADV_(\d+)\.json$");
+		static readonly Regex BannerRoute = new Regex(@"^image/banner/[A-Za-z0-9_.-]+\.png$");
+		/// <summary>A blank banner picture: a transparent 1 x 1 PNG.</summary>
+		static readonly byte[] BlankPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
 		static readonly Regex AssetRoute = new Regex(@"^asset/([A-Za-z0-9_]+)/\d+\.\d+\.\d+/([^/]+)$");
 
 		readonly object gate = new object();
@@ -204,6 +207,8 @@ namespace GameServer
 			public int Status = 200;
 			public string ContentType = "application/json";
 			public string Body = string.Empty;
+			/// <summary>A binary body, sent instead of Body when set.</summary>
+			public byte[] Data;
 			public string Res;
 		}
 
@@ -245,7 +250,7 @@ namespace GameServer
 
 			try
 			{
-				byte[] data = Encoding.UTF8.GetBytes(reply.Body);
+				byte[] data = reply.Data ?? Encoding.UTF8.GetBytes(reply.Body);
 				context.Response.StatusCode = reply.Status;
 				context.Response.ContentType = reply.ContentType;
 				context.Response.ContentLength64 = data.Length;
@@ -284,6 +289,10 @@ namespace GameServer
 				if ((match = AdvRoute.Match(key)).Success && api.AdvScript(int.Parse(match.Groups[1].Value)) is string script)
 				{
 					return new Reply { Body = script };
+				}
+				if (BannerRoute.IsMatch(key))
+				{
+					return new Reply { ContentType = "image/png", Data = BlankPng };
 				}
 				if ((match = AssetRoute.Match(key)).Success)
 				{

@@ -47,7 +47,7 @@ namespace Player
 			{ "MainUI_SubGame_CharacterSelectionScene", ConfigureLessonArea },
 			{ "MainUI_SubGame_SlotSelectionScene", scene => AddToEach<MainUI_SubGame_SlotSelectionController>(scene, slots => AddTexts(slots, slots.SlotTexts, 2)) },
 			{ "MainUI_SubGame_TimeSelectionScene", scene => AddToEach<MainUI_SubGame_TimeSelectionController>(scene, times => AddTexts(times, times.TimeTexts, 2)) },
-			{ "MainUI_HomeScene", scene => SetMenuTypes(scene, new[] { UIMenuDefinitions.Menu.Home }) },
+			{ "MainUI_HomeScene", ConfigureHome },
 			{ "MainUI_GashaScene", ConfigureGachaEntries },
 			{ "MainUI_MatchmakingScene", ConfigureMatchmakingEntries },
 			{ "MainUI_Combine_BaseSelectionScene", WireObjectConfirmations },
@@ -191,6 +191,18 @@ namespace Player
 				area.gameObject.AddComponent<FollowTransform>();
 				typeof(SubGame_CommonAreaController).GetField("characterStatusModel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(area, status);
 			});
+		}
+
+		/// <summary>
+		/// The home menu: its models' turntable stands 5 m in front of the main camera; its banner
+		/// (a picture under GameConfig.BannerURL) opens the first gacha.
+		/// </summary>
+		static void ConfigureHome(Scene scene)
+		{
+			SetMenuTypes(scene, new[] { UIMenuDefinitions.Menu.Home });
+			KeepPrefabsInactiveInChildren(scene);
+			AddToEach<Home3DController>(scene, home => home.transform.position = new Vector3(0f, 0f, 5f));
+			AddToEach<MainUI_HomeBannerController>(scene, banners => banners.Banners.Add(new MainUI_HomeBannerController.HomeBanner { ImageName = "gacha_1.png", Menu = UIMenuDefinitions.Menu.Gasha, ParameterID = 1 }));
 		}
 
 		/// <summary>Gives a menu's list of texts (one per slot or time on its panel) that many texts.</summary>

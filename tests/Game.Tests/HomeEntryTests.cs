@@ -28,5 +28,29 @@ namespace Game.Tests
 				Assert.False(EngineLoop.RunUntil(() => bonus.IsOpen, 300));
 			}
 		}
+
+		[Fact]
+		public void HomeShowsItsBannerAndATapOnAModelMakesItTheLeader()
+		{
+			using (var game = new Started())
+			{
+				Started.ToMainScene();
+				UIMenuManager.GetInstance.OpenMenu(UIMenuDefinitions.Menu.Home);
+				Started.Until(() => UIMenuManager.GetInstance.CurrentMenu != null && !UIMenuManager.GetInstance.IsBusy, "Home opens");
+				var banners = Object.FindObjectOfType<MainUI_HomeBannerController>();
+				Started.Until(() => banners.ScrollRect.ViewGrid.GetComponentInChildren<UnityEngine.UI.RawImage>()?.texture != null, "the banner's picture arrives");
+
+				// The deck's three models stand in a ring 5 m ahead, the first in front; the second
+				// (Bran), ahead on the left, is tapped and turns to the front.
+				Home3DController home = Home3DController.Instance;
+				Started.Until(() => home.ModelRoot.GetComponentsInChildren<ModelInfos>().Length == 3 && !DialogManager.HasAnyDialogOpen(), "the models load");
+				Input.Tap(new Vector2(520f, 375f));
+				EngineLoop.RunSeconds(1f);
+				Assert.Equal(240f, home.ModelRoot.localRotation.eulerAngles.y, 1);
+
+				banners.OnTap_Banner();
+				Started.Until(() => UIMenuManager.GetInstance.CurrentMenu.MenuType == UIMenuDefinitions.Menu.Gasha, "the banner's gacha opens");
+			}
+		}
 	}
 }

@@ -9,7 +9,8 @@
 //  {"type": "<name>", "<member>": value, ...} has those public fields or properties set: a JSON number, string or bool as that type (an enum by name), an
 //  array as an array or List, an object as a new instance of the member's type or of the subclass its
 //  "type" names, with its own members set so, and a string for an Object type (a GameObject or a
-//  component) names another asset of the bundle)}}.
+//  component) names another asset of the bundle), and the child objects its "children" names with
+//  their components}}.
 // LoadAsset answers the asset of a name the bundle holds (names compared without case) as the type
 // asked for: the asset itself, a prefab's component, or, as for a texture imported as a sprite, a
 // Texture2D's Sprite and a Sprite's texture.
@@ -176,6 +177,15 @@ namespace UnityEngine
 							held.Add(prefab.AddComponent(ComponentType(described ? component.GetProperty("type").GetString() : component.GetString())));
 							if (described)
 								SetMembers(held.Last(), component, links);
+						}
+					// "children": {"<name>": ["<component>", ...]}: child objects holding those components.
+					if (json.TryGetProperty("children", out value))
+						foreach (JsonProperty child in value.EnumerateObject())
+						{
+							var childObject = new GameObject(child.Name);
+							childObject.transform.SetParent(prefab.transform, false);
+							foreach (JsonElement component in child.Value.EnumerateArray())
+								childObject.AddComponent(ComponentType(component.GetString()));
 						}
 					// A field taking the type of another of these components points at it, as the prefab's saved references do.
 					foreach (Component component in held)
