@@ -27,10 +27,9 @@ namespace GameServer
 		/// stamina_ts}: the quest's cost (StaminaCost) is taken from stamina (with what came back over time, up to
 		/// the level's max_stamina) and the run gets a new UUID. Refused for a quest that is not in
 		/// the master, locked or out of its period, a deck the user does not have, or too little stamina.
-		/// With multi_flg 1 (a quest not solo-only, no support) the run is also each member's (view_id
-		/// in members, their deck_id at the same index of decks), so that each one's quest/end is
-		/// answered; refused for an unknown member or a deck the member does not have. A support
-		/// (solo only) must be another user.
+		/// With multi_flg 1 (a quest not solo-only) the run is also each member's (view_id in members,
+		/// their deck_id at the same index of decks), so that each one's quest/end is answered;
+		/// refused for an unknown member or a deck the member does not have.
 		/// </summary>
 		int QuestStart(User user, JsonObject body, JsonObject reply)
 		{
@@ -46,11 +45,6 @@ namespace GameServer
 				return ResultCodes.UnknownObject;
 			}
 			bool multi = Json.GetInt(body, "multi_flg") == 1;
-			string supportId = Json.GetString(body, "support_id");
-			if (supportId != null && (multi || !users.All.Any(u => u != user && Json.GetString(u.State, "view_id") == supportId)))
-			{
-				return ResultCodes.UnknownObject;
-			}
 			JsonArray memberIds = Json.GetArray(body, "members");
 			List<long> deckIds = AllNumbers(Json.GetArray(body, "decks"));
 			var members = new List<User>();
