@@ -238,8 +238,8 @@ public class EntityHitboxController : MonoBehaviour
             return SphereVisualHitbox;
         }
 
-        // Null for None or unknown values. Public callers below do not check for it and would
-        // throw.
+        // Null for None or unknown values. The GetAvailable methods below do not check for it and
+        // would throw; the GetActive ones answer an empty list.
         return null;
     }
 
@@ -453,7 +453,7 @@ public class EntityHitboxController : MonoBehaviour
     /// <returns> The list of visible hitboxes</returns>
     public List<AVisualHitbox> GetActiveVisualHitboxes(Hitboxes hitboxType)
     {
-        List<AVisualHitbox> visualHitboxList = GetVisualHitboxList(hitboxType);
+        List<AVisualHitbox> visualHitboxList = GetVisualHitboxList(hitboxType) ?? new List<AVisualHitbox>();
         // Filters by HitboxType because the shared shape pool also holds the sibling variants.
         List<AVisualHitbox> activeHitboxes = visualHitboxList.FindAll(x => x.IsVisible && x.HitboxType == hitboxType);
         return activeHitboxes;
@@ -466,7 +466,7 @@ public class EntityHitboxController : MonoBehaviour
     /// <returns> The list of active colliders</returns>
     public List<AHitbox> GetActiveHitboxes(Hitboxes hitboxType)
     {
-        List<AHitbox> hitboxList = GetHitboxList(hitboxType);
+        List<AHitbox> hitboxList = GetHitboxList(hitboxType) ?? new List<AHitbox>();
         // Same filter as for visual markers: the pool is shared per shape, so the variant must be
         // matched.
         List<AHitbox> activeHitboxes = hitboxList.FindAll(x => x.IsActive && x.HitboxType == hitboxType);

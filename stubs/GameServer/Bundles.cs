@@ -8,6 +8,8 @@
 // - "a+b.u3dcrypt" (bundle "a/b"): a bundle named so, holding one TextAsset whose bytes are the real
 //   bundle (named "a+b.u3d", holding blank assets by name and type) encrypted as AesEncryptor
 //   (src/AesEncryptor.cs) decrypts: AES-128-CBC, PKCS7, the 16-byte IV first, then the cipher text.
+// In an asset's description, an object {"template": "Name"} stands for a copy of the file's
+// "templates" entry of that name (the model data that several models share).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,6 +41,7 @@ namespace GameServer
 		}
 
 		readonly SortedDictionary<string, Bundle> bundles = new SortedDictionary<string, Bundle>(StringComparer.Ordinal);
+		JsonObject templates = new JsonObject();
 
 		Bundles()
 		{
@@ -50,6 +53,7 @@ namespace GameServer
 			string folder = Path.GetDirectoryName(typeof(Bundles).Assembly.Location);
 			var root = (JsonObject)JsonNode.Parse(System.IO.File.ReadAllText(Path.Combine(folder, "data", FileName)));
 			var data = new Bundles();
+			data.templates = Json.GetObject(root, "templates");
 			foreach (KeyValuePair<string, JsonNode> pair in Json.GetObject(root, "bundles"))
 			{
 				data.Add(pair.Key, pair.Value as JsonObject, null);
@@ -93,7 +97,7 @@ namespace GameServer
 				JsonNode description = asset.Value is JsonObject
 					? JsonNode.Parse(fill(asset.Value.ToJsonString()))
 					: new JsonObject { ["type"] = asset.Value.GetValue<string>() };
-				bundle.Assets[fill(asset.Key)] = description;
+				bundle.Assets[fill(asset.Key)] = Expand(description);
 			}
 			foreach (JsonNode dep in Json.GetArray(entry, "deps"))
 			{
@@ -103,6 +107,40 @@ namespace GameServer
 					bundle.Deps.Add(depName);
 				}
 			}
+		}
+
+		/// <summary>The description with each {"template": "Name"} in it replaced by a copy of that template.</summary>
+		JsonNode Expand(JsonNode node)
+		{
+			var obj = node as JsonObject;
+			if (obj != null && obj.Count == 1 && obj.ContainsKey("template"))
+			{
+				return Expand(Json.Clone(templates[obj["template"].GetValue<string>()]));
+			}
+			if (obj != null)
+			{
+				foreach (string key in obj.Select(pair => pair.Key).ToList())
+				{
+					JsonNode expanded = obj[key] == null ? null : Expand(obj[key]);
+					if (expanded != obj[key])
+					{
+						obj[key] = expanded;
+					}
+				}
+			}
+			var array = node as JsonArray;
+			if (array != null)
+			{
+				for (int i = 0; i < array.Count; i++)
+				{
+					JsonNode expanded = array[i] == null ? null : Expand(array[i]);
+					if (expanded != array[i])
+					{
+						array[i] = expanded;
+					}
+				}
+			}
+			return node;
 		}
 
 		/// <summary>Makes each bundle's two files and their hashes; every dependency must be a bundle.</summary>

@@ -25,6 +25,8 @@ namespace Game.Tests
 			hero = PlayerManager.GetInstance.MyPlayer.Entity;
 			enemy = EnemyManager.GetInstance.EssentialEnemies[0].Entity;
 			hero.ModelCharacter.critical_rate = 0;
+			// Out of the enemies' reach: their behaviour trees walk to a hero within 20.
+			hero.WarpToPosition(hero.LocalTransform.position + Vector3.back * 30f, Vector3.forward);
 		}
 
 		/// <summary>
@@ -258,7 +260,7 @@ namespace Game.Tests
 				var wave = new GameObject("Wave").transform;
 				var point = new GameObject("SpawnPoint").AddComponent<SpawnPoint_Enemy>();
 				point.transform.SetParent(wave);
-				point.transform.position = hero.LocalTransform.position + Vector3.forward * 8f;
+				point.transform.position = hero.LocalTransform.position + Vector3.forward * 25f;
 				point.ModelId = 5001;
 				point.SpawnOnInit = false;
 				var level = new GameObject("LevelGraph").AddComponent<FSMOwner>();
@@ -279,7 +281,6 @@ namespace Game.Tests
 			using (new Started())
 			{
 				ToBattle();
-				hero.gameObject.AddComponent<CapsuleCollider>().center = Vector3.up;
 				enemy.WarpToPosition(hero.LocalTransform.position + Vector3.forward * 6f, Vector3.back);
 				var marker = new GameObject("Marker");
 				marker.SetActive(false);

@@ -7,8 +7,8 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// Battle entities (jobs 36, 38, 39) in quest 101's battle, as the loaders built them: the hero
-	/// under player input, the enemies under AI. Animation events are the engine's part, sent here
-	/// by hand to the model's event dispatcher.
+	/// under player input, the enemies under AI, their models' clips ending their actions (the
+	/// dodge: 0.5 s, another action allowed from 0.3 s, ended at 0.45 s).
 	/// </summary>
 	public class EntityTests
 	{
@@ -17,12 +17,6 @@ namespace Game.Tests
 			Started.ToMainScene();
 			BattleFlowTests.Launch(false);
 			BattleFlowTests.UntilPhase(BattlePhaseManager.States.Battle);
-		}
-
-		static void Fire(EntityController entity, string animEvent)
-		{
-			entity.ModelLoader.ModelInfos.AnimatorEventDispatcher.SendMessage(animEvent, new AnimationEvent());
-			EngineLoop.Step();
 		}
 
 		static Actions[] Queue(EntityCommandController commands)
@@ -77,15 +71,15 @@ namespace Game.Tests
 				commands.AddCommand(Actions.Skill);
 				Assert.Equal(new[] { Actions.Dodge, Actions.Skill, Actions.Attack }, Queue(commands));
 
-				// A skill waits 0.25 s, an attack 0.5 s.
-				EngineLoop.RunSeconds(0.35f);
+				// A skill waits 0.25 s, an attack 0.5 s: the attack cuts in once the dodge allows it.
+				EngineLoop.RunSeconds(0.27f);
 				Assert.Equal(new[] { Actions.Dodge, Actions.Attack }, Queue(commands));
-				EngineLoop.RunSeconds(0.25f);
-				Assert.Equal(new[] { Actions.Dodge }, Queue(commands));
-
-				Fire(hero, "EndCommand_SwipeAction");
-				Assert.False(commands.HasCommand);
+				EngineLoop.RunSeconds(0.08f);
+				Assert.Equal(new[] { Actions.Attack }, Queue(commands));
 				Assert.False(hero.DodgeController.IsDodging);
+				Assert.Equal(EntityAttackController.AttackStates.Attack, hero.AttackController.State);
+
+				Started.Until(() => !commands.HasCommand, "the attack's clip ends it", 60);
 			}
 		}
 
@@ -103,9 +97,9 @@ namespace Game.Tests
 
 				// Until the animation allows it, the guard waits behind the dodge.
 				commands.AddCommand(Actions.Guard, Toward(Vector3.back));
-				EngineLoop.Step();
+				EngineLoop.RunSeconds(0.25f);
 				Assert.True(hero.DodgeController.IsDodging);
-				Fire(hero, "AllowCommandOverride");
+				EngineLoop.RunSeconds(0.1f);
 				Assert.False(hero.DodgeController.IsDodging);
 				Assert.True(hero.GuardController.IsGuarding);
 				Assert.True(Vector3.Angle(Vector3.back, hero.LocalTransform.forward) < 1f);
@@ -113,7 +107,8 @@ namespace Game.Tests
 				Assert.Equal(EntityKnockbackController.KnockbackTypes.None, hero.KnockbackController.DoKnockback(Vector3.left, 1f));
 				Assert.False(hero.KnockbackController.IsInKnockback);
 
-				Fire(hero, "EndCommand_SwipeAction");
+				// The swipe's clip ends the guard.
+				EngineLoop.RunSeconds(0.15f);
 				Assert.False(hero.GuardController.IsGuarding);
 				Assert.False(commands.HasCommand);
 				Assert.Equal(EntityKnockbackController.KnockbackTypes.Knockback, hero.KnockbackController.DoKnockback(Vector3.left, 1f));

@@ -33,9 +33,10 @@ namespace Game.Tests
 				// A drag of 200 px (3.2 cm at 160 dpi) moves each frame: queued behind the attack.
 				Player.Program.Drag(new Vector2(667, 375), new Vector2(667, 575), 0.5f);
 				Assert.Contains(overlay, shown => shown.Contains("1\tMove\t\tNone"));
-				// Moves are not buffered: once the finger is up, the last one is dropped.
+				// The attack's clip has ended it; moves are not buffered: once the finger is up, the last
+				// one is dropped.
 				EngineLoop.Step();
-				Assert.Equal(EntityCommandController.PlayerActions.Attack, Assert.Single(commands.Commands).playerAction);
+				Assert.False(commands.HasCommand);
 			}
 		}
 	}

@@ -6,11 +6,14 @@
 //  the components its "components" names, engine or game types, e.g. ["Animator"], their fields of
 //  each other's types set, and the array fields its "fields" names set to the bundle's assets listed,
 //  e.g. {"chara_launch": ["clip1", "clip2"]} for an AudioClip[] field; a component given as
-//  {"type": "<name>", "<member>": value, ...} has those public fields or properties set: a JSON number, string or bool as that type (an enum by name), an
-//  array as an array or List, an object as a new instance of the member's type or of the subclass its
-//  "type" names, with its own members set so, and a string for an Object type (a GameObject or a
-//  component) names another asset of the bundle), and the child objects its "children" names with
-//  their components}}.
+//  {"type": "<name>", "<member>": value, ...} has those public fields or properties set: a JSON
+//  number, string or bool as that type (an enum by name), an array as a Vector3, an array or a List,
+//  an object as an animator controller (RuntimeAnimatorController.Read), as a prefab of its own for
+//  a GameObject or component type, else as a new instance of the member's type or of the subclass
+//  its "type" names, with its own members set so, and a string for an Object type (a GameObject or a
+//  component) names another asset of the bundle; "children": {"<name>": ["<component>", ...] |
+//  {"position": [x, y, z], "scale": [x, y, z], "components": [...], "children": {...}}} are the
+//  prefab's child objects)}}.
 // LoadAsset answers the asset of a name the bundle holds (names compared without case) as the type
 // asked for: the asset itself, a prefab's component, or, as for a texture imported as a sprite, a
 // Texture2D's Sprite and a Sprite's texture.
@@ -167,46 +170,64 @@ namespace UnityEngine
 			{
 				Type assetType = typeof(Object).Assembly.GetTypes().FirstOrDefault(t => t.Name == type && typeof(Object).IsAssignableFrom(t));
 				if (assetType == typeof(GameObject))
-				{
-					var prefab = new GameObject(name.Split('/').Last());
-					var held = new List<Component>();
-					if (json.TryGetProperty("components", out value))
-						foreach (JsonElement component in value.EnumerateArray())
-						{
-							bool described = component.ValueKind == JsonValueKind.Object;
-							held.Add(prefab.AddComponent(ComponentType(described ? component.GetProperty("type").GetString() : component.GetString())));
-							if (described)
-								SetMembers(held.Last(), component, links);
-						}
-					// "children": {"<name>": ["<component>", ...]}: child objects holding those components.
-					if (json.TryGetProperty("children", out value))
-						foreach (JsonProperty child in value.EnumerateObject())
-						{
-							var childObject = new GameObject(child.Name);
-							childObject.transform.SetParent(prefab.transform, false);
-							foreach (JsonElement component in child.Value.EnumerateArray())
-								childObject.AddComponent(ComponentType(component.GetString()));
-						}
-					// A field taking the type of another of these components points at it, as the prefab's saved references do.
-					foreach (Component component in held)
-						foreach (System.Reflection.FieldInfo field in component.GetType().GetFields())
-						{
-							Component other = held.Find(candidate => field.FieldType.IsInstanceOfType(candidate));
-							if (other != null && field.GetValue(component) == null)
-								field.SetValue(component, other);
-						}
-					// Fields naming assets of the bundle point at them once all are read.
-					if (json.TryGetProperty("fields", out value))
-						foreach (JsonProperty names in value.Clone().EnumerateObject())
-							links.Add(bundle => Link(held, names.Name, names.Value, bundle));
-					Resources.KeepAsPrefab(prefab);
-					asset = prefab;
-				}
+					asset = ReadPrefab(name.Split('/').Last(), json, null, links);
 				else
 					asset = assetType != null ? (Object)Activator.CreateInstance(assetType) : new Object();
 			}
 			asset.name = name.Split('/').Last();
 			return asset;
+		}
+
+		/// <summary>
+		/// A prefab's object, with its components and children (see the top of this file), kept as a
+		/// prefab (so that none of it runs) or under its parent.
+		/// </summary>
+		static GameObject ReadPrefab(string name, JsonElement json, Transform parent, List<Action<AssetBundle>> links)
+		{
+			var prefab = new GameObject(name);
+			if (parent == null)
+				Resources.KeepAsPrefab(prefab);
+			else
+				prefab.transform.SetParent(parent, false);
+			var held = new List<Component>();
+			JsonElement value;
+			if (json.TryGetProperty("components", out value))
+				foreach (JsonElement component in value.EnumerateArray())
+				{
+					bool described = component.ValueKind == JsonValueKind.Object;
+					held.Add(prefab.AddComponent(ComponentType(described ? component.GetProperty("type").GetString() : component.GetString())));
+					if (described)
+						SetMembers(held.Last(), component, links);
+				}
+			// A field taking the type of another of these components points at it, as the prefab's saved references do.
+			foreach (Component component in held)
+				foreach (System.Reflection.FieldInfo field in component.GetType().GetFields())
+				{
+					Component other = held.Find(candidate => field.FieldType.IsInstanceOfType(candidate));
+					if (other != null && field.GetValue(component) == null)
+						field.SetValue(component, other);
+				}
+			// Fields naming assets of the bundle point at them once all are read.
+			if (json.TryGetProperty("fields", out value))
+				foreach (JsonProperty names in value.Clone().EnumerateObject())
+					links.Add(bundle => Link(held, names.Name, names.Value, bundle));
+			// A child given as ["<component>", ...] holds just those components.
+			if (json.TryGetProperty("children", out value))
+				foreach (JsonProperty child in value.EnumerateObject())
+					if (child.Value.ValueKind == JsonValueKind.Array)
+					{
+						var childObject = new GameObject(child.Name);
+						childObject.transform.SetParent(prefab.transform, false);
+						foreach (JsonElement component in child.Value.EnumerateArray())
+							childObject.AddComponent(ComponentType(component.GetString()));
+					}
+					else
+						ReadPrefab(child.Name, child.Value, prefab.transform, links);
+			if (json.TryGetProperty("position", out value))
+				ReadValue(typeof(Vector3), value, links, v => prefab.transform.localPosition = (Vector3)v);
+			if (json.TryGetProperty("scale", out value))
+				ReadValue(typeof(Vector3), value, links, v => prefab.transform.localScale = (Vector3)v);
+			return prefab;
 		}
 
 		/// <summary>Sets the array field of that name on the components that have one to the bundle's assets of those names.</summary>
@@ -266,6 +287,15 @@ namespace UnityEngine
 			{
 				string assetName = json.GetString();
 				links.Add(bundle => set(bundle.LoadAsset(assetName, type)));
+			}
+			else if (type == typeof(Vector3) && json.ValueKind == JsonValueKind.Array)
+				set(new Vector3(json[0].GetSingle(), json[1].GetSingle(), json[2].GetSingle()));
+			else if (type == typeof(RuntimeAnimatorController) && json.ValueKind == JsonValueKind.Object)
+				set(RuntimeAnimatorController.Read(json));
+			else if ((type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) && json.ValueKind == JsonValueKind.Object)
+			{
+				GameObject prefab = ReadPrefab(type.Name, json, null, links);
+				set(type == typeof(GameObject) ? (object)prefab : prefab.GetComponent(type));
 			}
 			else if (json.ValueKind == JsonValueKind.Array)
 			{

@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine: the player loop. It keeps the live objects, sends the messages
 // (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy) by reflection in
-// Unity's order, runs coroutines and Invoke timers, destroys objects at the end of the frame and
-// advances Time by a fixed virtual step. The Player and the tests drive it with Step/RunFrames.
+// Unity's order, runs coroutines and Invoke timers, steps the rigidbodies after FixedUpdate,
+// destroys objects at the end of the frame and advances Time by a fixed virtual step. The Player
+// and the tests drive it with Step/RunFrames.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -515,6 +516,7 @@ namespace UnityEngine
 				foreach (Component c in go.components.ToList())
 					if (c is MonoBehaviour && ((MonoBehaviour)c).isActiveAndEnabled && !pendingStartSet.Contains(c) && c.awoken)
 						Call(c, "FixedUpdate");
+			Rigidbody.Integrate(Time.deltaTime);
 			RunCoroutines(new WaitForFixedUpdate());
 
 			ForEachEnabled("Update");

@@ -1,5 +1,8 @@
-// Stand-in for the Unity engine: Rigidbody, which keeps its values; nothing is simulated.
+// Stand-in for the Unity engine: Rigidbody. The physics step (once a frame, after FixedUpdate) moves
+// each active, non-kinematic body by its velocity over the frame's time, except along the frozen
+// position axes; there is no gravity, force or collision response.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -20,6 +23,34 @@ namespace UnityEngine
 
 	public sealed class Rigidbody : Component
 	{
+		static readonly List<Rigidbody> bodies = new List<Rigidbody>();
+
+		internal override void InitClone(GameObject go)
+		{
+			base.InitClone(go);
+			bodies.Add(this);
+		}
+
+		/// <summary>The physics step: each body moves by its velocity over deltaTime.</summary>
+		internal static void Integrate(float deltaTime)
+		{
+			bodies.RemoveAll(b => b.isDestroyed);
+			foreach (Rigidbody body in bodies.ToArray())
+			{
+				if (body.isKinematic || !body.gameObject.activeInHierarchy)
+					continue;
+				Vector3 move = body.velocity * deltaTime;
+				if ((body.constraints & RigidbodyConstraints.FreezePositionX) != 0)
+					move.x = 0f;
+				if ((body.constraints & RigidbodyConstraints.FreezePositionY) != 0)
+					move.y = 0f;
+				if ((body.constraints & RigidbodyConstraints.FreezePositionZ) != 0)
+					move.z = 0f;
+				if (move != Vector3.zero)
+					body.transform.position += move;
+			}
+		}
+
 		public Vector3 velocity { get; set; }
 		public bool isKinematic { get; set; }
 		public bool useGravity { get; set; } = true;
