@@ -31,6 +31,7 @@ namespace Player
 
 		static readonly Dictionary<string, Action<Scene>> Configurations = new Dictionary<string, Action<Scene>>
 		{
+			{ "TopScene", ConfigureSmartBeat },
 			{ "BaseScene", ConfigureScreenFade },
 			{ "ResetScene", KeepResetController },
 			{ "MainScene", ConfigureBoxEntries },
@@ -203,6 +204,16 @@ namespace Player
 			KeepPrefabsInactiveInChildren(scene);
 			AddToEach<Home3DController>(scene, home => home.transform.position = new Vector3(0f, 0f, 5f));
 			AddToEach<MainUI_HomeBannerController>(scene, banners => banners.Banners.Add(new MainUI_HomeBannerController.HomeBanner { ImageName = "gacha_1.png", Menu = UIMenuDefinitions.Menu.Gasha, ParameterID = 1 }));
+		}
+
+		/// <summary>SmartBeatManager's keys, as the inspector holds them: a placeholder, for the SDK's stand-in.</summary>
+		static void ConfigureSmartBeat(Scene scene)
+		{
+			AddToEach<SmartBeatManager>(scene, smartBeat =>
+			{
+				smartBeat._sb_data.Dev_AndroidApiKey = "placeholder-smartbeat-key";
+				smartBeat._sb_data.Rel_AndroidApiKey = "placeholder-smartbeat-key";
+			});
 		}
 
 		/// <summary>Gives a menu's list of texts (one per slot or time on its panel) that many texts.</summary>
