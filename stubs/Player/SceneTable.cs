@@ -105,6 +105,7 @@ namespace Player
 			{ "SubGame_SlotSelection", "MainUI_SubGame_SlotSelectionController" },
 			{ "SubGame_TimeSelection", "MainUI_SubGame_TimeSelectionController" },
 			{ "SubGame_Result", "MainUI_SubGame_ResultController" },
+			{ "SubGame_SlotDetail", "MainUI_SubGame_SlotDetailController" },
 			{ "CombineEvolAnimation", "MainUI_CombineEvolAnimationController" },
 			{ "CardMenu", "MainUI_CardMenuController" },
 			{ "DeckEdition", "MainUI_DeckEditionController" },

@@ -226,7 +226,11 @@ namespace Game.Tests
 
 				game.Server.EditUser(user.view_id, state => state["lesson"][0]["end_time"] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 1);
 				lessons.LessonFinish_Local(lessons.CurrentLesson);
-				lessons.GetReward(() => UIMenuManager.GetInstance.OpenMenu(Menu.SubGame_Result), null);
+				// The finished slot's detail shows its result button, which takes the reward.
+				slots.OnTap_Slot(1);
+				var detail = Started.Shown<MainUI_SubGame_SlotDetailController>(Menu.SubGame_SlotDetail);
+				Assert.True(detail.ResultButton.gameObject.activeSelf);
+				detail.OnTap_Result();
 				var result = Started.Shown<MainUI_SubGame_ResultController>(Menu.SubGame_Result);
 				// 250 exp reaches level 2 (200) of the character level master.
 				Assert.Equal("+250", result.ExpText.text);
