@@ -214,8 +214,26 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>
+		/// The enemies run their models' behaviour trees (ModelInfos.BVRTree): they walk to my hero,
+		/// who stands still, and queue their attacks until its HP is gone.
+		/// </summary>
 		[Fact]
-		public void AnAIConditionAnswersForATargetInRangeAndALevelGraphUnlocksItsDoor()
+		public void TheEnemiesAIWalksToTheStillHeroAndKillsIt()
+		{
+			using (new Started())
+			{
+				ToBattle();
+				Vector3 start = enemy.LocalTransform.position;
+				Started.Until(() => hero.DeathController.IsDead, "my hero's death", 60 * 60);
+
+				Assert.Equal(0, hero.CharacteristicsController.CurrHP);
+				Assert.True(Vector3.Distance(hero.LocalTransform.position, enemy.LocalTransform.position) < Vector3.Distance(hero.LocalTransform.position, start) - 3f);
+			}
+		}
+
+		[Fact]
+		public void ALevelGraphUnlocksItsDoorWhenMyPlayerComesInRange()
 		{
 			using (new Started())
 			{
@@ -229,24 +247,13 @@ namespace Game.Tests
 				level.tasks.Add(new IsPlayerInRange { Target = point, Range = 3f });
 				level.tasks.Add(new UnlockDoor { Door = door.transform });
 				level.StartBehaviour();
-				// The enemy's AI: while my hero is within 3, it shows a marker.
-				var marker = new GameObject("Marker");
-				marker.SetActive(false);
-				var ai = new GameObject("AI").AddComponent<NodeCanvas.BehaviourTrees.BehaviourTreeOwner>();
-				ai.blackboard.SetValue(MarbleAction.SelfName, enemy.Container);
-				ai.tasks.Add(new IsTargetInRange { TargetTransform = hero.LocalTransform, Range = 3f });
-				ai.tasks.Add(new SetGameObjectActive { GameObject = marker, Active = true });
-				ai.StartBehaviour();
 
 				EngineLoop.RunSeconds(0.5f);
 				Assert.True(door.IsLocked);
-				Assert.False(marker.activeSelf);
 
 				hero.WarpToPosition(point.position + Vector3.right, Vector3.forward);
-				enemy.WarpToPosition(point.position + Vector3.left, Vector3.forward);
 				EngineLoop.RunSeconds(0.5f);
 				Assert.False(door.IsLocked);
-				Assert.True(marker.activeSelf);
 			}
 		}
 
