@@ -164,11 +164,12 @@ public class PlayerManager : SimpleSingleton<PlayerManager>
 	}
 
 	/// <summary>
-	/// True while a deck still has a valid (living) character
+	/// True while a deck still has a living character: a benched one (asleep, so not valid) takes
+	/// the place of the fallen one when it unspawns
 	/// </summary>
 	public bool HasAnyValidEntity()
 	{
-		return PlayerDecks.Exists(x => x != null && x.IsValid());
+		return PlayerDecks.Exists(x => x != null && x.HasAnyAlivePlayer());
 	}
 
 	/// <summary>

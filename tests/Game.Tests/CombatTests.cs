@@ -215,8 +215,8 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// The enemies run their models' behaviour trees (ModelInfos.BVRTree): they walk to my hero,
-		/// who stands still, and queue their attacks until its HP is gone.
+		/// The enemies run their models' behaviour trees (ModelInfos.BVRTree): from their spawn points
+		/// 10 away they walk to my hero, who stands still, and queue their attacks until its HP is gone.
 		/// </summary>
 		[Fact]
 		public void TheEnemiesAIWalksToTheStillHeroAndKillsIt()
@@ -224,11 +224,10 @@ namespace Game.Tests
 			using (new Started())
 			{
 				ToBattle();
-				Vector3 start = enemy.LocalTransform.position;
 				Started.Until(() => hero.DeathController.IsDead, "my hero's death", 60 * 60);
 
 				Assert.Equal(0, hero.CharacteristicsController.CurrHP);
-				Assert.True(Vector3.Distance(hero.LocalTransform.position, enemy.LocalTransform.position) < Vector3.Distance(hero.LocalTransform.position, start) - 3f);
+				Assert.True(Vector3.Distance(hero.LocalTransform.position, enemy.LocalTransform.position) < 2f);
 			}
 		}
 
