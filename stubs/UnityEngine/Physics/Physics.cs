@@ -119,6 +119,36 @@ namespace UnityEngine
 
 		#endregion
 
+		/// <summary>
+		/// Whether moving the body by move would bring one of its solid (non-trigger) colliders into
+		/// a solid collider of another body that it does not touch yet: bodies stop against each
+		/// other rather than pass through (those already overlapping may move apart, or on).
+		/// </summary>
+		internal static bool WouldCollide(Rigidbody body, Vector3 move)
+		{
+			if (!body.detectCollisions)
+				return false;
+			colliders.RemoveAll(c => c.isDestroyed);
+			foreach (Collider own in colliders)
+			{
+				if (!own.IsLive || own.isTrigger || own.attachedRigidbody != body)
+					continue;
+				Bounds box = own.bounds;
+				var moved = new Bounds(box.center + move, box.size);
+				foreach (Collider other in colliders)
+				{
+					if (!other.IsLive || other.isTrigger)
+						continue;
+					Rigidbody otherBody = other.attachedRigidbody;
+					if (otherBody == null || otherBody == body || !otherBody.detectCollisions)
+						continue;
+					if (moved.Intersects(other.bounds) && !box.Intersects(other.bounds))
+						return true;
+				}
+			}
+			return false;
+		}
+
 		/// <summary>The colliders a query with this mask and trigger rule sees (under UseGlobal, triggers count while queriesHitTriggers).</summary>
 		static List<Collider> Candidates(int layerMask, QueryTriggerInteraction queryTriggerInteraction)
 		{

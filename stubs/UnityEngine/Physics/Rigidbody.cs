@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: Rigidbody. The physics step (once a frame, after FixedUpdate) moves
 // each active, non-kinematic body by its velocity over the frame's time, except along the frozen
-// position axes; there is no gravity, force or collision response.
+// position axes, unless the move would bring it into another body (see Physics.WouldCollide); there
+// is no gravity, force or other collision response.
 using System;
 using System.Collections.Generic;
 
@@ -46,7 +47,7 @@ namespace UnityEngine
 					move.y = 0f;
 				if ((body.constraints & RigidbodyConstraints.FreezePositionZ) != 0)
 					move.z = 0f;
-				if (move != Vector3.zero)
+				if (move != Vector3.zero && !Physics.WouldCollide(body, move))
 					body.transform.position += move;
 			}
 		}
