@@ -39,7 +39,8 @@ public class MainUI_CombineEvolAnimationController : AUIMenuEventListener
 		Mode = AnimationModes.Combine;
 		SuccessType = successType;
 		BaseObject = baseObject;
-		ResultObject = baseObject;
+		// The combined object is the one UserInfos holds since the reply (the base given is the one before).
+		ResultObject = baseObject.ObjectType == ApiConstants.ObjectTypes.Card ? (IUserObject)WebModelData.GetInstance.UserInfos.GetUserCardForID(baseObject.id) : WebModelData.GetInstance.UserInfos.GetUserGadgetForID(baseObject.id);
 		GotMaxLuck = gotMaxLuck;
 		return UIMenuManager.GetInstance.OpenMenu(UIMenuDefinitions.Menu.CombineEvolAnimation);
 	}

@@ -18,6 +18,12 @@ namespace GameServer
 		/// <summary>MainUI_CombineController.CombineSuccessTypes.Normal.</summary>
 		const int CombineSuccessNormal = 1;
 
+		/// <summary>
+		/// The rolls of the great and huge successes: a generator of a fixed seed, so that a new
+		/// server's combines come out the same from run to run.
+		/// </summary>
+		readonly System.Random combineRolls = new System.Random(1);
+
 		void AddCombineRoutes()
 		{
 			Add("card/combine", true, CardCombine);
@@ -44,7 +50,8 @@ namespace GameServer
 		/// material's level and per stone unit, walking the CardLevels curve of its level_type up to
 		/// its max_level; a card base gains one luck per material card of its character, up to
 		/// max_luck; the price, CombinePricePerLevel x the base's level x the materials (each stone
-		/// unit counted), is taken in currency. result is the base's new row, stone the used stones'
+		/// unit counted), is taken in currency. type is rolled (RollCombineSuccess): a great or huge
+		/// success multiplies the exp by its exp_rate. result is the base's new row, stone the used stones'
 		/// counts, item the currency. Refused whole when an object is not the user's, the base is
 		/// among the materials or a material is in a deck (CombineNotAllowed / ObjectInDeck), there
 		/// are no materials or more than CombineMaxMaterials (stone kinds counted once), the base
@@ -165,17 +172,36 @@ namespace GameServer
 			}
 			SetItem(user, CurrencyItem, ItemCount(user, CurrencyItem) - price);
 
-			AddExp(baseRow, Json.GetInt(baseMaster, "level_type"), maxLevel, exp);
+			JsonObject success = RollCombineSuccess();
+			AddExp(baseRow, Json.GetInt(baseMaster, "level_type"), maxLevel, success == null ? exp : exp * Json.GetLong(success, "exp_rate") / 100);
 			if (isCard)
 			{
 				baseRow["luck"] = System.Math.Min(luck, maxLuck);
 			}
 
-			reply["type"] = CombineSuccessNormal;
+			reply["type"] = success == null ? CombineSuccessNormal : Json.GetInt(success, "type");
 			reply["result"] = Json.Clone(baseRow);
 			reply["stone"] = stoneRows;
 			reply["item"] = ItemRows(user, CurrencyItem);
 			return ResultCodes.Success;
+		}
+
+		/// <summary>
+		/// The row of "CombineSuccesses" ({type, rate in percent, exp_rate in percent of the exp}) that
+		/// a roll falls in, the rows taking their rates in turn; null for a normal success.
+		/// </summary>
+		JsonObject RollCombineSuccess()
+		{
+			double roll = combineRolls.NextDouble() * 100;
+			foreach (JsonNode node in master.Table("CombineSuccesses"))
+			{
+				roll -= Json.GetLong(node.AsObject(), "rate");
+				if (roll < 0)
+				{
+					return node.AsObject();
+				}
+			}
+			return null;
 		}
 
 		/// <summary>

@@ -57,6 +57,7 @@ namespace Player
 			{ "MainUI_Deck_ObjectSelectionScene", WireObjectConfirmations },
 			{ "MainUI_DeckEditionScene", ConfigureDeckEdition },
 			{ "MainUI_EvolutionScene", KeepPrefabsInactiveInChildren },
+			{ "MainUI_CombineScene", ConfigureCombine },
 			{ "MainUI_GashaResultScene", scene => AddToEach<MainUI_GachaResultEntry>(scene, entry => entry.gameObject.AddComponent<Animator>()) },
 		};
 
@@ -214,6 +215,31 @@ namespace Player
 			{
 				smartBeat._sb_data.Dev_AndroidApiKey = "placeholder-smartbeat-key";
 				smartBeat._sb_data.Rel_AndroidApiKey = "placeholder-smartbeat-key";
+			});
+		}
+
+		/// <summary>
+		/// The combine menu's stat rows (MainUI_CombineController.ValueHolder structs: the new value,
+		/// the gain, its "+" label and the arrow), which the engine's filling leaves out, being structs.
+		/// </summary>
+		static void ConfigureCombine(Scene scene)
+		{
+			AddToEach<MainUI_CombineController>(scene, combine =>
+			{
+				foreach (System.Reflection.FieldInfo field in typeof(MainUI_CombineController).GetFields().Where(f => f.FieldType == typeof(MainUI_CombineController.ValueHolder)))
+				{
+					var row = new GameObject(field.Name);
+					row.transform.SetParent(combine.transform, false);
+					object holder = field.GetValue(combine);
+					foreach (System.Reflection.FieldInfo member in typeof(MainUI_CombineController.ValueHolder).GetFields())
+					{
+						var part = new GameObject(member.Name);
+						part.transform.SetParent(row.transform, false);
+						member.SetValue(holder, part.AddComponent(member.FieldType));
+					}
+					((MainUI_CombineController.ValueHolder)holder).AddValueStatic.text = "+";
+					field.SetValue(combine, holder);
+				}
 			});
 		}
 

@@ -79,11 +79,18 @@ namespace Game.Tests
 				Assert.Equal("200", combine.Price.text);
 				Assert.Equal("2", combine.ResultLevelText.text);
 				Assert.Equal("100", combine.ExpForNextLevel.text);
+				// The stats at level 2: HP 200 -> 212 of its 200..800 over levels 1..50.
+				Assert.Equal("12", combine.ValueHolder_HP.AddValue.text);
 				Assert.True(combine.ConfirmButton.interactable);
 
 				combine.OnTap_Confirm();
 				Started.Find<DialogManager>().YESNOController.OnTap_YES();
 				Started.Until(() => game.Server.RequestLog.Any(line => line.Contains("/api/card/combine")) && !combine.APIController.IsProcessingRequest, "card/combine is answered");
+				// The animation shows the combined card, at its new level (the server's first roll is a normal success).
+				Started.Until(() => UIMenuManager.GetInstance.IsMenuOpen(Menu.CombineEvolAnimation) && !UIMenuManager.GetInstance.IsBusy, "the animation opens");
+				var animation = Object.FindObjectOfType<MainUI_CombineEvolAnimationController>();
+				Assert.Equal("Lv 2", animation.ResultText.text);
+				Assert.Equal(Localization.Get("CombineAnimation_Title_Normal"), animation.TitleText.text);
 				Started.Until(() => !UIMenuManager.GetInstance.IsMenuOpen(Menu.CombineEvolAnimation) && Data.CurrentCombineBase != baseCard, "the result is shown");
 
 				UserCard combined = Data.UserInfos.GetUserCardForID(baseCard.id);
