@@ -21,7 +21,7 @@ namespace Player
 			new[] { "MaintenanceScene", "UnityEngine.Camera" },
 			new[] { "AssetBundleScene", "UnityEngine.Camera", "AssetBundleSceneController" },
 			new[] { "MainUI_SubGame_CharacterSelectionScene", "UIScene", "UIMenu+MainUI_CharacterSelectionController", "MainUI_CharacterStatusSettingController" },
-			new[] { "MainScene", "UnityEngine.Camera", "MainSceneController", "MainSceneSaveCheckController", "MainSceneBGController", "MainSceneAccessoryController", "BannerManager", "CommonRessourceHolder", "MainUI_CardEntryContainer", "MainUI_GadgetEntryContainer", "MainUI_UserInfoController", "ADVCheckController", "SubGameManager", "MainUI_PortalController", "TutorialUIController", "SubTutorial_DeckEdit", "BattleQuestStarter+APIGenericController" },
+			new[] { "MainScene", "UnityEngine.Camera", "MainSceneController", "MainSceneSaveCheckController", "MainSceneBGController", "MainSceneAccessoryController", "BannerManager", "CommonRessourceHolder", "MainUI_CardEntryContainer", "MainUI_GadgetEntryContainer", "MainUI_UserInfoController", "ADVCheckController", "SubGameManager", "MainUI_PortalController", "TutorialUIController", "SubTutorial_DeckEdit", "BattleQuestStarter+APIGenericController", "UIMenuPreloader" },
 			new[] { "BattleScene", "UnityEngine.Camera", "BattleSceneController", "BattleGameManager", "BattlePhaseManager", "BattleMapLoader", "PlayerManager", "PlayerLoader", "EnemyLoader", "EnemyManager", "NetworkPlayerLoader", "NetworkEnemyLoader", "BattleNetworkManager", "BattleCameraController", "BattleUIController", "BattleCutInManager", "BattleFXManager", "BattleStatisticsManager", "BattleDropManager", "BattleSubMissionManager", "BattleLogManager+BattleLogWriter", "EndGameWatcher", "ContinueController", "BattleQuestEnder+APIGenericController", "BattleVictoryAnimationController", "DamageManager", "SkyboxLoader", "DirectionalArrowController", "TutorialUIController", "BattleTutorialManager", "PlayerDeck", "EntityContainer+EntityContainer_Loader+EntityContainer_Input" },
 			new[] { "BattleUIDebugScene", "BattleDebugUIController" },
 			new[] { "MainUI_HomeScene", "UIScene", "UIHomeAnimator", "Home3DController+MainUI_HomeTapController" },
@@ -34,7 +34,7 @@ namespace Player
 			{ "TopScene", ConfigureSmartBeat },
 			{ "BaseScene", ConfigureScreenFade },
 			{ "ResetScene", KeepResetController },
-			{ "MainScene", ConfigureBoxEntries },
+			{ "MainScene", scene => { ConfigureBoxEntries(scene); AddToEach<UIMenuPreloader>(scene, preloader => preloader.Menus = PreloadedMenus); } },
 			{ "BattleScene", ConfigureBattleScene },
 			{ "BattleUIDebugScene", ConfigureBattleDebugUI },
 			{ "BattleResultScene", ConfigureResultEntries },
@@ -114,6 +114,18 @@ namespace Player
 			{ "Terms", "MainUI_TermsController" },
 		};
 
+		/// <summary>
+		/// The menus whose object is a UIMenuTweener (its transition for opening and closing; a
+		/// replace slides), not a plain UIMenu.
+		/// </summary>
+		static readonly Dictionary<UIMenuDefinitions.Menu, UIMenuTweener.TweenTransitionTypes> TweenedMenus = new Dictionary<UIMenuDefinitions.Menu, UIMenuTweener.TweenTransitionTypes>
+		{
+			{ UIMenuDefinitions.Menu.Menu, UIMenuTweener.TweenTransitionTypes.Scale },
+		};
+
+		/// <summary>The menus MainScene's UIMenuPreloader loads with the scene.</summary>
+		static readonly UIMenuDefinitions.Menu[] PreloadedMenus = { UIMenuDefinitions.Menu.Menu };
+
 		/// <summary>Registers every scene with the engine; answers the classes not yet in the build.</summary>
 		public static List<string> Register()
 		{
@@ -133,7 +145,8 @@ namespace Player
 				foreach (var entry in menuScene)
 				{
 					string controller;
-					roots.Add(MenuControllers.TryGetValue(entry.Key.ToString(), out controller) ? "UIMenu+" + controller : "UIMenu");
+					string menu = TweenedMenus.ContainsKey(entry.Key) ? "UIMenuTweener" : "UIMenu";
+					roots.Add(MenuControllers.TryGetValue(entry.Key.ToString(), out controller) ? menu + "+" + controller : menu);
 				}
 				UIMenuDefinitions.Menu[] menus = menuScene.Select(entry => entry.Key).ToArray();
 				Action<Scene> configure;
@@ -173,6 +186,12 @@ namespace Player
 			{
 				uiMenus[i].MenuType = menus[i];
 				uiMenus[i].MenuEventListener = uiMenus[i].GetComponent<AUIMenuEventListener>();
+				var tweener = uiMenus[i] as UIMenuTweener;
+				if (tweener != null)
+				{
+					tweener.OpenTransition = tweener.CloseTransition = TweenedMenus[menus[i]];
+					tweener.ReplaceFromSelf = tweener.ReplaceToSelf = UIMenuTweener.TweenTransitionTypes.Translate;
+				}
 			}
 		}
 

@@ -66,6 +66,26 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void MainScenePreloadsTheMenuHubWhichOpensWithItsTween()
+		{
+			using (var game = new Started())
+			{
+				Started.ToMainScene();
+				UIMenuManager menus = UIMenuManager.GetInstance;
+				UIMenu hub = menus.GetLoadedUIMenu(Menu.Menu);
+				Assert.NotNull(hub);
+				Assert.False(hub.IsMenuActive);
+
+				// Its Scale transition grows it from nothing over ATweenTransition.Duration.
+				menus.OpenMenu(Menu.Menu);
+				EngineLoop.RunFrames(3);
+				Assert.InRange(hub.transform.localScale.x, 0.01f, 0.99f);
+				Started.Until(() => menus.CurrentMenu == hub && !menus.IsBusy, "the hub is shown");
+				Assert.Equal(1f, hub.transform.localScale.x);
+			}
+		}
+
+		[Fact]
 		public void TheMenuHubOpensTheOptionsWhereTheMusicIsTurnedOff()
 		{
 			BaseSceneLoaded();
