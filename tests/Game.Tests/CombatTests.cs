@@ -223,7 +223,11 @@ namespace Game.Tests
 		{
 			using (new Started())
 			{
-				ToBattle();
+				Started.ToMainScene();
+				BattleFlowTests.Launch(false);
+				BattleFlowTests.UntilPhase(BattlePhaseManager.States.Battle);
+				hero = PlayerManager.GetInstance.MyPlayer.Entity;
+				enemy = EnemyManager.GetInstance.EssentialEnemies[0].Entity;
 				Started.Until(() => hero.DeathController.IsDead, "my hero's death", 60 * 60);
 
 				Assert.Equal(0, hero.CharacteristicsController.CurrHP);
@@ -281,22 +285,31 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>
+		/// An enemy's tree walks it to my hero only while it sees the hero: a wall put up between
+		/// them as the stage loads holds the enemies at their spawn points until it is taken away.
+		/// </summary>
 		[Fact]
-		public void TheAISeesAHeroInTheOpenFromItsEyeHeight()
+		public void TheEnemiesWaitBehindAWallUntilTheySeeTheHero()
 		{
 			using (new Started())
 			{
-				ToBattle();
-				enemy.WarpToPosition(hero.LocalTransform.position + Vector3.forward * 6f, Vector3.back);
-				var marker = new GameObject("Marker");
-				marker.SetActive(false);
-				var ai = new GameObject("AI").AddComponent<NodeCanvas.BehaviourTrees.BehaviourTreeOwner>();
-				ai.blackboard.SetValue(MarbleAction.SelfName, enemy.Container);
-				ai.tasks.Add(new IsInLineOfSight { Target = hero.LocalTransform, HeightOffset = 1.5f });
-				ai.tasks.Add(new SetGameObjectActive { GameObject = marker, Active = true });
+				Started.ToMainScene();
+				BattleFlowTests.Launch(false);
+				Started.Until(() => BattleMapLoader.HasInstance() && BattleMapLoader.GetInstance.IsLoaded, "the stage");
+				var wall = new GameObject("Wall").AddComponent<BoxCollider>();
+				wall.transform.position = new Vector3(0f, 1f, 5f);
+				wall.size = new Vector3(20f, 4f, 0.5f);
+				BattleFlowTests.UntilPhase(BattlePhaseManager.States.Battle);
+				EngineLoop.RunSeconds(2f);
+				enemy = EnemyManager.GetInstance.EssentialEnemies[0].Entity;
+				Vector3 spawn = enemy.LocalTransform.position;
+				EngineLoop.RunSeconds(1f);
+				Assert.Equal(spawn, enemy.LocalTransform.position);
 
-				EngineLoop.RunSeconds(0.2f);
-				Assert.True(marker.activeSelf);
+				wall.gameObject.SetActive(false);
+				EngineLoop.RunSeconds(1f);
+				Assert.True(enemy.LocalTransform.position.z < spawn.z - 1f);
 			}
 		}
 	}

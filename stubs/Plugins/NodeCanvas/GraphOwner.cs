@@ -6,7 +6,9 @@
 // - A state machine (FSMOwner) waits on a condition that does not hold, passes on after a failed
 //   action too, and rests at the end of its list, still running.
 // - A behaviour tree (BehaviourTreeOwner, repeat on) starts over from its first task in the next
-//   frame when a condition fails, an action fails or the list ends.
+//   frame when a condition fails, an action fails or the list ends. While an action runs, the
+//   conditions before it are checked again each frame (as in a dynamic sequence): when one fails,
+//   the action is stopped and the tree starts over.
 // Each owner runs its own copies of the listed tasks (made when it starts, or when it reaches a
 // task added later, as each owner instantiates its graph), bound to the owner's Blackboard: read
 // the tasks from the owner's list after StartBehaviour.
@@ -96,6 +98,15 @@ namespace NodeCanvas.Framework
 				isPaused = true;
 		}
 
+		/// <summary>Whether each condition before the current task holds now.</summary>
+		bool ConditionsHold()
+		{
+			for (int i = 0; i < current; i++)
+				if (tasks[i] is ConditionTask && tasks[i].Run() == false)
+					return false;
+			return true;
+		}
+
 		protected virtual void OnEnable()
 		{
 			if (enableAction == EnableAction.EnableBehaviour)
@@ -122,6 +133,12 @@ namespace NodeCanvas.Framework
 				{
 					current++;
 					continue;
+				}
+				if (repeat && task is ActionTask && ((ActionTask)task).isRunning && !ConditionsHold())
+				{
+					task.Interrupt();
+					current = 0;
+					return;
 				}
 				bool? result = task.Run();
 				if (result == null)
