@@ -126,6 +126,14 @@ public class APIWatcher : ADebugWatcher {
 
     protected override void OnDisplayGUI()
     {
+        // The account's login counters: each SET sends debug/login_info; the offset moves the last
+        // login that many days back, so that the next login is a comeback.
+        ScrollViewPos = GUILayout.BeginScrollView(ScrollViewPos);
+        ToTalLoginCount = DoUserLoginInfoSet("Total login", ToTalLoginCount, 1, 0, 9999, Models.MasterData_LoginBonus.BonusType.TotalLoginCount);
+        ContinueLoginCount = DoUserLoginInfoSet("Continue login", ContinueLoginCount, 1, 0, 9999, Models.MasterData_LoginBonus.BonusType.ContinueLoginCount);
+        OffsetDayCount = DoUserLoginInfoSet("Offset day", OffsetDayCount, 1, 0, 365, Models.MasterData_LoginBonus.BonusType.OffsetDayCount);
+        DoActionButton("DELETE ALL LOGIN INFO", "debug/login_info", deleteAllLoginInfo);
+        GUILayout.EndScrollView();
     }
     #endregion
 

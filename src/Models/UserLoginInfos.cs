@@ -16,6 +16,12 @@ namespace Models
 		public int bonus_flg;
 
 		/// <summary>
+		/// The days the user has logged in on, and of them the days in a row up to this one
+		/// </summary>
+		public int total;
+		public int @continue;
+
+		/// <summary>
 		/// Rank of the comeback bonus granted by this login, 0 for none
 		/// </summary>
 		public int comeback_rank;

@@ -1,6 +1,7 @@
 // Stand-in for the game server: the API paths (POST /api/<path>) and the data keys each reply computes.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -138,21 +139,60 @@ namespace GameServer
 			return ResultCodes.Success;
 		}
 
-		/// <summary>The "login" block (Models.UserLoginInfos): the daily bonus is granted by the first login of a server day.</summary>
-		static JsonObject LoginBonus(User user)
+		/// <summary>
+		/// The "login" block (Models.UserLoginInfos). The first login of a server day counts a day
+		/// (total, and continue: the days in a row) and grants the "LoginBonuses" rows it reaches
+		/// ({bonus_id, event_id, bonus_type, count, rank, item_id, num}: bonus_type 1 at that total,
+		/// 2 at that continue count, 3 the comeback of the highest count not above the days away,
+		/// its rank the comeback_rank); their items are added to the user's. A row of an event
+		/// (event_id above 0) is a campaign bonus, listed in event_bonus (null when none).
+		/// </summary>
+		JsonObject LoginBonus(User user)
 		{
-			string today = DateTimeOffset.UtcNow.ToOffset(ServerDayOffset).ToString("yyyy-MM-dd");
-			bool firstToday = user.LastLoginDay != today;
+			DateTime today = DateTimeOffset.UtcNow.ToOffset(ServerDayOffset).Date;
+			bool firstToday = user.LastLoginDay != today.ToString("yyyy-MM-dd");
+			int away = 0;
+			var granted = new List<JsonObject>();
+			JsonObject comeback = null;
 			if (firstToday)
 			{
-				user.LastLoginDay = today;
+				away = user.LastLoginDay == null ? 0 : (int)(today - DateTime.Parse(user.LastLoginDay)).TotalDays;
+				user.ContinueDays = away == 1 ? user.ContinueDays + 1 : 1;
+				user.LastLoginDay = today.ToString("yyyy-MM-dd");
 				user.LoginDays++;
+				foreach (JsonObject row in master.Table("LoginBonuses").Select(node => node.AsObject()))
+				{
+					int type = Json.GetInt(row, "bonus_type"), count = Json.GetInt(row, "count");
+					if ((type == 1 && count == user.LoginDays) || (type == 2 && count == user.ContinueDays))
+					{
+						granted.Add(row);
+					}
+					else if (type == 3 && count <= away && (comeback == null || count > Json.GetInt(comeback, "count")))
+					{
+						comeback = row;
+					}
+				}
+				if (comeback != null)
+				{
+					granted.Add(comeback);
+				}
+				foreach (JsonObject row in granted)
+				{
+					SetItem(user, Json.GetInt(row, "item_id"), ItemCount(user, Json.GetInt(row, "item_id")) + Json.GetLong(row, "num"));
+				}
+			}
+			var events = new JsonArray();
+			foreach (JsonObject row in granted.Where(row => Json.GetInt(row, "event_id") > 0))
+			{
+				events.Add(new JsonObject { ["id"] = Json.GetInt(row, "bonus_id") });
 			}
 			return new JsonObject
 			{
 				["bonus_flg"] = firstToday ? 1 : 0,
-				["comeback_rank"] = 0,
-				["event_bonus"] = null
+				["total"] = user.LoginDays,
+				["continue"] = user.ContinueDays,
+				["comeback_rank"] = comeback == null ? 0 : Json.GetInt(comeback, "rank"),
+				["event_bonus"] = events.Count > 0 ? events : null
 			};
 		}
 

@@ -136,8 +136,9 @@ namespace GameServer
 		/// <summary>
 		/// {action, total, continue, comeback, comeback_times, offset_day} -> {}: action 1 forgets the
 		/// days logged in on, so the next login is a first one; action 2 sets the total of days when
-		/// given (not -1), and an offset_day above 0 moves the last login that many days back, so the
-		/// next login grants the day's bonus again. The server keeps no continue or comeback counts.
+		/// given (not -1), the days in a row likewise (continue), and an offset_day above 0 moves the
+		/// last login that many days back, so the next login grants the day's bonus again (and, that
+		/// many days away, a comeback). The server keeps no comeback counts.
 		/// </summary>
 		int DebugLoginInfo(User user, JsonObject body, JsonObject reply)
 		{
@@ -145,6 +146,7 @@ namespace GameServer
 			{
 				case DebugLoginClear:
 					user.LoginDays = 0;
+					user.ContinueDays = 0;
 					user.LastLoginDay = null;
 					return ResultCodes.Success;
 				case DebugLoginSet:
@@ -152,6 +154,11 @@ namespace GameServer
 					if (total >= 0)
 					{
 						user.LoginDays = (int)total;
+					}
+					long days = Json.GetLong(body, "continue", -1);
+					if (days >= 0)
+					{
+						user.ContinueDays = (int)days;
 					}
 					int offset = Json.GetInt(body, "offset_day");
 					if (offset > 0 && user.LastLoginDay != null)

@@ -16,6 +16,8 @@ namespace GameServer
 		/// <summary>The days (server day) the user logged in on, and the last of them.</summary>
 		public int LoginDays;
 		public string LastLoginDay;
+		/// <summary>The days in a row the user logged in on, up to the last.</summary>
+		public int ContinueDays;
 		/// <summary>The login reply's keys (except session): nickname, level, item, card, deck...</summary>
 		public JsonObject State = new JsonObject();
 		/// <summary>Unix time of the last login (a friend row's login_ts).</summary>

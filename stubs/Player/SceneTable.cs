@@ -33,6 +33,7 @@ namespace Player
 		{
 			{ "TopScene", ConfigureSmartBeat },
 			{ "BaseScene", ConfigureScreenFade },
+			{ "BaseDialogScene", ConfigureLoginBonus },
 			{ "ResetScene", KeepResetController },
 			{ "MainScene", scene => { ConfigureBoxEntries(scene); AddToEach<UIMenuPreloader>(scene, preloader => preloader.Menus = PreloadedMenus); } },
 			{ "BattleScene", ConfigureBattleScene },
@@ -417,6 +418,12 @@ namespace Player
 					menu.MatchmakingEntries.Add(entry);
 				}
 			});
+		}
+
+		/// <summary>The login bonus dialog's normal window: its second part counts the days in a row.</summary>
+		static void ConfigureLoginBonus(Scene scene)
+		{
+			AddToEach<DialogLoginBonusController>(scene, dialog => ((LoginBonusNomalContainer)typeof(DialogLoginBonusController).GetField("continueLogin", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(dialog)).BonusType = Models.MasterData_LoginBonus.BonusType.ContinueLoginCount);
 		}
 
 		/// <summary>The reset controller's own object is in its NotResetList, so that it survives to reload scene 0.</summary>

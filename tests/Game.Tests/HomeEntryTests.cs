@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -26,6 +27,58 @@ namespace Game.Tests
 				WorldManager.LoadLevel("MainScene");
 				Started.Until(() => Object.FindObjectOfType<MainSceneController>() != first && WorldManager.GetInstance.IsReady, "MainScene loads again", 20000);
 				Assert.False(EngineLoop.RunUntil(() => bonus.IsOpen, 300));
+			}
+		}
+
+		[Fact]
+		public void ALoginGetsItsDayBonusAndTenDaysLaterTheCampaignAndComebackBonuses()
+		{
+			using (var game = new Started())
+			{
+				Started.ToMainScene(closeLoginBonus: false);
+				DialogLoginBonusController bonus = DialogManager.GetInstance.LoginBonusDialog;
+				UserInfos user = WebModelData.GetInstance.UserInfos;
+				Started.Until(() => bonus.IsOpen, "the login bonus shows");
+				// Day 1: the normal window, its bonus given.
+				LoginBonusNomalContainer total = bonus.GetComponentsInChildren<LoginBonusNomalContainer>(true)[0];
+				Assert.Equal("Day 1", total.CountText.text);
+				Assert.Equal("Short lesson x1", total.RewardText.text);
+				Assert.Equal(1, user.GetItemCount(Models.MasterData_Item.Items.SubGame_Short));
+				bonus.OnTap_Button();
+
+				// The debug page's offset moves the last login ten days back; the game starts again.
+				Player.Program.Hold(new Vector2(60f, 700f), 1f);
+				GUIRecord.Press("NEXT", 0);
+				EngineLoop.Step();
+				GUIRecord.Press("NEXT", 0);
+				EngineLoop.Step();
+				for (int i = 0; i < 10; i++)
+				{
+					GUIRecord.Press("+", 2);
+					EngineLoop.Step();
+				}
+				GUIRecord.Press("SET", 2);
+				Started.Until(() => game.Server.RequestLog.Any(line => line.Contains("/api/debug/login_info -> 200")), "debug/login_info is answered");
+				ResetSceneController.ResetGame();
+				Started.Until(() => SceneHelper.IsSceneLoaded("TopScene") && WebModelData.GetInstance.UserAccount.IsLoggedIn && WebModelData.GetInstance.MasterData.IsLoaded, "logged in again", 20000);
+				EngineLoop.RunSeconds(2f);
+				Input.Tap(Vector2.zero);
+				bonus = null;
+				Started.Until(() => (bonus = DialogManager.GetInstance.LoginBonusDialog) != null && bonus.IsOpen, "the next login's bonus shows", 20000);
+
+				// The campaign's bonus of day 2, then the comeback of rank 1 (seven days away or more).
+				user = WebModelData.GetInstance.UserInfos;
+				Assert.Equal("Medium lesson x2", bonus.GetComponentInChildren<LoginBonusCampaignContainer>(true).RewardText.text);
+				Assert.Equal(2, user.GetItemCount(Models.MasterData_Item.Items.SubGame_Medium));
+				bonus.OnTap_Button();
+				LoginBonusComebackContainer comeback = bonus.GetComponentInChildren<LoginBonusComebackContainer>(true);
+				Assert.True(comeback.gameObject.activeSelf);
+				Assert.Equal("1", comeback.RankText.text);
+				Assert.Equal("Long lesson x1", comeback.RewardText.text);
+				Assert.Equal(1, user.GetItemCount(Models.MasterData_Item.Items.SubGame_Long));
+				bonus.OnTap_Button();
+				total = bonus.GetComponentsInChildren<LoginBonusNomalContainer>(true)[0];
+				Assert.Equal("Day 2", total.CountText.text);
 			}
 		}
 
