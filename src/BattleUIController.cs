@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// The in-battle UI: its parts (skill buttons, HP gauges, floating texts, timers, the rescue item
-/// counter, the input feedback), and where drop effects fly to. Hidden until the Battle phase.
+/// The in-battle UI: its parts (skill buttons, the character panel, HP gauges, floating texts,
+/// timers, the rescue item counter, the input feedback), and where drop effects fly to. Hidden
+/// until the Battle phase.
 /// </summary>
 public class BattleUIController : SimpleSingleton<BattleUIController>
 {
@@ -12,6 +13,7 @@ public class BattleUIController : SimpleSingleton<BattleUIController>
 	public Transform InputModeContainer;
 
 	public SkillUIManager SkillUIManager;
+	public PlayerUIController PlayerUIController;
 	public HPGaugeManager HPGaugeManager;
 	public BattleTextManager TextManager;
 

@@ -10,13 +10,15 @@ using UnityEngine;
 public class TutorialManager : SimpleSingleton<TutorialManager>
 {
 	/// <summary>
-	/// The steps in the order they are played; Finished follows the last one.
+	/// The steps in the order they are played; Finished follows the last one. The first download
+	/// leads straight into the first battle; the second slideshow plays at the bundle scene's next
+	/// visit (RefreshAPIScene, after the battle's result), before the main scene's deck edit.
 	/// </summary>
 	public enum TutorialSteps
 	{
 		Download_01,
-		Download_02,
 		Battle_001,
+		Download_02,
 		DeckEdit,
 		Battle_002,
 		Battle_003,
@@ -64,11 +66,11 @@ public class TutorialManager : SimpleSingleton<TutorialManager>
 
 	/// <summary>
 	/// Launches the content of the step the player is now on, when it is launched from here: for a
-	/// download step, the slideshow of the bundle scene's AssetBundleLoadingADVController, after
-	/// which the step is finished; for a battle step, its quest, as a solo quest is started (the
-	/// battle scene then loads, its tutorial starting itself there). The deck-edit step's tutorial
-	/// starts itself in the main scene (each ATutorialController checks the step). Yield it to wait
-	/// until the content has played or the quest has been started.
+	/// battle step, its quest, as a solo quest is started (the battle scene then loads, its tutorial
+	/// starting itself there). A download step's slideshow plays at the bundle scene's next visit
+	/// (AssetBundleSceneController), and the deck-edit step's tutorial starts itself in the main
+	/// scene (each ATutorialController checks the step). Yield it to wait until the quest has been
+	/// started.
 	/// </summary>
 	public Coroutine TryLaunchNextTutorial()
 	{
@@ -77,26 +79,8 @@ public class TutorialManager : SimpleSingleton<TutorialManager>
 
 	IEnumerator TryLaunchNextTutorial_IE()
 	{
-		TutorialSteps step = CurrentStep;
 		if (IsBattle())
-		{
-			yield return StartCoroutine(LaunchBattle_IE(step));
-			yield break;
-		}
-		if (step != TutorialSteps.Download_01 && step != TutorialSteps.Download_02)
-			yield break;
-
-		AssetBundleSceneController bundleScene = FindObjectOfType<AssetBundleSceneController>();
-		if (bundleScene == null || bundleScene.ADVController == null)
-			yield break;
-
-		AssetBundleLoadingADVController slideshow = bundleScene.ADVController;
-		slideshow.LaunchAnim();
-		while (slideshow != null && slideshow.IsPlaying)
-			yield return null;
-
-		if (CurrentStep == step)
-			SetCurrentStepFinished();
+			yield return StartCoroutine(LaunchBattle_IE(CurrentStep));
 	}
 
 	/// <summary>

@@ -6,9 +6,10 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The tutorial overlay: shows tutorial dialogs one by one, each until a tap; points at what must
-/// be tapped next and passes the tap on to it; shows the gesture helper in battle. While it is
-/// active its input block covers the screen, so that taps reach the tutorial only. Must be
-/// scene-placed, as SimpleSingleton only finds.
+/// be tapped next and passes the tap on to it; shows the gesture helper in battle. While a dialog
+/// shows or a tap is awaited, its input block covers the screen, so that taps reach the tutorial
+/// only (the battle's input leaves out touches over UI). Must be scene-placed, as SimpleSingleton
+/// only finds.
 /// </summary>
 public class TutorialUIController : SimpleSingleton<TutorialUIController>
 {
@@ -82,7 +83,6 @@ public class TutorialUIController : SimpleSingleton<TutorialUIController>
 	public void Activate()
 	{
 		IsActive = true;
-		InputBlock.SetActive(true);
 	}
 
 	/// <summary>
@@ -128,6 +128,7 @@ public class TutorialUIController : SimpleSingleton<TutorialUIController>
 		Navigator.transform.SetParent(dialog.NaviAnchor == TutorialDialog.NaviAnchors.Right ? NaviAnchor_Right : NaviAnchor_Left, false);
 		DialogFrame.SetActive(true);
 		Navigator.SetActive(true);
+		InputBlock.SetActive(true);
 	}
 
 	public void HideDialog()
@@ -135,6 +136,7 @@ public class TutorialUIController : SimpleSingleton<TutorialUIController>
 		CurrentDialog = null;
 		DialogFrame.SetActive(false);
 		Navigator.SetActive(false);
+		InputBlock.SetActive(false);
 	}
 
 	/// <summary>
@@ -151,8 +153,10 @@ public class TutorialUIController : SimpleSingleton<TutorialUIController>
 		TapTarget = target;
 		TapCursor.transform.position = target.position;
 		TapCursor.SetActive(true);
+		InputBlock.SetActive(true);
 		yield return StartCoroutine(WaitForTap_IE());
 		TapCursor.SetActive(false);
+		InputBlock.SetActive(CurrentDialog != null);
 		TapTarget = null;
 
 		PointerEventData eventData = new PointerEventData(EventSystem.current);

@@ -1,6 +1,7 @@
 // Stand-in for the game server: quest/end, the end of a quest started by quest/start. A win gives
 // the quest's coins and user exp, the drops picked up, the rewards of the sub-missions cleared, the
-// luck rewards of each member and the hero points, each computed from the master data.
+// luck rewards of each member and the hero points (each sub-mission cleared adds its base_pt to the
+// quest's base), and on the quest's first win its achievement_id, each computed from the master data.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -57,6 +58,8 @@ namespace GameServer
 			var questReward = new JsonObject { ["coin"] = 0, ["exp"] = 0, ["point"] = 0 };
 			var missionRewards = new JsonArray();
 			var luckRewards = new JsonArray();
+			var achievements = new JsonArray();
+			long addBasePoint = 0;
 			if (win)
 			{
 				long coin = Json.GetLong(quest, "coin") + Json.GetLong(body, "map_coin");
@@ -77,6 +80,7 @@ namespace GameServer
 					if (index >= 0 && index < subMissions.Count)
 					{
 						missionRewards.Add(GiveReward(user, subMissions[(int)index], got));
+						addBasePoint += Json.GetLong(subMissions[(int)index], "base_pt");
 					}
 				}
 				JsonArray members = Json.GetArray(body, "members");
@@ -93,11 +97,18 @@ namespace GameServer
 					}
 					luckRewards.Add(new JsonObject { ["view_id"] = viewId, ["reward"] = rewards });
 				}
-				long point = HeroPoints(quest, Json.GetInt(body, "rarities"), members.Count);
+				long point = HeroPoints(quest, addBasePoint, Json.GetInt(body, "rarities"), members.Count);
 				Give(user, ItemObjectType, HeroPointItem, point, got);
 				questReward["coin"] = coin;
 				questReward["exp"] = exp;
 				questReward["point"] = point;
+				long achievement = Json.GetLong(quest, "achievement_id");
+				JsonArray earned = Json.ArrayOf(user.State, "achievement");
+				if (achievement > 0 && Json.GetLong(QuestRow(user, questId), "win_cnt") == 1 && !earned.Any(id => (long)id == achievement))
+				{
+					earned.Add(achievement);
+					achievements.Add(achievement);
+				}
 			}
 
 			var reward = new JsonObject();
@@ -105,8 +116,8 @@ namespace GameServer
 			reply["quest_reward"] = questReward;
 			reply["mission_reward"] = missionRewards;
 			reply["luck_reward"] = luckRewards;
-			reply["achievement"] = new JsonArray();
-			reply["add_base_pt"] = 0;
+			reply["achievement"] = achievements;
+			reply["add_base_pt"] = addBasePoint;
 			reply["reward"] = reward;
 			reply["user"] = new JsonObject
 			{
@@ -122,7 +133,7 @@ namespace GameServer
 		/// (base_hero_point + add_base_pt) x the rarity rate x the members' rate (2 to 4) x the open
 		/// hero point campaigns' val in percent (when any), rounded down.
 		/// </summary>
-		long HeroPoints(JsonObject quest, int totalRarity, int memberCount)
+		long HeroPoints(JsonObject quest, long addBasePoint, int totalRarity, int memberCount)
 		{
 			double rarityRate = RarityRate.Where(pair => pair.Key >= totalRarity).Select(pair => pair.Value).FirstOrDefault();
 			double multiRate = MultiRate.ContainsKey(memberCount) ? MultiRate[memberCount] : 1;
@@ -131,7 +142,7 @@ namespace GameServer
 				.Where(row => Json.GetInt(row, "type_id") == HeroPointCampaign && Json.GetLong(row, "opened_at") <= now && now <= Json.GetLong(row, "closed_at"))
 				.Sum(row => Json.GetLong(row, "val"));
 			double campaignRate = campaign > 0 ? campaign / 100.0 : 1;
-			return (long)Math.Floor(Json.GetLong(quest, "base_hero_point") * rarityRate * multiRate * campaignRate);
+			return (long)Math.Floor((Json.GetLong(quest, "base_hero_point") + addBasePoint) * rarityRate * multiRate * campaignRate);
 		}
 
 		/// <summary>Adds user exp (exp counts within the level): each level's required_exp reached is a level up, up to MaxUserLevel.</summary>
@@ -153,7 +164,7 @@ namespace GameServer
 		/// <summary>The user's quest list row of the quest (Models.UserQuestModel) counts one more play, and a win.</summary>
 		static void CountQuestPlay(User user, long questId, bool win)
 		{
-			JsonObject row = user.Rows("quest").OfType<JsonObject>().FirstOrDefault(q => Json.GetLong(q, "quest_id") == questId);
+			JsonObject row = QuestRow(user, questId);
 			if (row == null)
 			{
 				row = new JsonObject { ["quest_id"] = questId, ["total_cnt"] = 0, ["win_cnt"] = 0 };
@@ -161,6 +172,11 @@ namespace GameServer
 			}
 			row["total_cnt"] = Json.GetLong(row, "total_cnt") + 1;
 			row["win_cnt"] = Json.GetLong(row, "win_cnt") + (win ? 1 : 0);
+		}
+
+		static JsonObject QuestRow(User user, long questId)
+		{
+			return user.Rows("quest").OfType<JsonObject>().FirstOrDefault(q => Json.GetLong(q, "quest_id") == questId);
 		}
 
 		/// <summary>Gives the object of a master row {object_type, object_id, num}; answers it as a reward (Models.RewardInfo).</summary>

@@ -14,7 +14,7 @@ namespace Player
 		static readonly string[][] Scenes =
 		{
 			new[] { "TopScene", "UnityEngine.Camera", "LoginSceneController", "AdIDManager", "AdjustStarter", "SmartBeatManager" },
-			new[] { "BaseScene", "BaseContainer+SaveManager+TutorialManager+AssetBundleDownloader+InputManager", "ApplicationManager", "ScreenManager", "InputLocker", "WorldManager", "UIMenuManager", "SoundManager", "ChallengeManager", "DebugMenu+HUDFPS+UnityEngine.GUIText" },
+			new[] { "BaseScene", "BaseContainer+SaveManager+TutorialManager+AssetBundleDownloader+InputManager", "ApplicationManager", "ScreenManager", "InputLocker", "WorldManager", "UIMenuManager", "SoundManager", "ChallengeManager", "DebugMenu+HUDFPS+UnityEngine.GUIText", "UnityEngine.EventSystems.EventSystem" },
 			new[] { "BaseDialogScene", "DialogManager" },
 			new[] { "LoadingScene", "UnityEngine.Camera", "LoadingSceneController" },
 			new[] { "ResetScene", "UnityEngine.Camera", "ResetSceneController" },
@@ -135,7 +135,7 @@ namespace Player
 			{
 				Action<Scene> configure;
 				Configurations.TryGetValue(scene[0], out configure);
-				SceneManager.RegisterScene(scene[0], configure, Resolve(scene[0], scene.Skip(1), missing));
+				SceneManager.RegisterScene(scene[0], configure + CoverScreen, Resolve(scene[0], scene.Skip(1), missing));
 			}
 			RegisterStages(missing);
 			foreach (var menuScene in UIMenuDefinitions.SceneForMenus.GroupBy(entry => entry.Value))
@@ -271,6 +271,23 @@ namespace Player
 				var text = new GameObject("Text" + i).AddComponent<UnityEngine.UI.Text>();
 				text.transform.SetParent(menu.transform, false);
 				texts.Add(text);
+			}
+		}
+
+		/// <summary>
+		/// The objects that block the pointer over the whole screen when shown: the tutorial's input
+		/// block and the input locker's canvas each hold a raycast target stretched over the screen.
+		/// </summary>
+		static void CoverScreen(Scene scene)
+		{
+			var blocks = new List<GameObject>();
+			AddToEach<TutorialUIController>(scene, tutorial => blocks.Add(tutorial.InputBlock));
+			AddToEach<InputLocker>(scene, locker => blocks.Add(locker.LockCanvas.gameObject));
+			foreach (GameObject block in blocks)
+			{
+				var rect = (RectTransform)block.AddComponent<UnityEngine.UI.Image>().transform;
+				rect.anchorMin = Vector2.zero;
+				rect.anchorMax = Vector2.one;
 			}
 		}
 
@@ -492,10 +509,42 @@ namespace Player
 			AddToEach<CameraBehaviour_Animation>(scene, clip => clip.CameraTargetTransform.gameObject.AddComponent<Camera>());
 			AddToEach<NetworkPlayerLoader>(scene, loader => loader.gameObject.AddComponent<PhotonView>().viewID = 2);
 			AddToEach<NetworkEnemyLoader>(scene, loader => loader.gameObject.AddComponent<PhotonView>().viewID = 3);
-			// The battle tutorials' tap targets: the input mode button and the skill buttons.
+			// The battle tutorials' tap targets: the input mode button and the skill buttons; the
+			// character panel.
 			BattleGameManager game = scene.GetRootGameObjects().Select(root => root.GetComponent<BattleGameManager>()).First(c => c != null);
 			AddToEach<BattleUIController>(scene, ui => PersistentClick.Join(ui.InputModeContainer.gameObject, game, "SwitchToNextInputType"));
+			AddToEach<PlayerUIController>(scene, panel => PersistentClick.Join(panel.gameObject, panel, "OnTap_Switch"));
 			AddToEach<SkillUIController>(scene, skill => PersistentClick.Join(skill.gameObject, skill, "OnTap_Skill"));
+			AddToEach<BattleCutInManager>(scene, PlaceCutIns);
+		}
+
+		/// <summary>
+		/// The cut-ins the manager's abstract fields name, each an object of its own under it, played by
+		/// its Animator's state (a blank clip: one second): the intro one with the quest's objective.
+		/// </summary>
+		static void PlaceCutIns(BattleCutInManager cutIns)
+		{
+			foreach (System.Reflection.FieldInfo field in typeof(BattleCutInManager).GetFields())
+			{
+				if (field.FieldType != typeof(ACutInController) || field.GetValue(cutIns) != null)
+					continue;
+				var cutIn = new GameObject(field.Name);
+				cutIn.transform.SetParent(cutIns.transform, false);
+				CutInController_Animator controller;
+				if (field.Name == "IntroCutIn")
+				{
+					var intro = cutIn.AddComponent<CutInController_Intro>();
+					intro.ObjectiveContainer = new GameObject("ObjectiveContainer");
+					intro.ObjectiveContainer.transform.SetParent(cutIn.transform, false);
+					intro.ObjectiveText = new GameObject("ObjectiveText").AddComponent<UnityEngine.UI.Text>();
+					intro.ObjectiveText.transform.SetParent(intro.ObjectiveContainer.transform, false);
+					controller = intro;
+				}
+				else
+					controller = cutIn.AddComponent<CutInController_Animator>();
+				controller.Animator = cutIn.AddComponent<Animator>();
+				field.SetValue(cutIns, controller);
+			}
 		}
 
 		/// <summary>The debug overlay has its command display on; the console shows it (CommandQueueConsole).</summary>
@@ -512,7 +561,12 @@ namespace Player
 		/// A stage scene per row of the server master's "Maps" (scene name = map_id, as
 		/// BattleScenes/Stages/{map_id}/{map_id} or BattleScenes/VictoryStages/{id}/{id} name it): four
 		/// hero spawn points, one enemy spawn point per "enemies" entry ({model_id, essential}), and on a
-		/// victory stage the victory point.
+		/// victory stage the victory point; with "warp", the way to the next map behind the heroes. Its
+		/// level graph (an FSMOwner run by its FSMOwnerHelper) is built from src's level-design tasks:
+		/// with "tutorial_steps", the first battle tutorial's move (to a point ahead) and attack (the
+		/// first enemy killed); an enemy with "door" waits behind a door, spawned once the others are
+		/// dead; one with "boss" appears when a hero comes near (the directional arrow leads there), with
+		/// the boss movie, as the third battle tutorial waits for it.
 		/// </summary>
 		static void RegisterStages(List<string> missing)
 		{
@@ -521,24 +575,77 @@ namespace Player
 				var map = node.AsObject();
 				string name = map["map_id"].ToString();
 				var enemies = map["enemies"].AsArray().Select(enemy => enemy.AsObject()).ToList();
+				Func<System.Text.Json.Nodes.JsonObject, string, bool> flag = (row, key) => row.ContainsKey(key) && (bool)row[key];
 				var roots = Enumerable.Repeat("SpawnPoint_Player", 4).Concat(Enumerable.Repeat("SpawnPoint_Enemy", enemies.Count)).ToList();
-				if (map.ContainsKey("victory") && (bool)map["victory"])
+				if (flag(map, "victory"))
 					roots.Add("SpawnPoint_Victory");
+				if (flag(map, "warp"))
+					roots.Add("NextMapWarpPoint+UnityEngine.BoxCollider");
+				if (enemies.Any(enemy => flag(enemy, "door")))
+					roots.Add("WallElement");
+				if (enemies.Any(enemy => flag(enemy, "boss")))
+					roots.Add("InterestPoint");
+				roots.Add("FSMOwnerHelper");
 				SceneManager.RegisterScene(name, scene =>
 				{
 					GameObject[] objects = scene.GetRootGameObjects();
+					Func<Type, Component> first = type => objects.Select(o => o.GetComponent(type)).FirstOrDefault(c => c != null);
 					SpawnPoint_Player[] heroes = objects.Select(o => o.GetComponent<SpawnPoint_Player>()).Where(c => c != null).ToArray();
 					for (int i = 0; i < heroes.Length; i++)
 					{
 						heroes[i].Index = i;
 						heroes[i].transform.position = new Vector3(i * 2f, 0f, 0f);
 					}
+					var door = (WallElement)first(typeof(WallElement));
+					if (door != null)
+						door.transform.position = new Vector3(0f, 0f, 15f);
+					var warp = (NextMapWarpPoint)first(typeof(NextMapWarpPoint));
+					if (warp != null)
+					{
+						warp.transform.position = new Vector3(0f, 0f, -6f);
+						warp.GetComponent<BoxCollider>().isTrigger = true;
+						warp.GetComponent<BoxCollider>().size = new Vector3(3f, 2f, 3f);
+					}
+					var level = (FSMOwnerHelper)first(typeof(FSMOwnerHelper));
+					var tasks = level.Target.tasks;
 					SpawnPoint_Enemy[] points = objects.Select(o => o.GetComponent<SpawnPoint_Enemy>()).Where(c => c != null).ToArray();
 					for (int i = 0; i < points.Length; i++)
 					{
 						points[i].ModelId = (int)enemies[i]["model_id"];
 						points[i].IsEssential = !enemies[i].ContainsKey("essential") || (bool)enemies[i]["essential"];
-						points[i].transform.position = new Vector3(i * 2f, 0f, 10f);
+						points[i].SpawnOnInit = !flag(enemies[i], "door") && !flag(enemies[i], "boss");
+						points[i].transform.position = new Vector3(i * 2f, 0f, flag(enemies[i], "door") ? 20f : flag(enemies[i], "boss") ? 12f : 10f);
+					}
+					if (flag(map, "tutorial_steps"))
+					{
+						var movePoint = new GameObject("MovePoint").transform;
+						movePoint.SetParent(level.transform, false);
+						movePoint.position = new Vector3(0f, 0f, 4f);
+						tasks.Add(new IsInBattleTutorialStep { Step = BattleTutorialManager.Actions.Move });
+						tasks.Add(new IsPlayerInRange { TargetType = IsPlayerInRange.TriggerTargets.MyPlayer, Target = movePoint, Range = 1.5f });
+						tasks.Add(new SetTutorialStepCleared { Step = BattleTutorialManager.Actions.Move });
+						tasks.Add(new IsInBattleTutorialStep { Step = BattleTutorialManager.Actions.Attack });
+						tasks.Add(new IsEnemyDead { Enemy = points[0].transform });
+						tasks.Add(new SetTutorialStepCleared { Step = BattleTutorialManager.Actions.Attack });
+					}
+					if (door != null)
+					{
+						tasks.Add(new LockDoor { Door = door.transform });
+						foreach (SpawnPoint_Enemy point in points.Where(p => p.SpawnOnInit))
+							tasks.Add(new IsEnemyDead { Enemy = point.transform });
+						tasks.Add(new UnlockDoor { Door = door.transform });
+						for (int i = 0; i < points.Length; i++)
+							if (flag(enemies[i], "door"))
+								tasks.Add(new ExecuteSpawn { SpawnPoint = points[i].transform });
+					}
+					foreach (SpawnPoint_Enemy boss in points.Where((point, i) => flag(enemies[i], "boss")))
+					{
+						first(typeof(InterestPoint)).transform.position = boss.transform.position;
+						var arrival = new CameraAnimation { Clip = new AnimationClip { name = "BossArrival", length = 2f }, CutIn = BattleCutInManager.BattleCutIns.Boss, CutInLaunchTime = 0.5f };
+						tasks.Add(new IsPlayerInRange { TargetType = IsPlayerInRange.TriggerTargets.AnyPlayer, Target = boss.transform, Range = 6f });
+						tasks.Add(new ExecuteSpawn { SpawnPoint = boss.transform });
+						tasks.Add(new PlayGameMovie { Animation = arrival, Target = boss.transform });
+						tasks.Add(new SetTutorialStepCleared { Step = BattleTutorialManager.Actions.BossSpawnFinished });
 					}
 				}, Resolve(name, roots, missing));
 			}

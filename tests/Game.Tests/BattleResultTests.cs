@@ -8,7 +8,8 @@ namespace Game.Tests
 	/// <summary>
 	/// The result screen and the resume of a quest (jobs 35, 42). master.json's quest 101 gives 150
 	/// exp (level 1 needs 100), drops 1-3 (coins, a stone, a gadget), a reward per sub-mission, a luck
-	/// reward from luck 0, and 10 base hero points; deck 1's rarity 6 has the rarity rate 2.
+	/// reward from luck 0, and 10 base hero points, to which its two sub-missions add 2 and 3; deck 1's
+	/// rarity 6 has the rarity rate 2.
 	/// </summary>
 	public class BattleResultTests
 	{
@@ -41,9 +42,10 @@ namespace Game.Tests
 				HeroPointController points = result.heroPointController;
 				Started.Until(() => { result.OnTap_Next(); return points.gameObject.activeSelf; }, "the hero points show");
 				Started.Until(() => points.getMedal.activeSelf, "the hero points are counted");
-				Assert.Equal(string.Format(Localization.Get("BattleResult_GetCount"), 20), points.totalValue.text);
+				Assert.Equal(string.Format(Localization.Get("BattleResult_GetCount"), 15), points.medalValue.text);
+				Assert.Equal(string.Format(Localization.Get("BattleResult_GetCount"), 30), points.totalValue.text);
 				UserInfos user = WebModelData.GetInstance.UserInfos;
-				Started.Until(() => user.GetFreeGachaPoints() == 20, "the rewards are merged");
+				Started.Until(() => user.GetFreeGachaPoints() == 30, "the rewards are merged");
 				Assert.Equal(2, user.level);
 				Assert.Equal(50L, user.exp);
 

@@ -25,16 +25,16 @@ namespace Game.Tests
 			Started.Until(() => Started.Find<AssetBundleSceneController>() != null, "AssetBundleScene loads");
 		}
 
-		/// <summary>Runs until MainScene loads, tapping the slideshow on as the player would.</summary>
-		static void UntilMainScene()
+		/// <summary>Runs until the scene (MainScene unless named) loads, tapping the slideshow on as the player would.</summary>
+		static void UntilMainScene(string next = "MainScene")
 		{
 			Started.Until(() =>
 			{
 				AssetBundleSceneController scene = Started.Find<AssetBundleSceneController>();
 				if (scene != null)
 					scene.ADVController.OnTap_Next();
-				return WorldManager.NextScene == "MainScene" && SceneHelper.IsSceneLoaded("MainScene");
-			}, "MainScene loads", 20000);
+				return WorldManager.NextScene == next && SceneHelper.IsSceneLoaded(next);
+			}, next + " loads", 20000);
 		}
 
 		/// <summary>The plain names ("a/b") of the bundles the batch downloader's packs name, wildcards expanded.</summary>
@@ -48,13 +48,13 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheBatchDownloadRegistersEveryBundleAndLoadsMainScene()
+		public void TheBatchDownloadRegistersEveryBundleAndLeadsIntoTheFirstBattle()
 		{
 			using (var game = new Started())
 			{
 				TapToStart(false);
 				Started.Until(() => Started.Find<AssetBundleSceneController>().ADVController.IsPlaying, "the first run's slideshow plays");
-				UntilMainScene();
+				UntilMainScene("BattleScene");
 
 				Assert.True(AssetBundleManager.IsReady);
 				Assert.Equal(game.Server.BundleNames.Select(AssetBundleDownloader.GetURLBundleName).OrderBy(n => n), AssetBundleManager.Manifest.GetAllAssetBundles().OrderBy(n => n));
@@ -69,6 +69,7 @@ namespace Game.Tests
 				// Dependencies come along: the tutorial's stages need "gameplayelements", its ADV the shared ADV bundles.
 				Assert.Contains("adv+_common.u3dcrypt", AssetBundleDownloader.downloadedBundles);
 				Assert.Equal(TutorialManager.TutorialSteps.Battle_001, SimpleSingleton<TutorialManager>.GetInstance.CurrentStep);
+				Assert.Equal(1010001, Data.CurrentQuestModel.SelectedQuest.quest_id);
 			}
 		}
 

@@ -29,10 +29,42 @@ namespace UnityEngine.EventSystems
 			base.OnDisable();
 		}
 
-		// Nothing is laid out, so no graphic is ever under the pointer.
+		/// <summary>
+		/// The graphics under the pointer: active, enabled raycast targets, under no CanvasGroup that
+		/// blocks no raycasts, whose rect on the screen holds the position. Rects are laid out from
+		/// the anchors as the engine does, a scene's root object spanning the screen: a blank object
+		/// (anchored at a point, no size) covers nothing.
+		/// </summary>
 		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
 		{
 			raycastResults.Clear();
+			foreach (UI.Graphic graphic in FindObjectsOfType<UI.Graphic>())
+				if (graphic.raycastTarget && graphic.isActiveAndEnabled && BlocksRaycasts(graphic.transform) && ScreenRect(graphic.transform).Contains(eventData.position))
+					raycastResults.Add(new RaycastResult { gameObject = graphic.gameObject });
+		}
+
+		static bool BlocksRaycasts(Transform transform)
+		{
+			for (; transform != null; transform = transform.parent)
+			{
+				CanvasGroup group = transform.GetComponent<CanvasGroup>();
+				if (group != null && group.enabled && !group.blocksRaycasts)
+					return false;
+			}
+			return true;
+		}
+
+		static Rect ScreenRect(Transform transform)
+		{
+			var rect = transform as RectTransform;
+			if (transform.parent == null || rect == null)
+				return new Rect(0f, 0f, Screen.width, Screen.height);
+			Rect parent = ScreenRect(transform.parent);
+			Vector2 anchorMin = parent.min + Vector2.Scale(rect.anchorMin, parent.size);
+			Vector2 anchorMax = parent.min + Vector2.Scale(rect.anchorMax, parent.size);
+			Vector2 size = anchorMax - anchorMin + rect.sizeDelta;
+			Vector2 pivot = anchorMin + Vector2.Scale(anchorMax - anchorMin, rect.pivot) + rect.anchoredPosition;
+			return new Rect(pivot - Vector2.Scale(size, rect.pivot), size);
 		}
 	}
 }
