@@ -149,10 +149,12 @@ public class SubTutorial_Battle001 : ABattleTutorialController
 
         yield return this.DisplayTap(SimpleSingleton<BattleUIController>.GetInstance.SkillUIManager.CurrentSkillSet.SkillUIControllers[0].transform, SkillDialogs[0]);
 
-        // Both loops are needed: the first waits for the skill to start, the second for it to end.
+        // Both loops are needed: the first waits for the skill to start, the second for it to end;
+        // time runs again for the skill in between.
         while (!SimpleSingleton<PlayerManager>.GetInstance.MyPlayer.Entity.SkillController.IsInSkill)
             yield return null;
 
+        MonoSingleton<TimeManager>.GetInstance.SetTimeScale(1f);
         while (SimpleSingleton<PlayerManager>.GetInstance.MyPlayer.Entity.SkillController.IsInSkill)
             yield return null;
 
@@ -203,8 +205,8 @@ public class SubTutorial_Battle001 : ABattleTutorialController
         yield return this.DisplayDialogs(AttackOutroDialogs);
 
         yield return base.StartCoroutine(this.WaitForSkill());
-        // Time is frozen again because WaitForSkill's skill may have restored it; it is resumed to
-        // 1 only after the outro dialogs.
+        // Time is frozen again for the outro dialogs (it ran for the skill); it is resumed to 1
+        // only after them.
         MonoSingleton<TimeManager>.GetInstance.SetTimeScale(0f);
 
         yield return this.DisplayDialogs(SkillOutroDialogs);

@@ -563,9 +563,9 @@ namespace Player
 		/// hero spawn points, one enemy spawn point per "enemies" entry ({model_id, essential}), and on a
 		/// victory stage the victory point; with "warp", the way to the next map behind the heroes. Its
 		/// level graph (an FSMOwner run by its FSMOwnerHelper) is built from src's level-design tasks:
-		/// with "tutorial_steps", the first battle tutorial's move (to a point ahead) and attack (the
-		/// first enemy killed); an enemy with "door" waits behind a door, spawned once the others are
-		/// dead; one with "boss" appears when a hero comes near (the directional arrow leads there), with
+		/// with "tutorial_steps", the first battle tutorial's move (to a point ahead) and attack (on the
+		/// first enemy, spawned for it); an enemy with "door" waits behind a door, spawned once the others are
+		/// dead (the first tutorial's skill is taught on it); one with "boss" appears when a hero comes near (the directional arrow leads there), with
 		/// the boss movie, as the third battle tutorial waits for it.
 		/// </summary>
 		static void RegisterStages(List<string> missing)
@@ -616,21 +616,24 @@ namespace Player
 						points[i].SpawnOnInit = !flag(enemies[i], "door") && !flag(enemies[i], "boss");
 						points[i].transform.position = new Vector3(i * 2f, 0f, flag(enemies[i], "door") ? 20f : flag(enemies[i], "boss") ? 12f : 10f);
 					}
+					if (door != null)
+						tasks.Add(new LockDoor { Door = door.transform });
 					if (flag(map, "tutorial_steps"))
 					{
 						var movePoint = new GameObject("MovePoint").transform;
 						movePoint.SetParent(level.transform, false);
-						movePoint.position = new Vector3(0f, 0f, 4f);
+						movePoint.position = new Vector3(0f, 0f, 3f);
 						tasks.Add(new IsInBattleTutorialStep { Step = BattleTutorialManager.Actions.Move });
 						tasks.Add(new IsPlayerInRange { TargetType = IsPlayerInRange.TriggerTargets.MyPlayer, Target = movePoint, Range = 1.5f });
 						tasks.Add(new SetTutorialStepCleared { Step = BattleTutorialManager.Actions.Move });
 						tasks.Add(new IsInBattleTutorialStep { Step = BattleTutorialManager.Actions.Attack });
+						points[0].SpawnOnInit = false;
+						tasks.Add(new ExecuteSpawn { SpawnPoint = points[0].transform });
 						tasks.Add(new IsEnemyDead { Enemy = points[0].transform });
 						tasks.Add(new SetTutorialStepCleared { Step = BattleTutorialManager.Actions.Attack });
 					}
 					if (door != null)
 					{
-						tasks.Add(new LockDoor { Door = door.transform });
 						foreach (SpawnPoint_Enemy point in points.Where(p => p.SpawnOnInit))
 							tasks.Add(new IsEnemyDead { Enemy = point.transform });
 						tasks.Add(new UnlockDoor { Door = door.transform });

@@ -9,7 +9,7 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// The battle flow (jobs 34, 36, 37, 41). master.json: quest 101 (cost 5 with a 50 % stamina
-	/// campaign, one continue) plays map 101000101, whose stage holds two essential enemies 5001.
+	/// campaign, one continue) plays map 102010101, whose stage holds two essential enemies 5001.
 	/// </summary>
 	public class BattleFlowTests
 	{
@@ -62,7 +62,7 @@ namespace Game.Tests
 
 				Assert.Equal(48, WebModelData.GetInstance.UserInfos.stamina);
 				Assert.False(string.IsNullOrEmpty(Quest.Data.QuestUUID));
-				Assert.Equal("101000101", BattleMapLoader.GetInstance.CurrentMapName);
+				Assert.Equal("102010101", BattleMapLoader.GetInstance.CurrentMapName);
 				Assert.Equal(2, PlayerManager.GetInstance.LocalDecks.Count);
 				Assert.True(PlayerManager.GetInstance.MyPlayer.IsValid());
 				Assert.Equal(2, EnemyManager.GetInstance.EssentialEnemies.Count);
@@ -92,6 +92,42 @@ namespace Game.Tests
 				Assert.Contains(game.Server.RequestLog, line => line.Contains("/api/quest/end -> 200 res=0"));
 				Started.Until(() => drops.ExpText.text == "150", "the exp shows");
 				Assert.Equal("300", drops.CoinText.text);
+			}
+		}
+
+		/// <summary>
+		/// Quest 102 (open once 101 is won) plays maps 101000102 and 101000103. The first map's door
+		/// opens on the enemy behind it once the first enemy is dead; with both dead, my hero walks
+		/// (drags on the screen) to the warp point behind the start, and reaching it switches maps.
+		/// </summary>
+		[Fact]
+		public void ReachingTheWarpPointOfAClearedMapSwitchesToTheNextMap()
+		{
+			using (var game = new Started())
+			{
+				Started.ToMainScene();
+				game.Server.EditUser(WebModelData.GetInstance.UserInfos.view_id, state => state["quest"].AsArray().Add(new System.Text.Json.Nodes.JsonObject { ["quest_id"] = 101L, ["win_cnt"] = 1L }));
+				Quest.SelectedQuest = WebModelData.GetInstance.MasterData.Quests.GetQuestForID(102);
+				Started.OpenMenu<MainUI_DeckSelectionController>(Menu.DeckSelection).OnTap_LaunchQuest();
+				UntilPhase(States.Battle);
+				WallElement door = Object.FindObjectOfType<WallElement>();
+				Started.Until(() => door.IsLocked, "the door locks");
+				Kill(EnemyManager.GetInstance.EssentialEnemies);
+				Started.Until(() => !door.IsLocked && EnemyManager.GetInstance.EssentialEnemies.Any(enemy => enemy.IsValid()), "the enemy behind the door");
+				Kill(EnemyManager.GetInstance.EssentialEnemies.Where(enemy => enemy.IsValid()));
+				Assert.Equal(States.Battle, BattlePhaseManager.GetInstance.CurrentState);
+
+				EntityController hero = PlayerManager.GetInstance.MyPlayer.Entity;
+				Transform warp = Object.FindObjectOfType<NextMapWarpPoint>().transform;
+				Started.Until(() =>
+				{
+					Vector3 way = warp.position - hero.LocalTransform.position;
+					var centre = new Vector2(667, 375);
+					Player.Program.Drag(centre, centre + new Vector2(way.x, way.z).normalized * 200f, 0.3f);
+					return BattlePhaseManager.GetInstance.NextState == States.MapSwitch;
+				}, "the warp point is reached", 60);
+				UntilPhase(States.Battle);
+				Assert.Equal("101000103", BattleMapLoader.GetInstance.CurrentMapName);
 			}
 		}
 

@@ -18,11 +18,11 @@ namespace Game.Tests
 			get { return TutorialUIController.GetInstance; }
 		}
 
-		/// <summary>Runs until the dialog of that key is shown, then taps.</summary>
+		/// <summary>Runs until the dialog of that key is shown, then taps (the screen's centre, as the Player's script does).</summary>
 		static void TapThrough(string contentKey)
 		{
 			Started.Until(() => UI.CurrentDialog != null && UI.CurrentDialog.ContentKey == contentKey, contentKey + " is shown");
-			Input.Tap(Vector2.zero);
+			Player.Program.Run("tap");
 			EngineLoop.Step();
 		}
 
@@ -106,54 +106,68 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>Taps the screen's centre (as the Player's script does) every 0.4 s until the condition holds.</summary>
+		static void TapUntil(System.Func<bool> condition, string what)
+		{
+			Started.Until(() =>
+			{
+				Player.Program.Run("tap");
+				EngineLoop.RunSeconds(0.4f);
+				return condition();
+			}, what, 100);
+		}
+
 		/// <summary>
-		/// The first battle tutorial, started from the bundle scene: the move and the attack end when
-		/// reported done (as the level design's SetTutorialStepCleared reports them), the dodge when
-		/// the hero has dodged.
+		/// A new player's first run, by input only: the first download's slideshow leads into the
+		/// first battle tutorial, whose dialogs are tapped through (no tap over them reaches the
+		/// hero), the move ends when the hero reaches the stage's point, the dodge by a swipe, the
+		/// attack when the first enemy dies; the enemy behind the door then comes for the skill, whose
+		/// button the tutorial points at, and its death wins the battle.
 		/// </summary>
 		[Fact]
-		public void FirstBattleTutorialAdvancesAsItsActionsComplete()
+		public void FirstBattleTutorialIsPlayedByInputFromTheFirstDownloadToItsWin()
 		{
 			using (new Started())
 			{
-				// Battle_001 follows the downloads: the bundle scene starts its quest.
-				Started.TapToStart(Steps.Battle_001);
-				Started.Until(() => BattlePhaseManager.HasInstance() && BattlePhaseManager.GetInstance.IsInBattle, "the tutorial's battle", 20000);
+				Started.TapToStart(Steps.Download_01);
+				Started.Until(() =>
+				{
+					AssetBundleSceneController bundles = Started.Find<AssetBundleSceneController>();
+					if (bundles != null && bundles.ADVController.isActiveAndEnabled)
+						bundles.ADVController.OnTap_Next();
+					return BattlePhaseManager.HasInstance() && BattlePhaseManager.GetInstance.IsInBattle;
+				}, "the tutorial's battle", 30000);
 				Assert.Equal(1010001, WebModelData.GetInstance.CurrentQuestModel.SelectedQuest.quest_id);
-				EntityAbilityController abilities = PlayerManager.GetInstance.MyPlayer.Entity.AbilityController;
+				EntityCommandController commands = PlayerManager.GetInstance.MyPlayer.Input.Input.CommandController;
 				BattleTutorialManager tutorial = BattleTutorialManager.GetInstance;
 
-				for (int i = 1; i <= 5; i++)
-					TapThrough("tutorial_battle001_intro_00" + i);
-				TapThrough("tutorial_battle001_move_001");
-				TapThrough("tutorial_battle001_move_002");
-				Started.Until(() => tutorial.GetCurrentAction() == BattleTutorialManager.Actions.Move, "the move is taught");
-				tutorial.SetActionCompleted(BattleTutorialManager.Actions.Move);
+				foreach (string key in new[] { "intro_001", "intro_002", "intro_003", "intro_004", "intro_005", "move_001", "move_002" })
+				{
+					TapThrough("tutorial_battle001_" + key);
+					Assert.False(commands.HasCommand);
+				}
+				Player.Program.Run("drag 667 375 667 575 1");
 				TapThrough("tutorial_battle001_move_003");
 				TapThrough("tutorial_battle001_swipe_001");
-				Started.Until(() => tutorial.GetCurrentAction() == BattleTutorialManager.Actions.Swipe, "the dodge is taught");
-				Assert.False(abilities.CanAttack);
-
-				// A swipe on the battle's input panel, as a finger makes it, dodges.
-				Input.PointerDown(new Vector2(400, 300));
-				EngineLoop.Step();
-				Input.PointerMove(new Vector2(800, 300));
-				EngineLoop.Step();
-				Input.PointerUp(new Vector2(800, 300));
-				EntityController hero = PlayerManager.GetInstance.MyPlayer.Entity;
-				Started.Until(() => hero.DodgeController.IsDodging, "the dodge");
-				// The engine's part: the model's swipe animation ends.
-				new AnimatorSwipeActionBehaviour().OnStateMachineExit(hero.ModelLoader.ModelInfos.Animator, 0);
+				Player.Program.Run("drag 400 300 800 300 0.1");
 				TapThrough("tutorial_battle001_swipe_002");
 				for (int i = 1; i <= 3; i++)
 					TapThrough("tutorial_battle001_attack_00" + i);
-				Started.Until(() => tutorial.GetCurrentAction() == BattleTutorialManager.Actions.Attack, "the attack is taught");
-				tutorial.SetActionCompleted(BattleTutorialManager.Actions.Attack);
+				TapUntil(() => UI.CurrentDialog != null, "the first enemy's death");
+				Assert.Equal(BattleTutorialManager.Actions.Attack, tutorial.GetCurrentAction());
 				TapThrough("tutorial_battle001_attack_004");
-				Started.Until(() => tutorial.GetCurrentAction() == BattleTutorialManager.Actions.Skill, "the skill is taught");
-				Assert.True(abilities.CanAttack && abilities.CanMove);
+				TapUntil(() => UI.TapTarget != null, "the skill button is pointed at");
+				Player.Program.Run("tap");
+				EngineLoop.Step();
+				Assert.True(PlayerManager.GetInstance.MyPlayer.Entity.SkillController.IsInSkill);
+				TapThrough("tutorial_battle001_skill_002");
+				TapThrough("tutorial_battle001_skill_003");
+				TapUntil(() => BattlePhaseManager.GetInstance.CurrentState == BattlePhaseManager.States.OutroWin, "the win");
+				Started.Until(() => WorldManager.NextScene == "BattleResultScene", "the result");
+				Assert.Equal(Steps.Download_02, TutorialManager.GetInstance.CurrentStep);
 			}
 		}
+
 		/// <summary>The second battle tutorial points at the input mode button; the tap switches the mode.</summary>
 		[Fact]
 		public void SecondBattleTutorialsTapReachesTheInputModeButton()
