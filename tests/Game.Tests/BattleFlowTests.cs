@@ -118,12 +118,21 @@ namespace Game.Tests
 				Assert.Equal(States.Battle, BattlePhaseManager.GetInstance.CurrentState);
 
 				EntityController hero = PlayerManager.GetInstance.MyPlayer.Entity;
+				Started.Until(() => !PlayerManager.GetInstance.MyPlayer.Input.Input.CommandController.HasCommand, "the last attack's end");
 				Transform warp = Object.FindObjectOfType<NextMapWarpPoint>().transform;
+				Vector3 last = Vector3.one * 100f;
 				Started.Until(() =>
 				{
+					// The drag is read relative to the camera: up is its forward on the ground. A hero
+					// stopped by the bodies lying in the way steps aside.
 					Vector3 way = warp.position - hero.LocalTransform.position;
+					if ((hero.LocalTransform.position - last).magnitude < 0.1f)
+						way = Vector3.left;
+					last = hero.LocalTransform.position;
+					Transform view = Camera.main.transform;
+					Vector3 ahead = Vector3.ProjectOnPlane(view.forward, Vector3.up).normalized;
 					var centre = new Vector2(667, 375);
-					Player.Program.Drag(centre, centre + new Vector2(way.x, way.z).normalized * 200f, 0.3f);
+					Player.Program.Drag(centre, centre + new Vector2(Vector3.Dot(way, view.right), Vector3.Dot(way, ahead)).normalized * 200f, 1f);
 					return BattlePhaseManager.GetInstance.NextState == States.MapSwitch;
 				}, "the warp point is reached", 60);
 				UntilPhase(States.Battle);
