@@ -8,8 +8,9 @@
 // - "a+b.u3dcrypt" (bundle "a/b"): a bundle named so, holding one TextAsset whose bytes are the real
 //   bundle (named "a+b.u3d", holding blank assets by name and type) encrypted as AesEncryptor
 //   (src/AesEncryptor.cs) decrypts: AES-128-CBC, PKCS7, the 16-byte IV first, then the cipher text.
-// In an asset's description, an object {"template": "Name"} stands for a copy of the file's
-// "templates" entry of that name (the model data that several models share).
+// In an asset's description, an object {"template": "Name", ...} stands for a copy of the file's
+// "templates" entry of that name (the model data that several models share), with the object's
+// other members merged into it (objects member by member).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -109,13 +110,18 @@ namespace GameServer
 			}
 		}
 
-		/// <summary>The description with each {"template": "Name"} in it replaced by a copy of that template.</summary>
+		/// <summary>The description with each {"template": "Name", ...} in it replaced by a copy of that template, merged with the rest.</summary>
 		JsonNode Expand(JsonNode node)
 		{
 			var obj = node as JsonObject;
-			if (obj != null && obj.Count == 1 && obj.ContainsKey("template"))
+			if (obj != null && obj.ContainsKey("template"))
 			{
-				return Expand(Json.Clone(templates[obj["template"].GetValue<string>()]));
+				var copy = (JsonObject)Expand(Json.Clone(templates[obj["template"].GetValue<string>()]));
+				foreach (KeyValuePair<string, JsonNode> pair in obj.Where(pair => pair.Key != "template").ToList())
+				{
+					Merge(copy, pair.Key, Expand(Json.Clone(pair.Value)));
+				}
+				return copy;
 			}
 			if (obj != null)
 			{
@@ -141,6 +147,20 @@ namespace GameServer
 				}
 			}
 			return node;
+		}
+
+		/// <summary>Sets target[key] to value, or, where both are objects, merges value's members into it.</summary>
+		static void Merge(JsonObject target, string key, JsonNode value)
+		{
+			if (target[key] is JsonObject && value is JsonObject)
+			{
+				foreach (KeyValuePair<string, JsonNode> pair in ((JsonObject)value).ToList())
+				{
+					Merge((JsonObject)target[key], pair.Key, Json.Clone(pair.Value));
+				}
+				return;
+			}
+			target[key] = value;
 		}
 
 		/// <summary>Makes each bundle's two files and their hashes; every dependency must be a bundle.</summary>

@@ -289,7 +289,7 @@ namespace Player
 				string shown = text != null ? "text \"" + text.text + "\""
 					: toggle != null ? "toggle " + (toggle.isOn ? "on" : "off")
 					: button != null ? "button" + (button.interactable ? "" : " (not interactable)")
-					: go.GetComponent<Image>() != null ? "image"
+					: go.GetComponent<Image>() != null ? "image" + (go.GetComponent<Image>().fillAmount < 1f ? " filled " + Mathf.RoundToInt(go.GetComponent<Image>().fillAmount * 100f) + "%" : "")
 					: go.GetComponent<RawImage>() != null ? "raw image"
 					: null;
 				if (shown != null)
