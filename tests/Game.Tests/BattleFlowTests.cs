@@ -36,19 +36,19 @@ namespace Game.Tests
 			Started.Until(() => BattlePhaseManager.HasInstance() && BattlePhaseManager.GetInstance.CurrentState == state, state + " phase", 20000);
 		}
 
-		/// <summary>My hero strikes each enemy until it dies; the attack's clip ends and goes back to idle.</summary>
+		/// <summary>
+		/// My hero fights: a tap on the screen every 0.2 s (each a step of its combo) while the
+		/// enemies, walking to it, come into its strikes, until each of them has died.
+		/// </summary>
 		internal static void Kill(System.Collections.Generic.IEnumerable<AEntityContainer> enemies)
 		{
-			AnimatorEventDispatcher events = PlayerManager.GetInstance.MyPlayer.Entity.ModelLoader.ModelInfos.AnimatorEventDispatcher;
-			foreach (AEntityContainer enemy in enemies.ToList())
-				Started.Until(() =>
-				{
-					CombatTests.Hit(enemy.Entity, damage => { });
-					events.StopHitAttack(new AnimationEvent { floatParameter = 1f });
-					events.EndCommand_Attack(null);
-					events.ResetCombo(null);
-					return enemy.Entity.DeathController.IsDead;
-				}, "the enemy's death", 20);
+			var targets = enemies.ToList();
+			Started.Until(() =>
+			{
+				Player.Program.Run("tap 667 375");
+				EngineLoop.RunSeconds(0.2f);
+				return targets.All(enemy => enemy.Entity.DeathController.IsDead);
+			}, "the enemies' deaths", 150);
 		}
 
 		[Fact]

@@ -8,12 +8,19 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// Combos, charges, hits, skills, passive effects and the graph tasks (jobs 38-40), in quest
-	/// 101's battle: my hero (card 1001, ATK 50) against an enemy 5001. The engine's part is done by
-	/// hand: the prefabs' contents (an attack, colliders, the graphs) and the animation events.
+	/// 101's battle: my hero (card 1001, ATK 50) against an enemy 5001 (DEF 10, POISE 10), with the
+	/// models as the bundles hold them: the hero's combo of three strikes (damage x1, x1, x1.5;
+	/// poise 4, 4, 10) through the box hitbox in front, its charge of a level a second, whose third
+	/// level smashes (x3) all around. The level graphs are built here.
 	/// </summary>
 	public class CombatTests
 	{
 		static EntityController hero, enemy;
+
+		static EntityCommandController Commands
+		{
+			get { return PlayerManager.GetInstance.MyPlayer.Input.Input.CommandController; }
+		}
 
 		static void ToBattle()
 		{
@@ -29,32 +36,20 @@ namespace Game.Tests
 			hero.WarpToPosition(hero.LocalTransform.position + Vector3.back * 30f, Vector3.forward);
 		}
 
-		/// <summary>
-		/// My hero's model holds an attack with that damage effect (as its prefab would); my hero taps
-		/// attack, the target (with its prefab's collider) is warped in front, standing in for the
-		/// player walking there, and the animation sends the event that strikes through box hitbox 1.
-		/// </summary>
-		internal static void Hit(EntityController target, System.Action<HitEffect_Damage> setUp)
+		/// <summary>The enemy, its AI off, stands just in front of my hero, facing it.</summary>
+		static void FaceOff()
 		{
-			EntityController hero = PlayerManager.GetInstance.MyPlayer.Entity;
-			var attackPrefab = new GameObject("Attack_Combo_01");
-			setUp(attackPrefab.AddComponent<HitEffect_Damage>());
-			attackPrefab.AddComponent<Attack_HitBox>().Target = AAttack.AttackTargets.Enemies;
-			var holderObject = new GameObject("AttackHolder");
-			holderObject.SetActive(false);
-			AttackHolder holder = holderObject.AddComponent<AttackHolder>();
-			holder.Attack_Combo_01 = attackPrefab.GetComponent<AAttack>();
-			holderObject.SetActive(true);
-			hero.ModelLoader.ModelInfos.ModelAttackInfos.AttackHolder = holder;
-			if (target.GetComponent<Collider>() == null)
-				target.gameObject.AddComponent<CapsuleCollider>();
+			enemy.Container.Input.SetAsInputType(EntityContainer_Input.InputTypes.None);
+			enemy.WarpToPosition(hero.LocalTransform.position + hero.LocalTransform.forward * 1.2f, -hero.LocalTransform.forward);
+			EngineLoop.Step();
+		}
 
-			PlayerManager.GetInstance.MyPlayer.Input.Input.CommandController.AddCommand(Actions.Attack);
+		/// <summary>My hero taps attack; the step's clip strikes and ends the command.</summary>
+		static void Strike()
+		{
+			Commands.AddCommand(Actions.Attack);
 			EngineLoop.Step();
-			target.WarpToPosition(hero.LocalTransform.position + hero.LocalTransform.forward * 0.5f, -hero.LocalTransform.forward);
-			hero.ModelLoader.ModelInfos.AnimatorEventDispatcher.StartHitAttack(new AnimationEvent { intParameter = 0, floatParameter = 1f });
-			EngineLoop.Step();
-			EngineLoop.Step();
+			Started.Until(() => !Commands.HasCommand, "the strike's clip ends it", 60);
 		}
 
 		[Fact]
@@ -63,31 +58,26 @@ namespace Game.Tests
 			using (new Started())
 			{
 				ToBattle();
-				hero.ModelLoader.ModelInfos.ModelAttackInfos.AttackHolder = new GameObject("AttackHolder").AddComponent<AttackHolder>();
-				EntityCommandController commands = PlayerManager.GetInstance.MyPlayer.Input.Input.CommandController;
-				AnimatorEventDispatcher events = hero.ModelLoader.ModelInfos.AnimatorEventDispatcher;
 				for (int step = 0; step < 3; step++)
 				{
-					commands.AddCommand(Actions.Attack);
+					Commands.AddCommand(Actions.Attack);
 					EngineLoop.Step();
 					Assert.Equal(step, hero.AnimationController.Animator.GetInteger("AttackIndex"));
 					Assert.Equal(EntityAttackController.AttackStates.Attack, hero.AttackController.State);
-					events.AllowCommandOverride(null);
+					Assert.True(hero.AnimationController.Animator.GetCurrentAnimatorStateInfo(0).IsName("Attack_Combo_0" + (step + 1)));
+					Started.Until(() => !Commands.HasCommand, "the step's clip ends it", 60);
 				}
 
-				// Past the holder's count of 3 a tap fails until the animation resets the combo.
-				commands.AddCommand(Actions.Attack);
+				// Past the holder's count of 3 a tap fails until the clip goes back to locomotion,
+				// which resets the combo.
+				Commands.AddCommand(Actions.Attack);
 				EngineLoop.Step();
-				Assert.False(commands.HasCommand);
+				Assert.False(Commands.HasCommand);
 				Assert.Equal(2, hero.AnimationController.Animator.GetInteger("AttackIndex"));
-				events.ResetCombo(null);
-				commands.AddCommand(Actions.Attack);
+				EngineLoop.RunSeconds(0.3f);
+				Commands.AddCommand(Actions.Attack);
 				EngineLoop.Step();
 				Assert.Equal(0, hero.AnimationController.Animator.GetInteger("AttackIndex"));
-
-				events.EndCommand_Attack(null);
-				EngineLoop.Step();
-				Assert.False(commands.HasCommand);
 			}
 		}
 
@@ -97,55 +87,60 @@ namespace Game.Tests
 			using (new Started())
 			{
 				ToBattle();
-				hero.ModelLoader.ModelInfos.ModelAbilityInfos.ChargeTimePerLevel[0] = 0.5f;
-				hero.ModelLoader.ModelInfos.ModelAttackInfos.AttackHolder = new GameObject("AttackHolder").AddComponent<AttackHolder>();
-				EntityCommandController commands = PlayerManager.GetInstance.MyPlayer.Input.Input.CommandController;
-				commands.AddCommand(Actions.Charge);
+				Commands.AddCommand(Actions.Charge);
 				EngineLoop.Step();
 				Assert.Equal(1, hero.ChargeController.ChargeLevel);
 
-				EngineLoop.RunSeconds(0.4f);
+				EngineLoop.RunSeconds(0.9f);
 				Assert.Equal(1, hero.ChargeController.ChargeLevel);
 				EngineLoop.RunSeconds(0.2f);
 				Assert.Equal(2, hero.ChargeController.ChargeLevel);
 				Assert.Equal(2f, hero.AnimationController.Animator.GetFloat("ChargeLevel"));
 
-				commands.AddCommand(Actions.ReleaseCharge);
+				Commands.AddCommand(Actions.ReleaseCharge);
 				EngineLoop.Step();
 				Assert.False(hero.ChargeController.IsCharging);
 				Assert.Equal(EntityAttackController.AttackStates.Attack, hero.AttackController.State);
+				Assert.True(hero.AnimationController.Animator.GetCurrentAnimatorStateInfo(0).IsName("Attack_Charge_02"));
 			}
 		}
 
 		[Fact]
-		public void AHitLowersTheTargetsHPByTheFormulaOnceAndBreaksItsPoiseIntoAKnockback()
+		public void EachStrikeLowersTheTargetsHPByTheFormulaOnceAndTheComboBreaksItsPoiseIntoAKnockback()
 		{
 			using (new Started())
 			{
 				ToBattle();
+				FaceOff();
 				EntityCharacteristicsController target = enemy.CharacteristicsController;
-				int expected = Mathf.RoundToInt(hero.CharacteristicsController.ATK * 2f - target.DEF * 0.5f);
+				int strike = Mathf.RoundToInt(hero.CharacteristicsController.ATK * 1f - target.DEF * 0.5f);
+				int final = Mathf.RoundToInt(hero.CharacteristicsController.ATK * 1.5f - target.DEF * 0.5f);
 
-				Hit(enemy, damage => { damage.DamageFactor = 2f; damage.PoiseDamage = target.MaxPOISE; });
-
-				Assert.Equal(target.MaxHP - expected, target.CurrHP);
+				Strike();
+				Assert.Equal(target.MaxHP - strike, target.CurrHP);
+				Assert.False(enemy.KnockbackController.IsInKnockback);
+				Strike();
+				Assert.Equal(target.MaxHP - 2 * strike, target.CurrHP);
+				Strike();
+				Assert.Equal(target.MaxHP - 2 * strike - final, target.CurrHP);
 				Assert.True(enemy.KnockbackController.IsInKnockback);
-				EngineLoop.Step();
-				Assert.Equal(target.MaxHP - expected, target.CurrHP);
 			}
 		}
 
 		[Fact]
-		public void ALethalSmashKillsASmashableEnemyAndSendsItFlying()
+		public void AFullChargeSmashesAnEnemyToDeathAndSendsItFlying()
 		{
 			using (new Started())
 			{
 				ToBattle();
-				enemy.ModelLoader.ModelInfos.CanBeSmashed = true;
-				Hit(enemy, damage => { damage.DamageFactor = 100f; damage.IsSmashAttack = true; });
+				FaceOff();
+				enemy.CharacteristicsController.SubHP(hero, enemy.CharacteristicsController.MaxHP - 1, false, false, false);
+				Commands.AddCommand(Actions.Charge);
+				Started.Until(() => hero.ChargeController.ChargeLevel == 3, "the third charge level", 200);
+				Commands.AddCommand(Actions.ReleaseCharge);
+				Started.Until(() => enemy.DeathController.IsDead, "the release's clip strikes", 60);
 
 				Assert.Equal(0, enemy.CharacteristicsController.CurrHP);
-				Assert.True(enemy.DeathController.IsDead);
 				Assert.True(Vector3.Dot(enemy.CharacteristicsController.LastSmashDamageDirection, hero.LocalTransform.forward) > 0.9f);
 				Assert.True(enemy.KnockbackController.IsFlying);
 			}
@@ -167,9 +162,9 @@ namespace Game.Tests
 				Assert.Equal(sp - skill.SP, stats.CurrSP);
 				Assert.True(hero.SkillController.IsInSkill);
 				Assert.True(stats.IsInvincible);
-				hero.ModelLoader.ModelInfos.AnimatorEventDispatcher.EndCommand_Skill(null);
-				EngineLoop.Step();
-				EngineLoop.Step();
+				// The skill's clip ends it.
+				EngineLoop.RunSeconds(1f);
+				Assert.False(hero.SkillController.IsInSkill);
 				Assert.False(stats.IsInvincible);
 			}
 		}

@@ -140,7 +140,7 @@ namespace Game.Tests
 				BattleFlowTests.UntilPhase(BattlePhaseManager.States.Battle);
 				Assert.Single(PlayerManager.GetInstance.NetworkDecks);
 
-				// The game's hero attacks (its model's attacks as the prefab holds them): the other device's copy attacks too.
+				// The game's hero attacks (its model's attacks as the bundle holds them): the other device's copy attacks too.
 				AEntityContainer hero = PlayerManager.GetInstance.MyPlayer;
 				HeroCopy copy = As(client, () =>
 				{
@@ -148,7 +148,6 @@ namespace Game.Tests
 					view.viewID = hero.Input.NetworkInput.PhotonView.viewID;
 					return view.gameObject.AddComponent<HeroCopy>();
 				});
-				hero.Entity.ModelLoader.ModelInfos.ModelAttackInfos.AttackHolder = new GameObject("AttackHolder").AddComponent<AttackHolder>();
 				hero.Input.Input.CommandController.AddCommand(EntityCommandController.PlayerActions.Attack);
 				Started.Until(() => copy.Attacks.Count > 0, "the copy attacks");
 				Assert.Equal(0, copy.Attacks[0]);
