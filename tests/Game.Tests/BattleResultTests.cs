@@ -67,7 +67,8 @@ namespace Game.Tests
 				// The game left mid-battle, then MainScene entered again.
 				WorldManager.LoadLevel("MainScene");
 				DialogYESNOController prompt = DialogManager.GetInstance.YESNOController;
-				Started.Until(() => prompt.IsOpen, "the resume prompt shows", 20000);
+				// The prompt may open while MainScene's menus still load; a tap answers once the world is ready.
+				Started.Until(() => prompt.IsOpen && WorldManager.GetInstance.IsReady, "the resume prompt shows", 20000);
 				prompt.OnTap_YES();
 				BattleFlowTests.UntilPhase(BattlePhaseManager.States.Battle);
 				Assert.Equal(uuid, Quest.Data.QuestUUID);
