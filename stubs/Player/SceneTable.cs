@@ -561,7 +561,7 @@ namespace Player
 		/// A stage scene per row of the server master's "Maps" (scene name = map_id, as
 		/// BattleScenes/Stages/{map_id}/{map_id} or BattleScenes/VictoryStages/{id}/{id} name it): four
 		/// hero spawn points, one enemy spawn point per "enemies" entry ({model_id, essential}), and on a
-		/// victory stage the victory point; with "warp", the way to the next map behind the heroes. Its
+		/// victory stage the victory point; with "warp", the way to the next map ahead of the heroes. Its
 		/// level graph (an FSMOwner run by its FSMOwnerHelper) is built from src's level-design tasks:
 		/// with "tutorial_steps", the first battle tutorial's move (to a point ahead) and attack (on the
 		/// first enemy, spawned for it); an enemy with "door" waits behind a door, spawned once the others are
@@ -602,7 +602,7 @@ namespace Player
 					var warp = (NextMapWarpPoint)first(typeof(NextMapWarpPoint));
 					if (warp != null)
 					{
-						warp.transform.position = new Vector3(0f, 0f, -6f);
+						warp.transform.position = new Vector3(0f, 0f, 6f);
 						warp.GetComponent<BoxCollider>().isTrigger = true;
 						warp.GetComponent<BoxCollider>().size = new Vector3(3f, 2f, 3f);
 					}

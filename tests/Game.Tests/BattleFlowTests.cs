@@ -98,7 +98,7 @@ namespace Game.Tests
 		/// <summary>
 		/// Quest 102 (open once 101 is won) plays maps 101000102 and 101000103. The first map's door
 		/// opens on the enemy behind it once the first enemy is dead; with both dead, my hero walks
-		/// (drags on the screen) to the warp point behind the start, and reaching it switches maps.
+		/// (drags on the screen) to the warp point ahead, and reaching it switches maps.
 		/// </summary>
 		[Fact]
 		public void ReachingTheWarpPointOfAClearedMapSwitchesToTheNextMap()
