@@ -135,6 +135,7 @@ namespace Game.Tests
 					Player.Program.Drag(centre, centre + new Vector2(Vector3.Dot(way, view.right), Vector3.Dot(way, ahead)).normalized * 200f, 1f);
 					return BattlePhaseManager.GetInstance.NextState == States.MapSwitch;
 				}, "the warp point is reached", 60);
+				UntilPhase(States.MapSwitch);
 				UntilPhase(States.Battle);
 				Assert.Equal("101000103", BattleMapLoader.GetInstance.CurrentMapName);
 			}
