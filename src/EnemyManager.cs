@@ -47,6 +47,12 @@ public class EnemyManager : SimpleSingleton<EnemyManager>
 		{
 			SleepingEnemies.Add(enemy);
 
+			// Its death reports it defeated.
+			if(enemy.Entity != null)
+			{
+				enemy.Entity.DeathController.OnDeath += () => SetEnemyDefeated(enemy);
+			}
+
 			if(OnInitializeEnemy != null)
 			{
 				OnInitializeEnemy(enemy);

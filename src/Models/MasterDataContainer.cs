@@ -60,6 +60,7 @@ namespace Models
 		public MasterData_CharacterLevels CharacterLevels { get; private set; }
 		public MasterData_MapGroups MapGroups { get; private set; }
 		public MasterData_Enemies Enemies { get; private set; }
+		public MasterData_QuestDrops QuestDrops { get; private set; }
 
 		public MasterDataContainer()
 		{
@@ -102,6 +103,7 @@ namespace Models
 			CharacterLevels = new MasterData_CharacterLevels();
 			MapGroups = new MasterData_MapGroups();
 			Enemies = new MasterData_Enemies();
+			QuestDrops = new MasterData_QuestDrops();
 		}
 
 		/// <summary>
@@ -238,6 +240,7 @@ namespace Models
 			CharacterLevels.LoadData(GetTable(data, "CharacterLevels"));
 			MapGroups.LoadData(GetTable(data, "MapGroups"));
 			Enemies.LoadData(GetTable(data, "Enemies"));
+			QuestDrops.LoadData(GetTable(data, "QuestDrops"));
 		}
 
 		static ArrayList GetTable(Hashtable data, string key)

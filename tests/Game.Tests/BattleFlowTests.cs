@@ -69,15 +69,17 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>Quest 101 from the deck menu to its result screen, won by defeating its essential enemies.</summary>
-		/// <param name="pickedUp">The drops that the drops' pickups hand the drop manager.</param>
-		internal static BattleResultSceneController Win(params MasterData_DropObject[] pickedUp)
+		/// <summary>
+		/// Quest 101 from the deck menu to its result screen, won by defeating its essential enemies,
+		/// each of which drops the next of the quest's drops.
+		/// </summary>
+		internal static BattleResultSceneController Win()
 		{
 			Started.ToMainScene();
 			Launch(false);
 			UntilPhase(States.Battle);
-			BattleDropManager.GetInstance.ObtainedDrops.AddRange(pickedUp);
 			Kill(EnemyManager.GetInstance.EssentialEnemies);
+			Assert.Equal(new[] { 1, 2 }, BattleDropManager.GetInstance.ObtainedDrops.Select(drop => drop.id));
 			BattleResultSceneController result = null;
 			Started.Until(() => (result = Started.Find<BattleResultSceneController>()) != null, "the result screen", 20000);
 			return result;

@@ -7,7 +7,7 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// The result screen and the resume of a quest (jobs 35, 42). master.json's quest 101 gives 150
-	/// exp (level 1 needs 100), drops 1-3 (coins, a stone, a gadget), a reward per sub-mission, a luck
+	/// exp (level 1 needs 100), drops 1-3 (coins, a stone, a gadget; each defeated enemy takes the next), a reward per sub-mission, a luck
 	/// reward from luck 0, and 10 base hero points, to which its two sub-missions add 2 and 3; deck 1's
 	/// rarity 6 has the rarity rate 2.
 	/// </summary>
@@ -23,14 +23,13 @@ namespace Game.Tests
 		{
 			using (new Started())
 			{
-				// The QuestDrops rows 1-3: 100 coins, a stone, a gadget.
-				var picked = new[] { new[] { 1, 3, 3, 100 }, new[] { 2, 4, 1, 1 }, new[] { 3, 2, 2001, 1 } };
-				BattleResultSceneController result = BattleFlowTests.Win(picked.Select(d => new MasterData_DropObject { id = d[0], object_type = d[1], object_id = d[2], num = d[3] }).ToArray());
+				// The two slimes drop the QuestDrops rows 1 and 2: 100 coins and a stone.
+				BattleResultSceneController result = BattleFlowTests.Win();
 				DropController drops = result.dropController;
 				Started.Until(() => drops.RankUpController.gameObject.activeSelf, "the rank-up shows");
 				Assert.Equal("2", drops.RankText.text);
 				drops.RankUpController.OnTap_OK();
-				Started.Until(() => drops.EntryHolder.childCount == 3 && !drops.EntryHolder.GetChild(2).GetComponent<BattleResultEntry>().IsPlaying, "the drops show");
+				Started.Until(() => drops.EntryHolder.childCount == 2 && !drops.EntryHolder.GetChild(1).GetComponent<BattleResultEntry>().IsPlaying, "the drops show");
 				Assert.False(result.NoDropIcon.activeSelf);
 
 				SubMissionResultController missions = result.subMissionController;
