@@ -12,9 +12,14 @@ namespace UnityEngine.EventSystems
 	{
 		static readonly List<EventSystem> systems = new List<EventSystem>();
 
+		/// <summary>The first enabled one still alive (a reset of the engine loop leaves no OnDisable).</summary>
 		public static EventSystem current
 		{
-			get { return systems.Count > 0 ? systems[0] : null; }
+			get
+			{
+				systems.RemoveAll(system => system == null);
+				return systems.Count > 0 ? systems[0] : null;
+			}
 		}
 
 		protected override void OnEnable()
