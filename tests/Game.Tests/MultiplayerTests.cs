@@ -1,5 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
 using Models;
 using UnityEngine;
 using Xunit;
@@ -9,7 +13,8 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// Rooms (job 45) and the online battle through NetworkManager over the Photon stand-in: the game
-	/// is one local client, the other players are further local clients in the same process.
+	/// is one client; the other player is another game (a Player run in another process, through the
+	/// server stand-in's rooms) where it can be, else a further client in this process.
 	/// </summary>
 	public class MultiplayerTests
 	{
@@ -48,11 +53,11 @@ namespace Game.Tests
 			});
 		}
 
-		/// <summary>The game hosts a room for quest 201 from its matchmaking menu, as the deck selection opens it.</summary>
-		static MainUI_MatchmakingController HostsMenu()
+		/// <summary>The game hosts a room for the quest (201, multiplayer only) from its matchmaking menu, as the deck selection opens it.</summary>
+		static MainUI_MatchmakingController HostsMenu(int questID = 201)
 		{
 			Started.ToMainScene();
-			WebModelData.GetInstance.CurrentQuestModel.SelectedQuest = WebModelData.GetInstance.MasterData.Quests.GetQuestForID(201);
+			WebModelData.GetInstance.CurrentQuestModel.SelectedQuest = WebModelData.GetInstance.MasterData.Quests.GetQuestForID(questID);
 			WebModelData.GetInstance.CurrentQuestModel.IsOnlineQuest = true;
 			Started.OpenMenu<MainUI_QuestCategoryController>(UIMenuDefinitions.Menu.QuestCategory);
 			MainUI_MatchmakingController.ReplaceMenu(MainUI_MatchmakingController.InitializeModes.CreateRoomForSelectedQuest);
@@ -69,44 +74,63 @@ namespace Game.Tests
 			As(client, () => { NetworkManager.JoinRoom(code); return true; });
 		}
 
-		/// <summary>The other device's NetworkManager: it answers the host's quest data with its own.</summary>
-		class OtherDevicesManager : MonoBehaviour
+		/// <summary>
+		/// The other player's game: a Player run of the script (stubs/Player) on the test's server, in
+		/// another process, its console kept.
+		/// </summary>
+		sealed class OtherGame : IDisposable
 		{
-			public readonly List<Actions> Received = new List<Actions>();
+			readonly Process process;
+			readonly List<string> output = new List<string>();
 
-			[PunRPC]
-			void ReceiveRPCAction(int actionID, PhotonMessageInfo info)
+			public OtherGame(GameServer.Server server, params string[] script)
 			{
-				Received.Add((Actions)actionID);
-				if ((Actions)actionID == Actions.FROMMASTER_QuestDataReady)
-					GetComponent<PhotonView>().RPC("ReceiveRPCAction", PhotonTargets.MasterClient, (int)Actions.FROMCLIENT_QuestDataReady);
-				// Its PlayerLoader broadcasts its deck through NetworkPlayerLoader's view (2).
-				if ((Actions)actionID == Actions.FROMMASTER_StartQuest)
-				{
-					var loader = new GameObject("loader").AddComponent<PhotonView>();
-					loader.viewID = 2;
-					loader.RPC("SpawnPlayerDeckOnNetwork", PhotonTargets.OthersBuffered, PhotonNetwork.player, PhotonNetwork.AllocateViewID(), PhotonNetwork.AllocateViewID(), -1);
-				}
-				// Its map is ready and started as soon as the host's.
-				if (info.sender.isMasterClient && ((Actions)actionID == Actions.BattleMapReady || (Actions)actionID == Actions.BattleMapStart))
-					GetComponent<PhotonView>().RPC("ReceiveRPCAction", PhotonTargets.AllViaServer, actionID);
+				string root = AppContext.BaseDirectory;
+				while (!File.Exists(Path.Combine(root, "Game.sln")))
+					root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+				var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
+				start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Player.dll"));
+				start.ArgumentList.Add(Path.Combine(root, "stubs", "Player", script[0]));
+				foreach (string arg in script.Skip(1))
+					start.ArgumentList.Add(arg);
+				start.Environment["GAME_SERVER_URL"] = server.BaseUrl;
+				start.Environment["GAME_DATA_DIR"] = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+				process = Process.Start(start);
+				process.OutputDataReceived += (sender, line) => { lock (output) output.Add(line.Data); };
+				process.BeginOutputReadLine();
+			}
+
+			public bool Printed(string text)
+			{
+				lock (output)
+					return output.Any(line => line != null && line.Contains(text));
+			}
+
+			public void Dispose()
+			{
+				if (!process.HasExited)
+					process.Kill(true);
+				process.Dispose();
 			}
 		}
 
-		/// <summary>The other device's copy of the game's hero.</summary>
-		class HeroCopy : MonoBehaviour
+		/// <summary>From now on frames take their time, as the other game's do (its script's realtime).</summary>
+		static void InRealTime()
 		{
-			public readonly List<int> Attacks = new List<int>();
-
-			[PunRPC]
-			void ReceiveAction_Attack(Vector3 pos, Vector3 forward, int attackIndex)
+			var clock = Stopwatch.StartNew();
+			long frames = 0;
+			EngineLoop.OnFrameEnd += () =>
 			{
-				Attacks.Add(attackIndex);
-			}
+				long wait = (long)(++frames * Time.FrameStep * 1000) - clock.ElapsedMilliseconds;
+				if (wait > 0)
+					Thread.Sleep((int)wait);
+			};
 		}
+
+		const int RealTimeFrames = 60 * 150;
 
 		[Fact]
-		public void TheHostsRoomShowsItsCodeAndIsLaunchedOnceTheClientWhoJoinedIsReady()
+		public void TheClientWhoJoinedByCodeIsLaunchedWithTheHostSeesItsAttackAndEndsTheQuestToo()
 		{
 			using (var game = new Started())
 			{
@@ -115,42 +139,59 @@ namespace Game.Tests
 				Assert.Equal(code, menu.RoomNameText.text);
 				Assert.False(menu.LaunchQuestButton.interactable);
 
-				// The other player: a second client of the same user, joining by the code.
-				var client = new NetworkingPeer("client");
-				OtherDevicesManager other = As(client, () => ManagerViewOf(client).gameObject.AddComponent<OtherDevicesManager>());
-				Join(client, code);
-				Started.Until(() => menu.LaunchQuestButton.interactable, "the host may launch");
-				string nickname = WebModelData.GetInstance.UserInfos.nickname;
-				Assert.Equal(new[] { nickname, nickname, "", "" }, menu.MatchmakingEntries.ConvertAll(e => e.NameText.text));
-				Assert.True(menu.MatchmakingEntries[0].Player.isLocal);
-				// The client's player info came through its properties: its deck and leader card.
-				UserDeck deck = WebModelData.GetInstance.UserInfos.CurrentDeck;
-				Assert.Equal(deck.deck_id, menu.MatchmakingEntries[1].Model.deck_id);
-				Assert.Equal(deck.characters[0].MainCard.card_id, menu.MatchmakingEntries[1].Model.main.card_id);
-
-				menu.OnTap_LaunchQuest();
-				Started.Until(() => other.Received.Contains(Actions.FROMMASTER_StartQuest), "the host starts the quest", 6000);
-				Assert.Equal(new[] { Actions.FROMMASTER_QuestDataReady, Actions.FROMMASTER_StartQuest }, other.Received);
-				Assert.False(PhotonNetwork.room.open);
-				Assert.Equal(201, As(client, () => PhotonNetwork.room.GetQuestID()));
-				Assert.Equal(WebModelData.GetInstance.CurrentQuestModel.Data.QuestUUID, As(client, () => PhotonNetwork.room.GetQuestUUID()));
-				Started.Until(() => WorldManager.NextScene == "BattleScene", "the battle scene loads");
-				// The host's map waits for the client's before its enemies spawn and their loading is released.
-				Started.Until(() => other.Received.Contains(Actions.FROMMASTER_StartEnemyLoading), "the client's map is ready too", 20000);
-				BattleFlowTests.UntilPhase(BattlePhaseManager.States.Battle);
-				Assert.Single(PlayerManager.GetInstance.NetworkDecks);
-
-				// The game's hero attacks (its model's attacks as the bundle holds them): the other device's copy attacks too.
-				AEntityContainer hero = PlayerManager.GetInstance.MyPlayer;
-				HeroCopy copy = As(client, () =>
+				// The other player: another account's game, joining by the code from its room code input.
+				using (var client = new OtherGame(game.Server, "client.txt", code))
 				{
-					var view = new GameObject("hero copy").AddComponent<PhotonView>();
-					view.viewID = hero.Input.NetworkInput.PhotonView.viewID;
-					return view.gameObject.AddComponent<HeroCopy>();
-				});
-				hero.Input.Input.CommandController.AddCommand(EntityCommandController.PlayerActions.Attack);
-				Started.Until(() => copy.Attacks.Count > 0, "the copy attacks");
-				Assert.Equal(0, copy.Attacks[0]);
+					InRealTime();
+					Started.Until(() => menu.LaunchQuestButton.interactable, "the client joins and the host may launch", RealTimeFrames);
+					Assert.True(menu.MatchmakingEntries[0].Player.isLocal);
+					// The client's player info came through its properties: its account and leader card.
+					Assert.NotEqual(WebModelData.GetInstance.UserInfos.view_id, menu.MatchmakingEntries[1].Model.view_id);
+					Assert.NotNull(menu.MatchmakingEntries[1].Model.main);
+
+					menu.OnTap_LaunchQuest();
+					Started.Until(() => WorldManager.NextScene == "BattleScene", "the battle scene loads", RealTimeFrames);
+					Assert.False(PhotonNetwork.room.open);
+					Assert.Equal(201, PhotonNetwork.room.GetQuestID());
+					BattleFlowTests.UntilPhase(BattlePhaseManager.States.Battle);
+					Assert.Single(PlayerManager.GetInstance.NetworkDecks);
+
+					// The game's hero attacks: the client's copy of it attacks too.
+					PlayerManager.GetInstance.MyPlayer.Input.Input.CommandController.AddCommand(EntityCommandController.PlayerActions.Attack);
+					Started.Until(() => client.Printed("'s deck: Network, commands: Attack"), "the copy attacks", RealTimeFrames);
+
+					// The host wins (the debug menu's FORCE WIN): both quest/end calls (the client's with the
+					// host's quest uuid) are answered.
+					Started.Find<EndGameWatcher>().setWin();
+					Started.Until(() => game.Server.RequestLog.Count(line => line.Contains("/api/quest/end -> 200 res=0")) == 2, "both quests end", RealTimeFrames);
+				}
+			}
+		}
+
+		[Fact]
+		public void AClientFoundByRandomMatchmakingLeavesTheBattleAndItsDeckTurnsAI()
+		{
+			using (var game = new Started())
+			{
+				// A main story quest, as the client's matchmaking looks for.
+				var menu = HostsMenu(101);
+				menu.OnTap_Matchmaking(true);
+				Started.Until(() => menu.IsInMatchmaking, "the room opens to matchmaking");
+
+				using (var client = new OtherGame(game.Server, "client_random.txt"))
+				{
+					InRealTime();
+					Started.Until(() => menu.LaunchQuestButton.interactable, "the client finds the room", RealTimeFrames);
+					menu.OnTap_LaunchQuest();
+					BattleFlowTests.UntilPhase(BattlePhaseManager.States.Battle);
+					PlayerDeck deck = PlayerManager.GetInstance.NetworkDecks.Single();
+
+					// Its script ends in the battle: its deck stays, played by the AI.
+					Started.Until(() => PlayerManager.GetInstance.NetworkDecks.Count == 0, "the client leaves", RealTimeFrames);
+					Assert.Contains(deck, PlayerManager.GetInstance.LocalDecks);
+					Assert.Equal(EntityContainer_Input.InputTypes.AI, deck.InputType);
+					Assert.False(deck.PlayerInfoModel.IsOnline);
+				}
 			}
 		}
 
