@@ -1,7 +1,8 @@
 // Stand-in for Photon PUN (classic): the static API. It answers as the current local client: the
 // game's own one, or, while a message is dispatched or inside Use(peer), that client. Photon's cloud
-// is not rebuilt: rooms live in this process (LocalCloud), and several local clients can join them,
-// so a host and a client can run in one test.
+// is not rebuilt: rooms live in the game server stand-in named by GAME_SERVER_URL (CloudLink), or
+// without it in this process (LocalCloud); several local clients can join them, so a host and a
+// client can also run in one test.
 using System;
 using ExitGames.Client.Photon;
 using UnityEngine;
@@ -188,7 +189,7 @@ public static class PhotonNetwork
 
 	#region Operations
 
-	/// <summary>Connects to the in-process cloud; OnConnectedToMaster comes on a later frame.</summary>
+	/// <summary>Connects to the cloud (the server's rooms, or this process's); OnConnectedToMaster comes on a later frame.</summary>
 	public static bool ConnectUsingSettings(string gameVersion)
 	{
 		return networkingPeer.Connect();

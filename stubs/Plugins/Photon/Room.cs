@@ -1,5 +1,5 @@
 // Stand-in for Photon PUN (classic): a room as one client sees it. Changes made here go to the
-// in-process cloud and reach the room's other clients as messages.
+// cloud and reach the room's other clients as messages.
 using ExitGames.Client.Photon;
 
 public class RoomInfo
