@@ -182,9 +182,10 @@ namespace Game.Tests
 				{
 					InRealTime();
 					Started.Until(() => menu.LaunchQuestButton.interactable, "the client finds the room", RealTimeFrames);
+					string clientID = menu.MatchmakingEntries[1].Model.view_id;
 					menu.OnTap_LaunchQuest();
 					BattleFlowTests.UntilPhase(BattlePhaseManager.States.Battle);
-					PlayerDeck deck = PlayerManager.GetInstance.NetworkDecks.Single();
+					PlayerDeck deck = PlayerManager.GetInstance.NetworkDecks.Concat(PlayerManager.GetInstance.LocalDecks).Single(d => d.PlayerInfoModel.view_id == clientID);
 
 					// Its script ends in the battle: its deck stays, played by the AI.
 					Started.Until(() => PlayerManager.GetInstance.NetworkDecks.Count == 0, "the client leaves", RealTimeFrames);
