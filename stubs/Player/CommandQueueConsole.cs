@@ -36,9 +36,11 @@ namespace Player
 				return;
 			foreach (PlayerDeck deck in PlayerManager.GetInstance.NetworkDecks.Concat(otherDecks.Keys).Distinct().ToList())
 			{
-				if (deck == null || deck.ActivePlayer == null)
+				// A character between inputs (its deck turning AI, or leaving the battle) shows nothing.
+				AEntityInput input = deck == null || deck.ActivePlayer == null || deck.ActivePlayer.Input == null ? null : deck.ActivePlayer.Input.Input;
+				if (input == null || input.CommandController == null)
 					continue;
-				string commands = string.Join(", ", deck.ActivePlayer.Input.Input.CommandController.Commands.Select(c => c.playerAction + " " + c.CurrentResult));
+				string commands = string.Join(", ", input.CommandController.Commands.Select(c => c.playerAction + " " + c.CurrentResult));
 				string state = deck.InputType + ", commands: " + (commands.Length == 0 ? "none" : commands);
 				string before;
 				if (otherDecks.TryGetValue(deck, out before) && before == state)
