@@ -286,7 +286,7 @@ namespace UnityEngine
 			return hash;
 		}
 
-		#region States
+		#region Frame update
 
 		/// <summary>Notices the animator being enabled again, which sends it back to the default state.</summary>
 		void Refresh()
@@ -595,12 +595,13 @@ namespace UnityEngine
 		}
 
 		public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
-		public void SetFloat(int id, float value) { parameters[id] = value; }
+		public void SetFloat(int id, float value) { Refresh(); parameters[id] = value; }
 		public void SetFloat(string name, float value, float dampTime, float deltaTime) { SetFloat(StringToHash(name), value, dampTime, deltaTime); }
 
 		/// <summary>Moves the value toward the target, reaching it after about dampTime.</summary>
 		public void SetFloat(int id, float value, float dampTime, float deltaTime)
 		{
+			Refresh();
 			float current = GetFloat(id);
 			parameters[id] = dampTime > 0f ? current + (value - current) * Mathf.Clamp01(deltaTime / dampTime) : value;
 		}
@@ -609,18 +610,18 @@ namespace UnityEngine
 		public float GetFloat(int id) { return GetParameter<float>(id); }
 
 		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
-		public void SetBool(int id, bool value) { parameters[id] = value; FollowTransition(id, value); }
+		public void SetBool(int id, bool value) { Refresh(); parameters[id] = value; FollowTransition(id, value); }
 		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
 		public bool GetBool(int id) { return GetParameter<bool>(id); }
 
 		public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
-		public void SetInteger(int id, int value) { parameters[id] = value; FollowTransition(id, value); }
+		public void SetInteger(int id, int value) { Refresh(); parameters[id] = value; FollowTransition(id, value); }
 		public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
 		public int GetInteger(int id) { return GetParameter<int>(id); }
 
 		/// <summary>A trigger stays set (GetBool answers true) until reset or used up by a state machine's transition.</summary>
 		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
-		public void SetTrigger(int id) { parameters[id] = true; FollowTransition(id, true); }
+		public void SetTrigger(int id) { Refresh(); parameters[id] = true; FollowTransition(id, true); }
 
 		void FollowTransition(int id, object value)
 		{
