@@ -19,10 +19,9 @@ public class PlayerUIController : MonoBehaviour
 	public void OnTap_Switch()
 	{
 		PlayerDeck deck = SimpleSingleton<PlayerManager>.GetInstance.MyDeck;
-		if (deck != null && deck.ActivePlayer != null)
+		if (deck != null && deck.ActivePlayer != null && deck.ActivePlayer.Input.Input != null && !deck.SwitchToNextPlayer())
 		{
 			deck.DoChainChange();
-			deck.SwitchToNextPlayer();
 		}
 	}
 }

@@ -602,7 +602,7 @@ namespace Player
 					var warp = (NextMapWarpPoint)first(typeof(NextMapWarpPoint));
 					if (warp != null)
 					{
-						warp.transform.position = new Vector3(0f, 0f, 6f);
+						warp.transform.position = new Vector3(5f, 0f, 6f);
 						warp.GetComponent<BoxCollider>().isTrigger = true;
 						warp.GetComponent<BoxCollider>().size = new Vector3(3f, 2f, 3f);
 					}

@@ -39,5 +39,25 @@ namespace Game.Tests
 				Assert.False(commands.HasCommand);
 			}
 		}
+
+		/// <summary>The character panel's click (as its button) switches to the deck's next hero, standing where the first stood.</summary>
+		[Fact]
+		public void TheCharacterPanelSwitchesToTheNextHero()
+		{
+			using (new Started())
+			{
+				Started.ToMainScene();
+				BattleFlowTests.Launch(false);
+				BattleFlowTests.UntilPhase(BattlePhaseManager.States.Battle);
+				EngineLoop.RunSeconds(1.5f);
+				PlayerDeck deck = PlayerManager.GetInstance.MyDeck;
+				Vector3 at = deck.ActivePlayer.Entity.LocalTransform.position;
+
+				var panel = Started.Find<PlayerUIController>();
+				UnityEngine.EventSystems.ExecuteEvents.Execute(panel.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current), UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+				Assert.Same(deck.Players[1], PlayerManager.GetInstance.MyPlayer);
+				Assert.Equal(at, PlayerManager.GetInstance.MyPlayer.Entity.LocalTransform.position);
+			}
+		}
 	}
 }

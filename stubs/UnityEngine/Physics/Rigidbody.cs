@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine: Rigidbody. The physics step (once a frame, after FixedUpdate) moves
 // each active, non-kinematic body by its velocity over the frame's time, except along the frozen
-// position axes, unless the move would bring it into another body (see Physics.WouldCollide); there
-// is no gravity, force or other collision response.
+// position axes, unless the move would bring it into another body (see Physics.WouldCollide): it
+// then slides along that body on a free horizontal axis, if one is; there is no gravity, force or
+// other collision response.
 using System;
 using System.Collections.Generic;
 
@@ -47,8 +48,15 @@ namespace UnityEngine
 					move.y = 0f;
 				if ((body.constraints & RigidbodyConstraints.FreezePositionZ) != 0)
 					move.z = 0f;
-				if (move != Vector3.zero && !Physics.WouldCollide(body, move))
-					body.transform.position += move;
+				if (move == Vector3.zero)
+					continue;
+				if (Physics.WouldCollide(body, move))
+				{
+					// Blocked: it slides along the other body, on the one axis that stays free.
+					Vector3 alongX = new Vector3(move.x, 0f, 0f), alongZ = new Vector3(0f, 0f, move.z);
+					move = alongX != Vector3.zero && !Physics.WouldCollide(body, alongX) ? alongX : alongZ != Vector3.zero && !Physics.WouldCollide(body, alongZ) ? alongZ : Vector3.zero;
+				}
+				body.transform.position += move;
 			}
 		}
 
