@@ -106,10 +106,24 @@ namespace Game.Tests
 					return output.Any(line => line != null && line.Contains(text));
 			}
 
-			public void Dispose()
+			/// <summary>The first group of the first printed line that matches, else null.</summary>
+			public string Found(string pattern)
+			{
+				lock (output)
+					return output.Select(line => System.Text.RegularExpressions.Regex.Match(line ?? string.Empty, pattern)).Where(m => m.Success).Select(m => m.Groups[1].Value).FirstOrDefault();
+			}
+
+			/// <summary>The game closes.</summary>
+			public void Quit()
 			{
 				if (!process.HasExited)
 					process.Kill(true);
+				process.WaitForExit();
+			}
+
+			public void Dispose()
+			{
+				Quit();
 				process.Dispose();
 			}
 		}
@@ -233,91 +247,40 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>The host device's NetworkManager: it starts the quest and every map sync once the game is ready.</summary>
-		class HostsManager : MonoBehaviour
-		{
-			[PunRPC]
-			void ReceiveRPCAction(int actionID, PhotonMessageInfo info)
-			{
-				var action = (Actions)actionID;
-				if (info.sender.isLocal)
-					return;
-				if (action == Actions.FROMCLIENT_QuestDataReady)
-				{
-					Send(Actions.FROMMASTER_StartQuest, PhotonTargets.AllBufferedViaServer);
-					// Its PlayerLoader broadcasts its deck (NetworkPlayerLoader's view is 2).
-					int deckViewID = PhotonNetwork.AllocateViewID();
-					HeroViewID = PhotonNetwork.AllocateViewID();
-					View(2).RPC("SpawnPlayerDeckOnNetwork", PhotonTargets.OthersBuffered, PhotonNetwork.player, deckViewID, HeroViewID, -1);
-				}
-				if (action == Actions.BattleMapReady || action == Actions.BattleMapStart)
-					Send(action, PhotonTargets.AllViaServer);
-				if (action == Actions.BattleMapReady)
-				{
-					// Its map's enemy, spawned and woken (NetworkEnemyLoader's view is 3).
-					View(3).RPC("SpawnEnemyOnNetwork", PhotonTargets.OthersBuffered, 500, true, PhotonNetwork.player, 5002, 1, Vector3.zero, Vector3.forward);
-					View(3).RPC("ActivateEnemyOnNetwork", PhotonTargets.OthersBuffered, 500, PhotonNetwork.player, Vector3.zero, Vector3.forward);
-					Send(Actions.FROMMASTER_StartEnemyLoading, PhotonTargets.AllViaServer);
-				}
-			}
-
-			/// <summary>The view of its deck's first character.</summary>
-			internal int HeroViewID;
-
-			internal PhotonView View(int id)
-			{
-				PhotonView view = PhotonView.Find(id);
-				if (view == null)
-				{
-					view = new GameObject("view " + id).AddComponent<PhotonView>();
-					view.viewID = id;
-				}
-				return view;
-			}
-
-			internal void Send(Actions action, PhotonTargets targets)
-			{
-				GetComponent<PhotonView>().RPC("ReceiveRPCAction", targets, (int)action);
-			}
-		}
-
 		[Fact]
-		public void TheClientJoinsByCodeAndReachesTheBattleWithTheHost()
+		public void TheGameJoinsTheHostsRoomByCodeFromTheMultiplayerMenusAndTheHostLeavingEndsItsBattle()
 		{
 			using (var game = new Started())
+			using (var host = new OtherGame(game.Server, "host.txt"))
 			{
 				Started.ToMainScene();
-				// The game's client comes first: the first client made after a reset is the game's.
-				Connect();
-				var host = new NetworkingPeer("host");
-				As(host, () => { NetworkManager.Connect(); return true; });
-				Started.Until(() => As(host, () => NetworkManager.IsConnectedToMasterServer), "the host connects");
-				HostsManager hosts = As(host, () => ManagerViewOf(host).gameObject.AddComponent<HostsManager>());
-				As(host, () => PhotonNetwork.CreateRoom("345678", new RoomOptions { MaxPlayers = 4 }, TypedLobby.Default));
-				Started.Until(() => As(host, () => PhotonNetwork.inRoom), "the host's room opens");
-				As(host, () =>
-				{
-					PhotonNetwork.room.SetQuestID(201);
-					PhotonNetwork.room.SetQuestUUID("uuid-of-the-host");
-					return true;
-				});
-				Started.OpenMenu<MainUI_QuestCategoryController>(UIMenuDefinitions.Menu.QuestCategory);
-				MainUI_MatchmakingController.ReplaceMenu("345678");
-				Started.Until(() => PhotonNetwork.inRoom, "the game joins");
-				As(host, () => { hosts.Send(Actions.FROMMASTER_QuestDataReady, PhotonTargets.Others); return true; });
+				InRealTime();
+				// The other player's game hosts a room (host.txt); its run prints the room code.
+				string code = null;
+				Started.Until(() => (code = host.Found("RoomNameText: text \"(\\d+)\"")) != null, "the host's room opens", RealTimeFrames);
+
+				// Multiplayer from the quest category: the deck, the multiplayer quest category, the room code input.
+				Started.OpenMenu<MainUI_QuestCategoryController>(UIMenuDefinitions.Menu.QuestCategory).OnTap_Multiplayer();
+				Started.Shown<MainUI_Multi_DeckSelectionController>(UIMenuDefinitions.Menu.Multi_DeckSelection).OnTap_OK();
+				Started.Shown<MainUI_Multi_QuestCategoryController>(UIMenuDefinitions.Menu.Multi_QuestCategory).OnTap_RoomCode();
+				var input = Started.Shown<MainUI_Multi_RoomCodeInputController>(UIMenuDefinitions.Menu.Multi_RoomCodeInput);
+				input.RoomCodeInput.text = code;
+				input.OnTap_OK();
+				Started.Until(() => PhotonNetwork.inRoom, "the game joins", RealTimeFrames);
+				Assert.Equal(code, PhotonNetwork.room.name);
+				Assert.False(NetworkManager.IsMasterClient);
+
+				// The host launches: the quest's uuid is the host's, from the room.
 				BattleFlowTests.UntilPhase(BattlePhaseManager.States.Battle);
-				Assert.Equal("uuid-of-the-host", WebModelData.GetInstance.CurrentQuestModel.Data.QuestUUID);
-				Assert.Single(EnemyManager.GetInstance.Enemies);
+				Assert.Equal(PhotonNetwork.room.GetQuestUUID(), WebModelData.GetInstance.CurrentQuestModel.Data.QuestUUID);
+				PlayerDeck hostsDeck = PlayerManager.GetInstance.NetworkDecks.Single();
 
-				// The host's hero warps: its copy here follows.
-				EntityController copy = PlayerManager.GetInstance.NetworkDecks[0].Players[0].Entity;
-				var to = new Vector3(3, 0, 4);
-				As(host, () => { hosts.View(hosts.HeroViewID).RPC("ReceiveAction_Warp", PhotonTargets.Others, to, Vector3.back); return true; });
-				Started.Until(() => copy.LocalTransform.position == to, "the copy warps");
+				// The host's hero attacks (its script's tap): its copy here attacks.
+				Started.Until(() => hostsDeck.ActivePlayer.Input.Input.CommandController.Commands.Any(c => c.playerAction == EntityCommandController.PlayerActions.Attack), "the copy attacks", RealTimeFrames);
 
-				// The host leaves: the battle ends with the dialog, and its OK leaves the battle.
-				As(host, () => PhotonNetwork.LeaveRoom());
-				Started.Until(() => DialogManager.GetInstance.OKController.IsOpen, "the dialog opens");
+				// The host leaves (its game closes): the battle ends with the dialog, and its OK leaves the battle.
+				host.Quit();
+				Started.Until(() => DialogManager.GetInstance.OKController.IsOpen, "the dialog opens", RealTimeFrames);
 				Assert.Equal(Localization.Get("ERROR_PHOTON_MASTERCLIENT_LEFT"), DialogManager.GetInstance.OKController.Content.text);
 				Assert.False(PhotonNetwork.inRoom);
 				DialogManager.GetInstance.OKController.OnTap_OK();
