@@ -186,5 +186,37 @@ namespace Game.Tests
 				TapThrough("tutorial_battle002_input_003");
 			}
 		}
+
+		/// <summary>
+		/// The third battle tutorial: after its input dialogs, the boss comes when the hero walks near
+		/// its place (the stage's level graph), with the boss movie (the GameMovie phase, the level
+		/// graph paused meanwhile and resumed) and its cut-in; then the boss dialogs.
+		/// </summary>
+		[Fact]
+		public void ThirdBattleTutorialsBossComesWithItsMovieWhenTheHeroWalksNear()
+		{
+			using (new Started())
+			{
+				Started.TapToStart(Steps.Battle_003);
+				Started.Until(() => BattlePhaseManager.HasInstance() && BattlePhaseManager.GetInstance.IsInBattle, "the tutorial's battle", 20000);
+				for (int i = 1; i <= 3; i++)
+					TapThrough("tutorial_battle003_input_00" + i);
+				Assert.Empty(EnemyManager.GetInstance.EssentialEnemies);
+				bool movie = false, cutIn = false;
+				EngineLoop.OnFrameEnd += () =>
+				{
+					movie |= BattlePhaseManager.GetInstance.CurrentState == BattlePhaseManager.States.GameMovie;
+					cutIn |= BattleCutInManager.GetInstance.BossCutIn.IsPlaying;
+				};
+				Started.Until(() =>
+				{
+					Player.Program.Run("drag 667 375 667 575 1");
+					return movie;
+				}, "the boss movie", 10);
+				TapThrough("tutorial_battle003_boss_001");
+				Assert.True(cutIn);
+				Assert.Single(EnemyManager.GetInstance.EssentialEnemies);
+			}
+		}
 	}
 }

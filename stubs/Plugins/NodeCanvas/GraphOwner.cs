@@ -58,8 +58,9 @@ namespace NodeCanvas.Framework
 		/// <summary>Starts the graph from its first task, or resumes it when paused.</summary>
 		public void StartBehaviour()
 		{
-			if (isRunning)
+			if (isRunning || isPaused)
 			{
+				isRunning = true;
 				isPaused = false;
 				return;
 			}
@@ -82,7 +83,7 @@ namespace NodeCanvas.Framework
 		/// <summary>Stops the graph (a running action is stopped); the next start begins again.</summary>
 		public void StopBehaviour()
 		{
-			if (!isRunning)
+			if (!isRunning && !isPaused)
 				return;
 			if (current < tasks.Count && tasks[current] != null && tasks[current].Owner == this)
 				tasks[current].Interrupt();
@@ -91,11 +92,14 @@ namespace NodeCanvas.Framework
 			isPaused = false;
 		}
 
-		/// <summary>Holds the graph where it is until StartBehaviour.</summary>
+		/// <summary>Holds the graph where it is until StartBehaviour: paused, it is not running (as in NodeCanvas).</summary>
 		public void PauseBehaviour()
 		{
 			if (isRunning)
+			{
+				isRunning = false;
 				isPaused = true;
+			}
 		}
 
 		/// <summary>Whether each condition before the current task holds now.</summary>
