@@ -135,7 +135,7 @@ namespace Player
 			{
 				Action<Scene> configure;
 				Configurations.TryGetValue(scene[0], out configure);
-				SceneManager.RegisterScene(scene[0], configure + CoverScreen, Resolve(scene[0], scene.Skip(1), missing));
+				SceneManager.RegisterScene(scene[0], configure + CoverScreen + ColourPageIcons, Resolve(scene[0], scene.Skip(1), missing));
 			}
 			RegisterStages(missing);
 			foreach (var menuScene in UIMenuDefinitions.SceneForMenus.GroupBy(entry => entry.Value))
@@ -152,7 +152,7 @@ namespace Player
 				UIMenuDefinitions.Menu[] menus = menuScene.Select(entry => entry.Key).ToArray();
 				Action<Scene> configure;
 				Configurations.TryGetValue(menuScene.Key, out configure);
-				SceneManager.RegisterScene(menuScene.Key, scene => { SetMenuTypes(scene, menus); configure?.Invoke(scene); }, Resolve(menuScene.Key, roots, missing));
+				SceneManager.RegisterScene(menuScene.Key, scene => { SetMenuTypes(scene, menus); ColourPageIcons(scene); configure?.Invoke(scene); }, Resolve(menuScene.Key, roots, missing));
 			}
 			return missing;
 		}
@@ -226,6 +226,12 @@ namespace Player
 			KeepPrefabsInactiveInChildren(scene);
 			AddToEach<Home3DController>(scene, home => home.transform.position = new Vector3(0f, 0f, 5f));
 			AddToEach<MainUI_HomeBannerController>(scene, banners => banners.Banners.Add(new MainUI_HomeBannerController.HomeBanner { ImageName = "gacha_1.png", Menu = UIMenuDefinitions.Menu.Gasha, ParameterID = 1 }));
+		}
+
+		/// <summary>A paged scroll view's page icon has its off colour (a hex string), as the inspector holds it.</summary>
+		static void ColourPageIcons(Scene scene)
+		{
+			AddToEach<UIScrollRectSubDivision>(scene, pages => pages._icon_obj._icon_offcolor = "#808080");
 		}
 
 		/// <summary>SmartBeatManager's keys, as the inspector holds them: a placeholder, for the SDK's stand-in.</summary>
