@@ -567,11 +567,12 @@ namespace Player
 		/// A stage scene per row of the server master's "Maps" (scene name = map_id, as
 		/// BattleScenes/Stages/{map_id}/{map_id} or BattleScenes/VictoryStages/{id}/{id} name it): four
 		/// hero spawn points, one enemy spawn point per "enemies" entry ({model_id, essential}), and on a
-		/// victory stage the victory point; with "warp", the way to the next map ahead of the heroes. Its
-		/// level graph (an FSMOwner run by its FSMOwnerHelper) is built from src's level-design tasks:
-		/// with "tutorial_steps", the first battle tutorial's move (to a point ahead) and attack (on the
-		/// first enemy, spawned for it); an enemy with "door" waits behind a door, spawned once the others are
-		/// dead (the first tutorial's skill is taught on it); one with "boss" appears when a hero comes near (the directional arrow leads there), with
+		/// victory stage the victory point; with "warp", the way to the next map ahead of the heroes.
+		/// Its level graph (an FSMOwner run by its FSMOwnerHelper) is built from src's level-design
+		/// tasks: with "tutorial_steps", the first battle tutorial's move (to a point ahead, its marker
+		/// shown meanwhile) and attack (on the first enemy, spawned for it); an enemy with "door" waits
+		/// behind a door, spawned once the others are dead (the first tutorial's skill is taught on
+		/// it); one with "boss" appears when a hero comes near (the directional arrow leads there), with
 		/// the boss movie, as the third battle tutorial waits for it.
 		/// </summary>
 		static void RegisterStages(List<string> missing)
@@ -629,8 +630,11 @@ namespace Player
 						var movePoint = new GameObject("MovePoint").transform;
 						movePoint.SetParent(level.transform, false);
 						movePoint.position = new Vector3(0f, 0f, 3f);
+						movePoint.gameObject.SetActive(false);
 						tasks.Add(new IsInBattleTutorialStep { Step = BattleTutorialManager.Actions.Move });
+						tasks.Add(new SetGameObjectActive { GameObject = movePoint.gameObject, Active = true });
 						tasks.Add(new IsPlayerInRange { TargetType = IsPlayerInRange.TriggerTargets.MyPlayer, Target = movePoint, Range = 1.5f });
+						tasks.Add(new SetGameObjectActive { GameObject = movePoint.gameObject, Active = false });
 						tasks.Add(new SetTutorialStepCleared { Step = BattleTutorialManager.Actions.Move });
 						tasks.Add(new IsInBattleTutorialStep { Step = BattleTutorialManager.Actions.Attack });
 						points[0].SpawnOnInit = false;
