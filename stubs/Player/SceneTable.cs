@@ -13,8 +13,10 @@ namespace Player
 	{
 		static readonly string[][] Scenes =
 		{
+			// The event system is on BaseContainer's object, which outlives the scene loads as the
+			// base scene's other objects do.
 			new[] { "TopScene", "UnityEngine.Camera", "LoginSceneController", "AdIDManager", "AdjustStarter", "SmartBeatManager" },
-			new[] { "BaseScene", "BaseContainer+SaveManager+TutorialManager+AssetBundleDownloader+InputManager", "ApplicationManager", "ScreenManager", "InputLocker", "WorldManager", "UIMenuManager", "SoundManager", "ChallengeManager", "DebugMenu+HUDFPS+UnityEngine.GUIText", "UnityEngine.EventSystems.EventSystem" },
+			new[] { "BaseScene", "BaseContainer+SaveManager+TutorialManager+AssetBundleDownloader+InputManager+UnityEngine.EventSystems.EventSystem", "ApplicationManager", "ScreenManager", "InputLocker", "WorldManager", "UIMenuManager", "SoundManager", "ChallengeManager", "DebugMenu+HUDFPS+UnityEngine.GUIText" },
 			new[] { "BaseDialogScene", "DialogManager" },
 			new[] { "LoadingScene", "UnityEngine.Camera", "LoadingSceneController" },
 			new[] { "ResetScene", "UnityEngine.Camera", "ResetSceneController" },
@@ -135,7 +137,7 @@ namespace Player
 			{
 				Action<Scene> configure;
 				Configurations.TryGetValue(scene[0], out configure);
-				SceneManager.RegisterScene(scene[0], configure + CoverScreen + ColourPageIcons, Resolve(scene[0], scene.Skip(1), missing));
+				SceneManager.RegisterScene(scene[0], configure + CoverScreen + NestTutorialTexts + ColourPageIcons, Resolve(scene[0], scene.Skip(1), missing));
 			}
 			RegisterStages(missing);
 			foreach (var menuScene in UIMenuDefinitions.SceneForMenus.GroupBy(entry => entry.Value))
@@ -295,6 +297,16 @@ namespace Player
 				rect.anchorMin = Vector2.zero;
 				rect.anchorMax = Vector2.one;
 			}
+		}
+
+		/// <summary>The tutorial's texts are in their frames: the dialog's in its frame, the input helper's in the helper.</summary>
+		static void NestTutorialTexts(Scene scene)
+		{
+			AddToEach<TutorialUIController>(scene, tutorial =>
+			{
+				tutorial.DialogText.transform.SetParent(tutorial.DialogFrame.transform, false);
+				tutorial.InputHelperText.transform.SetParent(tutorial.InputHelper.transform, false);
+			});
 		}
 
 		/// <summary>Calls add on each component of that type in the scene's objects.</summary>

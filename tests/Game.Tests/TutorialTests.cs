@@ -168,7 +168,11 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>The second battle tutorial points at the input mode button; the tap switches the mode.</summary>
+		/// <summary>
+		/// The second battle tutorial (scenes loaded after the first, the event system kept from
+		/// BaseScene): the taps on its dialogs reach no hero; it points at the input mode button, and
+		/// the tap switches the mode.
+		/// </summary>
 		[Fact]
 		public void SecondBattleTutorialsTapReachesTheInputModeButton()
 		{
@@ -180,6 +184,7 @@ namespace Game.Tests
 				BattleGameManager.PlayerInputTypes mode = BattleGameManager.GetInstance.CurrentInputType;
 
 				TapThrough("tutorial_battle002_input_001");
+				Assert.False(PlayerManager.GetInstance.MyPlayer.Input.Input.CommandController.HasCommand);
 				Started.Until(() => UI.TapTarget == BattleUIController.GetInstance.InputModeContainer, "the input mode button is pointed at");
 				TapThrough("tutorial_battle002_input_002");
 				Assert.NotEqual(mode, BattleGameManager.GetInstance.CurrentInputType);
