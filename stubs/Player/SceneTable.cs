@@ -35,7 +35,7 @@ namespace Player
 		{
 			{ "TopScene", ConfigureSmartBeat },
 			{ "BaseScene", ConfigureScreenFade },
-			{ "BaseDialogScene", ConfigureLoginBonus },
+			{ "BaseDialogScene", scene => { ConfigureLoginBonus(scene); JoinFavoriteToggles(scene); } },
 			{ "ResetScene", KeepResetController },
 			{ "MainScene", scene => { ConfigureBoxEntries(scene); AddToEach<UIMenuPreloader>(scene, preloader => preloader.Menus = PreloadedMenus); } },
 			{ "BattleScene", ConfigureBattleScene },
@@ -48,6 +48,7 @@ namespace Player
 			{ "MainUI_ChapterSelectionScene", KeepPrefabsInactive },
 			{ "MainUI_QuestSelectionScene", KeepPrefabsInactive },
 			{ "MainUI_ADVSelectionScene", KeepPrefabsInactive },
+			{ "MainUI_SupportSelection", KeepPrefabsInactive },
 			{ "MainUI_SubGame_CharacterSelectionScene", ConfigureLessonArea },
 			{ "MainUI_SubGame_SlotSelectionScene", scene => AddToEach<MainUI_SubGame_SlotSelectionController>(scene, slots => AddTexts(slots, slots.SlotTexts, 2)) },
 			{ "MainUI_SubGame_TimeSelectionScene", scene => AddToEach<MainUI_SubGame_TimeSelectionController>(scene, times => AddTexts(times, times.TimeTexts, 2)) },
@@ -455,10 +456,37 @@ namespace Player
 			});
 		}
 
-		/// <summary>The login bonus dialog's normal window: its second part counts the days in a row.</summary>
+		/// <summary>
+		/// The login bonus dialog's windows: each window's parent holds its containers and title
+		/// picture (so that the dialog shows one window at a time); the normal window's second part
+		/// counts the days in a row.
+		/// </summary>
 		static void ConfigureLoginBonus(Scene scene)
 		{
-			AddToEach<DialogLoginBonusController>(scene, dialog => ((LoginBonusNomalContainer)typeof(DialogLoginBonusController).GetField("continueLogin", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(dialog)).BonusType = Models.MasterData_LoginBonus.BonusType.ContinueLoginCount);
+			AddToEach<DialogLoginBonusController>(scene, dialog =>
+			{
+				Func<string, object> field = name => typeof(DialogLoginBonusController).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(dialog);
+				var windows = new Dictionary<string, string[]>
+				{
+					{ "nomalLoginParent", new[] { "totalLogin", "continueLogin", "NormalLoginTexture" } },
+					{ "comebackLoginParent", new[] { "comebackLogin", "ComebackLoginTexture" } },
+					{ "campaignLoginParent", new[] { "campaignLogin", "campainLoginTexture" } },
+				};
+				foreach (var window in windows)
+				{
+					var parent = (GameObject)field(window.Key);
+					foreach (string part in window.Value)
+						((Component)field(part)).transform.SetParent(parent.transform, false);
+				}
+				((LoginBonusNomalContainer)field("continueLogin")).BonusType = Models.MasterData_LoginBonus.BonusType.ContinueLoginCount;
+			});
+		}
+
+		/// <summary>The card and gadget details' favourite toggles call their dialog's OnToggle, as the inspector joins them.</summary>
+		static void JoinFavoriteToggles(Scene scene)
+		{
+			AddToEach<DialogCardDetailController>(scene, details => details.FavoriteToggle.onValueChanged.AddListener(details.OnToggle));
+			AddToEach<DialogGadgetDetailController>(scene, details => details.FavoriteToggle.onValueChanged.AddListener(details.OnToggle));
 		}
 
 		/// <summary>The reset controller's own object is in its NotResetList, so that it survives to reload scene 0.</summary>

@@ -83,6 +83,12 @@ namespace Game.Tests
 			return Data.UserInfos.GetItemCount(item);
 		}
 
+		/// <summary>A tap on the object: its click, as the event system sends it.</summary>
+		static void Tap(Component clicked)
+		{
+			UnityEngine.EventSystems.ExecuteEvents.Execute(clicked.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current), UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+		}
+
 		/// <summary>The sell button; runs until the rarity confirm is shown.</summary>
 		static MainUI_SellRarityConfirmController Sell(MainUI_SellController sell)
 		{
@@ -179,7 +185,8 @@ namespace Game.Tests
 				Assert.Equal("200", details.HP.text);
 				Assert.False(details.FavoriteToggle.isOn);
 
-				details.OnToggle(true);
+				Tap(details.FavoriteToggle);
+				Assert.True(details.FavoriteToggle.isOn);
 				Assert.True(entry.Card.IsFavorite);
 				Assert.True(entry.FavoriteIcon.activeSelf);
 				details.CloseOrShowUI();
@@ -193,7 +200,7 @@ namespace Game.Tests
 				DialogGadgetDetailController gadgetDetails = Dialogs.GadgetDetailController;
 				Started.Until(() => gadgetDetails.IsOpen, "the gadget details open");
 				Assert.Equal("Wind Boots", gadgetDetails.CardName.text);
-				gadgetDetails.OnToggle(true);
+				Tap(gadgetDetails.FavoriteToggle);
 				Assert.True(gadget.Gadget.IsFavorite);
 				Assert.True(gadget.FavoriteIcon.activeSelf);
 			}

@@ -68,17 +68,22 @@ namespace Game.Tests
 
 				// The campaign's bonus of day 2, then the comeback of rank 1 (seven days away or more).
 				user = WebModelData.GetInstance.UserInfos;
-				Assert.Equal("Medium lesson x2", bonus.GetComponentInChildren<LoginBonusCampaignContainer>(true).RewardText.text);
+				LoginBonusCampaignContainer campaign = bonus.GetComponentInChildren<LoginBonusCampaignContainer>(true);
+				Assert.Equal("Medium lesson x2", campaign.RewardText.text);
 				Assert.Equal(2, user.GetItemCount(Models.MasterData_Item.Items.SubGame_Medium));
 				bonus.OnTap_Button();
+				// Each window shows only its own contents.
 				LoginBonusComebackContainer comeback = bonus.GetComponentInChildren<LoginBonusComebackContainer>(true);
-				Assert.True(comeback.gameObject.activeSelf);
+				Assert.True(comeback.gameObject.activeInHierarchy);
+				Assert.False(campaign.gameObject.activeInHierarchy);
 				Assert.Equal("1", comeback.RankText.text);
 				Assert.Equal("Long lesson x1", comeback.RewardText.text);
 				Assert.Equal(1, user.GetItemCount(Models.MasterData_Item.Items.SubGame_Long));
 				bonus.OnTap_Button();
 				total = bonus.GetComponentsInChildren<LoginBonusNomalContainer>(true)[0];
 				Assert.Equal("Day 2", total.CountText.text);
+				Assert.True(total.gameObject.activeInHierarchy);
+				Assert.False(comeback.gameObject.activeInHierarchy);
 			}
 		}
 

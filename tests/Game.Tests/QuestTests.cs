@@ -67,6 +67,9 @@ namespace Game.Tests
 				Assert.False(Quest.IsOnlineQuest);
 				Assert.Equal(2, Quest.SelectedArea.area_id);
 				Assert.Equal(1, Quest.SelectedChapter.chapter_id);
+				// A new user's server knows no other player yet: the list shows no entry, nor its blank template.
+				Started.Until(() => game.Server.RequestLog.Any(line => line.Contains("/api/quest/support -> 200")) && !DialogManager.HasAnyDialogOpen(), "the supports are answered");
+				Assert.Empty(Active<UIFriendListEntry>());
 			}
 		}
 
