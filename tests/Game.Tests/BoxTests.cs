@@ -11,7 +11,8 @@ namespace Game.Tests
 	/// <summary>
 	/// The card and gadget box (jobs 18, 19, 23, 24): list, sort and filter, sell, box extension,
 	/// collection and details. The new user holds cards 1001, 1002, 1003 (in the deck), 1005, 1004,
-	/// 1006 and gadgets 2001, 2002 (in the deck), 2003; master.json gives their stats and prices.
+	/// 1006 and gadgets 2001 (until the deck-edit tutorial equips it), 2002 (in the deck), 2003;
+	/// master.json gives their stats and prices.
 	/// </summary>
 	public class BoxTests
 	{

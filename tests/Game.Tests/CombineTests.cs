@@ -9,8 +9,8 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// Combine, evolve and deck editing (jobs 20-22). The new user holds cards 1001, 1002, 1003 (in
-	/// the deck), 1005, 1004, 1006, gadgets 2001, 2002 (in the deck), 2003, 10000 currency and
-	/// stones 1 (x3) and 2 (x1); CardLevels in master.json take 100 x level exp per level.
+	/// the deck), 1005, 1004, 1006, gadgets 2001 (until the deck-edit tutorial equips it), 2002 (in
+	/// the deck), 2003, 10000 currency and stones 1 (x3) and 2 (x1); CardLevels in master.json take 100 x level exp per level.
 	/// </summary>
 	public class CombineTests
 	{

@@ -8,8 +8,8 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// The tutorials (jobs 22, 33, 44): each dialog waits for a tap, and a tap on a pointed target
-	/// reaches it. The new user's first deck slot holds card 1001 with gadget 2001 (character level
-	/// 1: one gadget place).
+	/// reaches it. The new user's first deck slot holds card 1001 and no gadget (character level 1:
+	/// one gadget place); gadget 2001, the Short Sword, is in the box.
 	/// </summary>
 	public class TutorialTests
 	{
@@ -26,27 +26,43 @@ namespace Game.Tests
 			EngineLoop.Step();
 		}
 
+		/// <summary>
+		/// The new user's first slot holds no gadget: the tutorial leads by taps to the deck editor,
+		/// points at the slot's first gadget place, then at the Short Sword to pick, and its confirm
+		/// equips it (deck/update); the step is finished before the outro.
+		/// </summary>
 		[Fact]
-		public void DeckEditTutorialLeadsToTheDeckEditorThenMovesToTheNextStep()
+		public void DeckEditTutorialEquipsTheNewUsersSwordByTaps()
 		{
-			using (new Started())
+			using (var game = new Started())
 			{
 				Started.ToMainScene(Steps.DeckEdit);
 				TapThrough("tutorial_deckedit_001");
 				Started.Shown<MainUI_CardMenuController>(Menu.CardMenu);
 				Started.Until(() => UI.TapTarget != null, "the deck edit button is pointed at");
-				Input.Tap(Vector2.zero);
-				Started.Shown<MainUI_DeckEditionController>(Menu.DeckEdition);
+				Player.Program.Run("tap");
+				var edition = Started.Shown<MainUI_DeckEditionController>(Menu.DeckEdition);
+				Started.Until(() => UI.TapTarget == edition.DeckEntries[0].Characters[0].SubCardEntryHolders[0], "the first gadget place is pointed at");
+				Player.Program.Run("tap");
 
-				// The slot has its gadget: straight to the outro, the step being finished first.
-				Started.Until(() => UI.CurrentDialog != null, "the outro is shown");
-				Assert.Equal(Steps.Battle_002, TutorialManager.GetInstance.CurrentStep);
+				Started.Until(() => UI.TapTarget != null && UI.TapTarget.GetComponent<UIGadgetEntry>() != null, "a gadget is pointed at");
+				Assert.Equal("Pick a gadget to equip.", UI.DialogText.text);
+				Assert.Equal(2001, UI.TapTarget.GetComponent<UIGadgetEntry>().Gadget.gadget_id);
+				Player.Program.Run("tap");
+				Started.Until(() => UI.TapTarget != null && UI.TapTarget.GetComponent<UnityEngine.UI.Button>() != null, "the confirm button is pointed at");
+				Player.Program.Run("tap");
+
 				TapThrough("tutorial_deckedit_004");
+				Assert.Contains(game.Server.RequestLog, line => line.Contains("/api/deck/update -> 200 res=0"));
+				Models.UserGadget sword = WebModelData.GetInstance.UserInfos.gadget.First(g => g.gadget_id == 2001);
+				Assert.Equal(new[] { sword.id }, WebModelData.GetInstance.UserInfos.CurrentDeck.characters[0].gadget_id);
+				Assert.Equal(Steps.Battle_002, TutorialManager.GetInstance.CurrentStep);
 				TapThrough("tutorial_deckedit_005");
 				Started.Until(() => !UI.IsActive, "the tutorial ends");
 			}
 		}
-			/// <summary>
+
+		/// <summary>
 		/// The result screen's panel (its DropController calls DoRankUp on a level rise), in a scene
 		/// of its own over MainScene, once the tutorial is back at an unfinished step (as after a
 		/// tutorial battle).
@@ -75,34 +91,6 @@ namespace Game.Tests
 				Assert.True(rankUp.gameObject.activeSelf);
 				rankUp.OnTap_OK();
 				Started.Until(() => !rankUp.gameObject.activeSelf, "the panel hides");
-			}
-		}
-
-		[Fact]
-		public void DeckEditTutorialEquipsAGadgetOnAFirstSlotWithoutOne()
-		{
-			using (var game = new Started())
-			{
-				Started.ToMainScene();
-				// The first slot's gadget is taken off, on both sides; then the step is replayed.
-				WebModelData.GetInstance.UserInfos.CurrentDeck.characters[0].gadget_id.Clear();
-				game.Server.EditUser(WebModelData.GetInstance.UserInfos.view_id, state => state["deck"].AsArray()[0]["characters"].AsArray()[0]["gadget_id"].AsArray().Clear());
-				PlayerPrefsHelper.SetTutorialStep((int)Steps.DeckEdit);
-				Started.Find<SubTutorial_DeckEdit>().TryStartProcess();
-
-				TapThrough("tutorial_deckedit_001");
-				Started.Until(() => UI.TapTarget != null, "the deck edit button is pointed at");
-				Input.Tap(Vector2.zero);
-				var edition = Started.Shown<MainUI_DeckEditionController>(Menu.DeckEdition);
-				Started.Until(() => UI.TapTarget == edition.DeckEntries[0].Characters[0].SubCardEntryHolders[0], "the first gadget place is pointed at");
-				Input.Tap(Vector2.zero);
-				TapThrough("tutorial_deckedit_002");
-				Started.Until(() => UI.TapTarget != null && UI.TapTarget.GetComponent<UnityEngine.UI.Button>() != null, "the confirm button is pointed at");
-				Input.Tap(Vector2.zero);
-
-				TapThrough("tutorial_deckedit_004");
-				Assert.Single(WebModelData.GetInstance.UserInfos.CurrentDeck.characters[0].gadget_id);
-				Assert.Equal(Steps.Battle_002, TutorialManager.GetInstance.CurrentStep);
 			}
 		}
 
