@@ -106,9 +106,6 @@ public class LoginSceneController : ASceneController
 
 		// Decks need master data and user infos, so they are built after both load.
 		MonoSingleton<WebModelData>.GetInstance.UserInfos.GenerateDecks();
-		// The cards and gadgets held at login count as obtained (the collection shows them).
-		MonoSingleton<WebModelData>.GetInstance.UserInfos.card.ForEach(x => x.Card.IsObtained = true);
-		MonoSingleton<WebModelData>.GetInstance.UserInfos.gadget.ForEach(x => x.Gadget.IsObtained = true);
 
         LoadingTweener.PlayReverse();
         // Waits for the overlay to finish fading before showing the tap prompt.
@@ -127,6 +124,9 @@ public class LoginSceneController : ASceneController
         // Moves on only if both login and master data are still in place.
         if (MonoSingleton<WebModelData>.GetInstance.UserAccount.IsLoggedIn && MonoSingleton<WebModelData>.GetInstance.MasterData.IsLoaded)
         {
+            // The cards and gadgets held at login count as obtained (the collection shows them).
+            MonoSingleton<WebModelData>.GetInstance.UserInfos.card.ForEach(x => x.Card.IsObtained = true);
+            MonoSingleton<WebModelData>.GetInstance.UserInfos.gadget.ForEach(x => x.Gadget.IsObtained = true);
             WorldManager.LoadLevel("AssetBundleScene");
         }
     }
