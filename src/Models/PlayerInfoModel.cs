@@ -15,6 +15,12 @@ namespace Models
 		public UserCard main;
 
 		/// <summary>
+		/// The player's level and the Unix time (seconds) of their last login, as the friend lists show them
+		/// </summary>
+		public int level;
+		public int login_ts;
+
+		/// <summary>
 		/// The deck the player brings (UserDeck.deck_id); 0 for a support, who brings its main card
 		/// </summary>
 		public int deck_id;
@@ -104,6 +110,8 @@ namespace Models
 			var player = new PlayerInfoModel();
 			player.view_id = friend.user.view_id;
 			player.nickname = friend.user.nickname;
+			player.level = friend.user.level;
+			player.login_ts = friend.user.login_ts;
 			player.main = friend.main;
 			player.characters.Add(friend.main);
 			return player;

@@ -57,6 +57,8 @@ namespace Models
 			var friend = new UserFriendModel();
 			friend.user.view_id = player.view_id;
 			friend.user.nickname = player.nickname;
+			friend.user.level = player.level;
+			friend.user.login_ts = player.login_ts;
 			friend.main = player.main;
 			friend.follow = (followingState & (int)UserState.Follow) != 0;
 			friend.follower = (followingState & (int)UserState.Follower) != 0;

@@ -55,13 +55,14 @@ namespace GameServer
 		/// <summary>
 		/// The other players of the master file's "players" list ({name, view_id}), made at start
 		/// as user/create makes a new user, under the view id given, so that friend/find finds them
-		/// (they join the other users' lists when first found: see Users.AddSeeded).
+		/// (they join the other users' lists when first found: see Users.AddSeeded), last logged in
+		/// as the server starts.
 		/// </summary>
 		void SeedPlayers()
 		{
 			foreach (JsonNode row in master.Table("players"))
 			{
-				var player = new User { Uuid = Guid.NewGuid().ToString() };
+				var player = new User { Uuid = Guid.NewGuid().ToString(), LoginTs = Json.Now() };
 				player.State = NewUser.Make(master, users, Json.GetString(row as JsonObject, "name"));
 				string viewId = Json.GetString(row as JsonObject, "view_id");
 				if (viewId != null && users.ClaimViewId(viewId))

@@ -53,6 +53,40 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheFollowPromptShowsTheSupportAsTheSupportListDid()
+		{
+			using (new Started())
+			{
+				// Rival (master.json "players"), found by friend/find, joins the support list unfollowed.
+				Started.ToMainScene();
+				FriendTests.Search("100000001");
+				Quest.SelectedQuest = WebModelData.GetInstance.MasterData.Quests.GetQuestForID(101);
+				UIMenuManager.GetInstance.OpenMenu(UIMenuDefinitions.Menu.SupportSelection);
+				MainUI_SupportSelectionController supports = null;
+				Started.Until(() => (supports = Object.FindObjectOfType<MainUI_SupportSelectionController>()) != null && supports.Supports.Count == 1, "the supports are listed");
+				UIFriendListEntry listed = supports.Supports[0];
+				string level = listed.LevelText.text, login = listed.LastLoginText.text;
+				supports.OnTap_SupportEntry(listed);
+				Started.Shown<MainUI_DeckSelectionController>(UIMenuDefinitions.Menu.DeckSelection).OnTap_LaunchQuest();
+				BattleFlowTests.UntilPhase(BattlePhaseManager.States.Battle);
+				BattleFlowTests.Kill(EnemyManager.GetInstance.EssentialEnemies);
+
+				BattleResultSceneController result = null;
+				Started.Until(() => (result = Started.Find<BattleResultSceneController>()) != null, "the result screen", 20000);
+				DialogFriendController prompt = DialogManager.GetInstance.FriendController;
+				Started.Until(() =>
+				{
+					result.dropController.RankUpController.OnTap_OK();
+					result.OnTap_Next();
+					return prompt.IsOpen;
+				}, "the follow prompt");
+				Assert.Equal("Follow Rival?", prompt.Content.text);
+				Assert.Equal(level, prompt.UserEntry.LevelText.text);
+				Assert.Equal(login, prompt.UserEntry.LastLoginText.text);
+			}
+		}
+
+		[Fact]
 		public void ASavedQuestIsOfferedOnMainSceneEntryAndResumed()
 		{
 			using (new Started())

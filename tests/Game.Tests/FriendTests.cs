@@ -43,7 +43,7 @@ namespace Game.Tests
 			return UnityEngine.Object.FindObjectsOfType<UIFriendListEntry>().Where(e => e.isActiveAndEnabled && e.Model != null && e.GetComponentInParent<MainUI_FriendListController>() == list).ToArray();
 		}
 
-		static MainUI_FriendListController Search(string viewId)
+		internal static MainUI_FriendListController Search(string viewId)
 		{
 			Started.OpenMenu<MainUI_FriendController>(Menu.Friend).OnTap_SearchUser();
 			Dialogs.SearchUserController.IDInput.text = viewId;
