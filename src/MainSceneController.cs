@@ -72,6 +72,9 @@ public class MainSceneController : ASceneController
 
 	private IEnumerator DoProcess_IE()
 	{
+		// Home loads with the world, so it lies beneath the login bonus, the save prompt and the
+		// menus they open (the presents), and beneath the tutorial's menus.
+		UIMenuManager.GetInstance.OpenMenu(UIMenuDefinitions.Menu.Home);
 		// The login bonus dialog must close before the save prompt opens, so the two dialogs never
 		// overlap.
 		yield return DoLoginBonusCheck();

@@ -1,10 +1,11 @@
+using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The main scene's bottom bar: its buttons open the menus at their top (the card menu, the quest
-/// categories, the gacha, the shop, the other menu); an input block covers it while a flow must
-/// not be left (matchmaking).
+/// The main scene's bottom bar: its buttons open Home and the menus at their top (the card menu,
+/// the quest categories, the gacha, the shop, the other menu); an input block covers it while a
+/// flow must not be left (matchmaking).
 /// </summary>
 public class MainUI_PortalController : MonoBehaviour
 {
@@ -18,7 +19,7 @@ public class MainUI_PortalController : MonoBehaviour
 
 	public void OnTap_Home()
 	{
-		UIMenuManager.GetInstance.CloseAllMenus();
+		StartCoroutine(openHome());
 	}
 
 	public void OnTap_Character()
@@ -44,6 +45,13 @@ public class MainUI_PortalController : MonoBehaviour
 	public void OnTap_Menu()
 	{
 		openTop(UIMenuDefinitions.Menu.Menu);
+	}
+
+	/// <summary>As the back key's way home: every menu closed, then Home.</summary>
+	IEnumerator openHome()
+	{
+		yield return UIMenuManager.GetInstance.CloseAllMenus();
+		UIMenuManager.GetInstance.OpenMenu(UIMenuDefinitions.Menu.Home);
 	}
 
 	void openTop(UIMenuDefinitions.Menu menu)

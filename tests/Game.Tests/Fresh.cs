@@ -56,7 +56,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>From TopScene to MainScene with the tutorial marked finished (or at the step given), as BundleTests does.</summary>
-		/// <param name="closeLoginBonus">Taps away the day's login bonus that MainScene shows (and closes the presents menu it opens).</param>
+		/// <param name="closeLoginBonus">Taps away the day's login bonus that MainScene shows over Home (and leaves the presents menu it opens by the footer's Home button).</param>
 		public static void ToMainScene(TutorialManager.TutorialSteps step = TutorialManager.TutorialSteps.Finished, bool closeLoginBonus = true)
 		{
 			TapToStart(step);
@@ -90,10 +90,10 @@ namespace Game.Tests
 			UIMenuManager menus = UIMenuManager.GetInstance;
 			if (WebModelData.GetInstance.UserInfos.present.total > 0)
 			{
-				Until(() => menus.CurrentMenu != null && !menus.IsBusy, "the presents menu opens");
-				menus.CloseAllMenus();
+				Until(() => menus.CurrentMenu != null && menus.CurrentMenu.MenuType == UIMenuDefinitions.Menu.Present && !menus.IsBusy, "the presents menu opens");
+				Find<MainUI_PortalController>().OnTap_Home();
 			}
-			Until(() => !login.HaveToViewLoginBonusWindow && menus.CurrentMenu == null && !menus.IsBusy, "the login bonus closes");
+			Until(() => !login.HaveToViewLoginBonusWindow && menus.CurrentMenu != null && menus.CurrentMenu.MenuType == UIMenuDefinitions.Menu.Home && !menus.IsBusy, "the login bonus closes on Home");
 		}
 
 		/// <summary>Opens a menu as the game's buttons do and runs until it is shown.</summary>

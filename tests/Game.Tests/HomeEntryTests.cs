@@ -5,8 +5,8 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// Home entry (job 16): MainScene's controller shows the day's login bonus (the first login of a
-	/// server day has bonus_flg 1) once, then checks for a saved quest.
+	/// Home entry (job 16): MainScene's controller opens Home, shows the day's login bonus (the first
+	/// login of a server day has bonus_flg 1) once over it, then checks for a saved quest.
 	/// </summary>
 	public class HomeEntryTests
 	{
@@ -88,13 +88,35 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void MainSceneOpensOnHomeAndTheFootersHomeButtonBringsItBack()
+		{
+			using (var game = new Started())
+			{
+				// The login bonus and the presents menu its close opens lie over Home.
+				Started.ToMainScene(closeLoginBonus: false);
+				UIMenuManager menus = UIMenuManager.GetInstance;
+				Started.Shown<AUIMenuEventListener>(UIMenuDefinitions.Menu.Home);
+				DialogManager.GetInstance.LoginBonusDialog.OnTap_Button();
+				Started.Shown<MainUI_PresentController>(UIMenuDefinitions.Menu.Present);
+
+				MainUI_PortalController footer = Started.Find<MainUI_PortalController>();
+				footer.OnTap_Home();
+				Started.Shown<AUIMenuEventListener>(UIMenuDefinitions.Menu.Home);
+				footer.OnTap_Quest();
+				Started.Shown<MainUI_QuestCategoryController>(UIMenuDefinitions.Menu.QuestCategory);
+				footer.OnTap_Home();
+				Started.Shown<AUIMenuEventListener>(UIMenuDefinitions.Menu.Home);
+				Assert.Single(menus.CurrentMenuHistory);
+				Assert.False(menus.IsMenuOpen(UIMenuDefinitions.Menu.QuestCategory));
+			}
+		}
+
+		[Fact]
 		public void HomeShowsItsBannerAndATapOnAModelMakesItTheLeader()
 		{
 			using (var game = new Started())
 			{
 				Started.ToMainScene();
-				UIMenuManager.GetInstance.OpenMenu(UIMenuDefinitions.Menu.Home);
-				Started.Until(() => UIMenuManager.GetInstance.CurrentMenu != null && !UIMenuManager.GetInstance.IsBusy, "Home opens");
 				var banners = Object.FindObjectOfType<MainUI_HomeBannerController>();
 				Started.Until(() => banners.ScrollRect.ViewGrid.GetComponentInChildren<UnityEngine.UI.RawImage>()?.texture != null, "the banner's picture arrives");
 

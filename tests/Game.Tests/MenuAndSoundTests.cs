@@ -137,7 +137,6 @@ namespace Game.Tests
 				int leader = WebModelData.GetInstance.UserInfos.CurrentDeck.DeckCharacters[0].MainCard.Card.character_id;
 				Assert.Contains("u_" + leader + "03", VoiceClips());
 
-				UIMenuManager.GetInstance.OpenMenu(Menu.Home);
 				Started.Until(() => Home3DController.Instance != null && Home3DController.Instance.ModelRoot.childCount > 1, "the home models load");
 				Transform place = Home3DController.Instance.ModelRoot.GetChild(1);
 				Home3DController.Instance.ChangeLeader(place.gameObject);
