@@ -73,11 +73,14 @@ namespace Game.Tests
 		/// Quest 101 from the deck menu to its result screen, won by defeating its essential enemies,
 		/// each of which drops the next of the quest's drops.
 		/// </summary>
-		internal static BattleResultSceneController Win()
+		/// <param name="heroFallsFirst">The hero first stands still until the enemies strike it down, and the deck's next hero fights.</param>
+		internal static BattleResultSceneController Win(bool heroFallsFirst = false)
 		{
 			Started.ToMainScene();
 			Launch(false);
 			UntilPhase(States.Battle);
+			if (heroFallsFirst)
+				Started.Until(() => BattleStatisticsManager.GetInstance.Statistics.DefeatedUnitCount == 1, "a hero's fall", 6000);
 			Kill(EnemyManager.GetInstance.EssentialEnemies);
 			Assert.Equal(new[] { 1, 2 }, BattleDropManager.GetInstance.ObtainedDrops.Select(drop => drop.id));
 			BattleResultSceneController result = null;

@@ -53,6 +53,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AFallenHeroFailsTheSubMissionThatLetsNoneFall()
+		{
+			using (new Started())
+			{
+				BattleFlowTests.Win(true);
+				// Only sub-mission 1 (within 3 minutes) is cleared: its reward and base hero points alone.
+				Assert.Single((System.Collections.ArrayList)Quest.Data.QuestResultData["mission_reward"]);
+				Assert.Equal(2L, Quest.Data.QuestResultData["add_base_pt"]);
+			}
+		}
+
+		[Fact]
 		public void TheFollowPromptShowsTheSupportAsTheSupportListDid()
 		{
 			using (new Started())
