@@ -556,12 +556,23 @@ namespace Player
 			AddToEach<NetworkPlayerLoader>(scene, loader => loader.gameObject.AddComponent<PhotonView>().viewID = 2);
 			AddToEach<NetworkEnemyLoader>(scene, loader => loader.gameObject.AddComponent<PhotonView>().viewID = 3);
 			// The battle tutorials' tap targets: the input mode button and the skill buttons; the
-			// character panel.
+			// character panel. The button (top right) and the panel (bottom left) show an image.
 			BattleGameManager game = scene.GetRootGameObjects().Select(root => root.GetComponent<BattleGameManager>()).First(c => c != null);
 			AddToEach<BattleUIController>(scene, ui => PersistentClick.Join(ui.InputModeContainer.gameObject, game, "SwitchToNextInputType"));
 			AddToEach<PlayerUIController>(scene, panel => PersistentClick.Join(panel.gameObject, panel, "OnTap_Switch"));
+			AddToEach<BattleUIController>(scene, ui => PlaceImage(ui.InputModeContainer.gameObject, Vector2.one, new Vector2(100f, 100f), new Vector2(-20f, -20f)));
+			AddToEach<PlayerUIController>(scene, panel => PlaceImage(panel.gameObject, Vector2.zero, new Vector2(240f, 100f), new Vector2(20f, 20f)));
 			AddToEach<SkillUIController>(scene, skill => PersistentClick.Join(skill.gameObject, skill, "OnTap_Skill"));
 			AddToEach<BattleCutInManager>(scene, PlaceCutIns);
+		}
+
+		/// <summary>An image of that size on the object, in that corner of its parent (anchor and pivot), set off by offset.</summary>
+		static void PlaceImage(GameObject go, Vector2 corner, Vector2 size, Vector2 offset)
+		{
+			var rect = (RectTransform)go.AddComponent<UnityEngine.UI.Image>().transform;
+			rect.anchorMin = rect.anchorMax = rect.pivot = corner;
+			rect.sizeDelta = size;
+			rect.anchoredPosition = offset;
 		}
 
 		/// <summary>

@@ -40,7 +40,7 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>The character panel's click (as its button) switches to the deck's next hero, standing where the first stood.</summary>
+		/// <summary>A tap on the character panel (its image, bottom left) switches to the deck's next hero, standing where the first stood.</summary>
 		[Fact]
 		public void TheCharacterPanelSwitchesToTheNextHero()
 		{
@@ -53,8 +53,8 @@ namespace Game.Tests
 				PlayerDeck deck = PlayerManager.GetInstance.MyDeck;
 				Vector3 at = deck.ActivePlayer.Entity.LocalTransform.position;
 
-				var panel = Started.Find<PlayerUIController>();
-				UnityEngine.EventSystems.ExecuteEvents.Execute(panel.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current), UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+				Player.Program.Run("tap 140 70");
+				EngineLoop.Step();
 				Assert.Same(deck.Players[1], PlayerManager.GetInstance.MyPlayer);
 				Assert.Equal(at, PlayerManager.GetInstance.MyPlayer.Entity.LocalTransform.position);
 			}

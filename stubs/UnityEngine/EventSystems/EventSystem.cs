@@ -1,5 +1,7 @@
-// Stand-in for the Unity engine: EventSystem (the current one is the first enabled) and RaycastResult.
+// Stand-in for the Unity engine: EventSystem (the current one is the first enabled; it clicks what
+// the pointer is pressed and released on, as its input module does) and RaycastResult.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.EventSystems
 {
@@ -46,6 +48,39 @@ namespace UnityEngine.EventSystems
 			foreach (UI.Graphic graphic in FindObjectsOfType<UI.Graphic>())
 				if (graphic.raycastTarget && graphic.isActiveAndEnabled && BlocksRaycasts(graphic.transform) && ScreenRect(graphic.transform).Contains(eventData.position))
 					raycastResults.Add(new RaycastResult { gameObject = graphic.gameObject });
+		}
+
+		GameObject pressed;
+
+		/// <summary>
+		/// The input module's part: mouse button 0 pressed over a graphic picks the click handler on
+		/// the topmost one (the last made, being drawn last) or above it, and released over the same
+		/// handler clicks it.
+		/// </summary>
+		protected virtual void Update()
+		{
+			if (current != this)
+				return;
+			if (Input.GetMouseButtonDown(0))
+				pressed = ClickHandlerAt(Input.mousePosition);
+			if (Input.GetMouseButtonUp(0))
+			{
+				if (pressed != null && pressed == ClickHandlerAt(Input.mousePosition))
+					ExecuteEvents.Execute(pressed, new PointerEventData(this) { position = Input.mousePosition }, ExecuteEvents.pointerClickHandler);
+				pressed = null;
+			}
+		}
+
+		GameObject ClickHandlerAt(Vector2 position)
+		{
+			var results = new List<RaycastResult>();
+			RaycastAll(new PointerEventData(this) { position = position }, results);
+			if (results.Count == 0)
+				return null;
+			for (Transform transform = results[results.Count - 1].gameObject.transform; transform != null; transform = transform.parent)
+				if (transform.GetComponents<Component>().Any(component => component is IPointerClickHandler && (!(component is Behaviour) || ((Behaviour)component).isActiveAndEnabled)))
+					return transform.gameObject;
+			return null;
 		}
 
 		static bool BlocksRaycasts(Transform transform)
