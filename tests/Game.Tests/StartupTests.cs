@@ -136,6 +136,33 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void AFailedMasterDownloadLeavesTheTapToStartWithoutAnError()
+		{
+			using (var game = new Started())
+			{
+				var errors = new List<string>();
+				Action<string, string, LogType> log = (text, stack, type) => { if (type == LogType.Exception) errors.Add(text); };
+				Debug.MessageLogged += log;
+				try
+				{
+					game.Server.FailNext("master/" + game.Server.MasterVersion + ".json", 500);
+					AgreeToTerms(true);
+					Started.Until(() => Data.UserAccount.IsLoggedIn && Data.UserInfos.deck.Count > 0, "logged in with decks");
+					EngineLoop.RunSeconds(1.5f);
+					Input.Tap(Vector2.zero);
+					EngineLoop.RunSeconds(1.5f);
+				}
+				finally
+				{
+					Debug.MessageLogged -= log;
+				}
+				Assert.False(Data.MasterData.IsLoaded);
+				Assert.Empty(errors);
+				Assert.Equal("TopScene", SceneManager.GetActiveScene().name);
+			}
+		}
+
 		/// <summary>Sends one request through ApiManager and answers its result.</summary>
 		static ApiConstants.RequestErrors Request(string path)
 		{
