@@ -500,7 +500,11 @@ namespace Player
 			}
 		}
 
-		/// <summary>The screen overlay's animator: FadeIn true plays "FadeIn", false plays "FadeOut".</summary>
+		/// <summary>
+		/// The screen overlay's animator: FadeIn true plays "FadeIn", false plays "FadeOut"; it runs on
+		/// unscaled time, so that a scene change fades while the game is paused (a battle left from its
+		/// dialog or pause).
+		/// </summary>
 		static void ConfigureScreenFade(Scene scene)
 		{
 			foreach (GameObject root in scene.GetRootGameObjects())
@@ -512,6 +516,7 @@ namespace Player
 				controller.AddTransition("FadeIn", true, "FadeIn");
 				controller.AddTransition("FadeIn", false, "FadeOut");
 				screen.ScreenAnimator.runtimeAnimatorController = controller;
+				screen.ScreenAnimator.updateMode = AnimatorUpdateMode.UnscaledTime;
 			}
 		}
 	

@@ -278,13 +278,15 @@ namespace Game.Tests
 				// The host's hero attacks (its script's tap): its copy here attacks.
 				Started.Until(() => hostsDeck.ActivePlayer.Input.Input.CommandController.Commands.Any(c => c.playerAction == EntityCommandController.PlayerActions.Attack), "the copy attacks", RealTimeFrames);
 
-				// The host leaves (its game closes): the battle ends with the dialog, and its OK leaves the battle.
+				// The host leaves (its game closes): the battle ends with the dialog, which pauses it, and its OK
+				// leaves the paused battle (the screen fades in unscaled time) for MainScene.
 				host.Quit();
 				Started.Until(() => DialogManager.GetInstance.OKController.IsOpen, "the dialog opens", RealTimeFrames);
 				Assert.Equal(Localization.Get("ERROR_PHOTON_MASTERCLIENT_LEFT"), DialogManager.GetInstance.OKController.Content.text);
 				Assert.False(PhotonNetwork.inRoom);
+				Assert.Equal(0f, Time.timeScale);
 				DialogManager.GetInstance.OKController.OnTap_OK();
-				Started.Until(() => WorldManager.NextScene == "RefreshAPIScene", "the battle is left");
+				Started.Until(() => WorldManager.NextScene == "MainScene" && SceneHelper.IsSceneLoaded("MainScene"), "back to MainScene", RealTimeFrames);
 			}
 		}
 

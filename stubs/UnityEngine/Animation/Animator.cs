@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: Animator. The current state's time grows each frame (by
-// Time.deltaTime x speed) while the animator is enabled and its object active; enabling it again
+// Time.deltaTime x speed, or Time.unscaledDeltaTime in the UnscaledTime update mode, which runs on
+// while the game is paused) while the animator is enabled and its object active; enabling it again
 // goes back to the default state. A controller without states (scene data) has only the state last
 // played, lasting as long as the controller's clip of the same name, else 1 s, and its transitions
 // go to a state as soon as a parameter takes their value. A controller with states (a model's data,
@@ -217,6 +218,13 @@ namespace UnityEngine
 		}
 	}
 
+	/// <summary>The time an Animator runs on: scaled game time, or real time (it runs on while Time.timeScale is 0).</summary>
+	public enum AnimatorUpdateMode
+	{
+		Normal = 0,
+		UnscaledTime = 2
+	}
+
 	public class Animator : Behaviour, IFrameUpdated
 	{
 		const string BaseLayer = "Base Layer.";
@@ -248,6 +256,7 @@ namespace UnityEngine
 		}
 
 		public float speed { get; set; } = 1f;
+		public AnimatorUpdateMode updateMode { get; set; }
 		public bool applyRootMotion { get; set; }
 		public bool logWarnings { get; set; } = true;
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
@@ -320,16 +329,17 @@ namespace UnityEngine
 			rootDelta = Vector3.zero;
 			if (!wasLive || stopped)
 				return;
+			float deltaTime = updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
 			if (!HasStates)
 			{
-				stateTime += Time.deltaTime * speed;
+				stateTime += deltaTime * speed;
 				return;
 			}
 			TakeTransition();
 			if (state == null)
 				return;
 			float previous = stateTime;
-			float step = Time.deltaTime * speed * (state.speedParameter != 0 ? GetFloat(state.speedParameter) : 1f);
+			float step = deltaTime * speed * (state.speedParameter != 0 ? GetFloat(state.speedParameter) : 1f);
 			stateTime += step;
 			SendEvents(state, previous, stateTime);
 			if (state.clip != null)
