@@ -130,7 +130,7 @@ namespace GameServer
 						Handle(client, op);
 				}
 			}
-			catch (Exception e) when (e is WebSocketException || e is ObjectDisposedException || e is HttpListenerException)
+			catch (Exception e) when (e is WebSocketException || e is ObjectDisposedException || e is HttpListenerException || e is OperationCanceledException)
 			{
 			}
 			lock (gate)
@@ -152,9 +152,9 @@ namespace GameServer
 				lock (client.SendLock)
 					client.Socket.SendAsync(new ArraySegment<byte>(data), WebSocketMessageType.Text, true, CancellationToken.None).GetAwaiter().GetResult();
 			}
-			catch (Exception e) when (e is WebSocketException || e is ObjectDisposedException)
+			catch (Exception e) when (e is WebSocketException || e is ObjectDisposedException || e is OperationCanceledException)
 			{
-				// The client went away; its receive loop takes it out of its room.
+				// The client went away (a broken pipe cancels the send); its receive loop takes it out of its room.
 			}
 		}
 

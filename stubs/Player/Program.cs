@@ -267,7 +267,7 @@ namespace Player
 		}
 
 		/// <summary>
-		/// Prints each active object that shows a text, an image, a button, a toggle or a GUI text,
+		/// Prints each active object, under no disabled Canvas (a closed menu's), that shows a text, an image, a button, a toggle or a GUI text,
 		/// then what the immediate-mode GUI drew in the last frame.
 		/// </summary>
 		public static void PrintScreen()
@@ -280,6 +280,8 @@ namespace Player
 		{
 			foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
 			{
+				if (go.GetComponentsInParent<Canvas>(true).Any(canvas => !canvas.enabled))
+					continue;
 				var guiText = go.GetComponent<GUIText>();
 				if (guiText != null && guiText.isActiveAndEnabled)
 					yield return "[screen] " + Path(go.transform) + ": gui text \"" + guiText.text + "\"";

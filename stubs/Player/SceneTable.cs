@@ -182,13 +182,15 @@ namespace Player
 			return resolved.ToArray();
 		}
 
-		/// <summary>Each menu object of a MainUI_*Scene gets its menu type, in the order the table lists them.</summary>
+		/// <summary>Each menu object of a MainUI_*Scene gets its menu type, in the order the table lists them, and its Canvas.</summary>
 		static void SetMenuTypes(Scene scene, UIMenuDefinitions.Menu[] menus)
 		{
 			UIMenu[] uiMenus = scene.GetRootGameObjects().Select(root => root.GetComponent<UIMenu>()).Where(menu => menu != null).ToArray();
 			for (int i = 0; i < uiMenus.Length; i++)
 			{
 				uiMenus[i].MenuType = menus[i];
+				// The menu's own Canvas, which UIMenu disables while the menu is closed.
+				uiMenus[i].Canvas = uiMenus[i].gameObject.AddComponent<Canvas>();
 				uiMenus[i].MenuEventListener = uiMenus[i].GetComponent<AUIMenuEventListener>();
 				var tweener = uiMenus[i] as UIMenuTweener;
 				if (tweener != null)

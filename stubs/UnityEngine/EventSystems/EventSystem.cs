@@ -38,7 +38,7 @@ namespace UnityEngine.EventSystems
 
 		/// <summary>
 		/// The graphics under the pointer: active, enabled raycast targets, under no CanvasGroup that
-		/// blocks no raycasts, whose rect on the screen holds the position. Rects are laid out from
+		/// blocks no raycasts nor a disabled Canvas, whose rect on the screen holds the position. Rects are laid out from
 		/// the anchors as the engine does, a scene's root object spanning the screen: a blank object
 		/// (anchored at a point, no size) covers nothing.
 		/// </summary>
@@ -83,12 +83,16 @@ namespace UnityEngine.EventSystems
 			return null;
 		}
 
+		/// <summary>False under a CanvasGroup that blocks no raycasts, or under a disabled Canvas (not drawn).</summary>
 		static bool BlocksRaycasts(Transform transform)
 		{
 			for (; transform != null; transform = transform.parent)
 			{
 				CanvasGroup group = transform.GetComponent<CanvasGroup>();
 				if (group != null && group.enabled && !group.blocksRaycasts)
+					return false;
+				Canvas canvas = transform.GetComponent<Canvas>();
+				if (canvas != null && !canvas.enabled)
 					return false;
 			}
 			return true;
