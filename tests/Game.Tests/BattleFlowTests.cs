@@ -52,7 +52,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ASoloQuestLoadsItsMapDeckSupportAndEnemiesAndReachesBattle()
+		public void ASoloQuestLoadsItsMapDeckSupportAndEnemiesAndTheSupportFightsThem()
 		{
 			using (new Started())
 			{
@@ -66,6 +66,13 @@ namespace Game.Tests
 				Assert.Equal(2, PlayerManager.GetInstance.LocalDecks.Count);
 				Assert.True(PlayerManager.GetInstance.MyPlayer.IsValid());
 				Assert.Equal(2, EnemyManager.GetInstance.EssentialEnemies.Count);
+
+				// The quest goes on while the slimes live: with no tap on my hero, the support (an AI
+				// deck) walks to them and strikes them down, which wins it.
+				var slimes = EnemyManager.GetInstance.EssentialEnemies.ToList();
+				Assert.All(slimes, slime => Assert.True(slime.IsValid()));
+				Started.Until(() => slimes.All(slime => slime.Entity.DeathController.IsDead), "the support's kills", 1200);
+				UntilPhase(States.OutroWin);
 			}
 		}
 
