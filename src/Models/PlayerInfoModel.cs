@@ -81,7 +81,7 @@ namespace Models
 		}
 
 		/// <summary>
-		/// This device's player with the current deck's cards
+		/// This device's player (its level, logged in now) with the current deck's cards
 		/// </summary>
 		public static PlayerInfoModel GenerateMyModel()
 		{
@@ -89,6 +89,8 @@ namespace Models
 			var player = new PlayerInfoModel();
 			player.view_id = infos.view_id;
 			player.nickname = infos.nickname;
+			player.level = infos.level;
+			player.login_ts = (int)ApiManager.GetCurrentServerTimeStamp();
 			UserDeck deck = infos.CurrentDeck;
 			if (deck != null)
 			{
