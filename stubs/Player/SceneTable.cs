@@ -13,9 +13,9 @@ namespace Player
 	{
 		static readonly string[][] Scenes =
 		{
+			new[] { "TopScene", "UnityEngine.Camera", "LoginSceneController", "AdIDManager", "AdjustStarter", "SmartBeatManager" },
 			// The event system is on BaseContainer's object, which outlives the scene loads as the
 			// base scene's other objects do.
-			new[] { "TopScene", "UnityEngine.Camera", "LoginSceneController", "AdIDManager", "AdjustStarter", "SmartBeatManager" },
 			new[] { "BaseScene", "BaseContainer+SaveManager+TutorialManager+AssetBundleDownloader+InputManager+UnityEngine.EventSystems.EventSystem", "ApplicationManager", "ScreenManager", "InputLocker", "WorldManager", "UIMenuManager", "SoundManager", "ChallengeManager", "DebugMenu+HUDFPS+UnityEngine.GUIText" },
 			new[] { "BaseDialogScene", "DialogManager" },
 			new[] { "LoadingScene", "UnityEngine.Camera", "LoadingSceneController" },
