@@ -179,8 +179,8 @@ public class MainUI_ExchangePointController : AUIMenuEventListener
             if (show && currentPeriod)
             {
                 entry.Initialize(model);
-                // The handler is added each time an entry is shown, so a pooled entry that is
-                // shown again on a later Refresh gets it more than once.
+                // The handler is added each time an entry is shown; Initialize drops the one an
+                // earlier Refresh added.
                 entry.OnTapEntry += OnTap_Entry;
 
                 // Sibling order follows shop_id among shown entries only, so hidden shops leave no

@@ -92,8 +92,8 @@ public class MainUI_FriendListController : AUIMenuEventListener
             {
                 entries.Add(entry);
                 cardEntries.Add(entry.CardEntry);
-                // Entries are reused from the pool and this adds the handler again on each
-                // refresh.
+                // Entries are reused from the pool; Initialize drops the handler an earlier
+                // refresh added.
                 entry.OnTapEntry += OnTap_Entry;
                 entry.gameObject.SetActive(true);
             }

@@ -5,11 +5,16 @@ using UnityEngine;
 /// </summary>
 public static class PauseController
 {
-	public static bool IsPaused { get; private set; }
+	/// <summary>
+	/// Read from the time scale, which leaving a battle sets back to 1.
+	/// </summary>
+	public static bool IsPaused
+	{
+		get { return Time.timeScale == 0f; }
+	}
 
 	public static void OnPressed_BackButton()
 	{
-		IsPaused = !IsPaused;
-		Time.timeScale = IsPaused ? 0f : 1f;
+		Time.timeScale = IsPaused ? 1f : 0f;
 	}
 }

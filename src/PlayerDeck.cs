@@ -352,12 +352,18 @@ public class PlayerDeck : MonoBehaviour
 			return false;
 		}
 
-		// Wraps around: with 3 characters and index 2 active, the next is index 0. If ActivePlayer
-		// is not in the list, IndexOf gives -1, so the next is 0.
-		int nextIndex = Players.IndexOf(ActivePlayer) + 1;
-		if (Players.Count <= nextIndex)
+		// The next living character in slot order, wrapping around: with 3 characters, index 0
+		// active and index 1 dead, the next is index 2. If ActivePlayer is not in the list, IndexOf
+		// gives -1, so the search starts at 0.
+		int activeIndex = Players.IndexOf(ActivePlayer);
+		int nextIndex = activeIndex;
+		for (int step = 1; step <= Players.Count; step++)
 		{
-			nextIndex = 0;
+			nextIndex = (activeIndex + step) % Players.Count;
+			if (!Players[nextIndex].Entity.DeathController.IsDead)
+			{
+				break;
+			}
 		}
 
 		// These are stored before the same-character check because CharaSwitchVoice reads them.

@@ -12,11 +12,13 @@ public abstract class UIEntry<T> : MonoBehaviour
 	public event Action<UIEntry<T>> OnTapEntry;
 
 	/// <summary>
-	/// Model is already set to model when OnInitialize runs.
+	/// Model is already set to model when OnInitialize runs. The handlers of an earlier use are
+	/// dropped, so a list that reuses a pooled entry and subscribes again keeps one.
 	/// </summary>
 	public void Initialize(T model)
 	{
 		Model = model;
+		OnTapEntry = null;
 		OnInitialize(model);
 	}
 

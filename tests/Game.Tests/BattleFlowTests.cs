@@ -183,6 +183,35 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>A battle left while paused (the debug menu's FORCE LOSE, the continue declined) leaves the next one unpaused, so its first back key pauses it.</summary>
+		[Fact]
+		public void TheBackKeyPausesTheNextBattleAfterOneLeftWhilePaused()
+		{
+			using (new Started())
+			{
+				Started.ToMainScene();
+				System.Action launchAndPause = () =>
+				{
+					Launch(false);
+					UntilPhase(States.Battle);
+					Input.PressKey(KeyCode.Escape);
+					EngineLoop.Step();
+					Assert.Equal(0f, Time.timeScale);
+				};
+				launchAndPause();
+				Player.Program.Hold(DebugToolTests.Corner, 1f);
+				DebugToolTests.Press("PREV");
+				DebugToolTests.Press("PREV");
+				DebugToolTests.Press("FORCE LOSE");
+				Player.Program.Hold(DebugToolTests.Corner, 1f);
+				UntilPhase(States.AskForContinue);
+				Started.Find<ContinueController>().OnTap_Cancel();
+				Started.Shown<AUIMenuEventListener>(Menu.Home);
+				Started.Until(() => WorldManager.GetInstance.IsReady, "MainScene ready");
+				launchAndPause();
+			}
+		}
+
 		[Fact]
 		public void NoQuestStartsWithoutItsStaminaOrResumesWithoutASavedQuestUuid()
 		{

@@ -12,9 +12,9 @@ namespace Game.Tests
 	public class DebugToolTests
 	{
 		/// <summary>The top-left corner, in pixels from the bottom-left of the 1334x750 screen.</summary>
-		static readonly Vector2 Corner = new Vector2(60, 700);
+		internal static readonly Vector2 Corner = new Vector2(60, 700);
 
-		static void Press(string label)
+		internal static void Press(string label)
 		{
 			GUIRecord.Press(label);
 			EngineLoop.Step();

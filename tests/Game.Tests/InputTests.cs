@@ -40,9 +40,12 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>A tap on the character panel (its image, bottom left) switches to the deck's next hero, standing where the first stood.</summary>
+		/// <summary>
+		/// A tap on the character panel (its image, bottom left) switches to the deck's next hero,
+		/// standing where the first stood; the panel and a hero's fall pass over a fallen hero.
+		/// </summary>
 		[Fact]
-		public void TheCharacterPanelSwitchesToTheNextHero()
+		public void TheCharacterPanelSwitchesToTheNextLivingHero()
 		{
 			using (new Started())
 			{
@@ -57,6 +60,21 @@ namespace Game.Tests
 				EngineLoop.Step();
 				Assert.Same(deck.Players[1], PlayerManager.GetInstance.MyPlayer);
 				Assert.Equal(at, PlayerManager.GetInstance.MyPlayer.Entity.LocalTransform.position);
+
+				System.Action<int> becomes = slot => Started.Until(() => PlayerManager.GetInstance.MyPlayer == deck.Players[slot], "slot " + slot + " takes over");
+				System.Action<int> tapTo = slot => Started.Until(() =>
+				{
+					Player.Program.Run("tap 140 70");
+					EngineLoop.Step();
+					return PlayerManager.GetInstance.MyPlayer == deck.Players[slot];
+				}, "the panel's switch to slot " + slot, 300);
+				deck.ActivePlayer.Entity.DeathController.SetDead(false, Vector3.zero);
+				becomes(2);
+				tapTo(0);
+				tapTo(2);
+				deck.ActivePlayer.Entity.DeathController.SetDead(false, Vector3.zero);
+				becomes(0);
+				Assert.False(deck.IsDead);
 			}
 		}
 	}

@@ -97,6 +97,13 @@ namespace Game.Tests
 				Win(102);
 				quests.OnTap_Difficulty(MasterData_Quest.Difficulties.Hard);
 				Assert.Equal(new[] { 103 }, quests.CurrentQuests.Select(e => e.Model.quest_id));
+
+				// The pooled entry, shown by each refresh, opens the confirmation once and it stays.
+				quests.CurrentQuests[0].OnTap();
+				EngineLoop.RunSeconds(1f);
+				UIMenu shown = UIMenuManager.GetInstance.CurrentMenu;
+				Assert.Equal(Menu.QuestConfirmation, shown.MenuType);
+				Assert.True(shown.IsMenuActive && shown.Canvas.enabled);
 			}
 		}
 			[Fact]
