@@ -41,14 +41,6 @@ namespace Player
 			{ "BattleScene", ConfigureBattleScene },
 			{ "BattleUIDebugScene", ConfigureBattleDebugUI },
 			{ "BattleResultScene", ConfigureResultEntries },
-			{ "MainUI_CardBoxExtensionScene", KeepPrefabsInactive },
-			{ "MainUI_GadgetBoxExtensionScene", KeepPrefabsInactive },
-			{ "MainUI_CardCollectionScene", KeepPrefabsInactive },
-			{ "MainUI_AreaSelectionScene", KeepPrefabsInactive },
-			{ "MainUI_ChapterSelectionScene", KeepPrefabsInactive },
-			{ "MainUI_QuestSelectionScene", KeepPrefabsInactive },
-			{ "MainUI_ADVSelectionScene", KeepPrefabsInactive },
-			{ "MainUI_SupportSelection", KeepPrefabsInactive },
 			{ "MainUI_SubGame_CharacterSelectionScene", ConfigureLessonArea },
 			{ "MainUI_SubGame_SlotSelectionScene", scene => AddToEach<MainUI_SubGame_SlotSelectionController>(scene, slots => AddTexts(slots, slots.SlotTexts, 2)) },
 			{ "MainUI_SubGame_TimeSelectionScene", scene => AddToEach<MainUI_SubGame_TimeSelectionController>(scene, times => AddTexts(times, times.TimeTexts, 2)) },
@@ -56,11 +48,9 @@ namespace Player
 			{ "MainUI_GashaScene", ConfigureGachaEntries },
 			{ "MainUI_MatchmakingScene", ConfigureMatchmakingEntries },
 			{ "MainUI_Combine_BaseSelectionScene", WireObjectConfirmations },
-			{ "MainUI_Combine_MaterialSelectionScene", KeepPrefabsInactiveInChildren },
 			{ "MainUI_Evolution_BaseSelectionScene", WireObjectConfirmations },
 			{ "MainUI_Deck_ObjectSelectionScene", WireObjectConfirmations },
 			{ "MainUI_DeckEditionScene", ConfigureDeckEdition },
-			{ "MainUI_EvolutionScene", KeepPrefabsInactiveInChildren },
 			{ "MainUI_CombineScene", ConfigureCombine },
 			{ "MainUI_GashaResultScene", scene => AddToEach<MainUI_GachaResultEntry>(scene, entry => entry.gameObject.AddComponent<Animator>()) },
 		};
@@ -138,7 +128,7 @@ namespace Player
 			{
 				Action<Scene> configure;
 				Configurations.TryGetValue(scene[0], out configure);
-				SceneManager.RegisterScene(scene[0], configure + CoverScreen + NestTutorialTexts + ColourPageIcons, Resolve(scene[0], scene.Skip(1), missing));
+				SceneManager.RegisterScene(scene[0], HoldPrefabs + configure + CoverScreen + NestShownParts + ColourPageIcons, Resolve(scene[0], scene.Skip(1), missing));
 			}
 			RegisterStages(missing);
 			foreach (var menuScene in UIMenuDefinitions.SceneForMenus.GroupBy(entry => entry.Value))
@@ -155,7 +145,7 @@ namespace Player
 				UIMenuDefinitions.Menu[] menus = menuScene.Select(entry => entry.Key).ToArray();
 				Action<Scene> configure;
 				Configurations.TryGetValue(menuScene.Key, out configure);
-				SceneManager.RegisterScene(menuScene.Key, scene => { SetMenuTypes(scene, menus); ColourPageIcons(scene); configure?.Invoke(scene); }, Resolve(menuScene.Key, roots, missing));
+				SceneManager.RegisterScene(menuScene.Key, scene => { HoldPrefabs(scene); SetMenuTypes(scene, menus); ColourPageIcons(scene); NestShownParts(scene); configure?.Invoke(scene); }, Resolve(menuScene.Key, roots, missing));
 			}
 			return missing;
 		}
@@ -228,7 +218,6 @@ namespace Player
 		static void ConfigureHome(Scene scene)
 		{
 			SetMenuTypes(scene, new[] { UIMenuDefinitions.Menu.Home });
-			KeepPrefabsInactiveInChildren(scene);
 			AddToEach<Home3DController>(scene, home => home.transform.position = new Vector3(0f, 0f, 5f));
 			AddToEach<MainUI_HomeBannerController>(scene, banners => banners.Banners.Add(new MainUI_HomeBannerController.HomeBanner { ImageName = "gacha_1.png", Menu = UIMenuDefinitions.Menu.Gasha, ParameterID = 1 }));
 		}
@@ -302,14 +291,37 @@ namespace Player
 			}
 		}
 
-		/// <summary>The tutorial's texts are in their frames: the dialog's in its frame, the input helper's in the helper.</summary>
-		static void NestTutorialTexts(Scene scene)
+		/// <summary>
+		/// What a controller shows and hides with another object is under it: the tutorial's texts in
+		/// their frames, the inventory's lists under their visibility tweeners, the exchange's lists in
+		/// their tabs' views, the continue's count in its panel (hidden until it opens); the card and
+		/// gadget containers' holder, where their entries wait while no list shows them, is hidden.
+		/// </summary>
+		static void NestShownParts(Scene scene)
 		{
 			AddToEach<TutorialUIController>(scene, tutorial =>
 			{
 				tutorial.DialogText.transform.SetParent(tutorial.DialogFrame.transform, false);
 				tutorial.InputHelperText.transform.SetParent(tutorial.InputHelper.transform, false);
 			});
+			AddToEach<MainUI_InventoryController>(scene, inventory =>
+			{
+				inventory.CardInventory.transform.SetParent(inventory.CardInventoryVisibility.transform, false);
+				inventory.GadgetInventory.transform.SetParent(inventory.GadgetInventoryVisibility.transform, false);
+			});
+			AddToEach<MainUI_ExchangePointController>(scene, exchange =>
+			{
+				Func<string, object> field = name => typeof(MainUI_ExchangePointController).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(exchange);
+				foreach (string tab in new[] { "Chara", "Gadget", "Item" })
+					((Transform)field("entry" + tab + "Holder")).SetParent(((GameObject)field(tab + "View")).transform, false);
+			});
+			AddToEach<ContinueController>(scene, continues =>
+			{
+				continues.RemainingText.transform.SetParent(continues.Panel.transform, false);
+				continues.Panel.SetActive(false);
+			});
+			AddToEach<MainUI_CardEntryContainer>(scene, container => container.Holder.gameObject.SetActive(false));
+			AddToEach<MainUI_GadgetEntryContainer>(scene, container => container.Holder.gameObject.SetActive(false));
 		}
 
 		/// <summary>Calls add on each component of that type in the scene's objects.</summary>
@@ -321,22 +333,28 @@ namespace Player
 		}
 
 		/// <summary>
-		/// A root's field named "...Prefab" holds a prefab, which is no object of the scene: its blank
-		/// object stays inactive, and only what the code instantiates from it is shown.
+		/// A field named "...Prefab" (of any component of the scene) holds a prefab, which is no object
+		/// of the scene: its blank object is held under an inactive object, so it runs nothing and is
+		/// not drawn, while it stays active itself, so that its clones start active, as clones of a
+		/// prefab asset do.
 		/// </summary>
-		static void KeepPrefabsInactive(Scene scene)
+		static void HoldPrefabs(Scene scene)
 		{
-			KeepPrefabsInactive(scene.GetRootGameObjects().SelectMany(root => root.GetComponents<Component>()).ToList());
-		}
-
-		static void KeepPrefabsInactive(List<Component> components)
-		{
-			foreach (Component component in components)
+			foreach (Component component in scene.GetRootGameObjects().SelectMany(root => root.GetComponentsInChildren<Component>(true)).ToList())
 				foreach (System.Reflection.FieldInfo field in component.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
 				{
 					var prefab = field.Name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase) ? field.GetValue(component) as Component : null;
-					if (prefab != null)
-						prefab.gameObject.SetActive(false);
+					if (prefab == null)
+						continue;
+					Transform holder = component.transform.Find("Prefabs");
+					if (holder == null)
+					{
+						holder = new GameObject("Prefabs").transform;
+						holder.SetParent(component.transform, false);
+						holder.gameObject.SetActive(false);
+					}
+					prefab.transform.SetParent(holder, false);
+					prefab.gameObject.SetActive(true);
 				}
 		}
 
@@ -361,16 +379,9 @@ namespace Player
 				}
 		}
 
-		/// <summary>KeepPrefabsInactive for the components of the roots' children too (a menu's sub-lists).</summary>
-		static void KeepPrefabsInactiveInChildren(Scene scene)
-		{
-			KeepPrefabsInactive(scene.GetRootGameObjects().SelectMany(root => root.GetComponentsInChildren<Component>(true)).ToList());
-		}
-
 		/// <summary>The card and gadget icons' lock overlays are Images (they catch the taps on a locked icon).</summary>
 		static void ConfigureBoxEntries(Scene scene)
 		{
-			KeepPrefabsInactive(scene);
 			AddToEach<UICardEntry>(scene, entry =>
 			{
 				foreach (GameObject overlay in new[] { entry.Lock_InDeck, entry.Lock_InFavorite, entry.Lock_Base, entry.Lock_Material, entry.Lock_Luck, entry.Lock_Same })
@@ -392,7 +403,6 @@ namespace Player
 		/// </summary>
 		static void ConfigureDeckEdition(Scene scene)
 		{
-			KeepPrefabsInactiveInChildren(scene);
 			AddToEach<MainUI_Deck_CharacterEntry>(scene, entry =>
 			{
 				for (int i = entry.SubCardEntryHolders.Count; i < MainUI_Deck_CharacterEntry.MaxSubCards; i++)
@@ -523,32 +533,13 @@ namespace Player
 		}
 	
 		/// <summary>
-		/// The battle scene's prefabs (the deck and entity container roots are the loaders' prefabs) are
-		/// held under an inactive object, so they run nothing while their clones (which the loaders never
-		/// activate) start active, as clones of a prefab asset do; the deck prefab has its PhotonView. The
-		/// camera object has its Rigidbody and the clip camera's target its Camera, as in the scene; the
-		/// loaders' objects hold scene views with fixed view ids (NetworkManager's is 1).
+		/// The battle scene, whose prefabs (the deck and entity container roots are the loaders'
+		/// prefabs) HoldPrefabs holds: the deck prefab has its PhotonView. The camera object has its
+		/// Rigidbody and the clip camera's target its Camera, as in the scene; the loaders' objects hold
+		/// scene views with fixed view ids (NetworkManager's is 1).
 		/// </summary>
 		static void ConfigureBattleScene(Scene scene)
 		{
-			foreach (Component component in scene.GetRootGameObjects().SelectMany(root => root.GetComponentsInChildren<Component>(true)).ToList())
-				foreach (System.Reflection.FieldInfo field in component.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public))
-				{
-					if (!field.Name.EndsWith("Prefab", StringComparison.Ordinal) || !typeof(Component).IsAssignableFrom(field.FieldType))
-						continue;
-					var prefab = field.GetValue(component) as Component;
-					if (prefab == null)
-						continue;
-					Transform holder = component.transform.Find("Prefabs");
-					if (holder == null)
-					{
-						holder = new GameObject("Prefabs").transform;
-						holder.SetParent(component.transform, false);
-						holder.gameObject.SetActive(false);
-					}
-					prefab.transform.SetParent(holder, false);
-					prefab.gameObject.SetActive(true);
-				}
 			AddToEach<PlayerDeck>(scene, deck => deck.gameObject.AddComponent<PhotonView>());
 			AddToEach<EntityContainer_Loader>(scene, loader =>
 			{
