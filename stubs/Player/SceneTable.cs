@@ -194,13 +194,11 @@ namespace Player
 		/// <summary>
 		/// The lesson panel shared by the character and time menus (SubGame_CommonAreaController):
 		/// its canvas group and follow target, and the status model it copies (a
-		/// MainUI_CharacterStatusSettingController); the character entry prefab stays inactive.
+		/// MainUI_CharacterStatusSettingController).
 		/// </summary>
 		static void ConfigureLessonArea(Scene scene)
 		{
 			SetMenuTypes(scene, new[] { UIMenuDefinitions.Menu.SubGame_CharacterSelection });
-			// Only the entry prefab: the row holder prefab's copies are used as they are made.
-			AddToEach<MainUI_CharacterSelectionController>(scene, menu => ((Component)typeof(MainUI_CharacterSelectionController).GetField("entryPrefab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(menu)).gameObject.SetActive(false));
 			GameObject status = scene.GetRootGameObjects().First(root => root.GetComponent<MainUI_CharacterStatusSettingController>() != null);
 			status.SetActive(false);
 			AddToEach<SubGame_CommonAreaController>(scene, area =>
