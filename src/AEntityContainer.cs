@@ -151,7 +151,7 @@ public abstract class AEntityContainer : MonoBehaviour
             return false;
         }
 
-        if (!this.Entity.isActiveAndEnabled || this.Entity.DeathController.IsDead)
+        if (!this.Entity.isActiveAndEnabled || (this.Entity.DeathController != null && this.Entity.DeathController.IsDead))
         {
             return false;
         }
