@@ -25,6 +25,8 @@ public abstract class APIMonoBehaviour : MonoBehaviour
         {
             MonoSingleton<ApiManager>.GetInstance.OnApiResultEvent -= OnApiResult;
         }
+        IsProcessingRequest = false;
+        currRequestID = -1;
     }
 
     protected Coroutine DoAPI (string APICall, Hashtable param) 
