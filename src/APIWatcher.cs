@@ -343,8 +343,8 @@ public class APIWatcher : ADebugWatcher {
             tempData.Add("continue", -1);
             tempData.Add("comeback", -1);
             tempData.Add("comeback_times", -1);
-            // Uses the field OffsetDayCount instead of the count argument.
-            tempData.Add("offset_day", OffsetDayCount);
+            // Uses the count argument for the offset day.
+            tempData.Add("offset_day", count);
         }
 
 
