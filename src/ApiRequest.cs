@@ -22,8 +22,8 @@ public class ApiRequest
     #region Constructor
     /// <summary>
     /// The uri is appended to GameConfig.ApiURL, which is empty until SetConfig runs, and a
-    /// relative uri then makes the Uri constructor throw. Only Post is distinguished; Put and
-    /// Delete are sent as GET.
+    /// relative uri then makes the Uri constructor throw. Post, Put and Delete are sent as
+    /// such; anything else is sent as GET.
     /// </summary>
     public ApiRequest(string uri, RequestMethod method, int requestID, byte[] contents = null, string session = null)
     {
@@ -33,6 +33,10 @@ public class ApiRequest
         Uri api_uri = new Uri(GameConfig.ApiURL + uri);
         if (method == RequestMethod.Method_Post) {
             _request = new HTTPRequest(api_uri, HTTPMethods.Post);
+        } else if (method == RequestMethod.Method_Put) {
+            _request = new HTTPRequest(api_uri, HTTPMethods.Put);
+        } else if (method == RequestMethod.Method_Delete) {
+            _request = new HTTPRequest(api_uri, HTTPMethods.Delete);
         } else {
             _request = new HTTPRequest(api_uri, HTTPMethods.Get);
         }

@@ -11,7 +11,9 @@ namespace BestHTTP
 	public enum HTTPMethods
 	{
 		Get,
-		Post
+		Post,
+		Put,
+		Delete
 	}
 
 	public enum HTTPRequestStates
@@ -85,7 +87,7 @@ namespace BestHTTP
 			Task<HttpTransport.Result> task;
 			try
 			{
-				task = HttpTransport.Send(methodType == HTTPMethods.Post ? "POST" : "GET", uri.AbsoluteUri, RawData, headers);
+				task = HttpTransport.Send(methodType.ToString().ToUpperInvariant(), uri.AbsoluteUri, RawData, headers);
 			}
 			catch (Exception e)
 			{
