@@ -107,6 +107,9 @@ public class AssetBundleDownloader : SimpleSingleton<AssetBundleDownloader>
         {
             CurrCryptedBundle.Unload(true);
         }
+        CurrCryptedBundle = null;
+        CurrDecryptingBundleName = string.Empty;
+        IsDecrypting = false;
     }
 
     /// <summary>
