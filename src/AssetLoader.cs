@@ -336,7 +336,7 @@ public static class AssetLoader
 
 	/// <summary>
 	/// The image stays hidden until the load finishes, so stale or empty art is not shown. A null
-	/// operation here throws on GetAsset.
+	/// operation here leaves the texture empty.
 	/// </summary>
 	static IEnumerator LoadToRawImage_IE(RawImage target, string path, System.Action onLoaded)
 	{
@@ -347,7 +347,7 @@ public static class AssetLoader
 			AssetBundleLoadAssetOperation<Texture> oper = LoadAssetAsync<Texture>(path);
 			yield return oper;
 
-			target.texture = oper.GetAsset();
+			target.texture = GetAssetFromAsyncOp(oper);
 			target.enabled = true;
 
             if (onLoaded != null)
@@ -371,7 +371,7 @@ public static class AssetLoader
 			AssetBundleLoadAssetOperation<Sprite> oper = AssetLoader.LoadAssetAsync<Sprite>(path);
 			yield return oper;
 			
-			target.sprite = oper.GetAsset();
+			target.sprite = GetAssetFromAsyncOp(oper);
 			target.enabled = true;
 		}
 	}
