@@ -13,9 +13,9 @@ public class Attack_Projectile : AAttack
     private WaitForSeconds WaitBetweenProjectile;
 
     private int CurrProjectilePerAttack;
+    private int CancelCount;
 
     private PoolSystem<AProjectile> ProjectilePool = new PoolSystem<AProjectile>();
-    private List<EntityController> CurrentTargets = new List<EntityController>();
 
     protected override void Awake()
     {
@@ -40,21 +40,21 @@ public class Attack_Projectile : AAttack
     {
         Activate();
         CurrProjectilePerAttack = ProjectilePerAttack;
+        int cancelCountAtStart = CancelCount;
 
-        CurrentTargets.Clear();
         // The list is copied so later changes to the caller's list do not affect the volley.
-        CurrentTargets.AddRange(inTargets);
+        List<EntityController> currentTargets = new List<EntityController>(inTargets);
 
         int currentCount = 0;
-        // Cancel zeroes the round count so the loop ends before its next round.
-        while (currentCount < CurrProjectilePerAttack)
+        // Cancel zeroes the round count and bumps the cancel count so the loop ends before its next round.
+        while (currentCount < CurrProjectilePerAttack && cancelCountAtStart == CancelCount)
         {
-            for (int i = 0; i < CurrentTargets.Count; i++)
+            for (int i = 0; i < currentTargets.Count; i++)
             {
                 AProjectile projectile = ProjectilePool.Get();
                 if (projectile != null)
                 {
-                    projectile.LaunchProjectile(this, from, CurrentTargets[i]);
+                    projectile.LaunchProjectile(this, from, currentTargets[i]);
                 }
             }
             if (DelayBetweenProjectile > 0)
@@ -85,6 +85,7 @@ public class Attack_Projectile : AAttack
     {
         base.Cancel();
         CurrProjectilePerAttack = 0;
+        CancelCount++;
     }
 
     /// <summary>
