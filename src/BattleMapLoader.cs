@@ -215,6 +215,8 @@ public class BattleMapLoader : SimpleSingleton<BattleMapLoader>
 
         NextMapWarpPoints.Clear();
         InterestPoints.Clear();
+        SafeAreas.Clear();
+        ObjectiveItems.Clear();
 
         if (OnStartMapSwitch != null)
         {
@@ -272,6 +274,7 @@ public class BattleMapLoader : SimpleSingleton<BattleMapLoader>
 				CurrInterestPoint = InterestPoints.Find(x => x.Index == currInterestPointIndex);
 				if (CurrInterestPoint == null || !CurrInterestPoint.gameObject.activeInHierarchy)
 				{
+					CurrInterestPoint = null;
 					currInterestPointIndex++;
 				}
 			}
