@@ -54,7 +54,7 @@ public class BattleQuestStarter : SimpleSingleton<BattleQuestStarter> {
 
         //CHeck support decks first
         for (int i = 0; i < MonoSingleton<WebModelData>.GetInstance.CurrentQuestModel.SupportDecks.Count; ++i) {
-            bSupportResult |= isDeckValid(MonoSingleton<WebModelData>.GetInstance.CurrentQuestModel.SupportDecks[i]);
+            bSupportResult &= isDeckValid(MonoSingleton<WebModelData>.GetInstance.CurrentQuestModel.SupportDecks[i]);
         }
 
         // The main deck decides the result. Support decks are checked in the loop above.
