@@ -66,7 +66,8 @@ public class BattleResultEntry : MonoBehaviour {
     {
         IsPlaying = true;
 
-        animator.Play(animationStateID);
+        animator.Play(animationStateID, 0, 0f);
+        animator.Update(0f);
         GenericEntry.gameObject.SetActive(true);
         SoundManager.PlayCommonSE(Constants.UISEType.GetItem);
 

@@ -325,11 +325,16 @@ namespace UnityEngine
 
 		void IFrameUpdated.FrameUpdate()
 		{
+			Update(updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime);
+		}
+
+		/// <summary>Steps the state machine by deltaTime now (the frame loop steps it once a frame).</summary>
+		public void Update(float deltaTime)
+		{
 			Refresh();
 			rootDelta = Vector3.zero;
 			if (!wasLive || stopped)
 				return;
-			float deltaTime = updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
 			if (!HasStates)
 			{
 				stateTime += deltaTime * speed;
