@@ -45,7 +45,7 @@ public class CameraBehaviour_Animation : ACameraBehaviour
 
             if (EntityTarget != null)
             {
-                pos = EntityTarget.TransformPoint(pos);
+                pos = EntityTarget.TransformPoint(LookAt.localPosition);
             }
 
             return pos;
@@ -60,7 +60,7 @@ public class CameraBehaviour_Animation : ACameraBehaviour
 
             if (EntityTarget != null)
             {
-                pos = EntityTarget.TransformPoint(pos);
+                pos = EntityTarget.TransformPoint(CameraTargetTransform.localPosition);
             }
 
             return pos;
