@@ -180,8 +180,11 @@ public class CameraBehaviour_Battle : ACameraBehaviour
                 && newTarget != CurrentTarget)
             {
                 eventRegistered = false;
-                CurrentTarget.Entity.EventTriggerDispatcher.OnTriggerEnterEvent -= OnTriggerEnter;
-                CurrentTarget.Entity.EventTriggerDispatcher.OnTriggerExitEvent -= OnTriggerExit;
+                if (CurrentTarget.Entity.EventTriggerDispatcher != null)
+                {
+                    CurrentTarget.Entity.EventTriggerDispatcher.OnTriggerEnterEvent -= OnTriggerEnter;
+                    CurrentTarget.Entity.EventTriggerDispatcher.OnTriggerExitEvent -= OnTriggerExit;
+                }
                 CurrentTarget = null;
             }
 
