@@ -74,7 +74,10 @@ public class CutInController_Skill : CutInController_Animator
     Texture GetCharacterImage( EntityController entity )
     {
         Texture tex = null;
-        tex = AssetLoader.LoadAsset<Texture>(entity.ModelCharacter.MasterCard.SkillBustPath);
+        if (entity.ModelCharacter != null && entity.ModelCharacter.MasterCard != null)
+        {
+            tex = AssetLoader.LoadAsset<Texture>(entity.ModelCharacter.MasterCard.SkillBustPath);
+        }
         return tex;
     }
 
