@@ -130,10 +130,10 @@ public class DebugValuesWatcher : ADebugWatcher
     {
         this.scrollPos = UnityEngine.GUILayout.BeginScrollView(this.scrollPos);
 
-        // Drops actions with no delegate or no target before drawing, so static methods are
-        // removed too. The "null" string check catches destroyed Unity objects, whose ToString
+        // Drops actions with no delegate or a destroyed target before drawing; static methods have
+        // no target and are kept. The "null" string check catches destroyed Unity objects, whose ToString
         // returns "null" while the reference itself is still set.
-        ActionDisplayers.RemoveAll(x => x.Action == null || x.Action.Target == null || x.Action.Target.ToString() == "null");
+        ActionDisplayers.RemoveAll(x => x.Action == null || (x.Action.Target != null && x.Action.Target.ToString() == "null"));
 
         for (int i = 0; i < ActionDisplayers.Count; ++i)
             DisplayAction(ActionDisplayers[i]);
