@@ -78,22 +78,24 @@ public class DialogYESNOController : ADialog
     {
         LastResult = Results.YES;
 
-        // The callback runs before Close; a callback that opens this dialog again has its new
-        // callbacks cleared by that Close.
-        if (OnTapYES != null)
-            OnTapYES();
-
+        // Close runs before the callback, so a callback that opens this dialog again keeps its
+        // new callbacks.
+        Action onTapYES = OnTapYES;
         Close();
+
+        if (onTapYES != null)
+            onTapYES();
     }
 
     public void OnTap_NO()
     {
         LastResult = Results.NO;
 
-        if (OnTapNO != null)
-            OnTapNO();
-
+        Action onTapNO = OnTapNO;
         Close();
+
+        if (onTapNO != null)
+            onTapNO();
     }
 
     public override void OnEscape()
