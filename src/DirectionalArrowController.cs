@@ -38,6 +38,7 @@ public class DirectionalArrowController : MonoBehaviour
         {
             if (visible)
             {
+                StopAllCoroutines();
                 VisibilityTweener.PlayForward();
             }
         }
