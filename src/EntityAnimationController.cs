@@ -403,9 +403,9 @@ public class EntityAnimationController : MonoBehaviour
         {
             ForwardMoveValue = forwardValue;
             Animator.SetFloat(FLOAT_ForwardRatio, forwardValue, dampValue, Time.deltaTime);
-            // Sum before Abs, so equal and opposite forward and turn values give 0; for example
-            // 0.5 and -0.5 give 0.
-            Animator.SetFloat(FLOAT_ABSMoveValue, Mathf.Abs(forwardValue + turnValue));
+            // Abs of each before summing, so opposite forward and turn values still add up; for
+            // example 0.5 and -0.5 give 1.
+            Animator.SetFloat(FLOAT_ABSMoveValue, Mathf.Abs(forwardValue) + Mathf.Abs(turnValue));
         }
     }
 
