@@ -144,7 +144,7 @@ public class EntityContainer_Loader : MonoBehaviour
 
         // 2 - Model
         // This takes way more time
-        if (this.EntityContainer.Entity != null && this.EntityContainer.Entity.ModelLoader != null && this.ModelCharacter.model_id > 0)
+        if (this.EntityContainer.Entity != null && this.EntityContainer.Entity.ModelLoader != null && this.ModelCharacter != null && this.ModelCharacter.model_id > 0)
         {
             string modelPath = this.GetModelPath(this.ModelCharacter);
             yield return this.EntityContainer.Entity.ModelLoader.LoadModelAtPath(modelPath);
