@@ -9,7 +9,7 @@ public class EntityGuardCommand : AEntityCommand
 
     public override bool IsOverridenByCommand(EntityController entity, EntityCommandController.Command command)
     {
-        if (entity.GuardController.guardState == EntityGuardController.GuardStates.AllowOverride)
+        if (entity.GuardController != null && entity.GuardController.guardState == EntityGuardController.GuardStates.AllowOverride)
         {
             return true;
         }
@@ -19,7 +19,10 @@ public class EntityGuardCommand : AEntityCommand
     public override void OnRemoveCommand(EntityController entity)
     {
         base.OnRemoveCommand(entity);
-        entity.GuardController.StopGuard();
+        if (entity.GuardController != null)
+        {
+            entity.GuardController.StopGuard();
+        }
     }
 
     /// <summary>
