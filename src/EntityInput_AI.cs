@@ -36,6 +36,7 @@ public class EntityInput_AI : AEntityInput
 
         CommandController.ClearCommands();
 
+        PlayerManager.GetInstance.OnSwitchMyEntity -= OnSwitchCurrentPlayer;
         PlayerManager.GetInstance.OnSwitchMyEntity += OnSwitchCurrentPlayer;
         RefreshCurrentPlayerTarget();
         RefreshTarget();
