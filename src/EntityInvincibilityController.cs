@@ -13,6 +13,7 @@ public class EntityInvincibilityController: MonoBehaviour
     private EntityController entityController;
     
     private int _invincibilityLock;
+    private int _resetGeneration;
     public bool IsInvincible
     {
         get { return _invincibilityLock > 0;  }
@@ -38,9 +39,16 @@ public class EntityInvincibilityController: MonoBehaviour
     public void SetInvincible(float timer)
     {
         SetInvincible();
-        // Each timed call adds one lock and later removes one. Overlapping timers each hold their
-        // own lock.
-        TimeManager.GetInstance.DoTimedAction(timer, UnsetInvincible);
+        // Each timed call adds one lock and later removes one, unless the count was reset in between.
+        // Overlapping timers each hold their own lock.
+        int generation = _resetGeneration;
+        TimeManager.GetInstance.DoTimedAction(timer, () =>
+        {
+            if (generation == _resetGeneration)
+            {
+                UnsetInvincible();
+            }
+        });
     }
 
     private void OnAnimationEvent(AnimatorEventDispatcher.AnimEvents animEventType, AnimationEvent animEvent)
@@ -92,5 +100,6 @@ public class EntityInvincibilityController: MonoBehaviour
 		{
 			UnsetInvincible();
 		}
+		_resetGeneration++;
 	}
 }
