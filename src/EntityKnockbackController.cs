@@ -329,11 +329,10 @@ public class EntityKnockbackController : MonoBehaviour
             while (loop)
             {
                 curveTime += Time.deltaTime;
-                // The elapsed time is overwritten by its normalized value each frame, so after the
-                // first frame it is the normalized value plus raw delta, then re-divided. Speed
+                // The elapsed time is normalized by the curve time for evaluation only. Speed
                 // never drops below MinFlySpeed.
-                curveTime = Mathf.Clamp01(curveTime / BattleFXManager.GetInstance.FlyCurveTime);
-                float speed = BattleFXManager.GetInstance.FlyCurve.Evaluate(curveTime) * BattleFXManager.GetInstance.FlySpeedFactor;
+                float normalizedCurveTime = Mathf.Clamp01(curveTime / BattleFXManager.GetInstance.FlyCurveTime);
+                float speed = BattleFXManager.GetInstance.FlyCurve.Evaluate(normalizedCurveTime) * BattleFXManager.GetInstance.FlySpeedFactor;
                 speed = Mathf.Max(speed, MinFlySpeed);
 
                 currPos = currPos + (toEndPos * speed) * Time.deltaTime;
