@@ -81,7 +81,7 @@ public class EntityPlayerAttackOrMoveCommand : AEntityCommand
                 if (newTarget != null && newTarget != CurrentTarget)
                 {
                     CurrentTarget = newTarget;
-                    AttackCommand.StartCommand(CurrentTarget);
+                    AttackCommand.StartCommand(entity);
                 }
             }
 
