@@ -341,7 +341,7 @@ public class MainUI_Combine_MaterialSelectionController : AUIMenuEventListener
 
     /// <summary>
     /// A count of zero removes the stone; a positive count adds it if new or just updates the shown
-    /// count. No MaxSelection check is made here.
+    /// count. A new stone kind is refused once MaxSelection entries are selected.
     /// </summary>
     void OnTapped_Stone(UIStoneEntry stoneEntry, int num)
     {
@@ -357,7 +357,14 @@ public class MainUI_Combine_MaterialSelectionController : AUIMenuEventListener
         }
         else if(num > 0)
         {
-            SelectedStones.Add(stoneEntry);
+            if (currentSelectionCount() < MaxSelection)
+            {
+                SelectedStones.Add(stoneEntry);
+            }
+            else
+            {
+                stoneEntry.SetSelectedCount(0);
+            }
         }
         refreshTextValues();
     }
