@@ -38,6 +38,8 @@ public class MainUI_GachaController : AUIMenuEventListener {
 
     Models.MasterData_Gacha TargetGacha;
 
+    Coroutine descriptionFadeCoroutine;
+
     void Awake(){
         // Subscribed in Awake rather than Initialize so a page change that comes before
         // initialization still updates the description.
@@ -64,10 +66,12 @@ public class MainUI_GachaController : AUIMenuEventListener {
         // the set of open draws shrinks between refreshes.
         if(GachaEntries.Count > 0 && subDivision < GachaEntries.Count) {
             var desc = GachaEntries[subDivision].Gacha.description;
-            // Stops every coroutine on this component, so a fade already running does not later
+            // Stops the description fade already running, so it does not later
             // write its older text over the new one.
-            this.StopAllCoroutines();
-            this.StartCoroutine(DoDescriptionFade_IE(desc));
+            if (descriptionFadeCoroutine != null) {
+                this.StopCoroutine(descriptionFadeCoroutine);
+            }
+            descriptionFadeCoroutine = this.StartCoroutine(DoDescriptionFade_IE(desc));
         }
     }
 
