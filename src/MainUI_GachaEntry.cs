@@ -92,12 +92,12 @@ public class MainUI_GachaEntry : MonoBehaviour {
         }
 
         var currentTimestamp = ApiManager.GetCurrentServerTimeStamp();
-        // Find returns null when no period of type 1 has this gacha's ID; the next line reads
-        // closed_at without a check.
+        // Find returns null when no period of type 1 has this gacha's ID; that case is treated
+        // as having no end.
         var period = MonoSingleton<WebModelData>.GetInstance.MasterData.Periods.Periods.Find(x=>x.period_type==1 && x.period_id==Gacha.gacha_id);
         // A close time a year or more ahead counts as having no end, and the period label is
         // hidden.
-        if(period.closed_at >= currentTimestamp + (1 * 60 * 60 * 24 * 365)) {
+        if(period == null || period.closed_at >= currentTimestamp + (1 * 60 * 60 * 24 * 365)) {
             GachaPeriod.SetActive(false);
         }else{
             // closed_at is taken as Unix seconds in UTC, and the text is formatted without
