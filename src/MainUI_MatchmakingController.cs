@@ -769,6 +769,7 @@ public class MainUI_MatchmakingController : AUIMenuEventListener
             {
                 DialogManager.CloseDialog_CardDetails();
             }
+            IsLaunchingQuest = true;
             SimpleSingleton<BattleQuestStarter>.GetInstance.GoToBattleScene();
             SetNextState(states.WaitWorldLoading);
         }
