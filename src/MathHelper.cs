@@ -22,11 +22,11 @@ public static class MathHelper
 	{
 		float sqrMag = vector.sqrMagnitude;
 
-		if (sqrMag < minValue) 
+		if (Mathf.Sqrt(sqrMag) < minValue) 
 		{
 			vector = vector.normalized * minValue;
 		}
-		else if (sqrMag > maxValue) 
+		else if (Mathf.Sqrt(sqrMag) > maxValue) 
 		{
 			vector = vector.normalized * maxValue;
 		}
