@@ -8,7 +8,7 @@ public static class PhysicsHelper
 		if (from != null && target != null)
 		{
 			Vector3 toTarget = target.position - from.position;
-			Ray RayPath = new Ray(from.position + Vector3.up * HeightOffset , toTarget + Vector3.up * HeightOffset);
+			Ray RayPath = new Ray(from.position + Vector3.up * HeightOffset , toTarget);
 
 			bool hasHit = Physics.Raycast(RayPath, out rayHit);
 
