@@ -42,6 +42,11 @@ public class RankUpController : MonoBehaviour
 	/// </summary>
 	private bool IsDisplayingRankUp;
 
+	/// <summary>
+	/// 初回表示時の文字色
+	/// </summary>
+	private Color? _default_color;
+
 	private static readonly List<TutorialDialog> TutorialDialogs = new List<TutorialDialog>
 	{
 		new TutorialDialog
@@ -129,7 +134,11 @@ public class RankUpController : MonoBehaviour
 			this.Friend_Before.text = oldLevelData.max_friend_num.ToString();
 			this.Friend_Now.text = newLevelData.max_friend_num.ToString();
 
-			Color default_color = this.Level_Now.color;
+			if (!this._default_color.HasValue)
+			{
+				this._default_color = this.Level_Now.color;
+			}
+			Color default_color = this._default_color.Value;
 			// Values that went up get the highlight colour; values that stayed level keep the
 			// default.
 			this.Level_Now.color = oldLevelData.level >= newLevelData.level ? default_color : this._up_param_color;
