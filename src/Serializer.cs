@@ -39,7 +39,7 @@ public static class Serializer
         {
             try
             {
-                using (Stream stream = File.OpenWrite(filePath))
+                using (Stream stream = File.Create(filePath))
                 {
                     BinaryFormatter bformatter = new BinaryFormatter();
                     bformatter.Serialize(stream, data);
@@ -94,7 +94,7 @@ public static class Serializer
 		{
 			try
 			{
-				using (Stream stream = File.OpenWrite(filePath))
+				using (Stream stream = File.Create(filePath))
 				{
 					byte[] IV;
 					ICryptoTransform encryptor = GetEncryptor(out IV);
