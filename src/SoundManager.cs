@@ -363,8 +363,8 @@ public class SoundManager : MonoSingleton<SoundManager>
         }
 
         List<string> setting = LoadCSV(data);
-        bgmSetting.loopTime = float.Parse(setting[0]);
-        bgmSetting.endTime = float.Parse(setting[1]);
+        bgmSetting.loopTime = float.Parse(setting[0], System.Globalization.CultureInfo.InvariantCulture);
+        bgmSetting.endTime = float.Parse(setting[1], System.Globalization.CultureInfo.InvariantCulture);
     }
 
     /// <summary>
@@ -466,6 +466,10 @@ public class SoundManager : MonoSingleton<SoundManager>
     IEnumerator fadeinBGM(string cue, float fadeTime)
     {
         _BGMAudioSource.clip = AssetLoader.LoadAsset<AudioClip>("Sounds/BGM/" + cue);
+        if (_BGMAudioSource.clip == null)
+        {
+            yield break;
+        }
 
         if (fadeTime > 0f)
         {
