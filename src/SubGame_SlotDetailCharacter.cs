@@ -25,6 +25,13 @@ public class SubGame_SlotDetailCharacter : MonoBehaviour
     private Coroutine createStudent;
     private Coroutine createTeacher;
 
+    private int studentCharacterID;
+    private bool studentDuringLesson;
+    private bool restartStudent;
+    private int teacherCharacterID;
+    private bool teacherDuringLesson;
+    private bool restartTeacher;
+
     private const string TRIGGER_LessonStudentIdle = "LessonStudentIdle";
     private const string TRIGGER_LessonTeacherIdle = "LessonTeacherIdle";
 
@@ -50,6 +57,9 @@ public class SubGame_SlotDetailCharacter : MonoBehaviour
 
         DestroyStudentModel();
 
+        studentCharacterID = characterID;
+        studentDuringLesson = isDuringLesson;
+        restartStudent = false;
         createStudent = StartCoroutine( CreateCharacterModel_IE(characterID, true, isDuringLesson ) );
     }
 
@@ -64,6 +74,9 @@ public class SubGame_SlotDetailCharacter : MonoBehaviour
 
         DestroyTeacherModel();
 
+        teacherCharacterID = characterID;
+        teacherDuringLesson = isDuringLesson;
+        restartTeacher = false;
         createTeacher = StartCoroutine( CreateCharacterModel_IE( characterID, false, isDuringLesson ) );
     }
 
@@ -124,6 +137,15 @@ public class SubGame_SlotDetailCharacter : MonoBehaviour
                 UpdateCharacterModelPosition(isDuringLesson);
             }
         }
+
+        if (isStudent)
+        {
+            createStudent = null;
+        }
+        else
+        {
+            createTeacher = null;
+        }
     }
 
     // レッスン前後に応じてキャラクターのモデルを移動させる.
@@ -183,11 +205,18 @@ public class SubGame_SlotDetailCharacter : MonoBehaviour
         // 状態をセットする.
         isModelActive = active;
 
-        // Hiding also cancels pending loads so that no model appears later; showing never restarts
-        // them.
+        // Hiding also cancels pending loads so that no model appears while hidden; showing starts
+        // them again.
         if (createStudent != null && !active)
         {
             StopCoroutine(createStudent);
+            createStudent = null;
+            restartStudent = true;
+        }
+        if (restartStudent && active)
+        {
+            restartStudent = false;
+            ViewStudentModel(studentCharacterID, studentDuringLesson);
         }
         if ( studentModel != null )
         {
@@ -207,6 +236,13 @@ public class SubGame_SlotDetailCharacter : MonoBehaviour
         if (createTeacher != null && !active)
         {
             StopCoroutine(createTeacher);
+            createTeacher = null;
+            restartTeacher = true;
+        }
+        if (restartTeacher && active)
+        {
+            restartTeacher = false;
+            ViewTeacherModel(teacherCharacterID, teacherDuringLesson);
         }
         if ( teacherModel != null )
         {
