@@ -456,7 +456,7 @@ public class UIMenuManager : MonoSingleton<UIMenuManager>
 			toMenu.DoAnimation(UIMenu.AnimationTypes.ReplaceToSelf);
 			CurrentMenuHistory.Add(toMenu);
 
-			while (fromMenu.IsInAnimation && toMenu.IsInAnimation) yield return null;
+			while (fromMenu.IsInAnimation || toMenu.IsInAnimation) yield return null;
 
 			fromMenu.OnDeactivate();
 			toMenu.OnGainFocus();
@@ -486,7 +486,7 @@ public class UIMenuManager : MonoSingleton<UIMenuManager>
 			toMenu.OnActivate();
 			toMenu.DoAnimation(UIMenu.AnimationTypes.ReplaceFromSelfInverted);
 
-			while (fromMenu.IsInAnimation && toMenu.IsInAnimation) yield return null;
+			while (fromMenu.IsInAnimation || toMenu.IsInAnimation) yield return null;
 
 			fromMenu.OnDeactivate();
 			toMenu.OnGainFocus();
