@@ -148,10 +148,10 @@ public class UIQuestEntry : UIEntry<Models.MasterData_Quest>
 
 		if( campaignCount > 0 )
 		{
-			// Stamina campaign values are summed as percentages of the cost, e.g. cost 10 with two
-			// campaigns of 50 gives 10 * (100 / 100) = 10; the result is floored and never below
-			// zero.
-			displayVal = Mathf.Max( Mathf.FloorToInt( (float)this.CurrentModel.cost * ( (float)totalCampaignVal / 100.0f ) ), 0 );
+			// Stamina campaign values are summed and the cost is divided by them as percentages,
+			// e.g. cost 10 with two campaigns of 50 gives 10 / (100 / 100) = 10; the result is
+			// floored and never below zero.
+			displayVal = Mathf.Max( Mathf.FloorToInt( (float)this.CurrentModel.cost / ( (float)totalCampaignVal / 100.0f ) ), 0 );
 			this.StaminaCost.color = this.StaminaColor_Campaign;
 		}
 		else

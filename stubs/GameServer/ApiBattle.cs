@@ -101,8 +101,8 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// The quest's cost, or with running stamina campaigns (type_id 1) their summed val as a
-		/// percentage of it, floored, as the quest list shows it.
+		/// The quest's cost, or with running stamina campaigns (type_id 1) the cost divided by their
+		/// summed val as a percentage (200 halves it), floored, as the quest list shows it.
 		/// </summary>
 		long StaminaCost(JsonObject quest)
 		{
@@ -111,7 +111,7 @@ namespace GameServer
 				.Where(row => Json.GetLong(row, "quest_id") == Json.GetLong(quest, "quest_id") && Json.GetInt(row, "type_id") == 1
 					&& Json.GetLong(row, "opened_at") <= now && now <= Json.GetLong(row, "closed_at")).ToList();
 			long cost = Json.GetLong(quest, "cost");
-			return campaigns.Count == 0 ? cost : Math.Max(0, cost * campaigns.Sum(row => Json.GetLong(row, "val")) / 100);
+			return campaigns.Count == 0 ? cost : Math.Max(0, cost * 100 / campaigns.Sum(row => Json.GetLong(row, "val")));
 		}
 
 		/// <summary>Unlocked (its unlock_quest_id won) and within its period, as the quest menus show it.</summary>
