@@ -322,16 +322,16 @@ public class MainUI_Combine_MaterialSelectionController : AUIMenuEventListener
         }
     }
 
-    void OnTapped_GadgetEntry(UIGadgetEntry cardEntry)
+    void OnTapped_GadgetEntry(UIGadgetEntry gadgetEntry)
     {
         bool changesMade = false;
-        if (SelectedGadgets.Contains(cardEntry))
+        if (SelectedGadgets.Contains(gadgetEntry))
         {
-            changesMade = unselectEntry(cardEntry);
+            changesMade = unselectEntry(gadgetEntry);
         }
         else
         {
-            changesMade = selectEntry(cardEntry);
+            changesMade = selectEntry(gadgetEntry);
         }
         if (changesMade)
         {
