@@ -89,11 +89,11 @@ public class EntityPlayerAttackOrMoveCommand : AEntityCommand
         }
 
 
-        Transform target2 = DirectionalArrowController.GetTargetTransform(entity.LocalTransform);
-        if (target2 != null && entity.DestinationController != null)
+        Transform arrowTarget = DirectionalArrowController.GetTargetTransform(entity.LocalTransform);
+        if (arrowTarget != null && entity.DestinationController != null)
         {
             // Stops within half a unit of the arrow target.
-            return entity.DestinationController.SetDestination(target2, .5f);
+            return entity.DestinationController.SetDestination(arrowTarget, .5f);
         }
 
         return ActionResult.Failure;
