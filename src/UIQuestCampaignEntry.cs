@@ -87,19 +87,19 @@ public class UIQuestCampaignEntry : MonoBehaviour
 	/// </summary>
 	private string GetCampaignText(int value)
 	{
-		string empty = string.Empty;
+		string text = string.Empty;
 		switch (_campaign_type)
 		{
 		case MasterData_Quest_Campaign.Types.Experience:
 		case MasterData_Quest_Campaign.Types.Drop:
 		case MasterData_Quest_Campaign.Types.Reward:
 		case MasterData_Quest_Campaign.Types.HeroPoint:
-			empty = string.Format("{0}倍", Mathf.RoundToInt((float)value / 100f).ToString());
+			text = string.Format("{0}倍", Mathf.RoundToInt((float)value / 100f).ToString());
 			break;
 		case MasterData_Quest_Campaign.Types.Stamina:
-			empty = string.Format("1/{0}", Mathf.RoundToInt((float)value / 100f).ToString());
+			text = string.Format("1/{0}", Mathf.RoundToInt((float)value / 100f).ToString());
 			break;
 		}
-		return empty;
+		return text;
 	}
 }
