@@ -20,13 +20,13 @@ public static class MathHelper
 	
 	public static void VecClamp(ref Vector3 vector, float minValue, float maxValue)
 	{
-		float sqrMag = vector.sqrMagnitude;
+		float magnitude = vector.magnitude;
 
-		if (Mathf.Sqrt(sqrMag) < minValue) 
+		if (magnitude < minValue) 
 		{
 			vector = vector.normalized * minValue;
 		}
-		else if (Mathf.Sqrt(sqrMag) > maxValue) 
+		else if (magnitude > maxValue) 
 		{
 			vector = vector.normalized * maxValue;
 		}
