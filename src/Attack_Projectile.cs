@@ -12,7 +12,6 @@ public class Attack_Projectile : AAttack
     public float DelayBetweenProjectile;
     private WaitForSeconds WaitBetweenProjectile;
 
-    private int CurrProjectilePerAttack;
     private int CancelCount;
 
     private PoolSystem<AProjectile> ProjectilePool = new PoolSystem<AProjectile>();
@@ -39,15 +38,14 @@ public class Attack_Projectile : AAttack
     private IEnumerator DoAttack_IE(EntityController from, List<EntityController> inTargets)
     {
         Activate();
-        CurrProjectilePerAttack = ProjectilePerAttack;
         int cancelCountAtStart = CancelCount;
 
         // The list is copied so later changes to the caller's list do not affect the volley.
         List<EntityController> currentTargets = new List<EntityController>(inTargets);
 
         int currentCount = 0;
-        // Cancel zeroes the round count and bumps the cancel count so the loop ends before its next round.
-        while (currentCount < CurrProjectilePerAttack && cancelCountAtStart == CancelCount)
+        // Cancel bumps the cancel count, so the loop ends before its next round.
+        while (currentCount < ProjectilePerAttack && cancelCountAtStart == CancelCount)
         {
             for (int i = 0; i < currentTargets.Count; i++)
             {
@@ -84,7 +82,6 @@ public class Attack_Projectile : AAttack
     public override void Cancel()
     {
         base.Cancel();
-        CurrProjectilePerAttack = 0;
         CancelCount++;
     }
 
