@@ -47,19 +47,17 @@ public class BannerManager : SimpleSingleton<BannerManager>
 		// A URL that is already downloading starts nothing new.
 		if (!IsDownloading (bannerURL))
 		{
-			downloadingURLs.Add (bannerURL);
-
 			// A malformed URL throws here and ends this coroutine.
 			Uri uri = new Uri (bannerURL);
+			downloadingURLs.Add (bannerURL);
 			HTTPRequest request = new HTTPRequest (uri);
 			request.Send();   
 
 			yield return StartCoroutine(request);
+			downloadingURLs.Remove (bannerURL);
 
 	        if (request.State == HTTPRequestStates.Finished && request.Response.IsSuccess)
 	        {
-				downloadingURLs.Remove (bannerURL);
-
 				Texture2D bannerTexture = request.Response.DataAsTexture2D;
 				if (!textureForURLs.ContainsKey (bannerURL))
 				{

@@ -130,6 +130,12 @@ namespace Game.Tests
 
 				banners.OnTap_Banner();
 				Started.Until(() => UIMenuManager.GetInstance.CurrentMenu.MenuType == UIMenuDefinitions.Menu.Gasha, "the banner's gacha opens");
+
+				// A banner the server does not have (404) ends its download, so a later ask starts another.
+				string missing = game.Server.BaseUrl + "image/banner/missing.jpg";
+				Texture2D none;
+				Assert.False(BannerManager.GetInstance.GetTextureForURL(missing, out none));
+				Started.Until(() => !BannerManager.GetInstance.IsDownloading(missing), "the failed download ends");
 			}
 		}
 	}
