@@ -46,11 +46,10 @@ public class SubTutorial_Battle003 : ABattleTutorialController
             yield return null;
         }
 
+        // Set before the dialogs, so a boss-spawn signal that arrives during them ends the wait.
+        this.waitForBoss = true;
         this.ResetInput();
         yield return this.DisplayDialogs(InputModelDialogs);
-        // Set after the dialogs, so a boss-spawn signal that arrives during them is overwritten
-        // and the wait would not end.
-        this.waitForBoss = true;
 
         while (this.waitForBoss) 
         {
